@@ -1,0 +1,10 @@
+namespace Grappler
+{
+    /// <summary>
+    /// Exposes a read-only string Id.
+    /// </summary>
+    public interface IGrappleId
+    {
+        string Id { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Fax.Imaging
+{
+    /// <summary> Class helpful in converting images between formats. </summary>
+    public class ImageConverter
+    {
+    }
+}

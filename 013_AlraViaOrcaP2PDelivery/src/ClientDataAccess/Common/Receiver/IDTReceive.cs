@@ -1,0 +1,9 @@
+using System;
+
+namespace AlraVia.Orca.P2PDelivery.ClientDataAccess.Common.Receiver
+{
+    public interface IDTReceive
+    {
+        String EnqueueActivity(ref DTReceive.ActLogReceive myActivityLog);
+    }
+}

@@ -1,0 +1,11 @@
+namespace AlraVia.Orca.P2PDelivery.Utilities.XML
+{
+    /// <summary>
+    /// XML Source of data type
+    /// </summary>
+    public enum XmlSourceType
+    {
+        File,
+        Content
+    }
+}

@@ -1,0 +1,27 @@
+namespace WelleTec.Tools.Collections
+{
+	/// <summary>
+	/// Raised around adding and removing items. Only Removing can be cancelled.
+	/// </summary>
+	public interface INotifier<T>
+	{
+		event NotifierEventHandler<T> Adding;
+		event NotifierEventHandler<T> Added;
+
+		event NotifierCancelableEventHandler<T> Removing;
+		event NotifierEventHandler<T> Removed;
+	}
+
+	// Same as INotifier<T>, plus Fire(...) methods
+	public interface INotifyee<T> : INotifier<T>
+	{
+		void FireAdding(NotifierEventArgs<T> e);
+		void FireAdded(NotifierEventArgs<T> e);
+
+		void FireRemoving(NotifierCancelableEventArgs<T> e);
+		void FireRemoved(NotifierEventArgs<T> e);
+	}
+
+	public delegate void NotifierEventHandler<T>(object sender, NotifierEventArgs<T> e);
+	public delegate void NotifierCancelableEventHandler<T>(object sender, NotifierCancelableEventArgs<T> e);
+}

@@ -1,0 +1,10 @@
+namespace WelleTec.Tools.Settings
+{
+	/// <summary>
+	/// Write-only. An implementer receives the instance number but cannot report it back.
+	/// </summary>
+	public interface ISettingsInstance
+	{
+		int Instance { set; }
+	}
+}

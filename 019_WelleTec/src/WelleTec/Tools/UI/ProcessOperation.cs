@@ -1,0 +1,12 @@
+namespace WelleTec.Tools.UI
+{
+	/// <summary>
+	/// Implicit ordinals, so Stop (0) is the default.
+	/// </summary>
+	public enum ProcessOperation
+	{
+		Stop,
+		Start,
+		Restart
+	}
+}

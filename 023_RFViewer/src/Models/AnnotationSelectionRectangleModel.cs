@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace RFViewer.Models
+{
+  public class AnnotationSelectionRectangleModel : AnnotationItemModel
+  {
+  }
+}

@@ -1,0 +1,50 @@
+using System;
+using WelleTec.Api.Common.RFApi32;
+using WelleTec.Api.Common;
+
+namespace WelleTec.Api.Client
+{
+	//=========================================================================
+	/**
+		Printer management.  
+	 */
+	public class Printers : ApiBaseTable
+	{
+		internal Printers(Server ServerConnection, object Parent) : base(ServerConnection, Parent)
+		{
+			GetSchema(SqlTable.PRINTERS);
+		}
+		//=========================================================================
+		internal Printers(Server ServerConnection, object Parent, int PrinterHandle) : base(ServerConnection, Parent)
+		{
+			ExecSelect(SqlTable.PRINTERS, FormatParamEqual(SqlColumn.HANDLE, PrinterHandle));
+		}
+		//=========================================================================
+		internal Printers(Server ServerConnection, object Parent, string NetPrintID) : base(ServerConnection, Parent)
+		{
+			ExecSelect(SqlTable.PRINTERS, FormatParamEqual(SqlColumn.NETPRINTID, NetPrintID));
+		}
+		//=========================================================================
+		internal Printers(Server ServerConnection, object Parent, int startRecord, int maxRecords, int maxRecordCount) : base(ServerConnection, Parent)
+		{
+			ExecSelect(SqlTable.PRINTERS, new string[] {}, startRecord, maxRecords, maxRecordCount);
+		}
+		//=========================================================================
+		/**
+			Returns a printer. 
+		 */
+		public Printer this[int Index] 
+		{
+			get { return new Printer(m_server, this, m_data.Rows[Index]); }
+		}
+		//=========================================================================
+		/**
+			Returns a new user object attached to this list.
+		 */
+		public User New()
+		{
+			return new User(m_server, this);
+		}
+		//=========================================================================
+	}
+}

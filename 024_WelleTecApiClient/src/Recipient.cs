@@ -1,0 +1,418 @@
+using System;
+using System.Data;
+using WelleTec.Api.Common.RFApi32;
+using WelleTec.Api.Common;
+
+namespace WelleTec.Api.Client 
+{
+	//=========================================================================
+	/**
+		Used for creating recipients pointed to by CoRecipients.
+	 */
+	public class Recipient : ApiBaseRow 
+	{
+		public Recipient( Server ServerConnection, object Parent ) :
+			base( ServerConnection, Parent ) 
+		{
+		}
+
+		//------------------------------------------------------------------------------------------
+
+		public Recipient( Server ServerConnection, object Parent, DataRow row ) :
+			base( ServerConnection, Parent, row ) 
+		{
+		}
+
+		//------------------------------------------------------------------------------------------
+		// Members of NewDocRecipients
+
+		public string ToName
+		{
+			get { return get_strProp(Column.NewDocRecipients.TOFIRSTNAME); }
+			set { set_Prop(Column.NewDocRecipients.TOFIRSTNAME, value); }
+		}
+
+		public string ToCompany
+		{
+			get { return get_strProp(Column.NewDocRecipients.TOCOMPANY); }
+			set { set_Prop(Column.NewDocRecipients.TOCOMPANY, value); }
+		}
+
+		public string ToContactNum
+		{
+			get { return get_strProp(Column.NewDocRecipients.TOCONTACTNUM); }
+			set { set_Prop(Column.NewDocRecipients.TOCONTACTNUM, value); }
+		}
+
+		public string ToCity
+		{
+			get { return get_strProp(Column.NewDocRecipients.TOSECONDNAME); }
+			set { set_Prop(Column.NewDocRecipients.TOSECONDNAME, value); }
+		}
+
+		public string ToAltDestination
+		{
+			get { return get_strProp(Column.NewDocRecipients.ALTDIDNUM); }
+			set { set_Prop(Column.NewDocRecipients.ALTDIDNUM, value); }
+		}
+
+		public string ToDestination
+		{
+			get { return get_strProp(Column.NewDocRecipients.FAXDIDNUM); }
+			set { set_Prop(Column.NewDocRecipients.FAXDIDNUM, value); }
+		}
+
+		/// <summary>
+		/// Recipient destination type.
+		/// </summary>
+		public string ToDestinationType
+		{
+			get { return get_strProp(Column.NewDocRecipients.ADDRESSTYPE); }
+			set { set_Prop(Column.NewDocRecipients.ADDRESSTYPE, value); }
+		}
+
+		public bool CC
+		{
+			get { return get_boolProp(Column.NewDocRecipients.ISCC); }
+			set { set_Prop(Column.NewDocRecipients.ISCC, value); }
+		}
+
+		public PRIORITY Priority
+		{
+			get { return (PRIORITY)(byte)get_enumProp(Column.NewDocRecipients.PRIORITY, typeof(PRIORITY), PRIORITY.PRIORITY_NORMAL); }
+			set { set_Prop(Column.NewDocRecipients.PRIORITY, value); }
+		}
+
+		public string FromDestination
+		{
+			get { return get_strProp(Column.NewDocRecipients.FROMDIDNUM); }
+			set { set_Prop(Column.NewDocRecipients.FROMDIDNUM, value); }
+		}
+
+		public string FromName
+		{
+			get { return get_strProp(Column.NewDocRecipients.FROMNAME); }
+			set { set_Prop(Column.NewDocRecipients.FROMNAME, value); }
+		}
+
+		public string FromPhoneNum
+		{
+			get { return get_strProp(Column.NewDocRecipients.FROMPHONENUM); }
+			set { set_Prop(Column.NewDocRecipients.FROMPHONENUM, value); }
+		}
+
+		public string BillInfo1
+		{
+			get { return get_strProp(Column.NewDocRecipients.BILLINFO1); }
+			set { set_Prop(Column.NewDocRecipients.BILLINFO1, value); }
+		}
+
+		public string BillInfo2
+		{
+			get { return get_strProp(Column.NewDocRecipients.BILLINFO2); }
+			set { set_Prop(Column.NewDocRecipients.BILLINFO2, value); }
+		}
+
+		public int NewDocHandle
+		{
+			get { return get_intProp(Column.NewDocRecipients.NEWDOCHANDLE); }
+			set { set_Prop(Column.NewDocRecipients.NEWDOCHANDLE, value); }
+		}
+
+		public bool Certified
+		{
+			get { return get_boolProp(Column.NewDocRecipients.CERTIFIED); }
+			set { set_Prop(Column.NewDocRecipients.CERTIFIED, value); }
+		}
+
+		public DateTime DelaySendUntil
+		{
+			get { return get_datetimeProp(Column.NewDocRecipients.SENDTIME); }
+			set { set_Prop(Column.NewDocRecipients.SENDTIME, value); }
+		}
+
+		public bool AutoDeleteSuccess
+		{
+			get { return get_boolProp(Column.NewDocRecipients.DELETEONSUCCESS); }
+			set { set_Prop(Column.NewDocRecipients.DELETEONSUCCESS, value); }
+		}
+
+		public bool AutoDeleteFailure
+		{
+			get { return get_boolProp(Column.NewDocRecipients.DELETEONFAILURE); }
+			set { set_Prop(Column.NewDocRecipients.DELETEONFAILURE, value); }
+		}
+
+		public bool CompletionEvent
+		{
+			get { return get_boolProp(Column.NewDocRecipients.COMPLETIONEVENT); }
+			set { set_Prop(Column.NewDocRecipients.COMPLETIONEVENT, value); }
+		}
+
+		public bool CoverSheet
+		{
+			get { return get_boolProp(Column.NewDocRecipients.COVERSHEET); }
+			set { set_Prop(Column.NewDocRecipients.COVERSHEET, value); }
+		}
+
+		public string SecureCSID
+		{
+			get { return get_strProp(Column.NewDocRecipients.SECURECSIDNUM); }
+			set { set_Prop(Column.NewDocRecipients.SECURECSIDNUM, value); }
+		}
+
+		// Values of Recipient.NotificationMethod: None, SMS.
+		public string RecipientNotifyType
+		{
+			get { return get_strProp(Column.NewDocRecipients.RECIPIENTNOTIFYTYPE); }
+			set { set_Prop(Column.NewDocRecipients.RECIPIENTNOTIFYTYPE, value); }
+		}
+
+		public string RecipientNotifyDestination
+		{
+			get { return get_strProp(Column.NewDocRecipients.RECIPIENTNOTIFYDESTINATION); }
+			set { set_Prop(Column.NewDocRecipients.RECIPIENTNOTIFYDESTINATION, value); }
+		}
+
+		public string OwnerPassword
+		{
+			get { return WelleTec.Api.Common.RFApi32.strDecrypt(get_strProp(Column.NewDocRecipients.OWNERPASSWORD), WelleTec.Api.Common.RFApi32.GetEncryptionKey()); }
+			set { set_Prop(Column.NewDocRecipients.OWNERPASSWORD, WelleTec.Api.Common.RFApi32.strEncryptFixedLen(value, WelleTec.Api.Common.RFApi32.GetEncryptionKey(), 256)); }
+		}
+
+		public string UserPassword
+		{
+			get { return WelleTec.Api.Common.RFApi32.strDecrypt(get_strProp(Column.NewDocRecipients.USERPASSWORD), WelleTec.Api.Common.RFApi32.GetEncryptionKey()); }
+			set { set_Prop(Column.NewDocRecipients.USERPASSWORD, WelleTec.Api.Common.RFApi32.strEncryptFixedLen(value, WelleTec.Api.Common.RFApi32.GetEncryptionKey(), 256)); }
+		}
+
+		public bool PermAllowPrinting
+		{
+			get { return get_boolProp(Column.NewDocRecipients.PERM_PRINT); }
+			set { set_Prop(Column.NewDocRecipients.PERM_PRINT, value); }
+		}
+
+		public bool PermAllowModification
+		{
+			get { return get_boolProp(Column.NewDocRecipients.PERM_MODIFYCONTENTS); }
+			set { set_Prop(Column.NewDocRecipients.PERM_MODIFYCONTENTS, value); }
+		}
+
+		public bool PermAllowExtraction
+		{
+			get { return get_boolProp(Column.NewDocRecipients.PERM_EXTRACTCONTENTS); }
+			set { set_Prop(Column.NewDocRecipients.PERM_EXTRACTCONTENTS, value); }
+		}
+
+		public bool PermAllowAnnotation
+		{
+			get { return get_boolProp(Column.NewDocRecipients.PERM_ANNOTATE); }
+			set { set_Prop(Column.NewDocRecipients.PERM_ANNOTATE, value); }
+		}
+
+		public bool PermAllowSaveAs
+		{
+			get { return get_boolProp(Column.NewDocRecipients.PERM_SAVEAS); }
+			set { set_Prop(Column.NewDocRecipients.PERM_SAVEAS, value); }
+		}
+
+		public string PreferredContentType
+		{
+			get { return get_strProp(Column.NewDocRecipients.PREFERREDCONTENTTYPE); }
+			set { set_Prop(Column.NewDocRecipients.PREFERREDCONTENTTYPE, value); }
+		}
+
+		public string JobID
+		{
+			get { return get_strProp(Column.NewDocRecipients.JOBID); }
+			set { set_Prop(Column.NewDocRecipients.JOBID, value); }
+		}
+
+		/**
+			Type of destination for the recipient.
+		 */
+		public enum Type
+		{
+			/// <summary>
+			/// Specify this if the "ToDestination" property will contain a fax recipient.
+			/// </summary>
+			PrimaryFax = 0,
+
+			/// <summary>
+			/// Specify this if the "ToDestination" property will contain an email address.
+			/// </summary>
+			EmailAddress = 1,
+
+			/// <summary>
+			/// Specify this if the "ToDestination" property will contain a mobile phone number.
+			/// </summary>
+			MobilePhone = 2,
+
+			/// <summary>
+			/// Specify this if the "ToDestination" property will contain the name of a WelleTec distribution list.
+			/// </summary>
+			DistributionList = 3,
+
+			OneOff = 4
+		}
+
+		/// <summary>
+		/// Used for specifying a notification method for a recipient when the RDocument is delivered.
+		/// </summary>
+		public enum NotificationMethod
+		{
+			/// <summary>
+			/// Indicates no notification method is desired.
+			/// </summary>
+			None = 0,
+
+			/// <summary>
+			/// Indicates an SMS text message should be sent to the contact when the document is delivered.
+			/// </summary>
+			SMS = 1
+		}
+
+		public override void Initialize ()
+		{
+			try
+			{
+				base.Initialize ();
+
+				User userSelf = this.Server.ConnectionInfo.ImpersonationUser;
+				SelectDefaultReplyDestinationAddress ();
+
+				switch (userSelf.AutoDelete)
+				{
+					case AUTODELETE.AUTODELETE_SUCCESS:
+						this.AutoDeleteSuccess = true;
+						break;
+					case AUTODELETE.AUTODELETE_ALL:
+						this.AutoDeleteSuccess = true;
+						this.AutoDeleteFailure = true;
+						break;
+					case AUTODELETE.AUTODELETE_NONE:
+					default:
+						break;
+				} //end switch
+
+				// Set who transmissions are sent from
+				this.FromName = userSelf.UserName;
+
+				if (userSelf.FromName != null && userSelf.FromName.Length > 0)
+					this.FromName = userSelf.FromName;
+
+				if ( FromPhoneNum == null || FromPhoneNum.Length == 0 )
+					this.FromPhoneNum = userSelf.PersonalVoiceNum;
+
+				this.BillInfo1 = userSelf.DefaultBillingInfo1;
+				this.BillInfo2 = userSelf.DefaultBillingInfo2;
+				this.Priority = userSelf.DefaultPriority;
+				this.CoverSheet = userSelf.Cover;
+				this.PermAllowPrinting = this.PermAllowModification = this.PermAllowExtraction = this.PermAllowAnnotation = this.PermAllowSaveAs = true;
+			} // end try
+			catch (Exception x)
+			{
+				Server.trace.Error("Initializing recipient", x);
+			}
+		}
+
+		/// <summary>
+		/// Based on the destination type of the recipient, sets "FromDestination" to the user's
+		/// email address or mobile address. For fax and any other type, the user's personal fax
+		/// number is used only if no reply destination has been set yet.
+		/// </summary>
+		public void SelectDefaultReplyDestinationAddress ()
+		{
+			User userSelf = this.Server.ConnectionInfo.ImpersonationUser;
+			Contact.Type type = Contact.ParseType(this.ToDestinationType);
+			switch (type)
+			{
+				case Contact.Type.Email:
+					this.FromDestination = userSelf.EmailAddress;
+					break;
+				case Contact.Type.SMS:
+					this.FromDestination = userSelf.MobileAddress;
+					break;
+				case Contact.Type.Fax:
+				default:
+					if (this.FromDestination == null || string.Compare(this.FromDestination, "", true) == 0)
+						this.FromDestination = userSelf.PersonalFaxNum;
+					break;
+			}
+		} // end function
+
+		public void FromDocument(Document docSrc)
+		{
+			this.BillInfo1 = docSrc.BillInfo1;
+			this.BillInfo2 = docSrc.BillInfo2;
+			this.Certified = docSrc.Certified;
+			this.CompletionEvent = docSrc.NeedsCompletionEvent;
+			if (docSrc.DelaySend)
+				this.DelaySendUntil = docSrc.DelaySendUntilTime;
+			this.FromName = docSrc.FromName;
+			this.FromPhoneNum = docSrc.FromPhoneNum;
+			this.FromDestination = docSrc.FaxDIDNum;
+			this.Priority = docSrc.Priority;
+			this.RecipientNotifyDestination = docSrc.RecipientNotifyDestination;
+			this.RecipientNotifyType = docSrc.RecipientNotifyType.ToString();
+			this.SecureCSID = docSrc.SecureCSID;
+			this.ToAltDestination = docSrc.ToAltDestination;
+			this.ToCity = docSrc.ToCity;
+			this.ToCompany = docSrc.ToCompany;
+			this.ToContactNum = docSrc.ToContactNum;
+			this.ToDestination = docSrc.ToDestination;
+			string strDocType = docSrc.DocType.ToString();
+			this.Certified = (strDocType == Document.DocumentType.Certified.ToString());
+			if (this.Certified)
+				strDocType = Document.DocumentType.Email.ToString();
+			this.ToDestinationType = strDocType;
+			this.ToName = docSrc.ToName;
+
+			// After document copy, these fields included in the Recipient definition must be updated.
+			this.SelectDefaultReplyDestinationAddress();
+		}
+
+		/// <summary>
+		/// Populate this recipient using another recipient already in the database.
+		/// Useful for replicating addresses such as "ReplyTo" values, since we
+		/// usually store as "one-off" recipients and they don't really have an
+		/// existence.
+		/// </summary>
+		public void FromRecipient(Recipient srcRecipient)
+		{
+			this.NewDocHandle = srcRecipient.NewDocHandle;
+			this.ToDestinationType = srcRecipient.ToDestinationType;
+			this.BillInfo1 = srcRecipient.BillInfo1;
+			this.BillInfo2 = srcRecipient.BillInfo2;
+			this.DelaySendUntil = srcRecipient.DelaySendUntil;
+			this.FromName = srcRecipient.FromName;
+			this.FromDestination = srcRecipient.FromDestination;
+			this.FromPhoneNum = srcRecipient.FromPhoneNum;
+			this.ToDestination = srcRecipient.ToDestination;
+			this.ToAltDestination = srcRecipient.ToAltDestination;
+			this.ToCity = srcRecipient.ToCity;
+			this.ToCompany = srcRecipient.ToCompany;
+			this.ToContactNum = srcRecipient.ToContactNum;
+			this.ToName = srcRecipient.ToName;
+			this.SecureCSID = srcRecipient.SecureCSID;
+			this.Priority = srcRecipient.Priority;
+			this.JobID = srcRecipient.JobID;
+			this.CompletionEvent = srcRecipient.CompletionEvent;
+			this.CoverSheet = srcRecipient.CoverSheet;
+			this.AutoDeleteSuccess = srcRecipient.AutoDeleteSuccess;
+			this.AutoDeleteFailure = srcRecipient.AutoDeleteFailure;
+			this.RecipientNotifyType = srcRecipient.RecipientNotifyType;
+			this.RecipientNotifyDestination = srcRecipient.RecipientNotifyDestination;
+			this.PreferredContentType = srcRecipient.PreferredContentType;
+			this.OwnerPassword = srcRecipient.OwnerPassword;
+			this.UserPassword = srcRecipient.UserPassword;
+			this.PermAllowPrinting = srcRecipient.PermAllowPrinting;
+			this.PermAllowModification = srcRecipient.PermAllowModification;
+			this.PermAllowExtraction = srcRecipient.PermAllowExtraction;
+			this.PermAllowAnnotation = srcRecipient.PermAllowAnnotation;
+			this.PermAllowSaveAs = srcRecipient.PermAllowSaveAs;
+			this.CC = srcRecipient.CC;
+			this.Certified = srcRecipient.Certified;
+		}
+	}
+}

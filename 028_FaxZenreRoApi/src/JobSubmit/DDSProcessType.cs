@@ -1,0 +1,36 @@
+using System;
+using System.ComponentModel;
+using System.Xml.Serialization;
+
+namespace Fax.ZenreRoApi.JobSubmit
+{
+        [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://ws.zenrero.com/JobSubmit/2011/01")]
+        [System.Diagnostics.DebuggerStepThroughAttribute()]
+        [System.ComponentModel.DesignerCategoryAttribute("code")]
+        [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "4.0.30319.17929")]
+        [System.SerializableAttribute()]
+        public class DDSProcessType : object, System.ComponentModel.INotifyPropertyChanged {
+            
+            private string datafeedNameField;
+            
+            [System.Xml.Serialization.XmlAttributeAttribute()]
+            public string datafeedName {
+                get {
+                    return this.datafeedNameField;
+                }
+                set {
+                    this.datafeedNameField = value;
+                    this.RaisePropertyChanged("datafeedName");
+                }
+            }
+            
+            public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+            
+            protected void RaisePropertyChanged(string propertyName) {
+                System.ComponentModel.PropertyChangedEventHandler propertyChanged = this.PropertyChanged;
+                if ((propertyChanged != null)) {
+                    propertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
+                }
+            }
+        }
+}

@@ -1,0 +1,13 @@
+using System.DirectoryServices;
+using Fax.Logging;
+using Microsoft.Win32;
+
+namespace Fax.Configuration
+{
+	/// <summary>
+	/// Uses the IIS 5 metabase behaviour unchanged for IIS 6.
+	/// </summary>
+	public class Iis6Helper : Iis5Helper
+	{
+	}
+}

@@ -1,0 +1,30 @@
+using System;
+using System.Collections.Generic;
+
+namespace Fax.Linq
+{
+    /// <summary>
+    /// Orders items by comparing a key selected from each item.
+    /// </summary>
+    public class SelectableComparer<T, TKey> : IComparer<T>
+    {
+        private readonly Func<T, TKey> selector;
+        private readonly IComparer<TKey> keyComparer;
+
+        public SelectableComparer(Func<T, TKey> selector, IComparer<TKey> keyComparer)
+        {
+            this.selector = selector;
+            this.keyComparer = keyComparer;
+        }
+
+        public SelectableComparer(Func<T, TKey> selector)
+            : this(selector, Comparer<TKey>.Default)
+        {
+        }
+
+        public int Compare(T x, T y)
+        {
+            return keyComparer.Compare(selector(x), selector(y));
+        }
+    }
+}

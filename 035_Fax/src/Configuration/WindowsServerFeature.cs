@@ -1,0 +1,13 @@
+namespace Fax.Configuration
+{
+    /// <summary>
+    /// Server features that can be checked for.
+    /// </summary>
+    public enum WindowsServerFeature
+    {
+        Asp,
+        AspDotNet,
+        IsapiExt,
+        DotNet30
+    }
+}

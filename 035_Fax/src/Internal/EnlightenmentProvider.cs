@@ -1,0 +1,12 @@
+using Fax.Reflection;
+
+namespace Fax.Internal
+{
+    public class EnlightenmentProvider : IEnlightenmentProvider
+    {
+        public ITypeResolver CreateTypeResolver()
+        {
+            return new TypeResolver();
+        }
+    }
+}

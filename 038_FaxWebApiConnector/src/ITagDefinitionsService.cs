@@ -1,0 +1,12 @@
+using System.Collections.Generic;
+
+namespace Fax.WebApi.Connector
+{
+    /// <summary>
+    /// Definitions of the tags that can exist.
+    /// </summary>
+    public interface ITagDefinitionsService
+    {
+        IEnumerable<TagDefinition> Get();
+    }
+}

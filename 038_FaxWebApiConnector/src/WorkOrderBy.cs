@@ -1,0 +1,11 @@
+namespace Fax.WebApi.Connector
+{
+    /// <summary>
+    /// Sort keys for work items.
+    /// </summary>
+    public enum WorkOrderBy
+    {
+        None,
+        DisplayName
+    }
+}

@@ -1,0 +1,10 @@
+namespace Fax.Installation
+{
+	public class UninstallEventArgs : InstallerEventArgs
+	{
+		public UninstallEventArgs(IInstallerContext context, bool clean)
+			: base(context, clean)
+		{
+		}
+	}
+}
