@@ -6,7 +6,7 @@ using WelleTec.Tools;
 using WelleTec.Tools.UI;
 using WelleTec.Api.Common;
 using WelleTec.Api.Client;
-using WelleTec.Api.Common.RFApi32;
+using static WelleTec.Api.Common.RFApi32;
 using DocFilter = WelleTec.Api.Client.Documents.Filter;
 using System.Windows.Forms;
 

@@ -1,5 +1,5 @@
 using WelleTec.Api.Client;
-using WelleTec.Api.Common.RFApi32;
+using static WelleTec.Api.Common.RFApi32;
 namespace DBPurger
 {
     public class PurgeConfigBillCodes

@@ -1,6 +1,6 @@
 using System;
 using WelleTec.Api.Client;
-using WelleTec.Api.Common.RFApi32;
+using static WelleTec.Api.Common.RFApi32;
 
 namespace DBPurger
 {

@@ -358,7 +358,11 @@ namespace Grappler
         [EnumMember]
         Cancelled,
         [EnumMember]
-        Succeeded
+        Succeeded,
+        [EnumMember]
+        Standby,
+        [EnumMember]
+        Hold
     }
 
     [DataContract]
@@ -424,7 +428,21 @@ namespace Grappler
         Dump,
 
         [EnumMember]
-        Received
+        Received,
+        [EnumMember]
+        Successful,
+        [EnumMember]
+        Partial,
+        [EnumMember]
+        Unread,
+        [EnumMember]
+        MonitorFaxReceived,
+        [EnumMember]
+        Pending,
+        [EnumMember]
+        MonitorFaxSuccessful,
+        [EnumMember]
+        MonitorFaxPartial
     }
 
     /// <summary>
@@ -507,7 +525,31 @@ namespace Grappler
         [EnumMember]
         InboundRoute,
         [EnumMember]
-        InboundCompletion
+        InboundCompletion,
+        [EnumMember]
+        Preparing,
+        [EnumMember]
+        Queued,
+        [EnumMember]
+        Waiting,
+        [EnumMember]
+        Converting,
+        [EnumMember]
+        Repeating,
+        [EnumMember]
+        Sending,
+        [EnumMember]
+        Received,
+        [EnumMember]
+        Completed,
+        [EnumMember]
+        SendingDisabled,
+        [EnumMember]
+        Held,
+        [EnumMember]
+        Pending,
+        [EnumMember]
+        Unknown
     }
 
     /// <summary>
@@ -585,7 +627,17 @@ namespace Grappler
         [EnumMember]
         DefaultAdmin,
         [EnumMember]
-        DefaultRoutee
+        DefaultRoutee,
+        [EnumMember]
+        Peer,
+        [EnumMember]
+        Sender,
+        [EnumMember]
+        Recipient,
+        [EnumMember]
+        Administrator,
+        [EnumMember]
+        Port
     }
     #endregion
 }

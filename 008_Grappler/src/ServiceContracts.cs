@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.ServiceModel;
 using Fax.Localization;
+using Fax.WebApi;
 using Fax.WebApi.Connector;
 
 namespace Grappler

@@ -32,7 +32,7 @@ namespace GrapplerService
                     // Use Windows Authentication and local account db
                     if (WelleTec.Tools.Credentials.ServiceCredentials.Validate("", loginInfo.Username, GrappleCryptography.Decrypt(loginInfo.Password)))
                     {
-                        string sid = Credentials.ServiceCredentials.GetAccountSid("", loginInfo.Username);
+                        string sid = WelleTec.Tools.Credentials.ServiceCredentials.GetAccountSid("", loginInfo.Username);
                         user = context.Users.SingleOrDefault(u => u.SID == sid);
                     }
                 }

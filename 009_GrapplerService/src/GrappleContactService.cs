@@ -4,10 +4,6 @@ using System.Linq;
 using System.ServiceModel;
 using Fax.Storage;
 using Grappler;
-using WelleTec.ServiceModel.Tools;
-using WelleTec.ServiceModel.Common.Entity.WelleTec;
-using WelleTec.ServiceModel.Common;
-using WelleTecEntities = WelleTec.ServiceModel.Common.Entity.WelleTec.WelleTecEntities;
 using System.Globalization;
 using System.Data.Entity.Infrastructure;
 using System.Data.Entity;
@@ -185,15 +181,15 @@ namespace GrapplerService
         {
             switch (order.GrappleContactOrderBy)
             {
-                case GrappleContactOrderBy.Handle:
+                case GrappleContactOrderBy.None:
                     return order.Ascending ? query.OrderBy(contact => contact.handle) : query.OrderByDescending(contact => contact.handle);
                 case GrappleContactOrderBy.Name:
                     return order.Ascending ? query.OrderBy(contact => contact.Name) : query.OrderByDescending(contact => contact.Name);
                 case GrappleContactOrderBy.Company:
                     return order.Ascending ? query.OrderBy(contact => contact.Company) : query.OrderByDescending(contact => contact.Company);
-                case GrappleContactOrderBy.PrimaryFax:
+                case GrappleContactOrderBy.FaxNumber:
                     return order.Ascending ? query.OrderBy(contact => contact.PrimaryFax) : query.OrderByDescending(contact => contact.PrimaryFax);
-                case GrappleContactOrderBy.PrimaryVoice:
+                case GrappleContactOrderBy.PhoneNumber:
                     return order.Ascending ? query.OrderBy(contact => contact.PrimaryVoice) : query.OrderByDescending(contact => contact.PrimaryVoice);
                 case GrappleContactOrderBy.NameAndCompany:
                     return order.Ascending ? query.OrderBy(contact => contact.Name + contact.Company) : query.OrderByDescending(contact => contact.Name + contact.Company);

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text;
-using WelleTec.Api.Common.RFApi32;
+using static WelleTec.Api.Common.RFApi32;
 using Grappler;
 using System.Data;
 using System.Data.Entity;
@@ -242,7 +242,7 @@ namespace GrapplerService
             // An unknown sort field throws rather than leaving the query unordered.
             switch (order.DocumentActivityOrderBy)
             {
-                case GrappleDocumentActivityOrderBy.Id:
+                case GrappleDocumentActivityOrderBy.None:
                     return order.Ascending ? query.OrderBy(history => history.handle) : query.OrderByDescending(doc => doc.handle);
                 case GrappleDocumentActivityOrderBy.Timestamp:
                     return order.Ascending ? query.OrderBy(history => history.TRDateTime) : query.OrderByDescending(doc => doc.TRDateTime);

@@ -1,6 +1,7 @@
 using System.Globalization;
 using System.Linq;
 using Fax.WebApi.Connector;
+using ItemDescriptor = Fax.WebApi.ItemDescriptor;
 using Grappler;
 using WelleTec.Api.Common;
 using static WelleTec.Api.Common.RFApi32;

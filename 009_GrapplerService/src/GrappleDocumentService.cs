@@ -9,18 +9,13 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using Fax;
-using Fax.Common;
 using Fax.Imaging;
 using Fax.Imaging.Tiff;
 using Fax.IO;
 using Grappler;
 using WelleTec.Api.Common;
-using WelleTec.Common;
-using WelleTec.Database;
-using WelleTec.Encryption;
 using WelleTec.Tools.Configuration;
 using VicManaged;
-using Document = WelleTec.Database.Document;
 using FAXSTAT = WelleTec.Api.Common.RFApi32.FAXSTAT;
 using STATUS_TYPE = WelleTec.Api.Common.RFApi32.STATUS_TYPE;
 
@@ -220,7 +215,7 @@ namespace GrapplerService
                         using (var tempOut = FileHelper.GetTempFile())
                         {
                             // convert and get bytes
-                            RFApi32.ErrorToEx = format == GrappleDocumentFileFormat.Tiff33
+                            RFApi32.ErrorToEx = format == GrappleDocumentFileFormat.Tiff
                                                     ? RFApi32.RFaxG3ToTiffEx(
                                                         tempfilecover, typeCoverTosave, tempAlltheG3, totalGoodPages, tempOut,
                                                         ProductInfo.ProductNameShort,
@@ -612,9 +607,9 @@ namespace GrapplerService
         {
             switch (order.DocumentOrderBy)
             {
-            case GrappleDocumentOrderBy.Id:
-            case GrappleDocumentOrderBy.Folder:
-            case GrappleDocumentOrderBy.State:
+            case GrappleDocumentOrderBy.None:
+            case GrappleDocumentOrderBy.Status:
+            case GrappleDocumentOrderBy.Condition:
                 if (!order.Ascending)
                 {
                     return query.OrderByDescending(doc => doc.handle);
@@ -644,25 +639,25 @@ namespace GrapplerService
                     return query.OrderByDescending(doc => doc.ToCompany);
                 }
                 return query.OrderBy(doc => doc.ToCompany);
-            case GrappleDocumentOrderBy.Created:
+            case GrappleDocumentOrderBy.CreateTime:
                 if (!order.Ascending)
                 {
                     return query.OrderByDescending(doc => doc.CreationTime);
                 }
                 return query.OrderBy(doc => doc.CreationTime);
-            case GrappleDocumentOrderBy.Modified:
+            case GrappleDocumentOrderBy.TransmitCompleteTime:
                 if (!order.Ascending)
                 {
                     return query.OrderByDescending(doc => doc.HistChgDateTime);
                 }
                 return query.OrderBy(doc => doc.HistChgDateTime);
-            case GrappleDocumentOrderBy.Pages:
+            case GrappleDocumentOrderBy.PageCount:
                 if (!order.Ascending)
                 {
                     return query.OrderByDescending(doc => doc.DocFile.NumPages + (doc.HasCover ? 1 : 0));
                 }
                 return query.OrderBy(doc => doc.DocFile.NumPages + (doc.HasCover ? 1 : 0));
-            case GrappleDocumentOrderBy.FolderIndex:
+            case GrappleDocumentOrderBy.FolderId:
                 if (!order.Ascending)
                 {
                     return query.OrderByDescending(doc => doc.FolderIndex);
@@ -748,9 +743,9 @@ namespace GrapplerService
             case STATUS_TYPE.STOPPED:
                 return GrappleDocumentCondition.Hold;
             case STATUS_TYPE.FINISHED:
-                return !isError ? GrappleDocumentCondition.Successful : GrappleDocumentCondition.Failed;
+                return !isError ? GrappleDocumentCondition.Succeeded : GrappleDocumentCondition.Failed;
             default:
-                return GrappleDocumentCondition.Unknown;
+                return GrappleDocumentCondition.None;
             }
         }
 
@@ -882,7 +877,7 @@ namespace GrapplerService
                         var formattingSettings = new FaxFormatterSettings
                         {
                             FileFormat = FaxFileFormat.Png,
-                            ColorMode = FaxColorMode.Default,
+                            ColorMode = FaxColorMode.BlackAndWhite,
                             AvailableTargets = new[]
                             {
                                 new FaxFormatterTargetSettings

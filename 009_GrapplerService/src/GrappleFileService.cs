@@ -18,7 +18,7 @@ namespace GrapplerService
         {
             var lf = ServiceHelper.GetLogicalFolder(folder);
             var root = ProductInfo.GetLogicalFolder("", lf);
-            if (lf == ProductInfo.LogicalFolder.RFSpool)
+            if (lf == ProductInfo.LogicalFolder.Outgoing)
             {
                 using (var file = FileHelper.GetTempFile())
                 {

@@ -9,7 +9,7 @@ using System.ServiceModel;
 using System.Text;
 using Fax.Storage;
 using Grappler;
-using Grappler.GrapplerFaults;
+using static Grappler.GrapplerFaults;
 using WelleTec.Api.Common;
 using WelleTec.Tools.Configuration;
 
@@ -26,7 +26,7 @@ namespace GrapplerService
 
         public GrappleResultSet<GrappleServerSendJob> Get(string forOwnerId, GrappleSendJobOrder order, int? skip, int? take)
         {
-            using (var dbContext = new WelleTecEntities(readOnly: true))
+            using (var dbContext = new WelleTecEntities(true))
             {
                 IQueryable<NewDoc> result = dbContext.NewDocs;
                 result = OrderBy(result, order);
@@ -62,7 +62,7 @@ namespace GrapplerService
 
         public GrappleServerSendJob GetSingle(int handle)
         {
-            using (var dbContext = new WelleTecEntities(readOnly: true))
+            using (var dbContext = new WelleTecEntities(true))
             {
                 NewDoc newDoc = dbContext.NewDocs.SingleOrDefault(n => n.handle == handle);
                 if (newDoc == null)
@@ -77,7 +77,7 @@ namespace GrapplerService
         {
             bool useFine = (job.Job.Resolution ?? GrappleFaxResolution.Standard) == GrappleFaxResolution.Fine;
 
-            using (var dbContext = new WelleTecEntities(readOnly: true))
+            using (var dbContext = new WelleTecEntities(true))
             {
 
                 var userHandle = !string.IsNullOrWhiteSpace(job.Job.UserId) ? int.Parse(job.Job.UserId) :
@@ -210,7 +210,7 @@ namespace GrapplerService
         public bool Delete(string id)
         {
             var handle = int.Parse(id);
-            using (var dbContext = new WelleTecEntities(readOnly: true))
+            using (var dbContext = new WelleTecEntities(true))
             {
                 NewDoc found = dbContext.NewDocs.SingleOrDefault(newDoc => newDoc.handle == handle);
                 if (found == null)
@@ -236,7 +236,7 @@ namespace GrapplerService
                 };
 
 			// KLUDGE: NewDoc.NewDocDetails was not reliably populated when pages were added via API.
-			using (var ctx = new WelleTecEntities(readOnly: true))
+			using (var ctx = new WelleTecEntities(true))
 			{
 				job.IncludedDocumentIds = ctx.DocFiles.Where(d => d.JobID == newDoc.handle).Select(d => d.handle).AsEnumerable().Select(d => d.ToString(CultureInfo.InvariantCulture)).ToList();
 				job.DocumentCount = job.IncludedDocumentIds.Count;
@@ -259,12 +259,11 @@ namespace GrapplerService
         {
             switch (order.GrappleSendJobOrderBy)
             {
-                case GrappleSendJobOrderBy.Id:
-                case GrappleSendJobOrderBy.Default:
+                case GrappleSendJobOrderBy.None:
                     return order.Ascending ?
                         query.OrderBy(newDoc => newDoc.handle) :
                         query.OrderByDescending(newDoc => newDoc.handle);
-                case GrappleSendJobOrderBy.CreateTime:
+                case GrappleSendJobOrderBy.CreationTime:
                     return order.Ascending ?
                         query.OrderBy(newDoc => newDoc.CreationTime) :
                         query.OrderByDescending(newDoc => newDoc.CreationTime);

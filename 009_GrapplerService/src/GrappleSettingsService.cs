@@ -3,22 +3,14 @@ using System.Collections.Generic;
 using System.Data.Metadata.Edm;
 using System.Linq;
 using Fax.Text;
+using Fax.WebApi;
 using Fax.WebApi.Connector;
 using Fax.Localization;
-using Parameter = Fax.WebApi.Connector.Parameter;
-using FaxUser = Fax.WebApi.Connector.FaxUser;
-using SecurityGroup = Fax.WebApi.Connector.SecurityGroup;
-using Printer = Fax.WebApi.Connector.Printer;
 using WelleTec.Tools.Configuration;
 using Grappler;
-using WelleTec.Tools.Logging;
-using WelleTec.Tools.Models;
 using System.Security.Principal;
 using System.ServiceModel;
-using Fax.JabberWeb;
 using System.ServiceModel.Web;
-using Fax.JabberWeb.Jabber;
-using Fax.JabberWeb.Validators;
 
 namespace GrapplerService
 {
@@ -96,6 +88,31 @@ namespace GrapplerService
             }
 
             return languages;
+        }
+
+        /// <summary>
+        /// Reads the user's address, fax number, cover sheet and printer; the parameters list the cover sheets to
+        /// choose from.
+        /// </summary>
+        public UserSettings GetUserSettings(string ownerId, bool includeParameters)
+        {
+            using (var context = new WelleTecEntities(true))
+            {
+                var handle = int.Parse(ownerId);
+                var user = context.Users.Single(u => u.handle == handle);
+                var coversheets = context.CoverSheets.AsEnumerable().Select(ToGrappler).ToArray();
+
+                return new UserSettings
+                {
+                    EmailAddress = user.EmailAddr,
+                    FaxNumber = user.UserDIDNumber,
+                    DefaultCoversheetTemplateId = coversheets.Where(fcs => fcs.Name == user.FCSModelName).Select(fcs => fcs.Id).FirstOrDefault(),
+                    DefaultPrinterId = user.DefaultPrinter,
+                    Parameters = includeParameters
+                        ? new Fax.WebApi.UserSettingsParameters { Coversheets = coversheets.Select(fcs => new ItemDescriptor { Value = fcs.Id, Description = fcs.Name }).ToArray() }
+                        : null
+                };
+            }
         }
 
         public void SaveUserSettings(string ownerId, UserSettings settings)

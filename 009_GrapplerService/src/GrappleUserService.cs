@@ -262,10 +262,10 @@ namespace GrapplerService
         {
             switch (order.GrappleUserOrderBy)
             {
-                case GrappleUserOrderBy.Name:
+                case GrappleUserOrderBy.DisplayName:
                     return order.Ascending ? query.OrderBy(user => user.UserName) : query.OrderByDescending(user => user.UserName);
                 default:
-                    // Every order value other than Name sorts by UserID.
+                    // Every order value other than DisplayName sorts by UserID.
                     return order.Ascending ? query.OrderBy(user => user.UserID) : query.OrderByDescending(user => user.UserID);
             }
         }

@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using WelleTec.Toolbox.Entity;
 
 namespace GrapplerService
 {

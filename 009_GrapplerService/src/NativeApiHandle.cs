@@ -1,5 +1,6 @@
 using System;
-using WelleTec.Api.Common.RFApi32;
+using WelleTec.Api.Common;
+using static WelleTec.Api.Common.RFApi32;
 
 namespace GrapplerService
 {

@@ -6,10 +6,10 @@ using System.IO;
 using System.Linq;
 using System.ServiceModel;
 using System.Text;
-using Audit;
+using static GrapplerService.Audit;
 using Fax.IO;
 using Grappler;
-using Grappler.GrapplerFaults;
+using static Grappler.GrapplerFaults;
 using WelleTec.Api.Common;
 using WelleTec.Tools.Configuration;
 using WelleTec.Tools.Registry;
@@ -36,7 +36,7 @@ namespace GrapplerService
             var configlocation = Path.Combine(ProductInfo.GetBaseRegKey(""), "Faxserver");
             var server = RegistryUtil.GetValue<string>(configlocation, "ServerGUID", "");
 
-            using (var db = new WelleTecEntities(readOnly: true))
+            using (var db = new WelleTecEntities(true))
             {
                 var audit = new Audit
                 {
@@ -54,7 +54,7 @@ namespace GrapplerService
         public static FileHelper.TempFolder LoadTempImages(Document document, int startPage, int numPages, bool useEnhancedImage)
         {
             var tempFolder = FileHelper.GetTempFolder(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()),
-                prependUserNameToPath: true);
+                true);
             using (var rfHandle = new NativeApiHandle(Environment.MachineName))
             {
                 if (document.HasCover)

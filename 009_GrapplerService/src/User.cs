@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using WelleTec.Api.Common.RFApi32;
+using static WelleTec.Api.Common.RFApi32;
 
 namespace GrapplerService
 {
@@ -115,6 +115,19 @@ namespace GrapplerService
         /// Same null-as-zero rule for UserFlags2.
         /// </summary>
         private USERFLAGS2 Flags2 => this.UserFlags2.HasValue ? (USERFLAGS2) this.UserFlags2.Value : 0;
+        /// <summary>UserFlags bit of the administrator account (the same bit as USERFLAGS.USER_ADMIN).</summary>
+        public enum UserFlagType : long
+        {
+            UF_SUPER_USER = (long)USERFLAGS.USER_ADMIN
+        }
+
+        /// <summary>Group level held in UserFlags2: a plain user has no group-admin bit.</summary>
+        public enum GroupLevelType
+        {
+            GLT_USER = 0,
+            GLT_GROUPADMIN = 0x00000004
+        }
+
         public bool IsAdministrator => (this.Flags & USERFLAGS.USER_ADMIN) != 0;
         /// <summary>
         /// The flag works the other way round: when USER_DELETEFAXES is set, the user cannot delete

@@ -34,11 +34,11 @@ namespace GrapplerService
             var dbConnectionString = CommonConnectionStringBuilder.FromDbConnectionString(regValue);
             // Decryption needs the installed version, so the password is turned into plain text
             // before the SqlClient string is produced.
-            dbConnectionString.DecryptPassword(ProductInfo.Service.WelleTecDatabase, ProductInfo.GetInstalledVersion(""));
+            dbConnectionString.DecryptPassword(ProductInfo.Service.Database, ProductInfo.GetInstalledVersion(""));
             var myConnectionString = dbConnectionString.ToSqlConnectionString() + ";MultipleActiveResultSets=True;App=EntityFramework";
             // The provider string is quoted so that its semicolons stay inside the "provider
             // connection string" value.
-            return string.Format(@"metadata=res://*/WelleTec.csdl|res://*/WelleTec.ssdl|res://*/WelleTec.msl;provider=System.Data.SqlClient;provider connection string=""{0};MultipleActiveResultSets=True;App=EntityFramework""", myConnectionString);
+            return string.Format(@"metadata=res://*/WelleTec.csdl|res://*/WelleTec.ssdl|res://*/WelleTec.msl;provider=System.Data.SqlClient;provider connection string=""{0}""", myConnectionString);
         }
 
         /// <summary>

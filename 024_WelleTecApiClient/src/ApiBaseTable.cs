@@ -59,6 +59,17 @@ namespace WelleTec.Api.Client
         }
 
         /// <summary>
+        /// Whether the table has been selected or its schema loaded.
+        /// </summary>
+        internal bool HasTable 
+        {
+            get 
+            {
+                return m_data != null;
+            }
+        }
+
+        /// <summary>
         /// Returns the number of rows that could be in this collection if MaxRecords wasn't set.
         /// Be sure to use UseTotalCount option when calling Table methods (Find, CreateContent, etc.)
         /// that NEED this option to return the actual total data even if MaxRecords is set.
@@ -496,7 +507,7 @@ namespace WelleTec.Api.Client
             {
                 if(table == attachTable) 
                 {
-                    filters = new string[]{FormatParamEqual(Column.Configuration, 
+                    filters = new string[]{FormatParamEqual(Column.Configuration.ServerGUID, 
                         "$(WelleTec_RemoteServer." + table.ToString() + "Guid)")};
                     break;
                 }
@@ -1016,6 +1027,11 @@ namespace WelleTec.Api.Client
         /// <param name="startRecord">Start Record; 0 means from start</param>
         /// <param name="maxRecords">Max records returned; 0 means all that met requirements</param>
         /// <param name="maxRecordCount">Max records to scan in query on server side; 0 means all</param>
+        protected void ExecSelectFunction(SqlTable tableUpdate, string strSelectTable, string[] WHERE, string OrderBy) 
+        {
+            ExecSelectFunction(tableUpdate, strSelectTable, WHERE, OrderBy, string.Empty, 0, 0, 0, null);
+        }
+
         protected void ExecSelectFunction(SqlTable tableUpdate, string strSelectTable, string[] WHERE, 
             string OrderBy, string OrderByFunction,
             int startRecord, int maxRecords, int maxRecordCount,

@@ -4,7 +4,7 @@ using System.Text;
 using System.Data;
 using WelleTec.Api.Common;
 using WelleTec.Tools;
-using WelleTec.Api.Common.RFApi32;
+using static WelleTec.Api.Common.RFApi32;
 
 //-------------------------------------------------------------------------
 //

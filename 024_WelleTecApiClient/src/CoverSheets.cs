@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using WelleTec.Api.Common;
 using WelleTec.Tools;
-using WelleTec.Api.Common.RFApi32;
+using static WelleTec.Api.Common.RFApi32;
 
 //-------------------------------------------------------------------------
 //

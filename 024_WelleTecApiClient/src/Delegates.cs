@@ -1,5 +1,5 @@
 using WelleTec.Api.Common;
-using WelleTec.Api.Common.RFApi32;
+using static WelleTec.Api.Common.RFApi32;
 using System;
 
 namespace WelleTec.Api.Client

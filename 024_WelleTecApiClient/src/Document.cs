@@ -4,7 +4,7 @@ using System.Data;
 using System.IO;
 using System.Text;
 using WelleTec.Api.Common;
-using WelleTec.Api.Common.RFApi32;
+using static WelleTec.Api.Common.RFApi32;
 
 namespace WelleTec.Api.Client
 {

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Diagnostics;
 
 using WelleTec.Api.Common;
-using WelleTec.Api.Common.RFApi32;
+using static WelleTec.Api.Common.RFApi32;
 
 
 namespace WelleTec.Api.Client

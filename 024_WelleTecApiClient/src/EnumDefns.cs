@@ -2,8 +2,8 @@ using System;
 
 namespace WelleTec.Api.Client
 {
-	using WelleTec.Api.Common.RFApi32;
-	using WelleTec.Api.Common.RFApi32Messages;
+	using static WelleTec.Api.Common.RFApi32;
+	using static WelleTec.Api.Common.RFApi32Messages;
 	
 	/// <summary>
 	/// The type of conjuntion with which to use filter criteria.

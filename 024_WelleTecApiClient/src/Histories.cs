@@ -2,7 +2,7 @@ using System;
 using System.Data;
 
 using WelleTec.Api.Common;
-using WelleTec.Api.Common.RFApi32;
+using static WelleTec.Api.Common.RFApi32;
 using WelleTec.Tools;
 
 namespace WelleTec.Api.Client

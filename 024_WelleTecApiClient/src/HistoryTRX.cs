@@ -124,6 +124,9 @@ namespace WelleTec.Api.Client
 			}
 		}
 
+		/// <summary>Fax board families of BoardType.</summary>
+		public enum BoardModel { GAMMALINK = 1, BROOKTROUT = 2 }
+
 		public int BoardType
 		{
 			get

@@ -4,8 +4,8 @@ using Microsoft.Win32;
 using System.Runtime.InteropServices;
 using WelleTec.Tools;
 using WelleTec.Api.Common;
-using WelleTec.Api.Common.RFApi32;
-using WelleTec.Api.Common.RFApi32Messages;
+using static WelleTec.Api.Common.RFApi32;
+using static WelleTec.Api.Common.RFApi32Messages;
 using WelleTec.Api.Remoting;
 
 namespace WelleTec.Api.Client

@@ -1,7 +1,7 @@
 using System;
 
 using WelleTec.Api.Common;
-using WelleTec.Api.Common.RFApi32;
+using static WelleTec.Api.Common.RFApi32;
 using WelleTec.Tools;
 
 namespace WelleTec.Api.Client

@@ -2,7 +2,7 @@ using System;
 using System.Data;
 
 using WelleTec.Api.Common;
-using WelleTec.Api.Common.RFApi32;
+using static WelleTec.Api.Common.RFApi32;
 using WelleTec.Tools;
 
 namespace WelleTec.Api.Client
@@ -595,7 +595,7 @@ namespace WelleTec.Api.Client
 				//undo hacks to satisfy invalid path constraints on server
 				if (filesLocal != null)
 				{
-					foreach (WelleTec.Api.Common.File file in filesLocal)
+					foreach (WelleTec.Api.Client.File file in filesLocal)
 					{
 						// The attachment is matched on NativeFileName against the remote name.
 						// When nothing matches, its FileName stays changed.

@@ -1,6 +1,6 @@
 using System;
 using System.Collections;
-using WelleTec.Api.Common.RFApi32;
+using static WelleTec.Api.Common.RFApi32;
 using WelleTec.Api.Common;
 
 using WelleTec.Api.Client;

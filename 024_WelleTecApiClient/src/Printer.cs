@@ -1,6 +1,6 @@
 using System.Data;
 using WelleTec.Api.Common;
-using WelleTec.Api.Common.RFApi32;
+using static WelleTec.Api.Common.RFApi32;
 
 namespace WelleTec.Api.Client
 {

@@ -1,5 +1,5 @@
 using System;
-using WelleTec.Api.Common.RFApi32;
+using static WelleTec.Api.Common.RFApi32;
 using WelleTec.Api.Common;
 
 namespace WelleTec.Api.Client

@@ -1,6 +1,6 @@
 using System;
 using System.Data;
-using WelleTec.Api.Common.RFApi32;
+using static WelleTec.Api.Common.RFApi32;
 using WelleTec.Api.Common;
 
 namespace WelleTec.Api.Client 

@@ -5,7 +5,7 @@ using System.Diagnostics;
 using System.Security;
 using System.Text;
 using WelleTec.Api.Common;
-using WelleTec.Api.Common.RFApi32;
+using static WelleTec.Api.Common.RFApi32;
 using WelleTec.Tools;
 
 namespace WelleTec.Api.Client

@@ -4,7 +4,7 @@ using System.Text;
 using System.Data;
 using System.Collections;
 using WelleTec.Api.Common;
-using WelleTec.Api.Common.RFApi32;
+using static WelleTec.Api.Common.RFApi32;
 
 namespace WelleTec.Api.Client
 {

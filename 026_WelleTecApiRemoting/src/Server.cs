@@ -14,6 +14,8 @@ using Microsoft.Win32;
 using WelleTec.Api.Common;
 using static WelleTec.Api.Common.RFApi32;
 using WelleTec.Tools.IO;
+using File = System.IO.File;
+using Directory = System.IO.Directory;
 using WelleTec.Tools.Processes;
 using WelleTec.Tools.Text;
 using WelleTec.Tools.Diagnostics;
@@ -2533,7 +2535,7 @@ namespace WelleTec.Api.Remoting
 					string			strRetVal = "";
 					bool			bAnyAdditionalInfo = strSource.Length > 0 || strCannotBe.Length > 0;
 
-					WelleTec.Api.Common.RFApi32.Exception		se = e as WelleTec.Api.Common.RFApi32.Exception;
+					WelleTec.Api.Common.RFApi32Exception		se = e as WelleTec.Api.Common.RFApi32Exception;
 
 					if( bAnyAdditionalInfo )
 						strRetVal = string.Format( "LocateBumpBits failed in function \"{0}\" with message \"{1}\"\n", strSource, strCannotBe ) + e.Message;
@@ -2546,7 +2548,7 @@ namespace WelleTec.Api.Remoting
 					if( bAnyAdditionalInfo ) 
 					{
 						if (se != null)
-							throw( new WelleTec.Api.Common.RFApi32.Exception( strRetVal, se.ErrorCode, se ));
+							throw( new WelleTec.Api.Common.RFApi32Exception( strRetVal, se.ErrorCode, se ));
 						throw( new System.Exception( strRetVal, e ) );
 					}
 					else

@@ -1223,7 +1223,7 @@ namespace Fax.ZenreRoApi
 
         public string Password { get; set; }
 
-        private string ReceiverKey { get; set; }
+        public string ReceiverKey { get; set; }
 
         /// <summary>
         /// Passed straight through to the operation context, which retries the calls.

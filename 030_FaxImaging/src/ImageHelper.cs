@@ -486,7 +486,7 @@ namespace Fax.Imaging
         private int currentPage;
         private readonly List<string> imagePaths;
         private readonly List<Image> images;
-        private PaperSize paperSize;
+        private System.Drawing.Printing.PaperSize paperSize;
         private readonly PaperKind paperKind;
 
         public PclGenerator(List<Image> imageList, PaperKind paperSize)

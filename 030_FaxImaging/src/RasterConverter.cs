@@ -29,7 +29,7 @@ namespace Fax.Imaging
 			}
 
 			LocalizedString unsupportedRotation = new LocalizedString(typeof(RasterConverter), "UnsupportedTargetRotation", "Rotation of {0} is not supported.", work.Rotate);
-			ImageDescriptor targetOrientedImageDescriptor = null;
+			ImageDescriptor targetOrientedImageDescriptor;
 			// The canvas is laid out in the pre-rotation orientation: for a quarter turn the
 			// target descriptor is rotated the opposite way, so that the later RotateFlip lands on
 			// the requested target size. A half turn keeps the same width and height, so it needs

@@ -1,7 +1,10 @@
 namespace Fax.Imaging
 {
+    using System;
+    using System.ComponentModel;
     using System.IO;
     using System.Printing;
+    using System.Runtime.InteropServices;
     using System.Threading;
 
     public static class XpsPrint
@@ -24,8 +27,12 @@ namespace Fax.Imaging
             {
                 var queue = printServer.GetPrintQueue(printerName);
 
+                var jobName = "Render " + Path.GetFileName(xpsFile);
+
                 // Cannot pass a print ticket because it will use the defaultdevice print ticket XML
-                var info = queue.AddJob("Render " + Path.GetFileName(xpsFile), xpsFile, true);
+                var info = string.IsNullOrEmpty(outputFile)
+                    ? queue.AddJob(jobName, xpsFile, true)
+                    : SpoolToFile(queue, jobName, xpsFile, outputFile);
 
                 // Any of these statuses ends the wait, so a blocked, offline or failed job returns
                 // without an error being raised.
@@ -43,8 +50,61 @@ namespace Fax.Imaging
                         info.Cancel();
                         break;
                     }
+                    info.Refresh();
                 }
             }
         }
+
+        /// <summary>
+        /// AddJob cannot name an output file, so a job with one is spooled through winspool with
+        /// DOC_INFO_1.pOutputFile set (for instance to the XPS document writer), the XPS file as its data.
+        /// </summary>
+        private static PrintSystemJobInfo SpoolToFile(PrintQueue queue, string jobName, string xpsFile, string outputFile)
+        {
+            IntPtr printer;
+            if (!OpenPrinter(queue.FullName, out printer, IntPtr.Zero))
+                throw new Win32Exception();
+            try
+            {
+                var jobId = StartDocPrinter(printer, 1, new DocInfo1 { DocName = jobName, OutputFile = outputFile, DataType = "XPS_PASS" });
+                if (jobId == 0)
+                    throw new Win32Exception();
+                var info = queue.GetJob(jobId);
+                var bytes = File.ReadAllBytes(xpsFile);
+                int written;
+                var error = WritePrinter(printer, bytes, bytes.Length, out written) ? null : new Win32Exception();
+                EndDocPrinter(printer);
+                if (error != null)
+                    throw error;
+                return info;
+            }
+            finally
+            {
+                ClosePrinter(printer);
+            }
+        }
+
+        [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+        private class DocInfo1
+        {
+            public string DocName;
+            public string OutputFile;
+            public string DataType;
+        }
+
+        [DllImport("winspool.drv", CharSet = CharSet.Unicode, SetLastError = true)]
+        private static extern bool OpenPrinter(string printerName, out IntPtr printer, IntPtr defaults);
+
+        [DllImport("winspool.drv", CharSet = CharSet.Unicode, SetLastError = true)]
+        private static extern int StartDocPrinter(IntPtr printer, int level, [In] DocInfo1 docInfo);
+
+        [DllImport("winspool.drv", SetLastError = true)]
+        private static extern bool WritePrinter(IntPtr printer, byte[] bytes, int count, out int written);
+
+        [DllImport("winspool.drv", SetLastError = true)]
+        private static extern bool EndDocPrinter(IntPtr printer);
+
+        [DllImport("winspool.drv", SetLastError = true)]
+        private static extern bool ClosePrinter(IntPtr printer);
     }
 }

@@ -23,8 +23,8 @@ namespace Fax.WebApi.Connector
         public WorkService()
         {
             // Default policy for the cache; each Add passes its own WorkCachePolicy.
-            var cachePolicy = new CachePolicy(TimeSpan.FromMinutes(1), useSlidingExpiry: true, hardExpiry: true);
-            this.cache = new Cache<string, Work>(cachePolicy, CacheSize, StringComparer.InvariantCultureIgnoreCase, allowNullValues: true);
+            var cachePolicy = new CachePolicy(TimeSpan.FromMinutes(1), accessResetsLifetime: true);
+            this.cache = new Cache<string, Work>(cachePolicy, CacheSize, StringComparer.InvariantCultureIgnoreCase);
         }
 
         public WorkServiceSettings GetSettings()

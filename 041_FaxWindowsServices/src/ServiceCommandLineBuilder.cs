@@ -96,8 +96,8 @@ namespace Fax.Windows.Services
 		protected override void OnValidate()
 		{
 			// Only mode and instance are validated; language and launch are accepted as given.
-			ModeGroup.Validate(this);
-			InstanceArgument.Validate(this);
+			ModeGroup.Validate(this, CommandLineElementValidation.MayExist);
+			InstanceArgument.Validate(this, CommandLineElementValidation.MayExist);
 		}
 
 		protected override bool EnableUnaccessedArgumentCheck

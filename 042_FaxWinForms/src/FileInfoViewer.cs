@@ -22,8 +22,8 @@ namespace Fax.WinForms
           // leaves these two alone.
           ItemInstanceModes =
           {
-            { launch, TreeLocalizerItemMode.AvoidInstanceLocalization },
-            { view, TreeLocalizerItemMode.AvoidInstanceLocalization },
+            { launch, TreeLocalizerItemMode.None },
+            { view, TreeLocalizerItemMode.None },
           }
         }.Localize(this);
       }

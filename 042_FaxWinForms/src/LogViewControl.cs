@@ -171,7 +171,7 @@ namespace Fax.WinForms
             }
 
             // The text is written only when it needs clearing, not on every tick.
-            if (pauseResumeConsumption.Text.Length > 0)
+            if (!string.IsNullOrEmpty(pauseResumeConsumption.Text))
                 pauseResumeConsumption.Text = "";
 
             // A Windows Forms timer ticks on the UI thread, which AddEntryView requires.
@@ -598,6 +598,26 @@ namespace Fax.WinForms
             return GetLogEntry(showingEntries[index]);
         }
 
+        private ListViewItem GetLogEntry(LogEntry entry)
+        {
+            var fields = new string[logEntryView.Columns.Count];
+            fields[timeColumn.Index] = GetTimeStamp(entry);
+            fields[logColumn.Index] = entry.LogName;
+            fields[typeColumn.Index] = entry.Type.ToString();
+            fields[classColumn.Index] = entry.CallerClassName;
+            fields[methodColumn.Index] = entry.CallerMethodName;
+            fields[fileColumn.Index] = entry.CallerFileName;
+            fields[lineColumn.Index] = entry.CallerLineNumber.ToString();
+            fields[messageColumn.Index] = entry.MessageText;
+            fields[urlColumn.Index] = entry.Url;
+
+            var item = new ListViewItem(fields) { Tag = entry, UseItemStyleForSubItems = false };
+            if (entry.Message != null)
+                item.ImageIndex = GetEntryImageIndex(entry.Message.GetType());
+            DecorateEntry(entry, item);
+            return item;
+        }
+
         private string GetTimeStamp(LogEntry entry)
         {
             if (!timeOrigin.HasValue)
@@ -1014,7 +1034,7 @@ namespace Fax.WinForms
         {
             Settings.EnabledLevels.Clear();
 
-            foreach (LogLevel level in Enum.GetValues(typeof(LogLevel)))
+            foreach (var level in Enum.GetValues(typeof(LogLevel)).Cast<LogLevel>().Distinct())
             {
                 logLevels[level] = enabled;
                 if (enabled)
@@ -1022,6 +1042,22 @@ namespace Fax.WinForms
             }
 
             OnSettingsChanged();
+        }
+
+        private void ShowLevelsDropDownOpening(object sender, EventArgs e)
+        {
+            showLevels.DropDownItems.Clear();
+            foreach (var level in Enum.GetValues(typeof(LogLevel)).Cast<LogLevel>().Distinct())
+            {
+                var item = new ToolStripMenuItem(level.ToString(), null, LogEntryLevelClicked);
+                item.Checked = logLevels[level];
+                item.Tag = level;
+                showLevels.DropDownItems.Add(item);
+            }
+
+            showLevels.DropDownItems.Insert(0, uncheckAllLevels);
+            showLevels.DropDownItems.Insert(1, checkAllLevels);
+            showLevels.DropDownItems.Insert(2, levelSeparator);
         }
 
         private void LogEntryLevelClicked(object sender, EventArgs e)

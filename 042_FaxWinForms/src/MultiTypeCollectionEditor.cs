@@ -23,7 +23,7 @@ namespace Fax.WinForms
         protected override Type[] CreateNewItemTypes()
         {
             return new DerivedTypesCollection(typeof (T), 
-                IncludeDerived.Abstract | IncludeDerived.Sealed).ToArray();
+                IncludeDerived.Base | IncludeDerived.Concrete).ToArray();
         }
 
         protected override CollectionForm CreateCollectionForm()

@@ -7,6 +7,7 @@ using System.Drawing;
 
 using Fax.Metrics.Performance;
 using Fax.Applications;
+using Fax.Localization;
 using Fax.Reflection;
 using Fax.Text;
 using System.ComponentModel;
@@ -278,6 +279,19 @@ namespace Fax.WinForms
 		{
 			return this.GetNode(this.resultsView.Nodes, NodeType.Module, 
 				Grouping.Module, result.CallerModuleName);
+		}
+
+		private void GroupByDropDownOpening(object sender, EventArgs e)
+		{
+			// Items are rebuilt on each opening so the check marks reflect the current grouping.
+			groupBy.DropDownItems.Clear();
+			foreach (Grouping grouping in Enum.GetValues(typeof(Grouping)))
+			{
+				ToolStripMenuItem item = new ToolStripMenuItem(new LocalizedEnumValue(grouping), null, GroupByItemClicked);
+				item.Tag = grouping;
+				item.Checked = (this.grouping & grouping) != 0;
+				groupBy.DropDownItems.Add(item);
+			}
 		}
 
 		/// <summary>
@@ -652,6 +666,18 @@ namespace Fax.WinForms
 		private void RefreshListToolClick(object sender, EventArgs e)
 		{
 			this.UpdateReport();
+		}
+
+		private void ColorToolDropDownOpening(object sender, EventArgs e)
+		{
+			colorByTool.DropDownItems.Clear();
+			foreach (ColumnRef columnRef in Enum.GetValues(typeof(ColumnRef)))
+			{
+				ToolStripMenuItem item = new ToolStripMenuItem(new LocalizedEnumValue(columnRef), null, ColorByItemClicked);
+				item.Tag = columnRef;
+				item.Checked = colorBy == columnRef;
+				colorByTool.DropDownItems.Add(item);
+			}
 		}
 
 		/// <summary>

@@ -17,10 +17,10 @@ namespace Fax.WinForms
             : base(provider)
         {
             // By default a control's own text and its contents are both localized.
-            this.DefaultItemMode = TreeLocalizerItemMode.LocalizeItem | TreeLocalizerItemMode.LocalizeContents;
+            this.DefaultItemMode = TreeLocalizerItemMode.Item | TreeLocalizerItemMode.Children;
             // Panels have only their children localized, not their own text.
-            this.ItemTypeModes.Add(typeof(Panel), TreeLocalizerItemMode.LocalizeContents);
-            this.ItemTypeModes.Add(typeof(ToolStrip), TreeLocalizerItemMode.LocalizeNode);
+            this.ItemTypeModes.Add(typeof(Panel), TreeLocalizerItemMode.Children);
+            this.ItemTypeModes.Add(typeof(ToolStrip), TreeLocalizerItemMode.Contents);
             this.ItemTypeModes.Add(typeof(PropertyGrid), TreeLocalizerItemMode.None);
             this.ItemTypeModes.Add(typeof(UserControl), TreeLocalizerItemMode.None);
         }

@@ -199,5 +199,10 @@ namespace Fax.WorkerHost
         {
             dispatchables.Add(dispatchable);
         }
+
+        public void ClearDispatchees()
+        {
+            dispatchables.Clear();
+        }
     }
 }

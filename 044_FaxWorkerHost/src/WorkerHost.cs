@@ -70,9 +70,10 @@ namespace Fax.WorkerHost
         {
             using (ApplicationServices.Get<ProfilerProvider>().Record("WorkerHost.Initialize"))
             {
-                // Only the service list is cleared; the dispatcher keeps earlier feeds, so a
-                // second Initialize registers every feed again.
+                // Services and the dispatcher's feeds are both cleared, so a second Initialize
+                // does not register every feed again.
                 Services.Clear();
+                dispatcher.ClearDispatchees();
 
                 foreach (IWorkServiceFactory factory in factories)
                 {

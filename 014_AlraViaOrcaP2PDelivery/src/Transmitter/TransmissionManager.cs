@@ -12,7 +12,6 @@ using AlraVia.Orca.P2PDelivery.ClientDataAccess.Resources;
 using AlraVia.Orca.P2PDelivery.Common;
 using AlraVia.Orca.P2PDelivery.WelleTecTransmitter.Data;
 using AlraVia.Orca.P2PDelivery.WelleTecTransmitter.ObjectPool;
-using AlraVia.Orca.P2PDelivery.WelleTecTransmitter.TransactionLog;
 using AlraVia.Orca.P2PDelivery.Transmitter.Configuration;
 using AlraVia.Orca.P2PDelivery.Transmitter.Configuration.Data;
 using AlraVia.Orca.P2PDelivery.Utilities.Configuration;
@@ -524,14 +523,13 @@ namespace AlraVia.Orca.P2PDelivery.Transmitter
             }
 
             // The file type is the extension without its leading dot. For example, "job.tif" gives
-            // "tif". Path.GetExtension returns an empty string when the path has no extension, and
-            // Substring(1) throws on an empty string.
+            // "tif", and a path with no extension gives an empty type.
             EndTransmissionResponse objEndTransmissionResponse = SendEndTransmissionRequest(
                     _objReceiverServiceClient,
                     initiateTransmissionResponse,
                     blnIsTransmissionSuccess,
                     strErrorMessage,
-                    Path.GetExtension(transmissionRequest.FilePath).Substring(1));
+                    Path.GetExtension(transmissionRequest.FilePath).TrimStart('.'));
 
             if (objEndTransmissionResponse != null)
             {
@@ -877,10 +875,15 @@ namespace AlraVia.Orca.P2PDelivery.Transmitter
             trace.Verbose("Getting Receiver Details from Registrar.");
             AlraVia.Orca.P2PDelivery.ClientDataAccess.Registrar.GetReceiverDetailsResponse objResponse = new AlraVia.Orca.P2PDelivery.ClientDataAccess.Registrar.GetReceiverDetailsResponse() { Success = true };
 
-            // Null is returned, not an error response, when the number is empty or no registrar
-            // URL is configured. Callers read .Success directly from the result.
+            // An empty number or a missing registrar URL gives a failed response, as callers read
+            // .Success directly from the result.
             if (string.IsNullOrEmpty(pstnNumber))
-                return null;
+            {
+                objResponse.Success = false;
+                objResponse.ErrorMessage = Transmitter_Resource.TransmissionRequestDetailsInsufficient_Error;
+                objResponse.ErrorCode = ApplicationCodes.ORCA_TRANSMITTER_SEND_FAILURE_UNKNOWN.ToString();
+                return objResponse;
+            }
 
             try
             {
@@ -889,7 +892,10 @@ namespace AlraVia.Orca.P2PDelivery.Transmitter
                 {
                     trace.Error(
                         "TransmissionManager.GetReceiverDetails: Registrar URL not available in the registry.");
-                    return null;
+                    objResponse.Success = false;
+                    objResponse.ErrorMessage = "Registrar URL not available in the P2P configuration.";
+                    objResponse.ErrorCode = REGISTRAR_TRANSMITTERCONFIGURATION_ERRORCODE;
+                    return objResponse;
                 }
 
                 // Up to three attempts are made. A successful call breaks out of the loop at once.
@@ -1214,7 +1220,7 @@ namespace AlraVia.Orca.P2PDelivery.Transmitter
                                                         : registrarUrl + "/transactioncontentlogmanager.svc";
                     // The encrypted log is URL-encoded so it can be carried as a path segment
                     // after "/s/".
-                    string strURL = strRegistrarTransactionLogUrl + "/s/" + HttpUtility.UrlEncode(encryptDecryptQueryString.Encrypt(transationLog, "<ENCRYPTION_KEY>"));
+                    string strURL = strRegistrarTransactionLogUrl + "/s/" + HttpUtility.UrlEncode(encryptDecryptQueryString.Encrypt(transationLog, EncryptDecryptQueryString.EncryptionKey));
                     trace.Verbose("Transaction Log URL : " + strURL);
                     WebClient proxy = new WebClient();
                     proxy.DownloadDataCompleted += new DownloadDataCompletedEventHandler(proxy_DownloadDataCompleted);

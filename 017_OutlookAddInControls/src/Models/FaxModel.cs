@@ -4,7 +4,7 @@ using OutlookAddInControls.Windows;
 using WelleTec.Api.Client;
 using WelleTec.Api.Common;
 using WelleTec.Api.Common.Column;
-using WelleTec.Api.Common.RFApi32;
+using static WelleTec.Api.Common.RFApi32;
 using WelleTec.Tools.UI;
 using System;
 using System.Collections.Generic;

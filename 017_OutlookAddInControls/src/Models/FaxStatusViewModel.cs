@@ -5,7 +5,7 @@ using Outlook2010Tools;
 using WelleTec.Api.Client;
 using WelleTec.Api.Client.Documents;
 using WelleTec.Api.Common.Column;
-using WelleTec.Api.Common.RFApi32;
+using static WelleTec.Api.Common.RFApi32;
 using System.Collections.Generic;
 using System.Data;
 using System.Threading;

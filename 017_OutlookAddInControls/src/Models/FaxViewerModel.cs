@@ -4,7 +4,7 @@ using Fax.XamlTools;
 using Microsoft.Office.Interop.Outlook;
 using Microsoft.Win32;
 using Outlook2010Tools;
-using WelleTec.Api.Common.RFApi32;
+using static WelleTec.Api.Common.RFApi32;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -11,7 +11,7 @@ using WelleTec.Tools.Processes;
 using WelleTec.Tools.Registry;
 using Enums = WelleTec.Tools.Enums;
 using RF = WelleTec.Api.Common.RFApi32.RF32;
-using WelleTec.Api.Common.RFApi32;
+using static WelleTec.Api.Common.RFApi32;
 
 namespace RFViewer.Models
 {

@@ -2,7 +2,7 @@ using Fax;
 using Fax.Imaging;
 using Fax.IO;
 using Fax.XamlTools;
-using WelleTec.Api.Common.RFApi32;
+using static WelleTec.Api.Common.RFApi32;
 using WelleTec.Tools.Configuration;
 using WelleTec.Tools.Messaging;
 using WelleTec.Tools.Processes;

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Reflection;
 using System.Security;
 using System.Security.Cryptography;
-using Fax.Logging;
 using Microsoft.Win32;
 
 namespace Fax.Configuration

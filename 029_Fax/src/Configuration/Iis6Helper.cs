@@ -1,5 +1,4 @@
 using System.DirectoryServices;
-using Fax.Logging;
 using Microsoft.Win32;
 
 namespace Fax.Configuration

@@ -79,4 +79,19 @@ namespace Fax.Imaging.Tiff
         ContainsRegeneratedLines,
         ContainsBadLines
     }
+
+    /// <summary>
+    /// TIFF PhotometricInterpretation codes; fax pages are WhiteIsZero or BlackIsZero.
+    /// </summary>
+    public enum TiffPhotometricInterpretation : ushort
+    {
+        WhiteIsZero = 0,
+        BlackIsZero = 1,
+        Rgb = 2,
+        Palette = 3,
+        TransparencyMask = 4,
+        Separated = 5,
+        YCbCr = 6,
+        CieLab = 8
+    }
 }

@@ -291,7 +291,7 @@ namespace Fax.Imaging.Tiff
                 case 0x10A:
                     return new TiffFillOrderEntry(tag, valueType, count, valueOffset, offset);
                 case 0x111:
-                    return new TiffFlexibleUIntEntry(tag, (ushort)TiffValueType.Long, count, valueOffset, offset);
+                    return new TiffFlexibleUIntEntry(tag, (ushort)TiffValueType.Long, count, valueOffset, offset, fileValueType: valueType);
                 case 0x112:
                     return new TiffOrientationEntry(tag, valueType, count, valueOffset, offset);
                 case 0x115:
@@ -299,9 +299,9 @@ namespace Fax.Imaging.Tiff
                         new ushort[] { 1 });
                 case 0x116:
                     return new TiffFlexibleUIntEntry(tag, (ushort)TiffValueType.Long, count, valueOffset, offset,
-                        new uint[] { uint.MaxValue });
+                        new uint[] { uint.MaxValue }, valueType);
                 case 0x117:
-                    return new TiffFlexibleUIntEntry(tag, (ushort)TiffValueType.Long, count, valueOffset, offset);
+                    return new TiffFlexibleUIntEntry(tag, (ushort)TiffValueType.Long, count, valueOffset, offset, fileValueType: valueType);
                 case 0x11c:
                     return new TiffShortEntry(tag, valueType, count, valueOffset, offset,
                         new ushort[] { 1 });
@@ -322,9 +322,8 @@ namespace Fax.Imaging.Tiff
                         new ushort[] { 1 });
                 default:
                     //  try polymorphic default type
-                    if (valueType.HasValue && Enum.IsDefined(typeof(TiffTag), tag)
-                        && Enum.IsDefined(typeof(TiffValueType), valueType))
-                        switch ((TiffValueType) valueType.Value)
+                    if (valueType.HasValue && Enum.IsDefined(typeof(TiffTag), tag))
+                        switch (valueType.Value)
                         {
                             case TiffValueType.Ascii:
                                 return new TiffAsciiEntry(tag, valueType, count, valueOffset, offset);

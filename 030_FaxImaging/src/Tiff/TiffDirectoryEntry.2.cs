@@ -125,6 +125,12 @@ namespace Fax.Imaging.Tiff
     /// </summary>
     public partial class TiffAsciiEntry : TiffDirectoryEntry<string>
     {
+        public TiffAsciiEntry(ushort tag, ushort? valueType = null, uint? count = null, uint? valueOffset = null, long? offset = null)
+            : base(tag, valueType ?? TiffValueType.Ascii, count, valueOffset, offset)
+        {
+            ValidateValueType(TiffValueType.Ascii);
+        }
+
         protected override bool AreSame(string a, string b)
         {
             return a.Equals(b);
@@ -170,6 +176,12 @@ namespace Fax.Imaging.Tiff
     /// </summary>
     public partial class TiffByteEntry : TiffDirectoryEntry<byte>
     {
+        public TiffByteEntry(ushort tag, ushort? valueType = null, uint? count = null, uint? valueOffset = null, long? offset = null)
+            : base(tag, valueType ?? TiffValueType.Byte, count, valueOffset, offset)
+        {
+            ValidateValueType(TiffValueType.Byte);
+        }
+
         protected override bool AreSame(byte a, byte b)
         {
             return a == b;

@@ -13,7 +13,7 @@ namespace Fax.Imaging.Tiff
     public abstract class TiffDirectoryEntry
     {
         private readonly ushort tag;
-        private readonly ushort valueType;
+        private ushort valueType;
         private readonly uint readCount;
         private readonly bool isFromFile;
         private bool pendingReadValues;
@@ -75,6 +75,7 @@ namespace Fax.Imaging.Tiff
         public ushort ValueType
         {
             get { return valueType; }
+            protected set { valueType = value; }
         }
 
         public uint ValueCount
@@ -155,6 +156,7 @@ namespace Fax.Imaging.Tiff
             {
                 var embeddedBytes = result.ReadEmbeddedValueBytes(file.Header.Endianess);
                 result.SetValuesFromBytes(embeddedBytes, file.Header.Endianess);
+                result.pendingReadValues = false;
             }
 
             return result;

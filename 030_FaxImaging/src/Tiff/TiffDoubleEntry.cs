@@ -10,6 +10,12 @@ namespace Fax.Imaging.Tiff
     /// </summary>
     public partial class TiffDoubleEntry : TiffDirectoryEntry<Double>
     {
+        public TiffDoubleEntry(ushort tag, ushort? valueType = null, uint? count = null, uint? valueOffset = null, long? offset = null)
+            : base(tag, valueType ?? TiffValueType.Double, count, valueOffset, offset)
+        {
+            ValidateValueType(TiffValueType.Double);
+        }
+
         protected override bool AreSame(double a, double b)
         {
             return a == b;

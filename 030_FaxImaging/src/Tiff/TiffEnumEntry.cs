@@ -500,6 +500,12 @@ namespace Fax.Imaging.Tiff
 
     public class TiffFlexibleSIntEntry : TiffDirectoryEntry<int>
     {
+        public TiffFlexibleSIntEntry(ushort tag, ushort? valueType = null, uint? count = null, uint? valueOffset = null, long? offset = null)
+            : base(tag, valueType ?? TiffValueType.SLong, count, valueOffset, offset)
+        {
+            ValidateValueType(TiffValueType.SLong, TiffValueType.SShort, TiffValueType.SByte);
+        }
+
         protected override bool AreSame(int a, int b)
         {
             return a == b;
@@ -509,12 +515,12 @@ namespace Fax.Imaging.Tiff
         {
             switch (ValueType)
             {
-                case TiffValueType.Byte:
-                    return bytes.Select(i => (int)i).ToList();
-                case TiffValueType.Short:
+                case TiffValueType.SByte:
+                    return bytes.Select(i => (int)(sbyte)i).ToList();
+                case TiffValueType.SShort:
                     // Short values are read as signed, so 0xFFFF becomes -1, not 65535.
                     return EndianHelper.BytesToShorts(bytes, endianess).Select(i => (int)i).ToList();
-                case TiffValueType.Long:
+                case TiffValueType.SLong:
                     return EndianHelper.BytesToInts(bytes, endianess).ToList();
                 default:
                     throw new InvalidOperationException((LocalizedString)new LocalizedString(GetType(), "SIntBytesToValuesUnexpectedValueType", "Unexpected value type {0}.", ValueType));
@@ -526,15 +532,15 @@ namespace Fax.Imaging.Tiff
             byte[] bytes = new byte[values.Count * BytesPerValue];
             switch (ValueType)
             {
-                case TiffValueType.Byte:
+                case TiffValueType.SByte:
                     // Values outside the chosen type's range are truncated without error, e.g. 300
                     // written as Byte becomes 44.
                     bytes = values.Select(i => (byte)i).ToArray();
                     break;
-                case TiffValueType.Short:
+                case TiffValueType.SShort:
                     EndianHelper.ToBytes(values.Select(i => (short)i).ToArray(), 0, values.Count, ref bytes, 0, endianess);
                     break;
-                case TiffValueType.Long:
+                case TiffValueType.SLong:
                     EndianHelper.ToBytes(values.ToArray(), 0, values.Count, ref bytes, 0, endianess);
                     break;
                 default:
@@ -546,6 +552,26 @@ namespace Fax.Imaging.Tiff
 
     public class TiffFlexibleUIntEntry : TiffDirectoryEntry<uint>
     {
+        private readonly ushort writeValueType;
+
+        /// <summary>
+        /// valueType is the type the entry is written with. fileValueType, when given, is the type the
+        /// file declares (Byte, Short or Long); the values are read in it and then held in valueType, so
+        /// strip offsets stored as Short are read right and written back as Long.
+        /// </summary>
+        public TiffFlexibleUIntEntry(ushort tag, ushort? valueType = null, uint? count = null, uint? valueOffset = null, long? offset = null, uint[] defaultValues = null, ushort? fileValueType = null)
+            : base(tag, fileValueType ?? valueType ?? TiffValueType.Long, count, valueOffset, offset, defaultValues)
+        {
+            writeValueType = valueType ?? TiffValueType.Long;
+            ValidateValueType(TiffValueType.Byte, TiffValueType.Short, TiffValueType.Long);
+        }
+
+        protected override void SetValuesFromBytes(byte[] bytes, Endian endianess)
+        {
+            base.SetValuesFromBytes(bytes, endianess);
+            ValueType = writeValueType;
+        }
+
         protected override bool AreSame(uint a, uint b)
         {
             return a == b;
@@ -590,6 +616,12 @@ namespace Fax.Imaging.Tiff
 
     public class TiffFloatEntry : TiffDirectoryEntry<float>
     {
+        public TiffFloatEntry(ushort tag, ushort? valueType = null, uint? count = null, uint? valueOffset = null, long? offset = null)
+            : base(tag, valueType ?? TiffValueType.Float, count, valueOffset, offset)
+        {
+            ValidateValueType(TiffValueType.Float);
+        }
+
         protected override bool AreSame(float a, float b)
         {
             return a.Equals(b);

@@ -358,7 +358,7 @@ namespace Fax.Imaging.Tiff {
                 if (modifier != null) {
                     modifier(directory);
                 }
-                directory.Copy(source, destination);
+                directory.Copy(source, destination, num);
                 if (field == null) {
                     // The first inserted page becomes the first directory, with its new offset
                     // written back into the header.
@@ -491,7 +491,7 @@ namespace Fax.Imaging.Tiff {
                     }
 
                     if (directory.Info.Compression == TiffCompression.T4Encoding &&
-                        !directory.Contains(TiffTag.T4Options)) {
+                        !directory[TiffTag.T4Options].IsFromFile) {
 
                         throw new InvalidOperationException(
                             (string)new LocalizedString(typeof(TiffHelper), "NoT4OptionsTag",
@@ -499,7 +499,7 @@ namespace Fax.Imaging.Tiff {
                     }
 
                     if (directory.Info.Compression == TiffCompression.T6Encoding &&
-                        !directory.Contains(TiffTag.T6Options)) {
+                        !directory[TiffTag.T6Options].IsFromFile) {
 
                         throw new InvalidOperationException(
                             (string)new LocalizedString(typeof(TiffHelper), "NoT6OptionsTag",

@@ -11,6 +11,10 @@ namespace Fax.Imaging.Tiff {
     /// (i.e. its tag value is <see cref="TiffTag.EntryType.Long"/>).
     /// </summary>
     public class TiffLongEntry : TiffDirectoryEntry<uint> {
+        public TiffLongEntry(ushort tag, ushort? valueType = null, uint? count = null, uint? valueOffset = null, long? offset = null, uint[] defaultValues = null)
+            : base(tag, valueType ?? TiffValueType.Long, count, valueOffset, offset, defaultValues) {
+            ValidateValueType(TiffValueType.Long);
+        }
         
         #region Methods
         

@@ -4,6 +4,10 @@ using Fax.IO;
 namespace Fax.Imaging.Tiff {
 
     public class TiffRationalEntry : TiffDirectoryEntry<TiffRational> {
+        public TiffRationalEntry(ushort tag, ushort? valueType = null, uint? count = null, uint? valueOffset = null, long? offset = null)
+            : base(tag, valueType ?? TiffValueType.Rational, count, valueOffset, offset) {
+            ValidateValueType(TiffValueType.Rational);
+        }
 
         #region AreSame
         protected override bool AreSame(TiffRational a, TiffRational b) {

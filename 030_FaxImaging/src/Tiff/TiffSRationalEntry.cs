@@ -9,6 +9,10 @@ namespace Fax.Imaging.Tiff {
     /// (i.e. its tag value is <see cref="TiffTag.EntryType.SignedRational"/>).
     /// </summary>
     public class TiffSRationalEntry : TiffDirectoryEntry<TiffSRational> {
+        public TiffSRationalEntry(ushort tag, ushort? valueType = null, uint? count = null, uint? valueOffset = null, long? offset = null)
+            : base(tag, valueType ?? TiffValueType.SRational, count, valueOffset, offset) {
+            ValidateValueType(TiffValueType.SRational);
+        }
 
         #region AreSame
         protected override bool AreSame(TiffSRational a, TiffSRational b) {

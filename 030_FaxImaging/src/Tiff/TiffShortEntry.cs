@@ -11,6 +11,10 @@ namespace Fax.Imaging.Tiff {
     /// (i.e. its tag value is <see cref="TiffTag.EntryType.Short"/>).
     /// </summary>
     public class TiffShortEntry : TiffDirectoryEntry<ushort> {
+        public TiffShortEntry(ushort tag, ushort? valueType = null, uint? count = null, uint? valueOffset = null, long? offset = null, ushort[] defaultValues = null)
+            : base(tag, valueType ?? TiffValueType.Short, count, valueOffset, offset, defaultValues) {
+            ValidateValueType(TiffValueType.Short);
+        }
 
         #region Methods
 

@@ -155,7 +155,7 @@ namespace Fax.Messaging.Queueing
                         // The message id is the lock file path, which is how GetOwnerOf and
                         // TryRemove recover the owner later.
                         var message = new Message(file, lockFile);
-                        // Sets the lock file's creation time to the expiry moment that
+                        // Sets the lock file's last-write time to the expiry moment that
                         // ReleaseTimedOutMessages compares against.
                         OnUpdateAutoReleaseTime(message, owner, autoReleaseTimeout);
                         return message;
@@ -315,8 +315,9 @@ namespace Fax.Messaging.Queueing
         }
 
         /// <summary>
-        /// A lock's creation time holds its expiry, so any lock whose time has passed is deleted
-        /// and its file becomes available again.
+        /// A lock's last-write time holds its expiry (not every file system lets a creation time
+        /// be set), so any lock whose time has passed is deleted and its file becomes available
+        /// again.
         /// </summary>
         internal void ReleaseTimedOutMessages(int maxToRelease)
         {
@@ -324,7 +325,7 @@ namespace Fax.Messaging.Queueing
             {
                 IEnumerable<string> files = Directory.EnumerateFiles(LockFolder);
                 IEnumerable<string> filesToRelease = files
-                    .Where(fileName => File.GetCreationTime(fileName) <= DateTime.Now)
+                    .Where(fileName => File.GetLastWriteTime(fileName) <= DateTime.Now)
                     .Take(maxToRelease);
                 foreach (string file in filesToRelease)
                     TryRemove(file);
@@ -365,7 +366,7 @@ namespace Fax.Messaging.Queueing
         protected override void OnUpdateAutoReleaseTime(Message message, Guid owner, TimeSpan autoReleaseTimeout)
         {
             using (BecomeNetworkUser())
-                File.SetCreationTime(GetLockFileFor(message), DateTime.Now + autoReleaseTimeout);
+                File.SetLastWriteTime(GetLockFileFor(message), DateTime.Now + autoReleaseTimeout);
         }
 
         /// <summary>

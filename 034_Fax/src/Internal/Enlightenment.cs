@@ -19,7 +19,8 @@ namespace Fax.Internal
             var extAssemblyName = new AssemblyName(typeof(IEnlightenmentProvider).Assembly.FullName);
             extAssemblyName.Name += ".Extended";
             var typeName = typeof(Enlightenment).Namespace + ".EnlightenmentProvider, " + extAssemblyName.FullName;
-            var type = Type.GetType(typeName, false);
+            // Without the ".Extended" assembly the provider built into this assembly is used.
+            var type = Type.GetType(typeName, false) ?? typeof(Enlightenment).Assembly.GetType(typeof(Enlightenment).Namespace + ".EnlightenmentProvider", false);
             if (type == null)
                 throw new Exception(string.Format("Can't load platform enlightenment type \"{0}\".", typeName));
             return (IEnlightenmentProvider)Activator.CreateInstance(type);

@@ -1,6 +1,6 @@
 using System;
 using System.Runtime.Serialization;
-using Fax.Internal.Enlightenment;
+using static Fax.Internal.Enlightenment;
 
 namespace Fax.Reflection
 {

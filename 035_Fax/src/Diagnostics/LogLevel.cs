@@ -16,6 +16,21 @@ namespace Fax.Diagnostics
         [EnumMember]Critical,
         [EnumMember]Normal,
         [EnumMember]Verbose,
-        [EnumMember]Diagnostic
+        [EnumMember]Diagnostic,
+
+        // Other names callers give these levels; they serialize as the level they stand for.
+        None = Critical,
+        Minimal = Critical,
+        Error = Critical,
+        Failed = Critical,
+        Minor = Critical,
+        Warning = Critical,
+        Short = Normal,
+        Info = Normal,
+        Notify = Normal,
+        Full = Verbose,
+        Event = Verbose,
+        Debug = Diagnostic,
+        Comment = Diagnostic
     }
 }

@@ -15,7 +15,7 @@ namespace Fax.Security
         /// </summary>
         /// <param name="value">The value to convert.</param>
         /// <returns>The converted string.</returns>
-        public static byte[] ToNonSecureBytes(SecureString value)
+        public static byte[] ToNonSecureBytes(this SecureString value)
         {
             return StringHelper.ConvertStringToBytes(ToNonSecureString(value));
         }
@@ -25,7 +25,7 @@ namespace Fax.Security
         /// </summary>
         /// <param name="value">The value to convert.</param>
         /// <returns>The converted string.</returns>
-        public static SecureString FromNonSecureBytes(byte[] value)
+        public static SecureString FromNonSecureBytes(this byte[] value)
         {
             return FromNonSecureString(StringHelper.ConvertBytesToString(value));
         }
@@ -35,7 +35,7 @@ namespace Fax.Security
         /// </summary>
         /// <param name="value">The value to convert.</param>
         /// <returns>The secured string.</returns>
-        public static SecureString FromNonSecureString(string value)
+        public static SecureString FromNonSecureString(this string value)
         {
             SecureString result = new SecureString();
             foreach (char chr in value)
@@ -52,7 +52,7 @@ namespace Fax.Security
         /// </summary>
         /// <param name="value">The value to convert.</param>
         /// <returns>The converted string.</returns>
-        public static string ToNonSecureString(SecureString value)
+        public static string ToNonSecureString(this SecureString value)
         {
             IntPtr valuePtr = Marshal.SecureStringToBSTR(value);
             try

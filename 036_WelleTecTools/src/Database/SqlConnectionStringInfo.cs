@@ -6,7 +6,6 @@ using System.Data.Odbc;
 using WelleTec.Tools.Configuration;
 using WelleTec.Tools.Text;
 using WelleTec.Tools.Localization;
-using WelleTec.Tools.Cryptography;
 
 namespace WelleTec.Tools.Database
 {

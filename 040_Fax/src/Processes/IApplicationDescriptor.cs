@@ -1,5 +1,4 @@
 using System.ServiceProcess;
-using WelleTec.Toolbox.AdministrationApi;
 
 namespace Fax.Processes
 {

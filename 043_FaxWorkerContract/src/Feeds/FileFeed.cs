@@ -113,7 +113,7 @@ namespace Fax.WorkerContract.Feeds
         {
             try
             {
-                service.ProcessFile(this, fileMessage.Body);
+                service.ProcessFile(this, (string)fileMessage.Body);
             }
             catch (Exception e)
             {

@@ -6,6 +6,11 @@ namespace Fax.Configuration
     public enum RebootStatus
     {
         NotRequired,
-        Required
+        Required,
+
+        // The names WindowsServerConfiguration gives the same states.
+        None = NotRequired,
+        NoReboot = NotRequired,
+        RebootRequired = Required
     }
 }

@@ -11,6 +11,9 @@ namespace Fax.Diagnostics
     {
         None,
         Basic,
-        Full
+        Full,
+
+        // LogEntry's name for the caller's method details that Basic logs.
+        Method = Basic
     }
 }

@@ -19,6 +19,9 @@ namespace Fax.Diagnostics
         Warning    = 1,
 
         [EnumMember]
-        Info       = 2
+        Info       = 2,
+
+        // Another name callers give informational entries; it serializes as Info.
+        Message    = Info
     }
 }

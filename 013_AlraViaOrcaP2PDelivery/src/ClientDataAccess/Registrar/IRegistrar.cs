@@ -40,7 +40,7 @@ namespace AlraVia.Orca.P2PDelivery.ClientDataAccess.Registrar {
         // CODEGEN: Generating message contract since the wrapper name (GetReceiverDetailsRequest) of message GetReceiverDetailsRequest does not match the default value (GetReceiverDetails)
         [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/IRegistrar/GetReceiverDetails", ReplyAction="http://tempuri.org/IRegistrar/GetReceiverDetailsResponse")]
         [System.ServiceModel.FaultContractAttribute(typeof(AlraVia.Orca.P2PDelivery.Registrar.Contracts.RegistrarFault), Action="http://tempuri.org/IRegistrar/GetReceiverDetailsRegistrarFaultFault", Name="RegistrarFault", Namespace="http://schemas.datacontract.org/2004/07/AlraVia.Orca.P2PDelivery.Registrar.Contracts")]
-        AlraVia.Orca.P2PDelivery.ClientDataAccess.GetReceiverDetailsResponse GetReceiverDetails(AlraVia.Orca.P2PDelivery.ClientDataAccess.GetReceiverDetailsRequest getReceiverDetailsRequest);
+        AlraVia.Orca.P2PDelivery.ClientDataAccess.Registrar.GetReceiverDetailsResponse GetReceiverDetails(AlraVia.Orca.P2PDelivery.ClientDataAccess.GetReceiverDetailsRequest getReceiverDetailsRequest);
         
         // CODEGEN: Generating message contract since the wrapper name (GetFaxNumbersForNewSyncRequest) of message GetFaxNumbersForNewSyncRequest does not match the default value (GetFaxNumbersForNewSync)
         [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/IRegistrar/GetFaxNumbersForNewSync", ReplyAction="http://tempuri.org/IRegistrar/GetFaxNumbersForNewSyncResponse")]
@@ -59,7 +59,7 @@ namespace AlraVia.Orca.P2PDelivery.ClientDataAccess.Registrar {
         
         // CODEGEN: Generating message contract since the wrapper name (ExecuteRequest) of message ExecuteRequest does not match the default value (Execute)
         [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/IRegistrar/Execute", ReplyAction="http://tempuri.org/IRegistrar/ExecuteResponse")]
-        [System.ServiceModel.FaultContractAttribute(typeof(AlraVia.Orca.P2PDelivery.ClientDataAccess.Common.Validation.ParamaterValidationException), Action="http://tempuri.org/IRegistrar/ExecuteParamaterValidationExceptionFault", Name="ParamaterValidationException", Namespace="http://schemas.datacontract.org/2004/07/AlraVia.Orca.P2PDelivery.Common.Validation")]
+        [System.ServiceModel.FaultContractAttribute(typeof(AlraVia.Orca.P2PDelivery.Common.Validation.ParamaterValidationException), Action="http://tempuri.org/IRegistrar/ExecuteParamaterValidationExceptionFault", Name="ParamaterValidationException", Namespace="http://schemas.datacontract.org/2004/07/AlraVia.Orca.P2PDelivery.Common.Validation")]
         AlraVia.Orca.P2PDelivery.ClientDataAccess.ExecuteResponse Execute(AlraVia.Orca.P2PDelivery.ClientDataAccess.ExecuteRequest executeRequest);
     }
 }

@@ -12,7 +12,7 @@ namespace AlraVia.Orca.P2PDelivery.Utilities.ObjectPool
     /// <summary>
     /// Enumerated type to specify state of the Pool Support object
     /// </summary>
-    public enum ObjectPoolSupportState { Created, InUse, NotInUse, ErrorOrDispose }
+    public enum ObjectPoolSupportState { Created, InUse, NotInUse, ErrorOrDispose, NotOperational }
 
     /// <summary>
     /// IPoolSupport Interface

@@ -469,11 +469,18 @@ namespace AlraVia.Orca.P2PDelivery.WelleTecTransmitter.ObjectPool
 
             binding.Security.Message.ClientCredentialType = MessageCredentialType.None;
             binding.Security.Transport.ClientCredentialType = TcpClientCredentialType.None;
+            // Mono's WCF does not implement the secure conversation that message security over
+            // net.tcp rests on, so under Mono the binding carries no message security; its
+            // NetTcpBinding has no reliable session settings either.
+            if (Type.GetType("Mono.Runtime") != null)
+                binding.Security.Mode = SecurityMode.None;
+            else
+            {
+                binding.ReliableSession.Ordered = true;
 
-            binding.ReliableSession.Ordered = true;
-
-            binding.ReliableSession.InactivityTimeout = TimeSpan.FromMinutes(10);
-            binding.ReliableSession.Enabled = false;
+                binding.ReliableSession.InactivityTimeout = TimeSpan.FromMinutes(10);
+                binding.ReliableSession.Enabled = false;
+            }
             binding.ReaderQuotas.MaxDepth = 32;
             binding.ReaderQuotas.MaxStringContentLength = Int32.MaxValue;
             binding.ReaderQuotas.MaxArrayLength = Int32.MaxValue;

@@ -22,7 +22,7 @@ namespace Fax.IO
         /// <exception cref="IOException">Thrown when the operation did not succeed.  This exception is wrapping an inner-
         /// exception that details the specific error.  Please see http://msdn.microsoft.com/en-us/library/aa365240.aspx for a list of some of
         /// the possible errors that will occur with proposed solutions.</exception>
-        public static void ReplaceFile(string existingFilePath, string newFilePath)
+        public static void ReplaceFile(this string existingFilePath, string newFilePath)
         {
             if (!NativeMethods.MoveFileEx(existingFilePath, newFilePath, MoveFileFlags.ReplaceExisting | MoveFileFlags.CopyAllowed))
             {

@@ -95,5 +95,13 @@ namespace Fax.Localization
         {
             return this.Get();
         }
+
+        /// <summary>
+        /// Gets the string in the UI culture of the calling thread.
+        /// </summary>
+        public string Value
+        {
+            get { return this.Get(); }
+        }
     }
 }

@@ -95,17 +95,17 @@ namespace Fax.Processes
         /// </summary>
         public static bool Exists(string serviceName)
         {
-            ServiceController controller = null;
+            System.ServiceProcess.ServiceController controller = null;
             ServiceControllerStatus status;
             return TryGetControllerAndStatus(serviceName, ref controller, out status);
         }
 
         [System.Diagnostics.DebuggerNonUserCode]
-        public static bool TryGetControllerAndStatus(string serviceName, ref ServiceController controller, out ServiceControllerStatus status)
+        public static bool TryGetControllerAndStatus(string serviceName, ref System.ServiceProcess.ServiceController controller, out ServiceControllerStatus status)
         {
             try
             {
-                var lastController = controller ?? new ServiceController(serviceName);
+                var lastController = controller ?? new System.ServiceProcess.ServiceController(serviceName);
                 // Refresh is needed because a reused controller caches its last status.
                 lastController.Refresh();
                 status = lastController.Status;
@@ -230,9 +230,9 @@ namespace Fax.Processes
         /// <summary>
         /// The caller owns the returned controller; it is not disposed here.
         /// </summary>
-        private static ServiceController Start(string serviceName)
+        private static System.ServiceProcess.ServiceController Start(string serviceName)
         {
-            var result = new ServiceController(serviceName);
+            var result = new System.ServiceProcess.ServiceController(serviceName);
             result.Refresh();
             if (result.Status != ServiceControllerStatus.Running && result.Status != ServiceControllerStatus.StartPending)
             {
@@ -248,7 +248,7 @@ namespace Fax.Processes
         /// </summary>
         public static void Stop(string serviceName, bool waitUntilStopped, TimeSpan timeout)
         {
-            var controller = new ServiceController(serviceName);
+            var controller = new System.ServiceProcess.ServiceController(serviceName);
             controller.Refresh();
             var previousState = controller.Status;
 
@@ -305,7 +305,7 @@ namespace Fax.Processes
         /// </summary>
         public static ServiceControllerStatus Query(string serviceName)
         {
-            using (var controller = new ServiceController(serviceName))
+            using (var controller = new System.ServiceProcess.ServiceController(serviceName))
             {
                 return controller.Status;
             }
@@ -316,7 +316,7 @@ namespace Fax.Processes
         /// </summary>
         public static bool IsRunning(string serviceName)
         {
-            ServiceController controller = null;
+            System.ServiceProcess.ServiceController controller = null;
             ServiceControllerStatus status;
             if (!TryGetControllerAndStatus(serviceName, ref controller, out status))
             {
@@ -575,7 +575,7 @@ namespace Fax.Processes
         /// method, so time spent in earlier waits counts. If the condition is already false, it
         /// returns after a single refresh.
         /// </summary>
-        private static void WaitWhile(string serviceName, string errorMessage, ServiceController controller, DateTime startTime, TimeSpan timeout, Func<ServiceControllerStatus, bool> condition)
+        private static void WaitWhile(string serviceName, string errorMessage, System.ServiceProcess.ServiceController controller, DateTime startTime, TimeSpan timeout, Func<ServiceControllerStatus, bool> condition)
         {
             controller.Refresh();
             while (condition(controller.Status))

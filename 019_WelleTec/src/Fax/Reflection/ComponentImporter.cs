@@ -26,8 +26,10 @@ namespace Fax.Reflection
         /// starts the import operation.
         /// </summary>
         /// <param name="deferImport">If false, <see cref="ImportComponents"/> will be called.</param>
-        public ComponentImporter(bool deferImport = false, bool useSharedContainer = true)
+        /// <param name="allowRecompose">If false, the exports are taken once from the container, so a later change of its catalog does not recompose them.</param>
+        public ComponentImporter(bool deferImport = false, bool useSharedContainer = true, bool allowRecompose = true)
         {
+            this.allowRecompose = allowRecompose;
             // Importing runs inside the constructor, before any derived constructor body has
             // executed.
             if (!deferImport)
@@ -50,7 +52,10 @@ namespace Fax.Reflection
             {
                 var container = useSharedContainer ? CommonComponentContainer.Container : CommonComponentContainer.GetContainer();
                 // ComposeParts fills the private [ImportMany] Imports property on this instance.
-                container.ComposeParts(this);
+                if (allowRecompose)
+                    container.ComposeParts(this);
+                else
+                    Imports = container.GetExports<TImport, TMetadata>().ToList();
 
                 if (Imports == null)
                     throw new Exception(new LocalizedString(GetType(), "ComposePartsDidntHappen", "ComposeParts should have set Imports to a non-null value even if it didn't find any parts."));
@@ -96,8 +101,10 @@ namespace Fax.Reflection
             }
         }
 
-        [ImportMany]
+        [ImportMany(AllowRecomposition = true)]
         private IEnumerable<Lazy<TImport, TMetadata>> Imports { get; set; }
+
+        private readonly bool allowRecompose;
     }
 
     /// <summary>
@@ -114,8 +121,9 @@ namespace Fax.Reflection
         /// starts the import operation.
         /// </summary>
         /// <param name="deferImport">If false, <see cref="ComponentImporter{TImport, TMetadata}.ImportComponents"/> will be called.</param>
-        public ComponentImporter(bool deferImport = false, bool useSharedContainer = true)
-            : base(deferImport, useSharedContainer)
+        /// <param name="allowRecompose">If false, the exports are taken once from the container.</param>
+        public ComponentImporter(bool deferImport = false, bool useSharedContainer = true, bool allowRecompose = true)
+            : base(deferImport, useSharedContainer, allowRecompose)
         {
         }
     }

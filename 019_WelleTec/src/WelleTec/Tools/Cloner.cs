@@ -3,6 +3,7 @@ using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.IO;
 using System.Reflection;
+using WelleTec.Tools.Types;
 
 namespace WelleTec.Tools
 {

@@ -6,7 +6,7 @@ using System.Web.UI.WebControls;
 using System.ComponentModel;
 using System.Diagnostics;
 
-namespace WelleTec.Tools
+namespace WelleTec.Tools.Localization
 {
     /// <summary>
     /// Looks up translated text by keys of the form "ClassName.key" within a module named after the

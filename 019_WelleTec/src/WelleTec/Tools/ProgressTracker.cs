@@ -1,6 +1,6 @@
 using System;
 
-namespace WelleTec.Tools
+namespace WelleTec.Tools.UI
 {
     /// <summary>
     /// Maps ticks or elapsed time onto the span between the two percentages. A sub-tracker moves

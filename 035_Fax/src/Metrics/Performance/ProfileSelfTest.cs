@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.Security;
-using Fax.Instrumentation;
 using Fax.Localization;
 using Fax.Text;
 
@@ -87,7 +86,7 @@ namespace Fax.Metrics.Performance
 			get
 			{
 				LocalizedString format = new LocalizedString(GetType(), "TestCriteriaDescriptionFormat", "Performance Metrics Test for {0}");
-				return string.Format((string) format, TimeSpanFormatter.FormatMinimal(MaxTestTime));
+				return string.Format((string) format, TimeSpanFormatter.FormatMinimal(MaxTestTime, TimeComponents.All));
 			}
 		}
 
@@ -105,7 +104,7 @@ namespace Fax.Metrics.Performance
 					return "Test not yet performed.";
 				}
 				LocalizedString format = new LocalizedString(GetType(), "TestResultDescriptionFormat", "Executed {0} measurements in {1}.  Each measurement took {2} on average.");
-				return string.Format((string) format, TestIterations, TimeSpanFormatter.FormatMinimal(ActualTestTime), TimeSpanFormatter.FormatMinimal(AverageMeasurementResult));
+				return string.Format((string) format, TestIterations, TimeSpanFormatter.FormatMinimal(ActualTestTime, TimeComponents.All), TimeSpanFormatter.FormatMinimal(AverageMeasurementResult, TimeComponents.All));
 			}
 		}
 

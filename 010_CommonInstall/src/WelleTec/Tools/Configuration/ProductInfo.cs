@@ -11,7 +11,7 @@ using WelleTec.Tools.Types;
 using WelleTec.Tools.Text;
 using WelleTec.Tools.Credentials;
 using Fax.WindowsInstaller;
-using WelleTec.Tools.Diagnostics.EzTrace;
+using static WelleTec.Tools.Diagnostics.EzTrace;
 
 namespace WelleTec.Tools.Configuration
 {

@@ -4,12 +4,6 @@ using System.Security;
 using System.Security.Cryptography;
 using System.ServiceProcess;
 using Microsoft.Win32;
-using More.PlugIn;
-using More.PlugIn.IO;
-using More.PlugIn.Registry;
-using More.PlugIn.Security;
-using WelleTec.Encode;
-using WelleTec.ResourceStore;
 using System.Reflection.Emit;
 using System.Security.Principal;
 

@@ -98,7 +98,7 @@ namespace Fax.Metrics.Performance
 			{
 				data = new ThreadData
 				{
-					Buffer = new CircularBuffer<ProfileExecution>(this.MaximumExecutionsPerThread, recompactOnRemove: true),
+					Buffer = new CircularBuffer<ProfileExecution>(this.MaximumExecutionsPerThread, automaticallyDropTail: true),
 					Depth = 0,
 					Name = Thread.CurrentThread.Name
 				};

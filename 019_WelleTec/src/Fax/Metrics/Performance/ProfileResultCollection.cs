@@ -63,7 +63,7 @@ namespace Fax.Metrics.Performance
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal void Add(PerformanceProfiler profile, int callerStackDistance)
 		{
-			if (profile.Status == ProfileStatus.Active)
+			if (profile.Status == ProfileState.Active)
 			{
 				throw new InvalidOperationException("PerformanceProfiler is active and cannot be used as a result");
 			}

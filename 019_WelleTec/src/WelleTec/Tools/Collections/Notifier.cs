@@ -62,19 +62,3 @@ namespace WelleTec.Tools.Collections
         }
     }
 }
-namespace WelleTec.Tools.Collections
-{
-    public interface INotifier<T> {
-        event NotifierEventHandler<T> Adding;
-        event NotifierEventHandler<T> Added;
-        event NotifierCancelableEventHandler<T> Removing;
-        event NotifierEventHandler<T> Removed;
-    }
-
-    public interface INotifyee<T> : INotifier<T> {
-        void FireAdding(NotifierEventArgs<T> e);
-        void FireAdded(NotifierEventArgs<T> e);
-        void FireRemoving(NotifierCancelableEventArgs<T> e);
-        void FireRemoved(NotifierEventArgs<T> e);
-    }
-}

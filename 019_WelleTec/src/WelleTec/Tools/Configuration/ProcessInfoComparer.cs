@@ -26,7 +26,7 @@ namespace WelleTec.Tools.Configuration {
 		protected int Compare(ProcessInfo a, ProcessInfo b, int index) {
 			int rc = 0;
 			PICSortCriteria curOp = this.list[index];
-			if (curOp == PICSortCriteria.Name) {
+			if (curOp == PICSortCriteria.Display) {
 				rc = String.Compare(a.DisplayName, b.DisplayName);
 			} else if (curOp == PICSortCriteria.Type) {
 				rc = String.Compare(a.Type.ToString(), b.Type.ToString());

@@ -1,13 +1,12 @@
 namespace WelleTec.Tools.Configuration
 {
-    using WelleTec.Fax.Machine;
+    using Fax.Machine;
     using WelleTec.Tools.Credentials;
     using WelleTec.Tools.Diagnostics;
     using WelleTec.Tools.Processes;
     using WelleTec.Tools.Registry;
     using WelleTec.Tools.Service;
     using WelleTec.Tools.Text;
-    using WelleTec.Tools.Win32;
     using System;
     using System.Collections;
     using System.ComponentModel;
@@ -703,8 +702,8 @@ namespace WelleTec.Tools.Configuration
 
         public override string ToString()
         {
-            // Status is shown in parentheses only when it is not Null.
-            return (base.ToString() + " on " + (string.IsNullOrEmpty(this.Computer) ? "(local)" : this.Computer) + " " + ((base.Status == ProcessInfoStatus.Null) ? string.Empty : $"({base.Status})"));
+            // Status is shown in parentheses only when it is known.
+            return (base.ToString() + " on " + (string.IsNullOrEmpty(this.Computer) ? "(local)" : this.Computer) + " " + ((base.Status == ProcessInfoStatus.Unknown) ? string.Empty : $"({base.Status})"));
         }
 
         private struct SERVICE_DESCRIPTION

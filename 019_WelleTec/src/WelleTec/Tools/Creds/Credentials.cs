@@ -1,9 +1,10 @@
 using System;
 using System.Xml.Serialization;
 using System.ComponentModel;
+using Fax.Cryptography;
 using WelleTec.Tools.Crypto;
 
-namespace WelleTec.Tools.Creds
+namespace WelleTec.Tools.Credentials
 {
     /// <summary>
     /// Holds one login as a user name, password and an authentication kind, and can store all three

@@ -4,7 +4,7 @@ using Microsoft.Win32;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.Reflection;
-using WelleTec.Tools.Diagnostics.EzTrace;
+using static WelleTec.Tools.Diagnostics.EzTrace;
 
 namespace WelleTec.Tools.Processes
 {
@@ -56,7 +56,7 @@ namespace WelleTec.Tools.Processes
                 {
                     foreach (string strPath in asPaths)
                     {
-                        RegistryKey rk = Registry.LocalMachine.OpenSubKey(strPath);
+                        RegistryKey rk = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(strPath);
                         if (rk != null)
                         {
                             string strVal = rk.GetValue("Path") as string;
@@ -102,7 +102,7 @@ namespace WelleTec.Tools.Processes
             {
                 foreach (string strPath in asPaths)
                 {
-                    RegistryKey rk = Registry.LocalMachine.OpenSubKey(strPath);
+                    RegistryKey rk = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(strPath);
                     if (rk != null)
                     {
                         string strVal = rk.GetValue("Path") as string;

@@ -1,6 +1,6 @@
 using System;
 using System.Diagnostics;
-using WelleTec.Tools.Diagnostics.EzTrace;
+using static WelleTec.Tools.Diagnostics.EzTrace;
 using System.IO;
 using WelleTec.Tools.Localization;
 

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
 using Microsoft.Win32;
-using WelleTec.Tools.Diagnostics.EzTrace;
+using static WelleTec.Tools.Diagnostics.EzTrace;
 using System.Security.AccessControl;
 using System.Security.Principal;
 

@@ -3,9 +3,8 @@ using System.Windows.Forms;
 using Microsoft.Win32;
 using System.Runtime.InteropServices;
 using System.Security.Principal;
-using System.Windows;
 using System.Security.Permissions;
-using WelleTec.Tools.Diagnostics.EzTrace;
+using static WelleTec.Tools.Diagnostics.EzTrace;
 using System.Security.AccessControl;
 using System.Security;
 

@@ -5,7 +5,7 @@ using System.Security.Permissions;
 using System.Security.Principal;
 using System.Runtime.InteropServices;
 using System.Security;
-using WelleTec.Tools.Creds;
+using WelleTec.Tools.Credentials;
 using WelleTec.Tools.Diagnostics;
 
 #endregion Using directives

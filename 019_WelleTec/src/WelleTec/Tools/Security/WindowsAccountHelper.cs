@@ -8,8 +8,8 @@ namespace WelleTec.Tools.Security
 {
     public class WindowsAccountHelper
     {
-        private const int LOGON32_LOGON_NETWORK = 3;
-        private const int LOGON32_PROVIDER_DEFAULT = 0;
+        internal const int LOGON32_LOGON_NETWORK = 3;
+        internal const int LOGON32_PROVIDER_DEFAULT = 0;
 
         private static readonly Localizer loc = new Localizer();
 

@@ -18,7 +18,6 @@ using WelleTec.Tools.Configuration;
 using WelleTec.Tools.Crypto;
 using WelleTec.Tools.Credentials;
 using WelleTec.Tools.Diagnostics;
-using WelleTec.Tools.Exceptions;
 using WelleTec.Tools.Localization;
 using WelleTec.Tools.Registry;
 using WelleTec.Tools.Settings;
@@ -792,7 +791,7 @@ namespace WelleTec.Tools.Service
 
 			// Instanced services need /s with a value from 1 to 15. Services without instancing
 			// reject any nonzero instance.
-			if (instanceMode != ServiceInstanceMode.None)
+			if (instanceMode != ServiceInstanceMode.Single)
 			{
 				if ((State.Instance < 1) || (State.Instance > 15))
 				{
@@ -1833,7 +1832,7 @@ namespace WelleTec.Tools.Service
 			Console.WriteLine();
 			Console.WriteLine(@" /error=file   Summary error message (if any) is written to specified file.");
 			Console.WriteLine();
-			if (instanceMode != ServiceInstanceMode.None)
+			if (instanceMode != ServiceInstanceMode.Single)
 			{
 				Console.WriteLine(@" /s {1|2|...}  Specifies instance of service that command line refers to.");
 				Console.WriteLine(@"               Each instance is named by appending specified number to service");

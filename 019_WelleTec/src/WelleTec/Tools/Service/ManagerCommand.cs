@@ -8,6 +8,12 @@ namespace WelleTec.Tools.Service
 		Start,
 		Stop,
 		Pause,
-		Resume
+		Resume,
+
+		/// <summary>
+		/// Custom commands are the service control codes 128 to 255.
+		/// </summary>
+		FirstCustom = 128,
+		LastCustom = 255,
 	}
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.ComponentModel;
-using System.Management.Automation;
 using System.Windows.Forms;
 using WelleTec.Tools;
 using WelleTec.Tools.ControlPanel;

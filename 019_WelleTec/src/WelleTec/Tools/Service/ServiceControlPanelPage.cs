@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using WelleTec.Tools;
 using WelleTec.Tools.ControlPanel;
+using WelleTec.Tools.UI;
 using WelleTec.Tools.Credentials;
 
 namespace WelleTec.Tools.Service

@@ -4,7 +4,7 @@ using System.ServiceProcess;
 using System.Collections;
 using System.Threading;
 
-using WelleTec.Tools.Diagnostics.EzTrace;
+using static WelleTec.Tools.Diagnostics.EzTrace;
 
 namespace WelleTec.Tools.Service
 {

@@ -6,11 +6,8 @@ using Microsoft.Win32;
 using WelleTec.Tools.Text;
 using WelleTec.Tools.Configuration;
 using WelleTec.Tools.Settings;
-using WelleTec.Tools.Windows;
-using WelleTec.Tools.Serialization;
 using WelleTec.Tools.Security;
 using WelleTec.Tools.Registry;
-using WelleTec.Tools.Diagnostics.Logging;
 using WelleTec.Tools.Credentials;
 
 namespace WelleTec.Tools.Service

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 
 using WelleTec.Tools.Text;
-using WelleTec.Tools.Windows;
 using WelleTec.Tools.Configuration;
 using WelleTec.Tools.UI;
 using WelleTec.Tools.ControlPanel;

@@ -6,9 +6,9 @@ using System.Windows.Forms;
 
 using WelleTec.Tools.Configuration;
 using WelleTec.Tools.ControlPanel;
+using WelleTec.Tools.UI;
 using WelleTec.Tools.Settings;
 using WelleTec.Tools.Credentials;
-using WelleTec.Tools.Diagnostics.Logging;
 
 namespace WelleTec.Tools.Service
 {

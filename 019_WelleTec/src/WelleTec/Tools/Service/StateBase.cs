@@ -156,56 +156,56 @@ namespace WelleTec.Tools.Service {
 		public void Load(string[] args) {
 
 			// Quiet is matched on one letter, so any option beginning with "q" turns it on.
-			Quiet = args.Contains(OptionQuiet, true, 1);
+			Quiet = CommandLine.Contains(args, OptionQuiet, true, 1, false);
 
 			// Parsed as hex, so "-Section:10" yields instance 16. When TryParse fails,
 			// serviceInstance is set to 0.
-			string strVal = args.GetOptionValue(OptionInstance, true, 1);
+			string strVal = CommandLine.GetOptionValue(args, OptionInstance, true, 1, null);
 			if (strVal != null)
 				int.TryParse(strVal, System.Globalization.NumberStyles.AllowHexSpecifier, null, out serviceInstance);
 
 			// The first matching option wins, in this order. Usage is checked last and only when
 			// no other mode matched, so "install ?" still installs.
-			if (args.Contains(OptionInstall, true, OptionInstallMin))
+			if (CommandLine.Contains(args, OptionInstall, true, OptionInstallMin, false))
 				runMode = ManagerRunMode.Install;
-			else if (args.Contains(OptionUninstall, true, OptionUninstallMin))
+			else if (CommandLine.Contains(args, OptionUninstall, true, OptionUninstallMin, false))
 				runMode = ManagerRunMode.Uninstall;
-			else if (args.Contains(OptionStart, true, OptionStartMin))
+			else if (CommandLine.Contains(args, OptionStart, true, OptionStartMin, false))
 				runMode = ManagerRunMode.Start;
-			else if (args.Contains(OptionStop, true, OptionStopMin))
+			else if (CommandLine.Contains(args, OptionStop, true, OptionStopMin, false))
 				runMode = ManagerRunMode.Stop;
-			else if (args.Contains(OptionInstallCpl, true, OptionInstallCplMin))
+			else if (CommandLine.Contains(args, OptionInstallCpl, true, OptionInstallCplMin, false))
 				runMode = ManagerRunMode.InstallControlPanel;
-			else if (args.Contains(OptionDiagnostics, true, 1))
+			else if (CommandLine.Contains(args, OptionDiagnostics, true, 1, false))
 				runMode = ManagerRunMode.Diagnostics;
-			else if (args.Contains(OptionStatus, true, OptionStatusMin))
+			else if (CommandLine.Contains(args, OptionStatus, true, OptionStatusMin, false))
 				runMode = ManagerRunMode.Status;
-			else if (args.Contains(OptionControlPanel, true, 1))
+			else if (CommandLine.Contains(args, OptionControlPanel, true, 1, false))
 				runMode = ManagerRunMode.ControlPanel;
-			else if (args.Contains(OptionUpgrade, true, OptionUpgradeMin))
+			else if (CommandLine.Contains(args, OptionUpgrade, true, OptionUpgradeMin, false))
 				runMode = ManagerRunMode.Upgrade;
-			else if (args.Contains(OptionLocalize, true, OptionLocalizeMin))
+			else if (CommandLine.Contains(args, OptionLocalize, true, OptionLocalizeMin, false))
 				runMode = ManagerRunMode.Localize;
 			else
 				foreach (string strOption in OptionsUsage)
-					if (args.Contains(strOption, true, 1))
+					if (CommandLine.Contains(args, strOption, true, 1, false))
 						runMode = ManagerRunMode.Usage;
 
 			// Options written as "state.Name=value" set public properties of this object by name.
 			// This runs after the run-mode parsing, so "state.RunMode" can override the mode
 			// chosen above.
-			NameValueCollection options = args.GetOptionsAndValues(OptionPrefix, true);
+			NameValueCollection options = CommandLine.GetOptionsAndValues(args, OptionPrefix, true);
 
 			for (int idx = 0; idx < options.Count; idx++) {
 				string strProp = options.Keys[idx];
-				if (strProp.IsProperty(this)) {
+				if (Reflections.IsProperty(strProp, this)) {
 					try {
 						// When the normal conversion throws, the set is retried with the extra
 						// flag. An exception from that second attempt propagates out of Load.
-						strProp.SetPropertyValue(this, options[idx]);
+						Reflections.SetPropertyValue(strProp, this, options[idx]);
 					}
 					catch (Exception) {
-						strProp.SetPropertyValue(this, options[idx], true);
+						Reflections.SetPropertyValue(strProp, this, options[idx], true);
 					}
 				}
 			}
@@ -222,7 +222,7 @@ namespace WelleTec.Tools.Service {
 
 			// When a settings file is given, the whole state comes from that file and the other
 			// command-line options are not parsed at all.
-			string strFile = args.GetOptionValue(OptionSettingsFile, true, -1, String.Empty);
+			string strFile = CommandLine.GetOptionValue(args, OptionSettingsFile, true, -1, String.Empty);
 			StateBase state;
 
 			if (strFile != String.Empty)

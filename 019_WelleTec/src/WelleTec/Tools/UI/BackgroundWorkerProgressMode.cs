@@ -30,5 +30,11 @@ namespace WelleTec.Tools.UI
 		/// disadvantage of flooding the event queue.
 		/// </remarks>
 		RealTime = 1,
+
+		/// <summary>
+		/// Specifies that only the worker's progress messages are shown; the bar does not advance
+		/// with elapsed time.
+		/// </summary>
+		MessagesOnly = 2,
 	}
 }

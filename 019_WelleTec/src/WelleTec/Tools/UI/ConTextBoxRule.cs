@@ -107,11 +107,11 @@ namespace WelleTec.Tools.UI
 		/// <summary>
 		/// Group 1 covers path, position and the error keyword; group 2 covers the message.
 		/// </summary>
-		public static ConTextBoxRule CSharpErrorRule = new ConTextBoxRule(@"(^.+\(\d+(?:,\d+\)?)\: error) (.*)$", Color.Red, Resources.Error,
+		public static ConTextBoxRule CSharpErrorRule = new ConTextBoxRule(@"(^.+\(\d+(?:,\d+\)?)\: error) (.*)$", Color.Red, Properties.Resources.Error,
 			new ConTextBoxStyle(Color.Red),
 			new ConTextBoxStyle(Color.Red, true));
 
-		public static ConTextBoxRule CSharpWarningRule = new ConTextBoxRule(@"(^.+\(\d+,\d+\)\: warning) (.*)$", Color.Orange, Resources.Warning,
+		public static ConTextBoxRule CSharpWarningRule = new ConTextBoxRule(@"(^.+\(\d+,\d+\)\: warning) (.*)$", Color.Orange, Properties.Resources.Warning,
 			new ConTextBoxStyle(Color.DarkOrange),
 			new ConTextBoxStyle(Color.Orange, true));
 
@@ -121,17 +121,17 @@ namespace WelleTec.Tools.UI
 		/// <summary>
 		/// [^0]\d* requires a leading digit other than 0, so "0 errors" never matches here.
 		/// </summary>
-		public static ConTextBoxRule FailedCSharpCompileSummationRule = new ConTextBoxRule(@"^.+ \-\- [^0]\d* errors?\, \d+ warning.*$", Color.Red, Resources.Error,
+		public static ConTextBoxRule FailedCSharpCompileSummationRule = new ConTextBoxRule(@"^.+ \-\- [^0]\d* errors?\, \d+ warning.*$", Color.Red, Properties.Resources.Error,
 			new ConTextBoxStyle(Color.Red, false));
 
-		public static ConTextBoxRule SuccessfulSolutionSummationRule = new ConTextBoxRule(@"^.+ Build\: (\d+ succeeded)[a-zA-Z\- ]*\, (0 failed)", Color.Green, Resources.Good,
+		public static ConTextBoxRule SuccessfulSolutionSummationRule = new ConTextBoxRule(@"^.+ Build\: (\d+ succeeded)[a-zA-Z\- ]*\, (0 failed)", Color.Green, Properties.Resources.Good,
 			new ConTextBoxStyle(Color.DarkBlue, false),
 			new ConTextBoxStyle(Color.DarkGreen, false));
 
 		/// <summary>
 		/// Group 1 holds the succeeded count and group 2 the failed count, each with its own style.
 		/// </summary>
-		public static ConTextBoxRule FailedSolutionSummationRule = new ConTextBoxRule(@"^.+ Build\: (\d+ succeeded)[a-zA-Z\- ]*\, ([^0]\d* failed)", Color.Red, Resources.Error_Shield,
+		public static ConTextBoxRule FailedSolutionSummationRule = new ConTextBoxRule(@"^.+ Build\: (\d+ succeeded)[a-zA-Z\- ]*\, ([^0]\d* failed)", Color.Red, Properties.Resources.Error_Shield,
 			new ConTextBoxStyle(Color.DarkBlue, false),
 			new ConTextBoxStyle(Color.Red, true));
 

@@ -3,6 +3,7 @@ using System.Collections;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
+using WelleTec.Tools.Localization;
 
 namespace WelleTec.Tools.UI
 {

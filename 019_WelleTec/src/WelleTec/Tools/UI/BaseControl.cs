@@ -1,0 +1,34 @@
+using System.Windows.Forms;
+
+namespace WelleTec.Tools.UI
+{
+	/// <summary>
+	/// User control counterpart of BaseForm: OnShown(PaintEventArgs) runs on the first paint after
+	/// the control becomes visible.
+	/// </summary>
+	public class BaseControl : UserControl
+	{
+		private bool paintedSinceUnvisible;
+
+		protected override void OnPaint(PaintEventArgs e)
+		{
+			base.OnPaint(e);
+			if (!paintedSinceUnvisible)
+			{
+				paintedSinceUnvisible = true;
+				OnShown(e);
+			}
+		}
+
+		protected override void OnVisibleChanged(System.EventArgs e)
+		{
+			base.OnVisibleChanged(e);
+			if (!Visible)
+				paintedSinceUnvisible = false;
+		}
+
+		protected virtual void OnShown(PaintEventArgs e)
+		{
+		}
+	}
+}

@@ -1,0 +1,59 @@
+using System;
+using System.IO;
+using System.Threading;
+using Fax.Messaging.Queueing;
+using Fax.WorkerContract.Feeds;
+using Xunit;
+
+namespace Fax.Suite.Tests.Messaging
+{
+    [Collection("Messaging")]
+    public class QueueTests
+    {
+        private class FileService : IFileFedService
+        {
+            public string Path;
+            public Message TakenMeanwhile;
+            public FileMessageQueue Other;
+
+            public TimeSpan InitialTimeEstimate
+            {
+                get { return TimeSpan.FromMinutes(1); }
+            }
+
+            public void ProcessFile(IMessenger messenger, string path)
+            {
+                Path = path;
+                TakenMeanwhile = Other.TakeOwnership(Guid.NewGuid(), TimeSpan.FromMinutes(1), TimeSpan.Zero);
+            }
+        }
+
+        [Fact]
+        public void FileQueueHandsEachFileToOneTakerAndDeletesIt()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "msgfilequeue-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            try
+            {
+                var file = Path.Combine(folder, "fax1.xml");
+                File.WriteAllText(file, "<fax/>");
+                File.WriteAllText(Path.Combine(folder, "other.txt"), "");
+                var queue = new FileMessageQueue(folder, "*.xml") { MinimumFileAge = TimeSpan.Zero };
+                var service = new FileService { Other = new FileMessageQueue(folder, "*.xml") { MinimumFileAge = TimeSpan.Zero } };
+                var feed = new FileFeed(service, new FileFedServiceCriteriaFactory(new FileFedServiceCriteria(queue)), "files");
+
+                feed.Feed(CancellationToken.None);
+
+                Assert.Equal(file, service.Path);
+                Assert.Null(service.TakenMeanwhile);
+                Assert.False(File.Exists(file));
+                Assert.True(File.Exists(Path.Combine(folder, "other.txt")));
+                Assert.Equal(0, queue.Count);
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+    }
+}
