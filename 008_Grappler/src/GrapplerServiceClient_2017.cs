@@ -1,3 +1,5 @@
+using System;
+using System.Configuration;
 using System.Security.Authentication;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
@@ -31,13 +33,29 @@ namespace Grappler
         public const string DefaultPath = "";
         public static readonly string DefaultScheme = "net.tcp";
 
+        /// <summary>
+        /// Scheme and port come from <see cref="GrappleServiceAddress"/>, and so does the host when none is given.
+        /// </summary>
         public GrappleServiceClient(string host)
-            : base(DefaultScheme, host, DefaultPort, DefaultPath)
+            : base(GrappleServiceAddress.Current.Scheme, host ?? GrappleServiceAddress.Current.Host, GrappleServiceAddress.Current.Port, DefaultPath)
         {
-            // The constructor opens the channel, so building any client connects at once and a
-            // host that cannot be reached fails here, not at the first call.
+            // The constructor creates the channel; the connection is made at the first call, so a host that
+            // cannot be reached fails there.
             Open();
         }
+    }
+
+    /// <summary>
+    /// Where the Grapple services listen and the clients connect: the appSettings value "GrappleServiceUri"
+    /// (for example net.tcp://127.0.0.1:63636/), else net.tcp on this machine at the default port.
+    /// </summary>
+    public static class GrappleServiceAddress
+    {
+        public const string SettingName = "GrappleServiceUri";
+
+        public static Uri Current { get; set; } = ConfigurationManager.AppSettings[SettingName] != null
+            ? new Uri(ConfigurationManager.AppSettings[SettingName])
+            : new UriBuilder(GrappleServiceClient<object>.DefaultScheme, "localhost", GrappleServiceClient<object>.DefaultPort).Uri;
     }
 
     public class GrappleSettingsServiceClient : GrappleServiceClient<IGrappleSettingsService>

@@ -3,13 +3,13 @@ using System.ServiceModel;
 namespace Grappler
 {
     /// <summary>
-    /// Document operations; paging offers take but no skip.
+    /// Document operations; lists page with skip and take.
     /// </summary>
     [ServiceContract]
     public interface IGrappleDocumentService
     {
         [OperationContract]
-        GrappleResultSet<GrappleDocument> Get(string forOwnerId, GrappleDocumentWhere grapplerWhere, int? sendJobId,
+        GrappleResultSet<GrappleDocument> Get(string forOwnerId, GrappleDocumentWhere grapplerWhere, int? skip,
                                               int? take, GrappleDocumentOrder toGrapplerDocumentOrder, string text);
 
         [OperationContract]

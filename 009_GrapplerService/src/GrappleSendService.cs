@@ -111,7 +111,7 @@ namespace GrapplerService
                         ToContactNum = recipient.PhoneNumber,
                         ToCompany = recipient.Company,
                         FromName = job.Job.Tags.Where(tag => tag.Key == "FromName").Select(tag => tag.Value).SingleOrDefault(),
-                        FromPhoneNum = job.Job.Tags.Where(tag => tag.Key == "FromName").Select(tag => tag.Value).SingleOrDefault(),
+                        FromPhoneNum = job.Job.Tags.Where(tag => tag.Key == "FromVoiceNumber").Select(tag => tag.Value).SingleOrDefault(),
                         BillInfo1 = job.Job.Tags.Where(tag => tag.Key == "BillingCode1").Select(tag => tag.Value).SingleOrDefault(),
                         BillInfo2 = job.Job.Tags.Where(tag => tag.Key == "BillingCode2").Select(tag => tag.Value).SingleOrDefault(),
                         DelaySendUntil = job.Job.DelaySendTime,

@@ -254,7 +254,7 @@ namespace WelleTec.Api.Client
 				{
 					File f = files.AddFile(CmdDataFilename, LogicalDirectory.Command, "CmdData");
 
-					string cmdFile = m_server.RemoteServer.LoadFile(m_server.ConnectionInfo.CallerInfo, f.RemoteNameExtension, f.RemoteLogDir).ToString();
+					string cmdFile = System.Text.Encoding.Default.GetString(m_server.RemoteServer.LoadFile(m_server.ConnectionInfo.CallerInfo, f.RemoteNameExtension, f.RemoteLogDir));
 
 					//get native files
 					System.Text.RegularExpressions.Regex nativeRx = new System.Text.RegularExpressions.Regex("native \"(.*)\" \"(.*)\" [0-9]+");

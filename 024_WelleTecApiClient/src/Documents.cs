@@ -293,7 +293,7 @@ namespace WelleTec.Api.Client
                     alWhere.Add(FormatParamEqual(Column.Documents.FolderIndex, (int)filter.folder));
                 }
                 else // If All view is requested and the display trash setting is false, trashed faxes are left out.
-                    if (!WelleTec.Api.Remoting.Server.Config.ShowTrashInAllView)
+                    if (!m_server.RemoteServer.ShowTrashInAllView)
                     {
                         alWhere.Add(FormatParam(Column.Documents.FolderIndex, "!=", "'{0}'", 65534));
                     }

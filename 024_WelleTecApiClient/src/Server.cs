@@ -145,9 +145,9 @@ namespace WelleTec.Api.Client
 			return m_uiServerVersion;
 		}
 
-		public BUMP GetActivatedFeatures()
+		public WelleTecActivatedFeatures GetActivatedFeatures()
 		{
-			return RemoteServer.GetActivatedFeatures(m_ci.CallerInfo);
+			return (WelleTecActivatedFeatures)RemoteServer.GetActivatedFeatures(m_ci.CallerInfo);
 		}
 
 		public string GetStatus(ushort usStatus, ushort usErrorCode, uint ulFlags, uint ulSendDateTime, ushort usPagesInFront, uint ulFlags2, string strToName, ref STATUS_TYPE statustype)

@@ -302,7 +302,19 @@ namespace WelleTec.Api.Common
             ACT_DelegateID = 107,
             CustomUsnCreated = 108,
             Handle = handle,
-            frFlags2 = FRFlags2
+            frFlags2 = FRFlags2,
+            BillingCode1 = 109,
+            BillingCode2 = 110,
+            DocFlags = 111,
+            DocFlags2 = 112,
+            DocHandle = 113,
+            FromCompany = 114,
+            LPRTime = 115,
+            MessageID = 116,
+            PagesSent = 117,
+            StatusCode = 118,
+            StatusGeneral = 119,
+            ToFaxNumber = 120
         }
 
         /// Table: ExpandedContacts

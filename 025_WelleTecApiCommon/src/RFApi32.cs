@@ -452,6 +452,9 @@ namespace WelleTec.Api.Common
 	public enum FaxFilesType : ushort { SINGLE_FILE = 1 }
 	public enum FaxFileFormatTypes : ushort { WIN_TIF_RFW = 1 }
 
+	/// <summary>The named bits of the server's activated features (RFApi32.BUMP).</summary>
+	[Flags] public enum WelleTecActivatedFeatures : uint { None = 0, SecureDocs = 0x1 }
+
 	/// <summary>An error code returned by an rfapi32 function (named apart from System.Exception, which the
 	/// callers that import RFApi32 statically also use).</summary>
 	[Serializable]

@@ -1161,7 +1161,7 @@ namespace WelleTec.Api.Remoting
 			strFcsFile = dr.IsNull( Column.Documents.FCSFile.ToString() ) ? string.Empty : (string)dr[ Column.Documents.FCSFile.ToString() ];
 		}
 
-		static string GetHashedLocation(string strFilename, PhysicalFolder.SpecialLocation specialLocation = PhysicalFolder.SpecialLocation.None)
+		static string GetHashedLocation(string strFilename, PhysicalFolder.SpecialLocation specialLocation = PhysicalFolder.SpecialLocation.Root)
 		{
 			return Path.Combine(PhysicalLocation.FindFolder(strFilename, specialLocation), strFilename);
 		}
@@ -2096,7 +2096,9 @@ namespace WelleTec.Api.Remoting
 				DataTable	datatable = SqlGetSchema( ci, SqlTable.Users );
 
 				WelleTec.Api.Common.RFApi32.SERVERINFO2	si = new WelleTec.Api.Common.RFApi32.SERVERINFO2();
-				GetServerInfo( ci, ref si, false );
+				// Without the server's licence information (rfapi32) no user is created.
+				if( ! GetServerInfo( ci, ref si, true ) )
+					throw( new UserLimitException( 0 ) );
 				int	iMaxUsers = si.sMaxUsers;
 				if (iMaxUsers == 0)
 					iMaxUsers = int.MaxValue;

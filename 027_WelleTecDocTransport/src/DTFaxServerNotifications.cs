@@ -2,7 +2,6 @@ namespace WelleTec.DocTransport {
     using System;
     using System.Net;
     using System.Runtime.InteropServices;
-    using Toolbox.Extended;
 
     public class DtFaxServerNotifications : INotificationInfo {
         private const string QueueFormatOsForNotificationItems =

@@ -6,7 +6,7 @@ namespace WelleTec.DocTransport {
     using System.Linq;
     using System.Messaging;
     using System.Runtime.InteropServices;
-    using static Common.RFApi32;
+    using static WelleTec.Api.Common.RFApi32;
     using Tools;
 
     public class DTQueue {

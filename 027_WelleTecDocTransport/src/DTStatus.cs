@@ -325,6 +325,15 @@ namespace WelleTec.DocTransport
         #endregion //Queue Remote Sends
 
         /// <summary>
+        /// Progress of a send as ChkXmitResult.CurrentProgress carries it; 0 means not started (the value
+        /// EnqueueStatus treats as not yet set). Only the value callers use is named.
+        /// </summary>
+        public enum ChkXmitStatus
+        {
+            NotStarted = 0
+        }
+
+        /// <summary>
         /// Check transmission result
         /// WARNING Matches DCSTATUS - do not use in 7.3/7.4 apis!
         /// If this changes, then DTQUEUEAPI32.cpp(and .h) will

@@ -46,9 +46,9 @@ namespace WelleTec.DocTransport
         /// <returns></returns>
         public static string Decrypt(string base64Ciphertext, bool postSimple)
         {
-            //SMTP Password should come encrypted
+            //Without the flag the settings file holds the plain text password
             if (!postSimple)
-                return "TemporaryPassword";
+                return base64Ciphertext;
             else
             return Decrypt(base64Ciphertext);
         }

@@ -1,9 +1,7 @@
 using Microsoft.Win32.SafeHandles;
 using WelleTec.Api.Common;
 using WelleTec.Api.Remoting;
-using WelleTec.Api.Security;
 using WelleTec.Tools.Database;
-using WelleTec.Tools.FileSystem;
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;

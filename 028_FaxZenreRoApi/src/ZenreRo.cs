@@ -276,7 +276,7 @@ namespace Fax.ZenreRoApi
                     break;
 
                 initialAttempt++;
-                Log.Warning(LogLevel.Notify, "Operation failed on attempt #{0} of {1}: {2}", initialAttempt, MaxAttempts, executeError);
+                Log.Warning(LogLevel.Normal, "Operation failed on attempt #{0} of {1}: {2}", initialAttempt, MaxAttempts, executeError);
                 // There is no sleep after the final attempt, so a call that keeps failing returns
                 // as soon as that attempt fails.
                 if (initialAttempt < MaxAttempts)
@@ -672,7 +672,7 @@ namespace Fax.ZenreRoApi
                     return true;
 
                 // Just wait until things work out...
-                Log.Warning(LogLevel.Failed, "Unable to connect, will wait until it's restored.");
+                Log.Warning(LogLevel.Critical, "Unable to connect, will wait until it's restored.");
                 var startBlockedTime = GetNow();
                 var loggedFailure = false;
                 while (nap(CantConnectRetryInterval))
@@ -686,7 +686,7 @@ namespace Fax.ZenreRoApi
                         if (loggedFailure)
                             restoredAction(blockedDuration);
 
-                        Log.Info(LogLevel.Failed, "Connection restored after {0:c} seconds.", blockedDuration);
+                        Log.Info(LogLevel.Critical, "Connection restored after {0:c} seconds.", blockedDuration);
                         return true;
                     }
 
@@ -698,7 +698,7 @@ namespace Fax.ZenreRoApi
                     }
                 }
 
-                Log.Info(LogLevel.Failed, "Wait for connection has been cancelled.");
+                Log.Info(LogLevel.Critical, "Wait for connection has been cancelled.");
                 return false;
             }
         }
@@ -738,7 +738,7 @@ namespace Fax.ZenreRoApi
             error = null;
             try
             {
-                Log.Info(LogLevel.Notify, "Attempting to contact WelleTec Telephony Service");
+                Log.Info(LogLevel.Normal, "Attempting to contact WelleTec Telephony Service");
 
                 // These calls are locked because we certainly don't want to stomp on eachother with other requests.
                 lock (client)
@@ -750,7 +750,7 @@ namespace Fax.ZenreRoApi
                     client.EnsureOwner(VerboseOwnerErrorMessage, Owners.ToArray());
                 }
                 
-                Log.Info(LogLevel.Failed, "Connection to WelleTec Telephony Service verified.");
+                Log.Info(LogLevel.Critical, "Connection to WelleTec Telephony Service verified.");
                 return true;
             }
             catch (Exception ex)
@@ -770,7 +770,7 @@ namespace Fax.ZenreRoApi
                 if (lastConnectError == null || lastConnectError.Message != ex.Message)
                 {
                     lastConnectError = ex;
-                    Log.Warning(LogLevel.Failed, ex);
+                    Log.Warning(LogLevel.Critical, ex);
                 }
                 return false;
             }
@@ -808,7 +808,7 @@ namespace Fax.ZenreRoApi
                 groupOfJobIdsToGetStatus = groupOfJobIdsToGetStatus.Take(MaxStatusUpdatesPerBatch).ToList();
 
                 // Request this group of information.
-                Log.Info(LogLevel.Notify,
+                Log.Info(LogLevel.Normal,
                     "Getting status from service for {0} out of {1} jobs whose status is out of date. There are {2} jobs being tracked.",
                     groupOfJobIdsToGetStatus.Count, entireCountN,
                     state.OutboundJobsAwaitingStatusCount);

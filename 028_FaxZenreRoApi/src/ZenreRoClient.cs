@@ -1057,6 +1057,7 @@ namespace Fax.ZenreRoApi
                                                                     ? Fax.ZenreRoApi.JobSubmit.FaxModeType.FAX_FINE
                                                                     : Fax.ZenreRoApi.JobSubmit.FaxModeType.
                                                                     FAX_STANDARD,
+                                                            FaxModeSpecified = true,
                                                             FaxCoversheet = new Fax.ZenreRoApi.JobSubmit.FaxCoversheetOptionType
                                                                 {
                                                                     UseCoversheet = useZenreRoCoversheet ? Fax.ZenreRoApi.JobSubmit.YesNo.Y : Fax.ZenreRoApi.JobSubmit.YesNo.N,

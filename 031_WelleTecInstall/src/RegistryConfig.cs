@@ -163,9 +163,9 @@ namespace WelleTec.Install
 			// The ODBC form is derived from the server-role string for the database service. The
 			// ADO form below adds multiple active result sets to that same string.
 			Utility.WriteRegistryValue(RegistryConfig.BaseKey, "ODBC SqlConnection",
-				SqlConnectionStringInfo.ConvertToOdbc(sqlConnectionInfo.GetString(SqlConnectionStringRole.Server),
+				SqlConnectionStringInfo.ConvertToOdbc(sqlConnectionInfo.GetString(SqlConnectionStringRole.User),
 					ProductInfo.Service.Database), trace);
-			Utility.WriteRegistryValue(RegistryConfig.BaseKey, "ADO SqlConnection", sqlConnectionInfo.GetString(SqlConnectionStringRole.Server, SqlConnectionStringOptions.MultipleActiveResultSets), trace);
+			Utility.WriteRegistryValue(RegistryConfig.BaseKey, "ADO SqlConnection", new System.Data.SqlClient.SqlConnectionStringBuilder(sqlConnectionInfo.GetString(SqlConnectionStringRole.User)) { MultipleActiveResultSets = true }.ConnectionString, trace);
 		}
 
 		/// <summary>
@@ -226,10 +226,10 @@ namespace WelleTec.Install
 			// accounts the services already run under.
 			if (!isUpgrade)
 			{
-				ProductInfo.SetServiceCredentials(string.Empty, ProductInfo.Service.FaxService, serviceAccount);
-				ProductInfo.SetServiceCredentials(string.Empty, ProductInfo.Service.FaxServerV2, serviceAccount);
-				ProductInfo.SetServiceCredentials(string.Empty, ProductInfo.Service.FaxStatUserName, serviceAccount);
-				ProductInfo.SetServiceCredentials(string.Empty, ProductInfo.Service.RFASUserName, serviceAccount);
+				ProductInfo.SetServiceCredentials(string.Empty, ProductInfo.Service.FaxServer, serviceAccount);
+				ProductInfo.SetServiceCredentials(string.Empty, ProductInfo.Service.WorkerHost, serviceAccount);
+				ProductInfo.SetServiceCredentials(string.Empty, ProductInfo.Service.Alerting, serviceAccount);
+				ProductInfo.SetServiceCredentials(string.Empty, ProductInfo.Service.Archive, serviceAccount);
 				ProductInfo.SetServiceCredentials(string.Empty, ProductInfo.Service.SyncService, serviceAccount);
 			}
 			else
@@ -384,14 +384,14 @@ namespace WelleTec.Install
 			if (!isUpgrade)
 			{
 				Utility.WriteRegistryValue(BaseClassesKey + @"\Server", "Path", Path.Combine(installFolder, @"Shared Files"), trace);
-				ProductInfo.SetServiceCredentials(string.Empty, ProductInfo.Service.JavaServer, serviceAccount);
+				ProductInfo.SetServiceCredentials(string.Empty, ProductInfo.Service.Integration, serviceAccount);
 				// The remoting authenticator account is set only when there was no earlier install
 				// or the earlier one is before 9.3.
 				Version Rf93 = new Version("9.3.0.0");	// RFRIN-5693
 				// A null existingVer counts as a new install.
 				if (existingVer == null || existingVer < Rf93)
 				{
-					ProductInfo.SetServiceCredentials(string.Empty, ProductInfo.Service.WindowsRemotingAuthenticatator, serviceAccount);
+					ProductInfo.SetServiceCredentials(string.Empty, ProductInfo.Service.Remoting, serviceAccount);
 				}
 			}
 		}

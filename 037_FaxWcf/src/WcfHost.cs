@@ -57,6 +57,11 @@ namespace Fax.Wcf
         }
 
         /// <summary>
+        /// Gets or sets the host name in the endpoint address (this machine's name unless set before <see cref="Open"/>).
+        /// </summary>
+        public string Host { get; set; } = Environment.MachineName;
+
+        /// <summary>
         /// Opens the WCF service.
         /// </summary>
         public void Open()
@@ -116,8 +121,11 @@ namespace Fax.Wcf
         private ServiceEndpoint CreateRemotingEndpoint(ContractDescription contract)
         {
             Binding binding = WcfEndpointHelper.CreateBinding(this.scheme);
+            // Listen on the endpoint's host only (with the default wildcard, Mono listens on every address).
+            if (binding is BasicHttpBinding httpBinding)
+                httpBinding.HostNameComparisonMode = HostNameComparisonMode.Exact;
             string name = WcfEndpointHelper.GetContractName(typeof(TContract));
-            Uri uri = WcfEndpointHelper.CreateUri(this.scheme, Environment.MachineName, this.port, name, this.path);
+            Uri uri = WcfEndpointHelper.CreateUri(this.scheme, this.Host, this.port, name, this.path);
 
             ServiceEndpoint serviceEndpoint = new ServiceEndpoint(contract, binding, new EndpointAddress(uri));
             return serviceEndpoint;

@@ -290,11 +290,11 @@ namespace Fax.WinForms
 
         /// <summary>
         /// Passed to both buffers as their retention rule: every entry whose type is not
-        /// LogType.Message qualifies.
+        /// LogType.Info qualifies.
         /// </summary>
         private static bool IsRetainableEntry(LogEntry entry)
         {
-            return entry.Type != LogType.Message;
+            return entry.Type != LogType.Info;
         }
 
         private void RefillList()
@@ -492,7 +492,7 @@ namespace Fax.WinForms
                 case LogType.Warning:
                     numWarnings.Text = string.Format("Warnings: {0}", logEntryCounts[type]);
                     break;
-                case LogType.Message:
+                case LogType.Info:
                     numMessages.Text = string.Format("Messages: {0}", logEntryCounts[type]);
                     break;
                 default:
@@ -641,7 +641,7 @@ namespace Fax.WinForms
             var matches = false;
             switch (entry.Type)
             {
-                case LogType.Message:
+                case LogType.Info:
                     matches = showInfo.Checked;
                     break;
                 case LogType.Warning:
@@ -690,13 +690,13 @@ namespace Fax.WinForms
 
             switch (entry.Level)
             {
-                case LogLevel.Minor:
+                case LogLevel.Critical:
                     messageStyle = FontStyle.Bold;
                     break;
-                case LogLevel.Event:
+                case LogLevel.Verbose:
                     intensity = 0.75;
                     break;
-                case LogLevel.Debug:
+                case LogLevel.Diagnostic:
                     intensity = 0.50;
                     break;
             }
@@ -1000,7 +1000,7 @@ namespace Fax.WinForms
 
         private void NumMessagesClick(object sender, EventArgs e)
         {
-            SelectNextItemOfType(LogType.Message);
+            SelectNextItemOfType(LogType.Info);
         }
 
         private void NumWarningsClick(object sender, EventArgs e)

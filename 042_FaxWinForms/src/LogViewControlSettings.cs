@@ -114,8 +114,8 @@ namespace Fax.WinForms
         {
             // This collection initializer calls Add on the list the constructor already made
             // instead of replacing it, so EnabledLevels must be non-null here. The result is
-            // exactly Info and Warning.
-            return new LogViewControlSettings {EnabledLevels = {LogLevel.Info, LogLevel.Warning}};
+            // exactly Critical and Normal.
+            return new LogViewControlSettings {EnabledLevels = {LogLevel.Critical, LogLevel.Normal}};
         }
     }
 }

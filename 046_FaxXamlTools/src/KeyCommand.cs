@@ -65,12 +65,12 @@ namespace Fax.XamlTools
             if (e.OldValue != null)
             {
                 element.KeyDown -= ElementAcceptKeyDown;
-                log.Info(LogLevel.Debug, "{0}: Accept behavior dettached", element);
+                log.Info(LogLevel.Diagnostic, "{0}: Accept behavior dettached", element);
             }
             if (e.NewValue != null)
             {
                 element.KeyDown += ElementAcceptKeyDown;
-                log.Info(LogLevel.Debug, "{0}: Accept behavior attached", element);
+                log.Info(LogLevel.Diagnostic, "{0}: Accept behavior attached", element);
             }
         }
 
@@ -82,7 +82,7 @@ namespace Fax.XamlTools
         {
             if (!CanExecute(sender, GetAccept))
             {
-                log.Info(LogLevel.Debug, "{0}: Accept behavior key down ({1}) but Accept command can't execute", sender, e.Key);
+                log.Info(LogLevel.Diagnostic, "{0}: Accept behavior key down ({1}) but Accept command can't execute", sender, e.Key);
                 return;
             }
 
@@ -90,7 +90,7 @@ namespace Fax.XamlTools
             // Accept behavior from firing too.
             if (!KeyHelper.AcceptKeyHandler(sender, e))
             {
-                log.Info(LogLevel.Debug, "{0}: Accept behavior key down ({1}) ignored (not correct key or can't use it)", sender, e.Key);
+                log.Info(LogLevel.Diagnostic, "{0}: Accept behavior key down ({1}) ignored (not correct key or can't use it)", sender, e.Key);
                 return;
             }
 
@@ -136,12 +136,12 @@ namespace Fax.XamlTools
             if (e.OldValue != null)
             {
                 element.KeyDown -= CancelKeyDown;
-                log.Info(LogLevel.Debug, "{0}: Cancel behavior dettached", element);
+                log.Info(LogLevel.Diagnostic, "{0}: Cancel behavior dettached", element);
             }
             if (e.NewValue != null)
             {
                 element.KeyDown += CancelKeyDown;
-                log.Info(LogLevel.Debug, "{0}: Cancel behavior attached", element);
+                log.Info(LogLevel.Diagnostic, "{0}: Cancel behavior attached", element);
             }
         }
 
@@ -152,13 +152,13 @@ namespace Fax.XamlTools
         {
             if (!CanExecute(sender, GetCancel))
             {
-                log.Info(LogLevel.Debug, "{0}: Cancel behavior key down ({1}) but Cancel command can't execute", sender, e.Key);
+                log.Info(LogLevel.Diagnostic, "{0}: Cancel behavior key down ({1}) but Cancel command can't execute", sender, e.Key);
                 return;
             }
 
             if (!KeyHelper.CancelKeyHandler(sender, e))
             {
-                log.Info(LogLevel.Debug, "{0}: Cancel behavior key down ({1}) ignored (not correct key or can't use it)", sender, e.Key);
+                log.Info(LogLevel.Diagnostic, "{0}: Cancel behavior key down ({1}) ignored (not correct key or can't use it)", sender, e.Key);
                 return;
             }
 
@@ -310,7 +310,7 @@ namespace Fax.XamlTools
             if (command.CanExecute(element))
             {
                 command.Execute(element);
-                log.Info(LogLevel.Debug, "{0}: Executed Accept command");
+                log.Info(LogLevel.Diagnostic, "{0}: Executed Accept command");
             }
         }
     }

@@ -218,8 +218,8 @@ namespace Fax.XamlTools
             }
             else
             {
-                instanceMode = SetModeFlag(instanceMode, TreeLocalizerItemMode.ItemEnabled, GetItem(element));
-                instanceMode = SetModeFlag(instanceMode, TreeLocalizerItemMode.ChildrenEnabled, GetChildren(element));
+                instanceMode = SetModeFlag(instanceMode, TreeLocalizerItemMode.Item, GetItem(element));
+                instanceMode = SetModeFlag(instanceMode, TreeLocalizerItemMode.Children, GetChildren(element));
             }
 
             // Only instances that differ from their type default are stored, which keeps the map
@@ -240,7 +240,7 @@ namespace Fax.XamlTools
         private static TreeLocalizerItemMode SetModeFlag(TreeLocalizerItemMode currentMode, TreeLocalizerItemMode modeToSet, bool? set)
         {
             // null keeps the bit, true sets it and false clears it; for example, Children = false
-            // on an element whose mode is ItemEnabled | ChildrenEnabled leaves ItemEnabled.
+            // on an element whose mode is Item | Children leaves Item.
             return set == null ? currentMode : set == true ? currentMode | modeToSet : currentMode & ~modeToSet;
         }
     }

@@ -31,9 +31,9 @@ namespace Fax.XamlTools
             // "closed by title bar" case.
             if (result)
             {
-                // The result of Accept is not checked here, so the window closes with a true
-                // result even when the model declines acceptance.
-                await model.Accept();
+                // A model that declines acceptance keeps its dialog open.
+                if (!await model.Accept())
+                    return;
             }
             else
             {

@@ -23,7 +23,7 @@ namespace Fax.XamlTools
                 if (!string.IsNullOrEmpty(value) && PhoneNumberValidator.CreateDialableFaxNumber(value).Length < MinimumDigits)
                     baseException = new Exception(string.Format((string)new LocalizedString(typeof(PhoneNumberProperty), "PhoneNumberMinimumDigits", "{0} must contain at least {1} digits."), Description, MinimumDigits));
                 else if (!string.IsNullOrEmpty(value) && IsEnabled)
-                    baseException = value.ValidatePhoneNumber(Description);
+                    baseException = FieldHelper.ValidatePhoneNumber(value, Description);
             }
             return baseException;
         }

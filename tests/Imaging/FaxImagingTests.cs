@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using System.Drawing.Imaging;
 using System.Drawing.Printing;
 using System.IO;
 using System.Linq;
@@ -57,6 +56,7 @@ namespace Fax.Suite.Tests.Imaging
         public void WritesFaxBack()
         {
             var first = WriteFax(PathOf("first.tif"), 3);
+            // big-endian, three strips a page, strip offsets and counts stored as Short
             var second = WriteFax(PathOf("second.tif"), 2, Endian.Big, TiffValueType.Short, 1000);
             var combined = PathOf("combined.tif");
 
@@ -183,7 +183,8 @@ namespace Fax.Suite.Tests.Imaging
                     page.Add(new TiffFlexibleUIntEntry(0x117, offsetType) { Values = new uint[strips.Count].ToList() });
                     page.Add(new TiffRationalEntry(0x11A) { Value = new TiffRational(resolution, 1) });
                     page.Add(new TiffRationalEntry(0x11B) { Value = new TiffRational(196, 1) });
-                    page.Add(new TiffLongEntry(0x125) { Value = 0, MustWrite = g4Options });
+                    if (g4Options)
+                        page.Add(new TiffLongEntry(0x125) { Value = 0 });
                     page.Add(new TiffShortEntry(0x129) { Values = new List<ushort> { (ushort)p, (ushort)pages } });
 
                     tiff.SeekToEnd();

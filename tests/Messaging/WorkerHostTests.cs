@@ -91,6 +91,7 @@ namespace Fax.Suite.Tests.Messaging
 
             var host = new WorkerHost.WorkerHost();
             host.Initialize();
+            // A second Initialize must not leave the first services' feeds registered as well.
             host.Initialize();
             host.Start();
             try

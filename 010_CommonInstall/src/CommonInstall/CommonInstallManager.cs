@@ -17,7 +17,6 @@ using WelleTec.Tools.Configuration;
 using WelleTec.Tools.Diagnostics;
 using WelleTec.Tools.Localization;
 using WelleTec.Tools.Registry;
-using WelleTec.Tools.Serializables;
 using WelleTec.Tools.Text;
 using WelleTec.Tools.UI;
 using WelleTec.Tools.UI.Wizard;
@@ -119,7 +118,7 @@ namespace CommonInstall
 						result = true;
 					else if (server.RequestedChange == FeatureChange.Remove)
 						result = true;
-					else if (server.RequestedChange == FeatureChange.None && server.State != FeatureState.NotInstalled)
+					else if (server.RequestedChange == FeatureChange.None && server.State != FeatureState.None)
 						result = true;
 				}
 
@@ -1078,13 +1077,13 @@ namespace CommonInstall
 				launchInfo = "Launching executable:\n\n - Click Yes to simulate success.\n - Click No to simulate failure.\n\n" + launchInfo;
 				var title = string.Format("Simulated Launch of {0}", friendlyName);
 				// In simulation, answering No returns the given failure code and Yes returns 0.
-				if (messageBox(parentForm, launchInfo, title, MessageBoxButtons.YesNo, MessageBoxIcon.Asterisk) == DialogResult.No)
+				if (messageBox(parentForm, launchInfo, title, MessageBoxButtons.YesNo, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1, null, null, null) == DialogResult.No)
 					result = simulatedFailureExitCode;
 			}
 			else
 			{
 				if (showLaunchParms)
-					messageBox(parentForm, launchInfo, "Launch Information", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+					messageBox(parentForm, launchInfo, "Launch Information", MessageBoxButtons.OK, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1, null, null, null);
 
 				result = LaunchProcess(exe, exeFolder, args, friendlyName, parentForm == null ?
 					IntPtr.Zero : TaskWizardManager.GetControlHandle(parentForm), true, log);

@@ -123,7 +123,7 @@ namespace CommonInstall
 		public override IEnumerable<IWizardSequencable> Pages(WizardSequence sequence)
 		{
 			// Step 1 art is used only while some feature is not yet fully set up.
-			Image stepImage = manager.Features.GetHighestFeatureState() < FeatureState.FullySetup
+			Image stepImage = manager.Features.GetHighestFeatureState() < FeatureState.Configured
 			                  	? Resources.step1
 			                  	: Resources.stepNone;
 			StandardFrame.HeaderImage = stepImage;

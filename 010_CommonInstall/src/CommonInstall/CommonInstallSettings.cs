@@ -10,10 +10,10 @@ using WelleTec.Tools;
 using WelleTec.Tools.Credentials;
 using WelleTec.Tools.Localization;
 using WelleTec.Tools.Database;
-using WelleTec.Install.Extensions;
 using System.Windows.Forms;
 using WelleTec.Tools.UI;
 using Fax.WinForms;
+using Dialog = Fax.WinForms.Dialog;
 using TaskWizard;
 using WelleTec.Tools.TypeConverters;
 using WelleTec.Tools.Text;
@@ -699,7 +699,7 @@ namespace CommonInstall
 			this.ShowLaunchParms = CommandLine.GetOptionValue<bool>(args, "showLaunchParms", this.ShowLaunchParms);
 			this.ShowMsiUI = CommandLine.GetOptionValue<bool>(args, "showMsiUI", this.ShowMsiUI);
 
-			this.Suid = CommandLine.GetOptionValue<string>(args, "SUID", Suid);
+			this.Suid = CommandLine.GetOptionValue(args, "SUID", Suid);
 			
 			//
 			// Install-related
@@ -714,7 +714,7 @@ namespace CommonInstall
 			// Server-based settings
 			//
 
-			this.WelleTecServerName = CommandLine.GetOptionValue<string>(args, "WelleTecServer", WelleTecServerName);
+			this.WelleTecServerName = CommandLine.GetOptionValue(args, "WelleTecServer", WelleTecServerName);
 
 			//
 			// Settings that can have their default values overriden, so only reset them if they appear on the command line
@@ -723,7 +723,7 @@ namespace CommonInstall
 			if (CommandLine.Contains(args, "serviceAccountName", true))
 			{
 				string serviceAccountName = CommandLine.GetOptionValue(args, "serviceAccountName", string.Empty);
-				string serviceAccountPassword = CommandLine.GetOptionValue<string>(args, "serviceAccountPassword", null);
+				string serviceAccountPassword = CommandLine.GetOptionValue(args, "serviceAccountPassword", null);
 				this.ServiceAccount = new ServiceCredentials(serviceAccountName, serviceAccountPassword);
 			}
 			// The timeout is in whole seconds. With no option, the current value (120 by default)

@@ -5,7 +5,6 @@ using CommonInstall.Pages;
 using WelleTec.Tools.Localization;
 using WelleTec.Tools.UI.Wizard;
 using TaskWizard;
-using CommonInstall.Extensions;
 
 namespace CommonInstall
 {

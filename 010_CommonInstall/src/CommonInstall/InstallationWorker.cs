@@ -1,4 +1,3 @@
-using CommonInstall.Extensions;
 using WelleTec.Tools.Localization;
 using TaskWizard;
 using System.ComponentModel;

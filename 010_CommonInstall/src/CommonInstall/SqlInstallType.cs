@@ -1,7 +1,5 @@
 using System.Security;
 
-using Fax.Data;
-using Fax.ExceptionHandling;
 
 namespace CommonInstall
 {

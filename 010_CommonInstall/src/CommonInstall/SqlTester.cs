@@ -1,7 +1,6 @@
 using System;
 using System.Data.SqlClient;
 using System.Windows.Forms;
-using WelleTec.Install.Common;
 using WelleTec.Tools;
 using WelleTec.Tools.Credentials;
 using WelleTec.Tools.Database;
@@ -9,6 +8,7 @@ using WelleTec.Tools.Localization;
 using WelleTec.Tools.Registry;
 using WelleTec.Tools.Security;
 using WelleTec.Tools.Service;
+using ProbeService = WelleTec.Tools.Service.ProbeService;
 using WelleTec.Tools.UI;
 
 namespace CommonInstall

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.ServiceProcess;
-using WelleTec.Tools.Exceptions;
 using WelleTec.Tools.Localization;
 using TaskWizard.Properties;
 using System.Drawing;
@@ -682,7 +681,7 @@ namespace TaskWizard
 				// Worse is applied pairwise, so the result is the worst of three values: this
 				// task's own verdict, the combined pre-task verdict and the combined post-task
 				// verdict.
-				return TaskVerdict.Worse(TaskVerdict.Worse(verdict, preVerdict), postVerdict);
+				return verdict.Worse(preVerdict).Worse(postVerdict);
 			}
 		}
 

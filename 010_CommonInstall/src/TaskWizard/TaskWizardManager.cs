@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
-using System.Management.Automation;
 using WelleTec.Tools.Diagnostics;
 using WelleTec.Tools.Machine;
 using WelleTec.Tools.Localization;

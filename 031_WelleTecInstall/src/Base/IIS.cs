@@ -40,32 +40,32 @@ namespace WelleTec.Install.Base
         /// <param name="traceLog"></param>
         public void EnableWebServiceExtensions(IISWebServiceExtension wse, EzTrace traceLog)
         {
-            if ((wse & IISWebServiceExtension.AspNet11Enabled) > 0)
+            if ((wse & IISWebServiceExtension.ASPNet11) > 0)
             {
                 string strDesc = loc.Get("EnablingASPNET11", "Enabling ASP.NET 1.1 (virtual directory '{0}'): {1}");
                 RunIISExt(strDesc, "/EnApp \"ASP.NET v1.1.4322\"", traceLog);
             }
-            if ((wse & IISWebServiceExtension.ISAPIEnabled) > 0)
+            if ((wse & IISWebServiceExtension.ISAPI) > 0)
             {
                 string strDesc = loc.Get("EnablingISAPI", "Enabling ISAPI (virtual directory '{0}'): {1}");
                 RunIISExt(strDesc, "/EnFile \"*.dll\"", traceLog);
             }
-            if ((wse & IISWebServiceExtension.SSIEnabled) > 0)
+            if ((wse & IISWebServiceExtension.ServerSideIncludes) > 0)
             {
                 string strDesc = loc.Get("EnablingSSI", "Enabling Server Side Includes (virtual directory '{0}'): {1}");
                 RunIISExt(strDesc, "/EnExt \"SSINC\"", traceLog);
             }
-            if ((wse & IISWebServiceExtension.ASPEnabled) > 0)
+            if ((wse & IISWebServiceExtension.ASP) > 0)
             {
                 string strDesc = loc.Get("EnablingASP", "Enabling Active Server Pages (virtual directory '{0}'): {1}");
                 RunIISExt(strDesc, "/EnExt \"ASP\"", traceLog);
             }
-            if ((wse & IISWebServiceExtension.AspNet20Enabled) > 0)
+            if ((wse & IISWebServiceExtension.ASPNet20) > 0)
             {
                 string strDesc = loc.Get("EnablingASPNET20", "Enabling ASP.NET 2.0 (virtual directory '{0}'): {1}");
                 RunIISExt(strDesc, "/EnApp \"ASP.NET v2.0.50727\"", traceLog);
             }
-            if ((wse & IISWebServiceExtension.AspNet40Enabled) > 0)
+            if ((wse & IISWebServiceExtension.ASPNet40) > 0)
             {
                 string strDesc = loc.Get("EnablingASPNET20", "Enabling ASP.NET 4.0 (virtual directory '{0}'): {1}");
                 RunIISExt(strDesc, "/EnApp \"ASP.NET v4.0.30319\"", traceLog);

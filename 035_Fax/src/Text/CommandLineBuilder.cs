@@ -376,7 +376,7 @@ namespace Fax.Text {
 		/// <param name="ignoreFirstArgument">if set to <c>true</c> ignore the first argument.</param>
 		/// <returns>A list of arguments without name.</returns>
 		public IList<string>
-		GetAnonymousArguments(string prefix, bool ignoreFirstArgument) {
+		GetAnonymousArguments(string prefix, bool ignoreFirstArgument = false) {
 			// Arguments whose name lacks the prefix, including the application name;
 			// ignoreFirstArgument has no effect here.
 			var ret = 

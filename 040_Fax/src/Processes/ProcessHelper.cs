@@ -175,7 +175,7 @@ namespace Fax.Processes
                 foreach (var process in processes.Where(IsRunning))
                 {
                     KillProcess(process);
-                    Log.Info(LogLevel.Debug, new LocalizedString(typeof(ProcessHelper), "ProcessKilled", "Killed {0}", process));
+                    Log.Info(LogLevel.Diagnostic, new LocalizedString(typeof(ProcessHelper), "ProcessKilled", "Killed {0}", process));
                 }
             }
             finally

@@ -3,7 +3,6 @@ using CommonInstall.Tasks;
 using Fax.WindowsInstaller;
 using WelleTec.Install;
 using WelleTec.Tools.Localization;
-using WelleTec.Tools.Setup;
 
 namespace CommonInstall.Features
 {

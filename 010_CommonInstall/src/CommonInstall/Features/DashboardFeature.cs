@@ -102,7 +102,7 @@ namespace CommonInstall.Features
 
                 // Nothing is done unless IIS configuration was chosen; the backup folders are then
                 // left in place.
-                if (Manager.Settings.WebAppConfigurationMode != WebAppConfigurationMode.Configure)
+                if (Manager.Settings.WebAppConfigurationMode != WebAppConfigurationMode.Automatic)
                     return;
 
                 feedback.Message = loc.Get("ProgressMessage", "Configuring WelleTec Server Status Dashboard");

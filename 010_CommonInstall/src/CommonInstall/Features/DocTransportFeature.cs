@@ -3,13 +3,10 @@ using System.Linq;
 using System.Text;
 using WelleTec.Tools.Localization;
 using CommonInstall.Tasks;
-using WelleTec.Tools.Versioning;
 using WelleTec.Install;
-using WelleTec.Tools.Shared.Enums;
 using WelleTec.Tools.Configuration;
 using System.Reflection;
 using Fax.WindowsInstaller;
-using WelleTec.Tools.Logging;
 using WelleTec.Tools.Database;
 using WelleTec.Tools.Validation;
 using System.Net.Sockets;
@@ -17,7 +14,6 @@ using CommonInstall.Tasks.Configuration;
 using WelleTec.Tools.Registry;
 using System.Threading;
 using System.Management;
-using WelleTec.Tools.WelleTecServerData;
 
 namespace CommonInstall.Features
 {

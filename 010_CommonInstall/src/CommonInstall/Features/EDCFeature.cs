@@ -9,7 +9,6 @@ using WelleTec.Tools.Configuration;
 using Microsoft.Win32;
 using WelleTec.Tools.Registry;
 using CommonInstall.Tasks;
-using WelleTec.Tools.Versioning;
 using Fax.WindowsInstaller;
 using WelleTec.Tools.Processes;
 

@@ -6,7 +6,8 @@ using System.Xml.Serialization;
 using TaskWizard;
 
 using WelleTec.Tools;
-using WelleTec.Tools.WindowsInstaller;
+using WelleTec.Tools.Localization;
+using Fax.WindowsInstaller;
 using CommonInstall.Tasks;
 
 namespace CommonInstall.Features

@@ -98,7 +98,7 @@ namespace CommonInstall.Features
 				// Runs after both paths so the service failure actions are reset on every
 				// configuration, upgrade or not.
 				WelleTecServiceInfos infos = new WelleTecServiceInfos();
-				WelleTecServiceInfo info = infos.CreateServiceInstance(ProductInfo.Service.ExchangeConnector, 0);
+				ServiceInfo info = infos.CreateServiceInstance(ProductInfo.Service.ExchangeConnector, 0);
 				info.UpdateFailureActions(null);
 			}
 		}

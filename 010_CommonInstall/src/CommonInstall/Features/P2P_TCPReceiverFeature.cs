@@ -3,7 +3,6 @@ using CommonInstall.Tasks;
 using Fax.WindowsInstaller;
 using WelleTec.Install;
 using WelleTec.Install.Base;
-using WelleTec.Install.Registry;
 using WelleTec.Tools;
 using WelleTec.Tools.IO;
 using WelleTec.Tools.Localization;

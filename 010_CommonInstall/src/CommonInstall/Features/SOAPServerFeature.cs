@@ -84,7 +84,7 @@ namespace CommonInstall.Features
 
 				// IIS is configured only when setup is creating web apps; in every other mode this
 				// task does nothing after the base step.
-				if (Manager.Settings.WebAppConfigurationMode != WebAppConfigurationMode.Create)
+				if (Manager.Settings.WebAppConfigurationMode != WebAppConfigurationMode.Automatic)
 					return;
 
 				feedback.Message = loc.Get("ProgressMessage", "Configuring SOAP server");

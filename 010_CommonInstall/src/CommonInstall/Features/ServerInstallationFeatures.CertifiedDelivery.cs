@@ -95,7 +95,7 @@ namespace CommonInstall.Features
                 base.OnRun(feedback);
 
                 // In any other mode, only the base web-app configuration runs.
-                if (this.Manager.Settings.WebAppConfigurationMode != WebAppConfigurationMode.Perform) return;
+                if (this.Manager.Settings.WebAppConfigurationMode != WebAppConfigurationMode.Automatic) return;
 
                 // Update the controls.
                 feedback.Message = loc.Get("ProgressMessage", "Configuring SecureDocs");

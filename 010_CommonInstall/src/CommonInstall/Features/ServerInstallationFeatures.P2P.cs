@@ -4,7 +4,6 @@ using CommonInstall.Tasks;
 using WelleTec.Tools.Localization;
 using WelleTec.Install;
 using Fax.WindowsInstaller;
-using WelleTec.Install.FeatureSelection;
 
 namespace CommonInstall.Features
  {

@@ -122,7 +122,7 @@ namespace CommonInstall.Features
                     }
                 }
 
-                if (Manager.Settings.WebAppConfigurationMode != WebAppConfigurationMode.Configurable)
+                if (Manager.Settings.WebAppConfigurationMode != WebAppConfigurationMode.Automatic)
                     return;
 
                 feedback.Message = loc.Get("ProgressMessage", "Configuring WelleTec Web Client");

@@ -81,7 +81,7 @@ namespace CommonInstall.Features
             {
                 base.OnRun(feedback);
 
-                if (Manager.Settings.WebAppConfigurationMode != WebAppConfigurationMode.Configure)
+                if (Manager.Settings.WebAppConfigurationMode != WebAppConfigurationMode.Automatic)
                     return;
 
                 feedback.Message = loc.Get("ProgressMessage", "Configuring WebEFM");

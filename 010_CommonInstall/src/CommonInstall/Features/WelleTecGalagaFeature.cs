@@ -92,7 +92,7 @@ namespace CommonInstall.Features
 
                 // Only the Configurable mode sets the message and expected duration; the base run
                 // has already happened in every mode.
-                if (Manager.Settings.WebAppConfigurationMode != WebAppConfigurationMode.Configurable)
+                if (Manager.Settings.WebAppConfigurationMode != WebAppConfigurationMode.Automatic)
                     return;
 
                 feedback.Message = loc.Get("ProgressMessage", "Configuring WelleTec Web API");

@@ -36,7 +36,7 @@ namespace CommonInstall.Pages
             Manager = manager;
 
             // Check to see if client package already exists.  Choose it if so.
-            if (manager.Features.GetHighestFeatureState() > InstallState.NotPresent)
+            if (manager.Features.GetHighestFeatureState() > FeatureState.None)
             {
                 selectedPrepack = FindPrepackMatchingCurrentState();
                 // An installed state that matches neither set is kept as is, so the first switch

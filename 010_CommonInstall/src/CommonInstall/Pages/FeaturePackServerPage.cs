@@ -91,7 +91,7 @@ namespace CommonInstall.Pages
             // The Exchange preset has its single slot filled here rather than in its initializer.
             // It must be set before the preset lookup in this constructor reads it.
             typicalExchangeFeatures[0] = typeof(ExchangeConnectorFeature);
-            if (manager.Features.GetHighestFeatureState() == InstallState.None)
+            if (manager.Features.GetHighestFeatureState() == FeatureState.None)
             {
                 // Nothing is installed yet, so a fresh install defaults to the server preset with
                 // the fax board and FOIP drivers.

@@ -11,6 +11,7 @@ using WelleTec.Tools.Machine;
 using WelleTec.Tools.Processes;
 using WelleTec.Tools.Registry;
 using WelleTec.Tools.UI.Wizard;
+using TaskWizard.Pages;
 
 namespace CommonInstall.Pages
 {

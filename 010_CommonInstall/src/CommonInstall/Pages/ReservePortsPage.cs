@@ -109,9 +109,9 @@ namespace CommonInstall.Pages
             if (!e.Cancel)
             {
                 // Automatic reservation needs the current reservations; when their status is
-                // Unknown the page switches to Manual and stays put so the administrator sees the
+                // Error the page switches to Manual and stays put so the administrator sees the
                 // change before moving on.
-                if (Mode == PortReservationMode.Automatic && ReservedPorts.GetStatus() == PortRangeStatus.Unknown)
+                if (Mode == PortReservationMode.Automatic && ReservedPorts.GetStatus() == ReservedPortsStatus.Error)
                 {
                     var title = loc.Get("ReservedPortsErrorTitle", 
                         "Unable To Determine Reserved Ports");

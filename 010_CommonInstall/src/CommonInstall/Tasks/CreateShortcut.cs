@@ -1,4 +1,4 @@
-using Fax.Installation.Shortcut;
+using static Fax.Installation.Shortcut;
 using TaskWizard;
 
 namespace CommonInstall.Tasks

@@ -1,7 +1,7 @@
 using System.Security.Principal;
 using TaskWizard;
 using WelleTec.Tools;
-using Fax.Installation.Shortcut;
+using static Fax.Installation.Shortcut;
 using WelleTec.Install.Base;
 
 

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using TaskWizard;
 using WelleTec.Tools;
 using WelleTec.Tools.UI.Wizard;
 

@@ -2,7 +2,6 @@ namespace CommonInstall.Tasks
 {
     using CommonInstall;
     using Fax.Configuration;
-    using Fax.Setup;
 
     using System;
 

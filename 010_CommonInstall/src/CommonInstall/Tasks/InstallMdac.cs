@@ -1,6 +1,5 @@
 using System;
 
-using WelleTec.Tools.Extensions;
 using WelleTec.Tools.Localization;
 using WelleTec.Tools.Registry;
 

@@ -4,7 +4,6 @@ using WelleTec.Tools.Service;
 using System.ServiceProcess;
 using TaskWizard;
 using WelleTec.Install.Base;
-using WelleTec.Tools.Handler;
 using WelleTec.Tools.UI.Wizard;
 using CommonInstall.Pages;
 using WelleTec.Tools.Text;

@@ -2,7 +2,6 @@ using System;
 using TaskWizard;
 using WelleTec.Tools.Service;
 using WelleTec.Install.Base;
-using WelleTec.Tools.Handler;
 using WelleTec.Tools.Localization;
 using WelleTec.Tools.Credentials;
 using WelleTec.Tools.IO;

@@ -1,5 +1,4 @@
 using System;
-using System.Management.Automation;
 using System.ServiceProcess;
 using System.Data.SqlClient;
 

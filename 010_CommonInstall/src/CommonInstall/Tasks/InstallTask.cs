@@ -94,7 +94,7 @@ namespace CommonInstall.Tasks
         /// Complete only if at least one product GUID is installed for the current user. Any other
         /// state, including per-machine installs, gives Unsolvable.
         /// </summary>
-        protected static TaskVerdict MsiCheckTaskVerdict(IEnumerable<Guid> productGuids)
+        protected static TaskVerdict MsiCheckTaskVerdict(params Guid[] productGuids)
         {
             TaskVerdict verdict = TaskVerdict.Unsolvable;
             using (MsiHelper helper = MsiHelper.Instance)

@@ -1,7 +1,6 @@
 using System;
 using TaskWizard;
 using WelleTec.Install.Base;
-using WelleTec.Tools.Handler;
 using WelleTec.Tools.Localization;
 
 namespace CommonInstall.Tasks

@@ -1,5 +1,4 @@
 using System;
-using WelleTec.Install.Common;
 using WelleTec.Tools.Localization;
 using TaskWizard;
 

@@ -1,6 +1,5 @@
 namespace CommonInstall.Tasks {
 using Fax.WindowsInstaller;
-using WelleTec.Common;
 using WelleTec.Install;
 using WelleTec.Tools.Configuration;
 using WelleTec.Tools.Diagnostics;

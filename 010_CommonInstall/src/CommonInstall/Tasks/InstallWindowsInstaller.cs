@@ -1,9 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using WelleTec.Tools.Localization;
-using WelleTec.Install.Base.Tasks;
 using WelleTec.Tools.Diagnostics;
-using WelleTec.Tools.Files;
 
 namespace CommonInstall.Tasks
 {

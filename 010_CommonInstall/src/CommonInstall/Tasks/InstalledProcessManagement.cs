@@ -1,8 +1,6 @@
 using WelleTec.Tools.Configuration;
 using WelleTec.Tools.Localization;
-using WelleTec.Tools.Platform;
 using WelleTec.Tools.Registry;
-using WelleTec.Tools.Files;
 
 namespace CommonInstall.Tasks
 {

@@ -1,12 +1,10 @@
 using System;
-using WelleTec.Tools.UI.WinForm;
 using WelleTec.Tools.UI;
 using WelleTec.Tools.Text;
 using Fax.WindowsInstaller;
 using TaskWizard;
 using WelleTec.Tools;
 using WelleTec.Tools.UI.Wizard;
-using WelleTec.Tools.Handler;
 using WelleTec.Tools.Localization;
 
 namespace CommonInstall.Tasks

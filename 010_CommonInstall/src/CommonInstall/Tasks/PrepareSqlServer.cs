@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using WelleTec.Tools.Database;
-using WelleTec.Tools.Handler;
 using CommonInstall.Pages;
 using WelleTec.Tools.Localization;
 using TaskWizard;

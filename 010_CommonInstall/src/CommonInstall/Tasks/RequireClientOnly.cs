@@ -1,4 +1,3 @@
-using WelleTec.Install.Common;
 using WelleTec.Tools.Configuration;
 using WelleTec.Tools.Localization;
 using TaskWizard;
@@ -23,7 +22,7 @@ namespace CommonInstall.Tasks
         protected override TaskVerdict OnEvaluate()
         {
             TaskVerdict verdict = TaskVerdict.Complete;
-            ProductInfo.WelleTecComponents currentComponents = ProductInfo.QueryInstalledComponents();
+            ProductInfo.WelleTecComponents currentComponents = ProductInfo.QueryInstalledComponents("");
             // Components is a flag set, so the server bit is tested by itself.
             if ((currentComponents & ProductInfo.WelleTecComponents.Server) != 0 && !Manager.IsLocalServer)
             {

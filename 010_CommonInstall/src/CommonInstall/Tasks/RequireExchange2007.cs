@@ -1,5 +1,6 @@
 using System.Xml.Serialization;
 using WelleTec.Tools;
+using WelleTec.Tools.Localization;
 using WelleTec.Tools.Registry;
 using TaskWizard;
 

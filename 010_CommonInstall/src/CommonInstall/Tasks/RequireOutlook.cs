@@ -1,6 +1,5 @@
 using System;
 
-using WelleTec.Install.Base.Messages;
 using WelleTec.Tools.Localization;
 
 namespace CommonInstall.Tasks

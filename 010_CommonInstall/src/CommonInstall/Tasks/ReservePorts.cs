@@ -61,8 +61,8 @@ namespace CommonInstall.Tasks
 					return TaskWizard.TaskVerdict.Complete;
 				case ReservedPortsStatus.NotReserved:
 					// When ports are not reserved, reservation runs only if the user or command
-					// line chose Specified mode.
-					if(mySettings.Mode == PortReservationMode.Specified)
+					// line chose Automatic mode.
+					if(mySettings.Mode == PortReservationMode.Automatic)
 					{
 						return TaskWizard.TaskVerdict.Run;
 					}

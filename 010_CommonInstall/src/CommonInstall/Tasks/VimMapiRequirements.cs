@@ -27,7 +27,7 @@ namespace CommonInstall.Tasks
 		{
 			TaskWizard.TaskVerdict value = TaskWizard.TaskVerdict.Complete;
 
-			if(Manager.Environment.Windows >= WindowsVersion.Vista || Manager.Environment.Is64Bit)
+			if(Manager.Environment.Windows >= WindowsVersion.Windows2008 || Manager.Environment.Is64Bit)
 			{
 				value = TaskWizard.TaskVerdict.Unsolvable;
 			}

@@ -33,7 +33,7 @@ namespace CommonInstall.Tasks
         #region Variables
 
         private bool enabled = false;
-        private WelleTecShutdownIISInclusion includeIis = WelleTecShutdownIISInclusion.None;
+        private WelleTecShutdownIISInclusion includeIis = WelleTecShutdownIISInclusion.NotIncluded;
 
         #endregion // Variables
 
@@ -164,7 +164,7 @@ namespace CommonInstall.Tasks
                         if (manager.IsLocalServer && !alreadyDisplayedRemotePage)
                         {
                             ServerFeature serverFeature = manager.Features.Find<ServerFeature>();
-                            if (serverFeature != null && serverFeature.State >= FeatureState.Allowed)
+                            if (serverFeature != null && serverFeature.State >= FeatureState.Installed)
                             {
                                 alreadyDisplayedRemotePage = true;
                                 yield return new ShutdownRemotePage(this.allowShutdown);
@@ -236,7 +236,7 @@ namespace CommonInstall.Tasks
 
         /// <summary>
         /// IIS is stopped when the inclusion is Included, when it is IncludedIfConfiguring and
-        /// WebAppConfigurationMode is None, or on any upgrade, whatever the inclusion level is.
+        /// WebAppConfigurationMode is Automatic, or on any upgrade, whatever the inclusion level is.
         /// </summary>
         private bool ShouldStopIis
         {
@@ -246,7 +246,7 @@ namespace CommonInstall.Tasks
                     this.includeIis == WelleTecShutdownIISInclusion.Included
                     || (
                         this.includeIis == WelleTecShutdownIISInclusion.IncludedIfConfiguring
-                        && Manager.Settings.WebAppConfigurationMode == WebAppConfigurationMode.None
+                        && Manager.Settings.WebAppConfigurationMode == WebAppConfigurationMode.Automatic
                     )
                     || Manager.Settings.IsUpgrade;
             }

@@ -1,16 +1,10 @@
 using System.Collections.Generic;
 
-using WelleTec.Install.Base.Tasks;
-using WelleTec.Tools.UI.Pages.Exceptions;
-using WelleTec.Tools.TaskWizard;
 using WelleTec.Tools.UI.Wizard;
 using Fax.Installation;
-using WelleTec.Tools.Storage.Sql;
 using WelleTec.Tools.Database;
-using WelleTec.Install.Database;
 using WelleTec.Tools.Text;
 using WelleTec.Tools.Configuration;
-using WelleTec.Tools.Extensions;
 using System;
 using WelleTec.Tools.Localization;
 
@@ -118,7 +112,7 @@ namespace CommonInstall.Tasks
             // enumerating the collection would throw.
             foreach (ProcessInfo p in shutdown.Processes)
             {
-                if(p.Type == ProcessInfoType.Executable)
+                if(p.Type == ProcessInfoType.Application)
                 {
                     localcollection.Add(p);
                 }

@@ -19,9 +19,6 @@ namespace Fax.Diagnostics
         Warning    = 1,
 
         [EnumMember]
-        Info       = 2,
-
-        // Another name callers give informational entries; it serializes as Info.
-        Message    = Info
+        Info       = 2
     }
 }

@@ -5,7 +5,6 @@ namespace WelleTec.Install
     using System.Runtime.InteropServices;
     using System.Security.Principal;
     using WelleTec.Tools.Diagnostics;
-    using WelleTec.Tools.FileSystem;
     using WelleTec.Tools.Localization;
     using WelleTec.Tools.Processes;
 

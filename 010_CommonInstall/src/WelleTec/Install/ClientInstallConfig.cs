@@ -13,7 +13,6 @@ namespace WelleTec.Install
 	using WelleTec.Tools.Processes;
 	using WelleTec.Tools.Registry;
 	using WelleTec.Tools.Security;
-	using WelleTec.Tools.Services;
 	using WelleTec.Tools.Text;
 
     /// <summary>
@@ -53,7 +52,7 @@ namespace WelleTec.Install
                         // The value is written back in place, so it is read with an empty default.
                         // A key with no default value is turned into an empty string rather than
                         // null.
-                        string shortPath = pathValue.ToShortPathName();
+                        string shortPath = PathUtils.ToShortPathName(pathValue);
                         trace.Verbose( String.Format(loc.Get("ConvertKeyToShortPath", "Converting client registry key '{0}' from '{1}' to '{2}'."), key  , pathValue, shortPath) );
                         RegistryUtil.SetValue( key, String.Empty, shortPath );
                     }

@@ -9,9 +9,8 @@ namespace WelleTec.Install
 	using global::WelleTec.Tools.Diagnostics;
 	using global::WelleTec.Tools.Localization;
 	using global::WelleTec.Tools.Processes;
-	using global::WelleTec.Tools.Services;
 
-	using Fax.Installation.Shortcut;
+	using static Fax.Installation.Shortcut;
 
     using Shortcut = global::WelleTec.Install.Base.Shortcut;
 

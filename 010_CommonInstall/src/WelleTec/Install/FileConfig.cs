@@ -275,7 +275,7 @@ namespace WelleTec.Install
             bool cantataDriversNeedUpgrading = false;
 
             //  If CantataDrivers are installed we will always need to reinstall.
-            if ((ProductInfo.QueryInstalledComponents(string.Empty) & WelleTecComponent.CantataDrivers) > 0)
+            if ((ProductInfo.QueryInstalledComponents(string.Empty) & ProductInfo.WelleTecComponents.Hardware) > 0)
             {
                 // -1 is the default when the value is missing, and then no upgrade is reported.
                 // Otherwise only bit 0 of Enable decides.

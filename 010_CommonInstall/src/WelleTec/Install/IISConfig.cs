@@ -828,7 +828,7 @@ namespace WelleTec.Install
                 rebootRequired = WelleTec.Install.Base.Server2K8.AddServerFeature(Install.Base.ServerFeature.ASPDOTNET, traceLog);
                 // is2008R2 picks the ASP feature name, because the feature identifier differs
                 // between Server 2008 R2 and Server 2012.
-                WelleTec.Install.Base.Server2K8.AddServerFeature(is2008R2 ? Install.Base.ServerFeature.ASP : Install.Base.ServerFeature.ASP2K12, traceLog);
+                WelleTec.Install.Base.Server2K8.AddServerFeature(is2008R2 ? Install.Base.ServerFeature.ASP : Install.Base.ServerFeature.ASPDOTNET45, traceLog);
 
                 WelleTec.Install.Base.IIS.DotNet40OnlyRegIIS(traceLog);
 

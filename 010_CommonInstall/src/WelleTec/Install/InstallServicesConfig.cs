@@ -561,7 +561,7 @@ namespace WelleTec.Install
 
             // Deletion stops at the first instance that fails. Instances after it are left in
             // place.
-            foreach (var serviceInfo in existing) {
+            foreach (ServiceInfo serviceInfo in existing) {
 
                 try {
                     // Every existing Work instance returned for this computer is deleted, not just
@@ -772,7 +772,7 @@ namespace WelleTec.Install
                     }
                     trace.Info(string.Format(s_loc.Get("UpgradedDotNetService", "Upgraded .NET service '{0}'."), serviceInfo.DisplayName));
                 } else {
-                    launcher.InstallService(serviceAccount.Auth, serviceAccount.UsernameResolved, serviceAccount.PasswordResolved);
+                    launcher.InstallService(serviceAccount.Auth, serviceAccount.UsernameResolved, serviceAccount.PasswordResolved, null, null);
                     trace.Info(string.Format(s_loc.Get("InstalledDotNetService", "Installed .NET service '{0}'."), serviceInfo.DisplayName));
                 }
 

@@ -9,6 +9,7 @@ using System.Runtime.InteropServices;
 using Microsoft.SqlServer.Server;
 
 using WelleTec.Tools;
+using WelleTec.Tools.Localization;
 using WelleTec.Tools.Crypto;
 using WelleTec.Tools.Diagnostics;
 

@@ -160,7 +160,7 @@ namespace Fax.Applications
                     // A service that fails is logged and skipped, so the remaining entries still
                     // get registered.
                     var log = new Log(typeof(ApplicationServicesConfig).Name, typeof(ApplicationServicesConfig).Name);
-                    log.Error(LogLevel.Minimal, "Error instantiating application service {0}: {1}", service.Type.TypeName, ex);
+                    log.Error(LogLevel.Critical, "Error instantiating application service {0}: {1}", service.Type.TypeName, ex);
                 }
             }
         }

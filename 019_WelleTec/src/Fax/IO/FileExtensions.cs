@@ -24,6 +24,16 @@ namespace Fax.IO
         /// the possible errors that will occur with proposed solutions.</exception>
         public static void ReplaceFile(this string existingFilePath, string newFilePath)
         {
+            // Without kernel32 (Mono on Unix) the framework's own replace or move does the same.
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+            {
+                if (File.Exists(newFilePath))
+                    File.Replace(existingFilePath, newFilePath, null);
+                else
+                    File.Move(existingFilePath, newFilePath);
+                return;
+            }
+
             if (!NativeMethods.MoveFileEx(existingFilePath, newFilePath, MoveFileFlags.ReplaceExisting | MoveFileFlags.CopyAllowed))
             {
                 Win32Exception exc = new Win32Exception();

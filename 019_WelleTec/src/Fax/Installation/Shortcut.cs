@@ -43,7 +43,12 @@ namespace Fax.Installation
             /// <summary>
             /// The common program files.
             /// </summary>
-            CommonProgramFiles
+            CommonProgramFiles,
+
+            // The names the installer's own Shortcut class gives the same locations.
+            ProgramsAllUsers = AllPrograms,
+            ProgramsCurrentUser = ProgramGroup,
+            CommonAppData = CommonApplicationData
         }
 
         /// <summary>

@@ -204,7 +204,7 @@ namespace Fax.Localization
         {
             TreeLocalizerItemMode mode = GetItemMode(item);
 
-            lazyLog.Value.Info(LogLevel.Comment, "TreeLocalizer {0}item={1}, mode=[{2}]", new string('.', depth), item.GetType().Name, mode);
+            lazyLog.Value.Info(LogLevel.Diagnostic, "TreeLocalizer {0}item={1}, mode=[{2}]", new string('.', depth), item.GetType().Name, mode);
             if ((mode & TreeLocalizerItemMode.Item) != 0)
                 LocalizeItem( item, startingKey + item );
             if ((mode & TreeLocalizerItemMode.Contents) != 0)

@@ -29,7 +29,14 @@ namespace WelleTec.Tools
             bool returnValue = false;
             // A null class name makes FindWindow match on the caption alone; it must match the
             // whole title exactly.
-            IntPtr ptr = FindWindow(null, strWindowCaption);
+            // Without user32 (Mono on Linux) no window can be looked up, so none is found.
+            IntPtr ptr = IntPtr.Zero;
+            try
+            {
+                ptr = FindWindow(null, strWindowCaption);
+            }
+            catch (EntryPointNotFoundException) { }
+            catch (DllNotFoundException) { }
 
 
             // An existing app has been found

@@ -4,7 +4,6 @@ using WelleTec.Tools.Credentials;
 using WelleTec.Tools.Localization;
 using WelleTec.Tools.UI.Wizard;
 using TaskWizard;
-using Page = TaskWizard.Page;
 
 namespace CommonInstall.Tasks.Configuration
 {

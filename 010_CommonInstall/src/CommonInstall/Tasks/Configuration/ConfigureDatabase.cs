@@ -5,15 +5,13 @@ using CommonInstall.Pages;
 using Microsoft.Win32;
 using WelleTec.Install;
 using WelleTec.Tools;
+using WelleTec.Tools.Credentials;
 using WelleTec.Tools.Database;
 using WelleTec.Tools.IO;
 using WelleTec.Tools.Localization;
 using WelleTec.Tools.Registry;
 using WelleTec.Tools.UI;
-using WelleTec.Tools.UI.Progress;
 using WelleTec.Tools.UI.Wizard;
-using WelleTec.Tools.UI.Work;
-using WelleTec.Tools.Version;
 using TaskWizard;
 
 namespace CommonInstall.Tasks.Configuration

@@ -5,7 +5,6 @@ using WelleTec.Tools.Localization;
 using WelleTec.Tools.UI.Wizard;
 using CommonInstall.Pages;
 using WelleTec.Tools.Credentials;
-using WelleTec.Install.Configuration;
 
 namespace CommonInstall.Tasks.Configuration
 {

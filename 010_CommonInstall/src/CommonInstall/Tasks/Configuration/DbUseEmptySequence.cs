@@ -4,7 +4,6 @@ using WelleTec.Install;
 using WelleTec.Tools.Credentials;
 using WelleTec.Tools.Database;
 using WelleTec.Tools.UI.Wizard;
-using WelleTec.Install.Configuration;
 
 namespace CommonInstall.Tasks.Configuration
 {

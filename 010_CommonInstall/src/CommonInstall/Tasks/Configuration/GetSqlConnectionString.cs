@@ -11,7 +11,6 @@ using WelleTec.Tools.Localization;
 using WelleTec.Tools.UI;
 using WelleTec.Tools.UI.Wizard;
 using TaskWizard;
-using WelleTec.Install.Configuration;
 
 namespace CommonInstall.Tasks.Configuration
 {

@@ -56,7 +56,7 @@ namespace Fax.Windows.Services
             }
             catch (Exception exception)
             {
-                this.Log.Error(LogLevel.Error, new LocalizedString(this.GetType(), "ProcessEndedAbnormally", "Service process ended abnormally: {0}"), exception);
+                this.Log.Error(LogLevel.Critical, new LocalizedString(this.GetType(), "ProcessEndedAbnormally", "Service process ended abnormally: {0}"), exception);
             }
             finally
             {
@@ -103,7 +103,7 @@ namespace Fax.Windows.Services
             // about 24 days.
             var milliseconds = (int) time.TotalMilliseconds;
 
-            this.Log.Info(LogLevel.Debug, new LocalizedString(this.GetType(), "RequestingAdditionalTime", "Service process is requesting an additional {0} milliseconds to complete the pending operation.", milliseconds));
+            this.Log.Info(LogLevel.Diagnostic, new LocalizedString(this.GetType(), "RequestingAdditionalTime", "Service process is requesting an additional {0} milliseconds to complete the pending operation.", milliseconds));
             this.Host.RequestAdditionalTime(milliseconds);
         }
 

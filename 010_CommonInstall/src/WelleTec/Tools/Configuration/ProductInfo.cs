@@ -427,7 +427,16 @@ namespace WelleTec.Tools.Configuration
 				new Pair("PRODINLDIR", "production\\INL") ,	// ProdInL
 				new Pair("DATABASE", "Database") ,	// Database
 				new Pair("DOCTRANSPORT", "DocTransport") ,	// Transport
-				new Pair("RFAXGATE", "RFaxGate")	// RFaxGate
+				new Pair("RFAXGATE", "RFaxGate"),	// RFaxGate
+				new Pair("TEMP", "Temp"),	// Temp
+				new Pair("DRUFF", "DRUFF"),	// Druff
+				new Pair("COLL", "COLL"),	// COLL
+				new Pair("USERFAX", "USERFAX"),	// Userfax
+				new Pair("USERBIN", "USERBIN"),	// Userbin
+				new Pair("COVERSHEETS", "COVERSHEETS"),	// Coversheets
+				new Pair("FORMS", "FORMS"),	// Forms
+				new Pair("SAVED", "SAVED"),	// Saved
+				new Pair("COMMINDIR", "COMMIN")	// CommInDirectory
 			};
 
 			// Look it up via the folder registry
@@ -1314,7 +1323,21 @@ namespace WelleTec.Tools.Configuration
 			Database = 12,
 			DocTransport = 13,
 			RFaxGate = 14,
-			NumFolders = 15,
+			Temp = 15,
+			Druff = 16,
+			COLL = 17,
+			Userfax = 18,
+			Userbin = 19,
+			Coversheets = 20,
+			Forms = 21,
+			Saved = 22,
+			CommInDirectory = 23,
+			NumFolders = 24,
+
+			// Other names callers use for the folders above.
+			WelleTec = Root,
+			Sigs = Sig,
+			Prodinl = ProdInl,
 		}
 
 		public enum ProductID
@@ -1463,6 +1486,26 @@ namespace WelleTec.Tools.Configuration
 			SharePoint = 49,
 			WorkerHost = 50,
 			NumModules = 51,
+
+			// Other names callers use for the services above.
+			WelleTec = Server,
+			FaxServer = Server,
+			RpcServer = RPC,
+			RPCSrv = RPC,
+			WelleTecRpcServer = RPC,
+			QueueServer = Queue,
+			RemoteClient = Remoting,
+			FaxApi = Remoting,
+			Integration = Production,
+			Sap = SAPConnector,
+			AlertManager = Alerting,
+			AlertService = Alerting,
+			SyncService = Sync,
+			WelleTecIsoConv = IsoConv,
+			WelleTecWork = Work,
+			WelleTecExchConn = ExchangeConnector,
+			WelleTecEWSService = EWSService,
+			WelleTecCapaSync = CapaSync,
 		}
 	}
 }

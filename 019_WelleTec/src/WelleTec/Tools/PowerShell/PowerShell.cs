@@ -25,12 +25,13 @@ namespace WelleTec.Tools.PowerShell
                 System.Management.Automation.Runspaces.Runspace runSpace = System.Management.Automation.Runspaces.RunspaceFactory.CreateRunspace();
                 runSpace.Open();
 
-                var pipeline = runSpace.CreatePipeline();
-                pipeline.Commands.AddScript(scriptText);
+                var pipeline = System.Management.Automation.PowerShell.Create();
+                pipeline.Runspace = runSpace;
+                pipeline.AddScript(scriptText);
 
                 // Out-String turns the objects into formatted text the way the console would print
                 // them.
-                pipeline.Commands.Add("Out-String");
+                pipeline.AddCommand("Out-String");
                 var results = pipeline.Invoke();
                 // The runspace is not closed if Invoke throws.
                 runSpace.Close();

@@ -479,8 +479,10 @@ namespace WelleTec.Tools.Registry
             strKeyPath = path.Substring(nIdx2 + 1);
 
             RegistryKey key;
+            // This machine named by its own name is opened locally, like "localhost".
             if ((strMachineName == null) || 
-                (string.Compare(strMachineName, "localhost", true) == 0))
+                (string.Compare(strMachineName, "localhost", true) == 0) ||
+                (string.Compare(strMachineName, Environment.MachineName, true) == 0))
             {
                 if (strKeyName.CompareTo("HKLM") == 0) key = Microsoft.Win32.Registry.LocalMachine;
                 else if (strKeyName.CompareTo("HKCU") == 0) key = Microsoft.Win32.Registry.CurrentUser;

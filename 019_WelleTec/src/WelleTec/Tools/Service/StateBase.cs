@@ -156,45 +156,45 @@ namespace WelleTec.Tools.Service {
 		public void Load(string[] args) {
 
 			// Quiet is matched on one letter, so any option beginning with "q" turns it on.
-			Quiet = CommandLine.Contains(args, OptionQuiet, true, 1, false);
+			Quiet = Text.CommandLine.Contains(args, OptionQuiet, true, 1, false);
 
 			// Parsed as hex, so "-Section:10" yields instance 16. When TryParse fails,
 			// serviceInstance is set to 0.
-			string strVal = CommandLine.GetOptionValue(args, OptionInstance, true, 1, null);
+			string strVal = Text.CommandLine.GetOptionValue(args, OptionInstance, true, 1, null);
 			if (strVal != null)
 				int.TryParse(strVal, System.Globalization.NumberStyles.AllowHexSpecifier, null, out serviceInstance);
 
 			// The first matching option wins, in this order. Usage is checked last and only when
 			// no other mode matched, so "install ?" still installs.
-			if (CommandLine.Contains(args, OptionInstall, true, OptionInstallMin, false))
+			if (Text.CommandLine.Contains(args, OptionInstall, true, OptionInstallMin, false))
 				runMode = ManagerRunMode.Install;
-			else if (CommandLine.Contains(args, OptionUninstall, true, OptionUninstallMin, false))
+			else if (Text.CommandLine.Contains(args, OptionUninstall, true, OptionUninstallMin, false))
 				runMode = ManagerRunMode.Uninstall;
-			else if (CommandLine.Contains(args, OptionStart, true, OptionStartMin, false))
+			else if (Text.CommandLine.Contains(args, OptionStart, true, OptionStartMin, false))
 				runMode = ManagerRunMode.Start;
-			else if (CommandLine.Contains(args, OptionStop, true, OptionStopMin, false))
+			else if (Text.CommandLine.Contains(args, OptionStop, true, OptionStopMin, false))
 				runMode = ManagerRunMode.Stop;
-			else if (CommandLine.Contains(args, OptionInstallCpl, true, OptionInstallCplMin, false))
+			else if (Text.CommandLine.Contains(args, OptionInstallCpl, true, OptionInstallCplMin, false))
 				runMode = ManagerRunMode.InstallControlPanel;
-			else if (CommandLine.Contains(args, OptionDiagnostics, true, 1, false))
+			else if (Text.CommandLine.Contains(args, OptionDiagnostics, true, 1, false))
 				runMode = ManagerRunMode.Diagnostics;
-			else if (CommandLine.Contains(args, OptionStatus, true, OptionStatusMin, false))
+			else if (Text.CommandLine.Contains(args, OptionStatus, true, OptionStatusMin, false))
 				runMode = ManagerRunMode.Status;
-			else if (CommandLine.Contains(args, OptionControlPanel, true, 1, false))
+			else if (Text.CommandLine.Contains(args, OptionControlPanel, true, 1, false))
 				runMode = ManagerRunMode.ControlPanel;
-			else if (CommandLine.Contains(args, OptionUpgrade, true, OptionUpgradeMin, false))
+			else if (Text.CommandLine.Contains(args, OptionUpgrade, true, OptionUpgradeMin, false))
 				runMode = ManagerRunMode.Upgrade;
-			else if (CommandLine.Contains(args, OptionLocalize, true, OptionLocalizeMin, false))
+			else if (Text.CommandLine.Contains(args, OptionLocalize, true, OptionLocalizeMin, false))
 				runMode = ManagerRunMode.Localize;
 			else
 				foreach (string strOption in OptionsUsage)
-					if (CommandLine.Contains(args, strOption, true, 1, false))
+					if (Text.CommandLine.Contains(args, strOption, true, 1, false))
 						runMode = ManagerRunMode.Usage;
 
 			// Options written as "state.Name=value" set public properties of this object by name.
 			// This runs after the run-mode parsing, so "state.RunMode" can override the mode
 			// chosen above.
-			NameValueCollection options = CommandLine.GetOptionsAndValues(args, OptionPrefix, true);
+			NameValueCollection options = Text.CommandLine.GetOptionsAndValues(args, OptionPrefix, true);
 
 			for (int idx = 0; idx < options.Count; idx++) {
 				string strProp = options.Keys[idx];
@@ -222,7 +222,7 @@ namespace WelleTec.Tools.Service {
 
 			// When a settings file is given, the whole state comes from that file and the other
 			// command-line options are not parsed at all.
-			string strFile = CommandLine.GetOptionValue(args, OptionSettingsFile, true, -1, String.Empty);
+			string strFile = Text.CommandLine.GetOptionValue(args, OptionSettingsFile, true, -1, String.Empty);
 			StateBase state;
 
 			if (strFile != String.Empty)

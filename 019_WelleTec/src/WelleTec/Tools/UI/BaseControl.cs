@@ -4,10 +4,11 @@ namespace WelleTec.Tools.UI
 {
 	/// <summary>
 	/// User control counterpart of BaseForm: OnShown(PaintEventArgs) runs on the first paint after
-	/// the control becomes visible.
+	/// the control becomes visible, and whatsThisTips holds the help texts of its controls.
 	/// </summary>
 	public class BaseControl : UserControl
 	{
+		protected internal ToolTip whatsThisTips = new ToolTip();
 		private bool paintedSinceUnvisible;
 
 		protected override void OnPaint(PaintEventArgs e)

@@ -65,8 +65,15 @@ namespace WelleTec.Tools.UI
 
         public static bool MessageBeep(BeepType type)
         {
-            // Any nonzero result from the API means success.
-            return Sound.MessageBeep((uint)type) != 0;
+            // Any nonzero result from the API means success. Without user32 (Mono on Linux)
+            // there is no system sound, and the beep reports failure.
+            try
+            {
+                return Sound.MessageBeep((uint)type) != 0;
+            }
+            catch (EntryPointNotFoundException) { }
+            catch (DllNotFoundException) { }
+            return false;
         }
 
         #region DllImports

@@ -230,7 +230,7 @@ namespace WelleTec.Tools.UI.Wizard
 			this.cancelMessage = new System.Windows.Forms.Label();
 			this.labelPageMessage = new System.Windows.Forms.Label();
 			this.tableLayoutPanel1 = new System.Windows.Forms.TableLayoutPanel();
-			this.progressBar = new WelleTec.Tools.UI.Wizard.BackgroundWorkerProgressBar();
+			this.progressBar = new WelleTec.Tools.UI.BackgroundWorkerProgressBar();
 			this.tableLayoutPanel1.SuspendLayout();
 			this.SuspendLayout();
 			// 

@@ -1,0 +1,18 @@
+using System.Runtime.InteropServices;
+using WelleTec.Tools.UI.Wizard;
+
+namespace TaskWizard
+{
+	/// <summary>
+	/// The main window of a task wizard: a wizard form running the manager's sequence.
+	/// </summary>
+	[ComVisible(false)]
+	public class TaskWizardForm : WizardForm
+	{
+		public TaskWizardForm(WizardSequence sequence)
+			: base(sequence)
+		{
+			ShowInTaskbar = true;
+		}
+	}
+}

@@ -1,0 +1,99 @@
+using System;
+using System.Data.SqlClient;
+using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+using System.Net.Sockets;
+using System.Runtime.Remoting;
+using System.Threading;
+using WelleTec.Api.Client;
+using WelleTec.Api.Common;
+using Xunit;
+
+namespace Fax.Suite.Tests.Api
+{
+    /// <summary>
+    /// Starts the remoting server (WelleTec.Api.Remoting.exe, port from its TcpPort setting, 34987 by default)
+    /// under Mono for the tests of the class, and stops it by its process id.
+    /// </summary>
+    public class RemotingServerFixture : IDisposable
+    {
+        public const int Port = 34987;
+        readonly Process process;
+
+        public RemotingServerFixture()
+        {
+            string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "WelleTec.Api.Remoting.exe");
+            process = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\"") { UseShellExecute = false, RedirectStandardOutput = true });
+            for (DateTime end = DateTime.Now.AddSeconds(30); ; Thread.Sleep(200))
+            {
+                try { using (new TcpClient("127.0.0.1", Port)) return; }
+                catch (SocketException) { if (DateTime.Now > end || process.HasExited) throw; }
+            }
+        }
+
+        public void Dispose()
+        {
+            if (!process.HasExited)
+                process.Kill();
+            process.WaitForExit(10000);
+        }
+    }
+
+    public class ApiRemotingTests : IClassFixture<RemotingServerFixture>
+    {
+        static Server NewServer()
+        {
+            return new Server(new ConnectionInfo("127.0.0.1", CultureInfo.InvariantCulture, RemotingServerFixture.Port, "ADMIN", "secret"));
+        }
+
+        [Fact]
+        public void ClientReachesServerOnLoopback()
+        {
+            Server server = NewServer();
+            Assert.True(RemotingServices.IsTransparentProxy(server.RemoteServer));
+            // The server's own setting (its default when unset) comes back across the channel.
+            Assert.Equal("0123456789(-)/\\,ABCDEFGHIJKLMNWTP;!#* {}@.&+", server.RemoteServer.ValidFaxCharacters);
+            // Logging in needs the native rfapi32 password functions, which this machine lacks.
+            Assert.Throws<DllNotFoundException>(() => server.OpenConnection(true));
+            Assert.Equal(0u, server.UiServerVersion);
+        }
+
+        [Fact]
+        public void UsersCallReachesServerDatabaseCode()
+        {
+            Assert.Throws<SqlException>(() => NewServer().LoadUsers("", "", "", "", "", "", "UserID", 0, 20, 0));
+        }
+
+        [Fact]
+        public void DocumentCallsReachServerDatabaseCode()
+        {
+            Server server = NewServer();
+            Assert.Throws<SqlException>(() => server.LoadDocument(1));
+            Assert.Throws<SqlException>(() => server.CountDocuments(new Documents.Filter()));
+        }
+
+        [Fact]
+        public void StatisticsCallReachesServerDatabaseCode()
+        {
+            IStat stat = new Stat();
+            stat.OpenConnection("127.0.0.1", "ADMIN", "secret");
+            Assert.Throws<SqlException>(() => stat.Setup("Pages", "Pages sent", 3600, false, ""));
+        }
+
+        /// <summary>
+        /// Column members are read by name (ToString) as SQL and DataRow column names: a member added under a
+        /// new name must not share its value with a differently spelled one, or ToString may give the other name.
+        /// </summary>
+        [Fact]
+        public void ColumnNamesRoundTrip()
+        {
+            foreach (Type t in typeof(Column).GetNestedTypes())
+            {
+                if (!t.IsEnum) continue;
+                foreach (string name in Enum.GetNames(t))
+                    Assert.Equal(name.ToLowerInvariant(), Enum.Parse(t, name).ToString().ToLowerInvariant());
+            }
+        }
+    }
+}

@@ -1,0 +1,54 @@
+using Fax.Text;
+using Fax.Windows.Services;
+using Xunit;
+
+namespace Fax.Suite.Tests.Fax
+{
+    /// <summary>
+    /// Command lines of the service executables: ServiceCommandLineBuilder (on Fax.Text's CommandLineBuilder) reads
+    /// and writes the mode switches and the -instance/-language values.
+    /// </summary>
+    public class CommandLineTests
+    {
+        [Fact]
+        public void ParsesAndBuildsServiceCommandLines()
+        {
+            var parsed = new ServiceCommandLineBuilder(new[] { "FaxService.exe", "-start", "-instance=2" });
+            parsed.Validate();
+            Assert.Equal(ServiceMode.Start, parsed.Mode);
+            Assert.Equal("2", parsed.Instance);
+            Assert.Null(parsed.Language);
+
+            var built = new ServiceCommandLineBuilder { Mode = ServiceMode.Stop, Instance = "Sales Fax" };
+            built.Mode = ServiceMode.Query;
+            var text = built.ToString();
+            Assert.Equal("-instance=\"Sales Fax\" -query", text);
+
+            var reparsed = new ServiceCommandLineBuilder(CommandLineBuilder.ParseCommandLine("FaxService.exe " + text));
+            reparsed.Validate();
+            Assert.Equal(ServiceMode.Query, reparsed.Mode);
+            Assert.Equal("Sales Fax", reparsed.Instance);
+            Assert.False(reparsed.Launch);
+        }
+
+        [Fact]
+        public void OnlyRunModeToleratesOtherArguments()
+        {
+            var runMode = new ServiceCommandLineBuilder(new[] { "FaxService.exe", "-launch", "-debugwindow" });
+            runMode.Validate();
+            Assert.Equal(ServiceMode.Run, runMode.Mode);
+            Assert.True(runMode.Launch);
+
+            Assert.Throws<CommandLineException>(() => new ServiceCommandLineBuilder(new[] { "FaxService.exe", "-query", "-debugwindow" }).Validate());
+            Assert.Throws<CommandLineException>(() => new ServiceCommandLineBuilder(new[] { "FaxService.exe", "-query", "-launch" }).Validate());
+        }
+
+        [Fact]
+        public void RejectsConflictingModesAndMissingValues()
+        {
+            Assert.Throws<CommandLineException>(() => new ServiceCommandLineBuilder(new[] { "FaxService.exe", "-start", "-stop" }).Validate());
+            Assert.Throws<CommandLineException>(() => new ServiceCommandLineBuilder(new[] { "FaxService.exe", "-start", "-instance" }).Validate());
+            Assert.Throws<CommandLineException>(() => new ServiceCommandLineBuilder(new[] { "FaxService.exe", "-start=now" }).Validate());
+        }
+    }
+}

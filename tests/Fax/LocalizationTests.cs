@@ -1,0 +1,72 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using Fax.Localization;
+using Fax.Localization.Xliff;
+using Fax.Storage;
+using Xunit;
+
+namespace Fax.Suite.Tests.Fax
+{
+    /// <summary>
+    /// Localization lookup: translations kept as XML chunk files by XmlLocalizationDataStore, looked up through
+    /// LocalizationProvider (cache, language chain of the registered NullLanguageLicensor: invariant and English),
+    /// and the change requests for missing or changed texts written as an XLIFF file.
+    /// </summary>
+    public class LocalizationTests : IDisposable
+    {
+        readonly string folder = Path.Combine(Path.GetTempPath(), "FaxLocalizationTests-" + Guid.NewGuid().ToString("N"));
+
+        public LocalizationTests()
+        {
+            var store = new XmlLocalizationDataStore(folder, null);
+            store.Put("Fax", "Sent", "", "Fax sent");
+            store.Put("Fax", "Sent", "en", "Your fax has been sent");
+            store.Put("Fax", "Sent", "de", "Fax gesendet");
+            store.Put("Fax", "Failed", "", "Fax failed");
+            store.CommitChanges();
+        }
+
+        public void Dispose() { Directory.Delete(folder, true); }
+
+        LocalizationProvider NewProvider() { return new LocalizationProvider(new XmlLocalizationDataStore(folder, null)); }
+
+        [Fact]
+        public void LooksUpTranslationsFromFilesAndWritesChangeRequestsAsXliff()
+        {
+            var provider = NewProvider();
+
+            Assert.Equal("Your fax has been sent", provider.Localize("Fax", "Sent", new CultureInfo("en-GB"), "Fax sent"));
+            Assert.Equal("Fax sent", provider.Localize("Fax", "Sent", CultureInfo.InvariantCulture, "Fax sent"));
+            Assert.Equal("Fax failed: {0}", provider.Localize("Fax", "Failed", new CultureInfo("en-GB"), "Fax failed: {0}"));
+            Assert.Equal("Cover page", provider.Localize("Fax", "Cover", new CultureInfo("en-GB"), "Cover page"));
+
+            new XliffLocalizationChangeHandler(folder).RequestChanges("test", new Version(9, 3, 1), provider.GetMissingData(), provider.GetChangedData());
+
+            var xliff = new XmlStorageProvider { Uri = Path.Combine(folder, "ChangeRequests_test.xlf") }.Load<XliffDocument>();
+            Assert.Equal("9.3.1", xliff.File.BuildNumber);
+            Assert.Equal("Fax failed: {0}", xliff.FindTranslationUnit("Fax", "Failed").Source.Text);
+            Assert.Equal("Cover page", xliff.FindTranslationUnit("Fax", "Cover").Source.Text);
+            Assert.Null(xliff.FindTranslationUnit("Fax", "Sent"));
+        }
+
+        [Fact]
+        public void UnlicensedLanguagesFallBackToTheReferenceText()
+        {
+            // NullLanguageLicensor licenses only the invariant language and English.
+            Assert.Equal("Fax sent", NewProvider().Localize("Fax", "Sent", new CultureInfo("de-DE"), "Fax sent"));
+        }
+
+        [Fact]
+        public void FeedbackMarksHowTheTextWasFound()
+        {
+            var provider = NewProvider();
+            provider.EnableFeedback = true;
+
+            Assert.Equal("$Your fax has been sent$", provider.Localize("Fax", "Sent", new CultureInfo("en-GB"), "Fax sent"));
+            Assert.Equal("-Cover page-", provider.Localize("Fax", "Cover", new CultureInfo("en-GB"), "Cover page"));
+            Assert.Equal("~Fax failed: {0}~", provider.Localize("Fax", "Failed", new CultureInfo("en-GB"), "Fax failed: {0}"));
+        }
+    }
+}

@@ -1,0 +1,63 @@
+using System;
+using System.IO;
+using System.Runtime.Serialization;
+using Fax.Storage;
+using Xunit;
+
+namespace Fax.Suite.Tests.Fax
+{
+    /// <summary>
+    /// Storage of settings objects as files: XmlStore (DataContract XML, one item per file) and XmlStorageProvider
+    /// (XmlSerializer, through StorageProvider's Load/Save/Exists/Delete).
+    /// </summary>
+    public class StorageTests : IDisposable
+    {
+        readonly string folder = Path.Combine(Path.GetTempPath(), "FaxStorageTests-" + Guid.NewGuid().ToString("N"));
+
+        public void Dispose() { if (Directory.Exists(folder)) Directory.Delete(folder, true); }
+
+        [DataContract(Namespace = "")]
+        public class LineSettings
+        {
+            [DataMember] public string Name { get; set; }
+            [DataMember] public int Retries { get; set; }
+        }
+
+        [Fact]
+        public void SavesLoadsAndDeletesItems()
+        {
+            var store = new XmlStore<LineSettings>(folder);
+            Assert.Equal(Path.Combine(folder, "LineSettings.xml"), store.Path);
+            Assert.Null(store.TryLoad());
+
+            store.Save(new LineSettings { Name = "Line 1", Retries = 3 });
+            var loaded = new XmlStore<LineSettings>(folder).Load();
+            Assert.Equal("Line 1", loaded.Name);
+            Assert.Equal(3, loaded.Retries);
+
+            var provider = new XmlStorageProvider { Uri = Path.Combine(folder, "sub", "line.xml") };
+            Assert.False(provider.CanLoad);
+            provider.Save(new LineSettings { Name = "Line 2", Retries = 5 });
+            Assert.True(provider.CanLoad);
+            Assert.Equal(5, provider.Load<LineSettings>().Retries);
+
+            store.Delete();
+            Assert.False(store.Exists());
+            Assert.Throws<ItemNotFoundException>(() => store.Load());
+            Assert.Throws<ItemNotFoundException>(() => store.Delete());
+            Assert.False(store.TryDelete());
+        }
+
+        [Fact]
+        public void ShelvesAnUnreadableFile()
+        {
+            var store = new XmlStore<LineSettings>(folder);
+            File.WriteAllText(store.Path, "<LineSettings><Name>broken");
+
+            Assert.ThrowsAny<Exception>(() => store.Load());
+            Assert.False(File.Exists(store.Path));
+            Assert.True(File.Exists(store.Path + ".error"));
+            Assert.Null(store.TryLoad());
+        }
+    }
+}
