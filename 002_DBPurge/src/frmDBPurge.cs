@@ -317,8 +317,9 @@ namespace DBPurge
 			// connect to a server
 			if (!Connect())
 			{
-				// Without a connection the option pages are never loaded, so the window closes.
-				Close();
+				// Without a connection the option pages are never loaded, so the window closes
+				// (once Load has returned: Mono cannot close a form inside its Load).
+				BeginInvoke(new MethodInvoker(Close));
 				return;
 			}
 			int iTag = 0;
@@ -376,7 +377,7 @@ namespace DBPurge
 
 			// check sender
 			if (sender == buttonPreview)
-				purgeConfig.PurgeTypes |= PurgeTypes.Preview;
+				purgeConfig.PurgeTypes |= PurgeTypes.PreviewOnly;
 
 			// fill in the purge configuration
 			if (utPurge.Nodes[optionsFaxes.Title].Checked)
@@ -391,7 +392,7 @@ namespace DBPurge
 			}
 			if (utPurge.Nodes[optionsBillingCodes.Title].Checked)
 			{
-				purgeConfig.PurgeTypes |= PurgeTypes.BillCodes;
+				purgeConfig.PurgeTypes |= PurgeTypes.BillingCodes;
 				purgeConfig.BillCodesConfig = optionsBillingCodes.PurgeConfigBillCodes;
 			}
 			if (utPurge.Nodes[optionsWorkRequests.Title].Checked)
@@ -417,7 +418,7 @@ namespace DBPurge
 				dbPurge.Purge();
 
 				// prepare the preview if there was one
-				if ((purgeConfig.PurgeTypes & PurgeTypes.Preview) > 0)
+				if ((purgeConfig.PurgeTypes & PurgeTypes.PreviewOnly) > 0)
 				{
 					// Empty tables get no tab.
 					foreach (ApiBaseTable rPurge in dbPurge.PreviewTables)

@@ -17,9 +17,9 @@ namespace DeploySettings
         {
             // A missing or blank service option stops startup, because the deployment model cannot
             // be built without a service name.
-            var serviceName = CommandLine.GetOptionValue(Args, "service");
+            var serviceName = CommandLine.GetOptionValue(Args, "service", null);
             if (string.IsNullOrWhiteSpace(serviceName)) throw new Exception("No service name specified.");
-            Host = CommandLine.GetOptionValue(Args, "host");
+            Host = CommandLine.GetOptionValue(Args, "host", null);
             if (string.IsNullOrWhiteSpace(Host)) Host = Environment.MachineName;
             var mainModel = new ServiceDeploymentModel(serviceName);
             mainModel.Initialize();

@@ -118,7 +118,7 @@ namespace DeploySettings
             }
             catch (Exception ex)
             {
-                MessageBox.Show(new LocalizedString(GetType(), "UnexpectedDeployementError", "An unexpected error was encountered deploying settings.\n\n{0}", ex.FormatUser()), title);
+                MessageBox.Show(new LocalizedString(GetType(), "UnexpectedDeployementError", "An unexpected error was encountered deploying settings.\n\n{0}", ExceptionFormatter.FormatUser(ex)), title);
                 CloseDialog(false);
             }
 

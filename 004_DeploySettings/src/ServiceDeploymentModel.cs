@@ -89,7 +89,7 @@ namespace DeploySettings
 
         private ServerModel CreateServerModel(string serverName)
         {
-            var serverModel = new ServerModel(serverName, AcceptCommand);
+            var serverModel = new ServerModel(serverName, DeployCommand);
             serverModel.CheckForDeployability();
             return serverModel;
         }

@@ -1,9 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Threading;
-using DeploySettings.Views;
 using WelleTec.Tools.Configuration;
-using WelleTec.Xaml.Controls.PropertyGrid.Attributes;
 
 namespace DeploySettings
 {

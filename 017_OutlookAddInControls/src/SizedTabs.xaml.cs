@@ -1,9 +1,9 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using OutlookAddInControls.CoverSheetDialog;
 using OutlookAddInControls.Models;
-using Fax; 
+using Fax;
+using XamlTools = Fax.XamlTools;
 
 namespace OutlookAddInControls
   {

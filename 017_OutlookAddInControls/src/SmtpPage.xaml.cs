@@ -1,8 +1,8 @@
 using System.Windows;
 using System.Windows.Controls;
-using OutlookAddInControls.CoverSheetDialog;
 using OutlookAddInControls.Models;
-using Fax; 
+using Fax;
+using XamlTools = Fax.XamlTools;
 
 namespace OutlookAddInControls
   {

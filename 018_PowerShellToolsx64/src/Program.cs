@@ -60,14 +60,15 @@ namespace PowerShellToolsx64
                 {
                     Runspace runspace = RunspaceFactory.CreateRunspace();
                     runspace.Open();
-                    Pipeline pipeline = runspace.CreatePipeline();
-                    pipeline.Commands.AddScript(scriptText);
+                    PowerShell pipeline = PowerShell.Create();
+                    pipeline.Runspace = runspace;
+                    pipeline.AddScript(scriptText);
 
 
                     // add an extra command to transform the script
                     // output objects into nicely formatted strings
 
-                    pipeline.Commands.Add("Out-String");
+                    pipeline.AddCommand("Out-String");
 
 
                     // execute the script

@@ -108,6 +108,56 @@ namespace RFViewer
             ScrollView.ScrollToVerticalOffset(offsetStartY - deltaY);
         }
 
+        /// <summary>
+        /// In pan mode a drag scrolls the page; in a drawing mode it creates an annotation at the press
+        /// point and sizes it while the button is held. A new text annotation asks for its text.
+        /// </summary>
+        private void OnSurfaceMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            if (Model == null) return;
+            if (!Model.Annotation.IsNotPanMode)
+            {
+                PanningMouseLeftButtonDown(sender, e);
+                return;
+            }
+            drawStart = e.GetPosition(ImageAndAnnotations);
+            drawing = Model.Annotation.CreateAnnotationItem(drawStart.X, drawStart.Y, Model.Rotation);
+            if (drawing == null) return;
+            drawing.ResizeStarted();
+            ImageAndAnnotations.CaptureMouse();
+        }
+
+        private void OnSurfaceMouseMove(object sender, MouseEventArgs e)
+        {
+            if (drawing == null)
+            {
+                PanningMouseMove(sender, e);
+                return;
+            }
+            var position = e.GetPosition(ImageAndAnnotations);
+            drawing.Resize(position.X - drawStart.X, position.Y - drawStart.Y);
+        }
+
+        private void OnSurfaceMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        {
+            if (drawing == null)
+            {
+                if (panning) PanningMouseLeftButtonUp(sender, e);
+                return;
+            }
+            var item = drawing;
+            drawing = null;
+            ImageAndAnnotations.ReleaseMouseCapture();
+            item.ResizeCompleted();
+            if (item is AnnotationTextModel && !item.Edit())
+            {
+                Model.Annotation.RemoveItem(item);
+            }
+        }
+
+        private AnnotationItemModel drawing;
+        private Point drawStart;
+
         private void ModelOnPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             switch (e.PropertyName)

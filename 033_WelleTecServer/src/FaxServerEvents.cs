@@ -23,7 +23,7 @@ namespace WelleTec.Server
 			}
 			catch (Exception exception)
 			{
-				log.Warning(LogLevel.Minimal, "Unable to post fax server event: {0}", exception);
+				log.Warning(LogLevel.Critical, "Unable to post fax server event: {0}", exception);
 				return false;
 			}
 		}
@@ -44,7 +44,7 @@ namespace WelleTec.Server
 			}
 			catch (Exception exception)
 			{
-				log.Warning(LogLevel.Minimal, "Unable to post timed fax server event: {0}", exception);
+				log.Warning(LogLevel.Critical, "Unable to post timed fax server event: {0}", exception);
 				return false;
 			}
 		}
@@ -67,7 +67,7 @@ namespace WelleTec.Server
 			}
 			catch (Exception exception)
 			{
-				log.Warning(LogLevel.Minimal, "Unable to retrieve next event: {0}", exception);
+				log.Warning(LogLevel.Critical, "Unable to retrieve next event: {0}", exception);
 				return null;
 			}
 		}
@@ -87,7 +87,7 @@ namespace WelleTec.Server
 			}
 			catch (Exception exception)
 			{
-				log.Warning(LogLevel.Minimal, "Unable to delete event {0}: {1}", eventId, exception);
+				log.Warning(LogLevel.Critical, "Unable to delete event {0}: {1}", eventId, exception);
 				return false;
 			}
 		}
@@ -105,7 +105,7 @@ namespace WelleTec.Server
 			}
 			catch (Exception exception)
 			{
-				log.Warning(LogLevel.Minimal, "Unable to requeue event {0}: {1}", eventId, exception);
+				log.Warning(LogLevel.Critical, "Unable to requeue event {0}: {1}", eventId, exception);
 				return false;
 			}
 		}
@@ -159,7 +159,7 @@ namespace WelleTec.Server
 			}
 			catch (Exception exception)
 			{
-				log.Warning(LogLevel.Minimal, "Unable to retrieve next event: {0}", exception);
+				log.Warning(LogLevel.Critical, "Unable to retrieve next event: {0}", exception);
 				return null;
 			}
 		}
@@ -175,7 +175,7 @@ namespace WelleTec.Server
 			}
 			catch (Exception exception)
 			{
-				log.Warning(LogLevel.Minimal, "Unable to retrieve next event: {0}", exception);
+				log.Warning(LogLevel.Critical, "Unable to retrieve next event: {0}", exception);
 				return null;
 			}
 		}

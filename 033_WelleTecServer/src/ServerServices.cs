@@ -22,7 +22,7 @@ namespace WelleTec.Server
 			}
 			catch (Exception exception)
 			{
-				log.Error(LogLevel.None, "Unable to initialize required services: {0}", exception);
+				log.Error(LogLevel.Critical, "Unable to initialize required services: {0}", exception);
 				return false;
 			}
 		}

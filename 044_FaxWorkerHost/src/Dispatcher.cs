@@ -166,7 +166,7 @@ namespace Fax.WorkerHost
                 }
                 catch (Exception ex)
                 {
-                    log.Error(LogLevel.Minimal, new LocalizedString(GetType(), "UnhandledDispatcheeError",
+                    log.Error(LogLevel.Critical, new LocalizedString(GetType(), "UnhandledDispatcheeError",
                         "A dispatchee error was unhandled: {0}"), ex);
                 }
             }

@@ -119,7 +119,7 @@ namespace Fax.WorkerHost
                 }
                 catch (Exception ex)
                 {
-                    log.Error(LogLevel.Minimal, "Error during initialization/start-up.  Shutting services down: {0}", ex);
+                    log.Error(LogLevel.Critical, "Error during initialization/start-up.  Shutting services down: {0}", ex);
 
                     // Any failure during start shuts everything down, including services already
                     // started, and then rethrows.

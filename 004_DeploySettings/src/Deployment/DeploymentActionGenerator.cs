@@ -106,7 +106,7 @@ namespace DeploySettings.Deployment
                         {
                             IncludeRootValues = false,
                         },
-                    new ServiceRestartDeploymentAction(ProductInfo.Service.WelleTec, "RFPROD")
+                    new ServiceRestartDeploymentAction(ProductInfo.Service.Integration, "RFPROD")
                 };
             return deploymentActions;
         }

@@ -342,6 +342,10 @@ namespace CommonInstall
 		private static OSVERSIONINFOEX GetVersionEx()
 		{
 			OSVERSIONINFOEX osvi = new OSVERSIONINFOEX();
+			// Only Windows has GetVersionEx; elsewhere the system reports no service pack and no
+			// workstation product type.
+			if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+				return osvi;
 			 // GetVersionEx reads dwOSVersionInfoSize to tell which structure layout it was given,
 			 // so it must be set before the call or the call fails. Marshal.SizeOf measures the
 			 // marshaled layout, including the 64-character szCSDVersion buffer.

@@ -13,6 +13,10 @@ namespace TaskWizard
 			: base(sequence)
 		{
 			ShowInTaskbar = true;
+			// Sized for the pages and the button bar; left to AutoSize, Mono makes the form too
+			// short for the buttons.
+			AutoSize = false;
+			ClientSize = new System.Drawing.Size(660, 420);
 		}
 	}
 }

@@ -1,10 +1,6 @@
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
-using WelleTec.Toolbox;
-using WelleTec.Toolbox.Types;
-using WelleTec.Xaml.Converters;
-using WelleTec.Xaml.Imaging;
 
 namespace OutlookAddInControls.Controls
 {

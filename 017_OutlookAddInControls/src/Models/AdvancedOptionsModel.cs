@@ -1,7 +1,6 @@
 using Fax.Localization;
 using Fax.XamlTools;
 using Outlook2010Tools;
-using OutlookAddInControls.UserControls;
 using OutlookAddInControls.Windows;
 using WelleTec.Api.Common;
 using System;

@@ -2,7 +2,6 @@ using System.Data;
 using System.Linq.Expressions;
 using System.Windows;
 using Fax.Localization;
-using Fax.Logging;
 using Fax.XamlTools;
 using Outlook2010Tools;
 using WelleTec.Api.Client;

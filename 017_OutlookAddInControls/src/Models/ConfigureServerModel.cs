@@ -3,7 +3,6 @@ using System.Linq.Expressions;
 using System.Security.Principal;
 using System.Windows;
 using Fax.Localization;
-using Fax.Logging;
 using Fax.XamlTools;
 using Outlook2010Tools;
 using WelleTec.Api.Common;

@@ -7,7 +7,7 @@ using Fax.Diagnostics;
 using Fax.Localization;
 using Fax.XamlTools;
 using WelleTec.Api.Client;
-using WelleTec.Api.Client.Server;
+using static WelleTec.Api.Client.Server;
 using Outlook2010Tools;
 
 

@@ -3,7 +3,7 @@ using Fax.XamlTools;
 using OutlookAddInControls.Windows;
 using WelleTec.Api.Client;
 using WelleTec.Api.Common;
-using WelleTec.Api.Common.Column;
+using Documents = WelleTec.Api.Common.Column.Documents;
 using static WelleTec.Api.Common.RFApi32;
 using WelleTec.Tools.UI;
 using System;
@@ -165,7 +165,7 @@ namespace OutlookAddInControls.Models
                 return ret;
             } 
         }
-        public bool Viewed { get { return (this.Flags & Document.DocumentFlags.Seen) != 0; } }
+        public bool Viewed { get { return (this.Flags & Document.DocumentFlags.Viewed) != 0; } }
         public bool Printed { get { return (this.Flags & Document.DocumentFlags.Printed) != 0; } }
         public string BillingCode1 { get { return (string)dataRow[Documents.BillingCode1.ToString()]; } }
         public string BillingCode2 { get { return (string)dataRow[Documents.BillingCode2.ToString()]; } }
@@ -199,7 +199,7 @@ namespace OutlookAddInControls.Models
                 Convert.ToUInt16(dataRow[Documents.PagesSent.ToString()]),
                 Convert.ToUInt32(dataRow[Documents.DocFlags2.ToString()]), 
                 dataRow[Documents.ToFaxNumber.ToString()] != null ? (string)dataRow[Documents.ToFaxNumber.ToString()] : "",
-                out type);
+                ref type);
         }
     }
 }

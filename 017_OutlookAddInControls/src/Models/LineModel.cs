@@ -1,5 +1,4 @@
 using Fax.Localization;
-using Fax.Logging;
 using Fax.XamlTools;
 
 namespace OutlookAddInControls.Models

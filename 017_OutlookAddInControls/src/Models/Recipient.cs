@@ -5,8 +5,7 @@ using Fax.Diagnostics;
 using Fax.Localization;
 using Fax.XamlTools;
 using WelleTec.Api.Client;
-using WelleTec.Toolbox.Extended.Resources;
-using WelleTec.Api.Client.Server;
+using static WelleTec.Api.Client.Server;
 
 namespace OutlookAddInControls.Models
 {

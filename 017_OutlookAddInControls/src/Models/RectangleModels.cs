@@ -1,6 +1,5 @@
 using System.Windows.Media;
 using Fax.Localization;
-using Fax.Logging;
 using Fax.XamlTools;
 
 namespace OutlookAddInControls.Models

@@ -1,6 +1,5 @@
 using System.Threading.Tasks;
 using Fax.Localization;
-using Fax.Logging;
 using Fax.XamlTools;
 
 namespace OutlookAddInControls.Models

@@ -7,6 +7,7 @@ using System.IO;
 using System.Web.UI.WebControls;
 using System.Windows;
 using MessageBox = System.Windows.MessageBox;
+using File = System.IO.File;
 
 
 namespace OutlookAddInControls.Windows

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Forms;
-using RFServiceConfig.Config;
 using WelleTec.Tools.Configuration;
 using WelleTec.Tools.Credentials;
 using WelleTec.Tools.Localization;
@@ -77,6 +76,14 @@ namespace RFServiceConfig.ServiceAccount
       protected abstract IEnumerable<ProductInfo.Service> OnGetServicesToUpdate();
 
       /// <summary>
+      /// The service whose account changed; subclasses name others.
+      /// </summary>
+      protected override IEnumerable<ProductInfo.Service> OnGetServicesToRestart()
+      {
+         return new[] { Service };
+      }
+
+      /// <summary>
       /// Wraps any failure with the title of this logic while keeping the original as the inner
       /// exception.
       /// </summary>
@@ -106,7 +113,7 @@ namespace RFServiceConfig.ServiceAccount
             var serviceUpdated = false;
 
             // Set all the instances to use the service account credentials
-            foreach (var serviceInstance in serviceInfos.GetAllServiceInstances(service).GetExistingServices())
+            foreach (ServiceInfo serviceInstance in serviceInfos.GetAllServiceInstances(service).GetExistingServices())
             {
                try
                {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data.Odbc;
 using WelleTec.Tools.Configuration;
 using WelleTec.Tools.Database;
@@ -66,6 +67,15 @@ namespace RFServiceConfig.SqlConnection
             updatedBuilder.EncryptPassword(Service.SqlConn, ProductInfo.GetInstalledVersion(ServerName));
 
             RegistryUtil.SetValue(ProductInfo.GetBaseRegKey(ServerName), valName, updatedBuilder.ToString());
+        }
+
+        /// <summary>
+        /// From 9.4 on this one string serves the services that the per-service items restart
+        /// below 9.4.
+        /// </summary>
+        protected override IEnumerable<Service> OnGetServicesToRestart()
+        {
+            return new[] { Service.FaxServer, Service.EBarcodeActiveX, Service.SqlConn, Service.eTransport, Service.DocTransport };
         }
 
         protected override bool OnIsConfigurable()

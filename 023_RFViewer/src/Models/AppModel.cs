@@ -365,7 +365,7 @@ namespace RFViewer.Models
                 {
                     using (var process = Process.GetProcessById(SourceProcess))
                     {
-                        Apps.SetForegroundWindow(process.MainWindowHandle);
+                        WelleTec.Tools.Apps.SetForegroundWindow(process.MainWindowHandle);
                     }
                 }
 

@@ -3,13 +3,8 @@ using System.Diagnostics.CodeAnalysis;
 using System.Threading.Tasks;
 using System.Windows;
 using Fax.XamlTools;
-using WelleTec.Imaging.Bitmaps;
-using WelleTec.Imaging.BitmapStore;
-using WelleTec.Tools.Log;
-using RFViewer.Models.Actions;
 using WelleTec.Tools.Processes;
 using WelleTec.Tools.Registry;
-using Enums = WelleTec.Tools.Enums;
 using RF = WelleTec.Api.Common.RFApi32.RF32;
 using static WelleTec.Api.Common.RFApi32;
 
@@ -260,10 +255,9 @@ namespace RFViewer.Models
 				// The source fax is passed as a lowercase hexadecimal argument, for example 255
 				// becomes "ff".
 				string fax = string.Format("{0:x}", App.Current.Model.SourceFax);
-				// Because waitToComplete is true, this call does not return until the helper
-				// exits, so a caller on the UI thread waits that long.
-				ProcessUtils.SpawnProcess(appToRun, fax, Enums.ConfirmModeFlags.None, string.Empty,
-							waitToComplete:true);
+				// A wait time of 0 waits until the helper exits, so a caller on the UI thread
+				// waits that long; its exit code is not an error.
+				ProcessUtils.SpawnProcess(appToRun, fax, 0, string.Empty, true);
 			}
 		}
 	}

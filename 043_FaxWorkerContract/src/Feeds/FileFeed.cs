@@ -119,9 +119,9 @@ namespace Fax.WorkerContract.Feeds
             {
                 var folderQueue = criteria.Queue as FileMessageQueue;
                 if (folderQueue == null)
-                    log.Error(LogLevel.Short, new LocalizedString(GetType(), "FileError.Unknown", "Problem processing file \"{0}\": {1}", fileMessage.Body, e));
+                    log.Error(LogLevel.Normal, new LocalizedString(GetType(), "FileError.Unknown", "Problem processing file \"{0}\": {1}", fileMessage.Body, e));
                 else
-                    log.Error(LogLevel.Short, new LocalizedString(GetType(), "FileError.Known", "Problem processing file \"{0}\" in folder \"{1}\" as user \"{2}\": {3}", fileMessage.Body, folderQueue.FolderPath, folderQueue.UserId, e));
+                    log.Error(LogLevel.Normal, new LocalizedString(GetType(), "FileError.Known", "Problem processing file \"{0}\" in folder \"{1}\" as user \"{2}\": {3}", fileMessage.Body, folderQueue.FolderPath, folderQueue.UserId, e));
             }
             finally
             {
@@ -143,7 +143,7 @@ namespace Fax.WorkerContract.Feeds
 
             mostRecentErrorMessage = message;
             mostRecentErrorMessageTime = DateTime.Now;
-            log.Error(LogLevel.None, message);
+            log.Error(LogLevel.Critical, message);
         }
     }
 }

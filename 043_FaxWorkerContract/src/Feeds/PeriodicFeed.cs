@@ -59,7 +59,7 @@ namespace Fax.WorkerContract.Feeds
                         // place. Criteria may still be null if the first load failed.
                         if (ex is FlowRetryException)
                         {
-                            log.Info(LogLevel.Short, new LocalizedString(GetType(), "RecoverablePeriodicFeedError", "A recoverable error occurred in service {0} and will be retried: {1}", service.GetType().Name, ex));
+                            log.Info(LogLevel.Normal, new LocalizedString(GetType(), "RecoverablePeriodicFeedError", "A recoverable error occurred in service {0} and will be retried: {1}", service.GetType().Name, ex));
                             return;
                         }
                         

@@ -88,7 +88,7 @@ namespace Fax.WorkerContract.Feeds
                     {
                         if (ex is FlowRetryException)
                         {
-                            log.Info(LogLevel.Short, new LocalizedString(GetType(), "RecoverableWeeklyFeedError", "A recoverable error occurred in service {0} and will be retried: {1}", service.GetType().Name, ex));
+                            log.Info(LogLevel.Normal, new LocalizedString(GetType(), "RecoverableWeeklyFeedError", "A recoverable error occurred in service {0} and will be retried: {1}", service.GetType().Name, ex));
                             return;
                         }
                         

@@ -33,7 +33,7 @@ namespace CommonInstall.Activation.Tasks
 		/// <summary>
 		/// The file the licensing library reads the product's license from.
 		/// </summary>
-		internal static string LicenseFile
+		public static string LicenseFile
 		{
 			get
 			{

@@ -223,12 +223,25 @@ namespace TaskWizard.Pages
 	public class WizardSidebarPageFrame : WizardPageFrame
 	{
 		private readonly PictureBox sidebar = new PictureBox();
+		private readonly Label labelTitle = new Label();
 
 		public WizardSidebarPageFrame()
 		{
+			labelTitle.Dock = DockStyle.Top;
+			labelTitle.Height = 48;
+			labelTitle.Font = new Font(Font.FontFamily, 12f, FontStyle.Bold);
+			labelTitle.Padding = new Padding(5, 10, 5, 0);
+			Controls.Add(labelTitle);
 			sidebar.Dock = DockStyle.Left;
 			sidebar.SizeMode = PictureBoxSizeMode.StretchImage;
 			Controls.Add(sidebar);
+		}
+
+		protected override void OnPageAdded(EventArgs args)
+		{
+			IBasicWizardPage page = Page as IBasicWizardPage;
+			labelTitle.Text = page != null ? page.Title : string.Empty;
+			base.OnPageAdded(args);
 		}
 
 		public int SidebarWidth

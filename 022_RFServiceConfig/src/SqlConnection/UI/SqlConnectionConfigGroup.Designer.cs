@@ -64,7 +64,7 @@ namespace RFServiceConfig.SqlConnection.UI {
 			this.remotingConfigItem.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
 			this.remotingConfigItem.Dock = System.Windows.Forms.DockStyle.Fill;
 			this.remotingConfigItem.Location = new System.Drawing.Point(3, 147);
-			this.remotingConfigItem.LogicType = typeof(RFServiceConfig.SqlConnection.UI.RemotingSqlConnectionConfigLogic);
+			this.remotingConfigItem.LogicType = typeof(RFServiceConfig.SqlConnection.RemotingSqlConnectionConfigLogic);
 			this.remotingConfigItem.MaximumSize = new System.Drawing.Size(0, 42);
 			this.remotingConfigItem.MinimumSize = new System.Drawing.Size(150, 42);
 			this.remotingConfigItem.Name = "remotingConfigItem";
@@ -77,7 +77,7 @@ namespace RFServiceConfig.SqlConnection.UI {
 			this.docTransportConfigItem.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
 			this.docTransportConfigItem.Dock = System.Windows.Forms.DockStyle.Fill;
 			this.docTransportConfigItem.Location = new System.Drawing.Point(3, 99);
-			this.docTransportConfigItem.LogicType = typeof(RFServiceConfig.SqlConnection.UI.DocTransportSqlConnectionConfigLogic);
+			this.docTransportConfigItem.LogicType = typeof(RFServiceConfig.SqlConnection.DocTransportSqlConnectionConfigLogic);
 			this.docTransportConfigItem.MaximumSize = new System.Drawing.Size(0, 42);
 			this.docTransportConfigItem.MinimumSize = new System.Drawing.Size(150, 42);
 			this.docTransportConfigItem.Name = "docTransportConfigItem";
@@ -90,7 +90,7 @@ namespace RFServiceConfig.SqlConnection.UI {
 			this.serverConfigItem.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
 			this.serverConfigItem.Dock = System.Windows.Forms.DockStyle.Fill;
 			this.serverConfigItem.Location = new System.Drawing.Point(3, 3);
-			this.serverConfigItem.LogicType = typeof(RFServiceConfig.SqlConnection.UI.ServerSqlConnectionConfigLogic);
+			this.serverConfigItem.LogicType = typeof(RFServiceConfig.SqlConnection.ServerSqlConnectionConfigLogic);
 			this.serverConfigItem.MaximumSize = new System.Drawing.Size(0, 42);
 			this.serverConfigItem.MinimumSize = new System.Drawing.Size(150, 42);
 			this.serverConfigItem.Name = "serverConfigItem";
@@ -103,7 +103,7 @@ namespace RFServiceConfig.SqlConnection.UI {
 			this.productionConfigItem.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
 			this.productionConfigItem.Dock = System.Windows.Forms.DockStyle.Fill;
 			this.productionConfigItem.Location = new System.Drawing.Point(3, 195);
-			this.productionConfigItem.LogicType = typeof(RFServiceConfig.SqlConnection.UI.ProductionSqlConnectionConfigLogic);
+			this.productionConfigItem.LogicType = typeof(RFServiceConfig.SqlConnection.ProductionSqlConnectionConfigLogic);
 			this.productionConfigItem.MinimumSize = new System.Drawing.Size(150, 0);
 			this.productionConfigItem.Name = "productionConfigItem";
 			this.productionConfigItem.Size = new System.Drawing.Size(338, 42);
@@ -115,7 +115,7 @@ namespace RFServiceConfig.SqlConnection.UI {
 			this.globalOdbcConfigItem.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
 			this.globalOdbcConfigItem.Dock = System.Windows.Forms.DockStyle.Fill;
 			this.globalOdbcConfigItem.Location = new System.Drawing.Point(3, 51);
-			this.globalOdbcConfigItem.LogicType = typeof(RFServiceConfig.SqlConnection.UI.GlobalOdbcSqlConnectionConfigLogic);
+			this.globalOdbcConfigItem.LogicType = typeof(RFServiceConfig.SqlConnection.GlobalOdbcSqlConnectionConfigLogic);
 			this.globalOdbcConfigItem.MinimumSize = new System.Drawing.Size(150, 0);
 			this.globalOdbcConfigItem.Name = "globalOdbcConfigItem";
 			this.globalOdbcConfigItem.Size = new System.Drawing.Size(338, 42);

@@ -1,0 +1,72 @@
+using System;
+using System.IO;
+using System.Security.Cryptography;
+using System.Security.Cryptography.Xml;
+using System.Xml;
+using CommonInstall;
+using CommonInstall.Activation.Tasks;
+using CommonInstall.Features;
+using Lorvidex.Solo.Licensing;
+using WelleTec.Install;
+using Xunit;
+
+namespace Fax.Suite.Tests.Install
+{
+	public class InstallerRulesTests
+	{
+		[Fact]
+		public void CheckingASubfeatureAddsItsParentAndRemovingTheLastOneRemovesIt()
+		{
+			var features = new FeatureCollection(new CommonInstallEnvironment());
+			var components = new ServerComponentsFeature(null, features);
+			features.Add(components);
+			var workServer = features.Find<WorkServerFeature>();
+
+			workServer.Checked = true;
+			Assert.True(components.Checked);
+			Assert.Equal(FeatureChange.Add, components.RequestedChange);
+
+			workServer.Checked = false;
+			Assert.False(components.Checked);
+		}
+
+		[Fact]
+		public void UpgradeSituationFollowsTheInstalledVersion()
+		{
+			Assert.Equal(UpgradeSituation.Upgradable, InstallVersionInfo.GetUpgradeSituation(new Version("10.6.3.3070")));
+			Assert.Equal(UpgradeSituation.TooOld, InstallVersionInfo.GetUpgradeSituation(new Version("10.5.0.0")));
+			Assert.Equal(UpgradeSituation.TooNew, InstallVersionInfo.GetUpgradeSituation(new Version("11.0.0.0")));
+			// a build of the same release at or above this one needs no upgrade
+			Assert.Equal(UpgradeSituation.NoNeedToUpgrade, InstallVersionInfo.GetUpgradeSituation(new Version("10.9.0.0")));
+		}
+
+		[Fact]
+		public void LicensePageRefusesATamperedLicenseFile()
+		{
+			var document = new XmlDocument();
+			document.LoadXml("<ProductLicenses><ProductLicense Type=\"Production\"><ActivationString>000000000000</ActivationString>"
+				+ "<Product><Name>WelleTec</Name><Version>1.0</Version></Product><ExpirationDate>2099-12-31T00:00:00</ExpirationDate>"
+				+ "</ProductLicense></ProductLicenses>");
+			var signed = new SignedXml(document) { SigningKey = new RSACryptoServiceProvider(1024) };
+			var reference = new Reference("");
+			reference.AddTransform(new XmlDsigEnvelopedSignatureTransform());
+			signed.AddReference(reference);
+			signed.ComputeSignature();
+			document.DocumentElement.AppendChild(document.ImportNode(signed.GetXml(), true));
+			document.SelectSingleNode("//ExpirationDate").InnerText = "2199-12-31T00:00:00";
+			string file = Path.GetTempFileName();
+			document.Save(file);
+			try
+			{
+				bool installedBefore = File.Exists(LicenseActivation.LicenseFile);
+				var error = Assert.Throws<LicensingException>(() => LicenseActivation.InstallLicense(file));
+				Assert.Contains("signature", error.Message);
+				Assert.Equal(installedBefore, File.Exists(LicenseActivation.LicenseFile));
+			}
+			finally
+			{
+				File.Delete(file);
+			}
+		}
+	}
+}
