@@ -36,7 +36,9 @@ namespace OCEBaseClass
     public enum eSupportedInputTypes
     {
         OCR_TIFF = 0,
-        OCR_301 = 1
+        OCR_301 = 1,
+        // Passed by RecoStarModule: the file is used as it is, like a TIFF.
+        UNKNOWN = -1
     }
 
     [ClassInterface(ClassInterfaceType.None)]
@@ -369,13 +371,11 @@ namespace OCEBaseClass
         /// <summary>
         /// Performs the entire OCR Process
         ///   InitRecoStar
-        ///   LoadProject
-        ///   DoOCR
+        ///   PerformOCR (image enhancement when enabled, LoadProject, DoOCR)
         /// </summary>
         public bool RecoStarConvert()
         {
             bool bReturn = false;
-            PFileList fileList = null;
 
             try
             {
@@ -389,29 +389,9 @@ namespace OCEBaseClass
                 }
                 else
                 {
-                    // BuildFileList may throw on a failed AddFile. The catch below logs it and the
-                    // method returns false.
-                    fileList = BuildFileList();
-
-                    string projectFilename;
-                    if (this.IsBarcodeEnabled)
-                        projectFilename = Path.GetFullPath(ProductInfo.GetBaseFolder(String.Empty) + RECOSTAR_PROJECT_FILE_BARCODE);
-                    else
-                        projectFilename = Path.GetFullPath(ProductInfo.GetBaseFolder(String.Empty) + RECOSTAR_PROJECT_FILE);
-
-                    if (!LoadProject(projectFilename))
-                    {
-                        trace.Error("LoadProject Failed");
-                    }
-                    else if (DoOCR(fileList))
-                    {
-                        trace.Info("PerformOCR Succeeded");
-                        bReturn = true;
-                    }
-                    else
-                    {
-                        trace.Error("PerformOCR Failed");
-                    }
+                    // PerformOCR builds the file list, runs the image enhancement when the imageDir
+                    // constructor enabled it, then the OCR, and deletes the temporary page files.
+                    bReturn = PerformOCR();
                 }
 
                 trace.Info("OCE Base has ended normally");
@@ -433,14 +413,7 @@ namespace OCEBaseClass
                     MProject = null;
                 }
             }
-            // The forced collection runs before the temporary page files are deleted, presumably
-            // so that released engine COM objects let go of those files.
             GC.Collect();
-
-            // The temporary files are removed only if the list was built. If BuildFileList threw
-            // partway through, pages already converted stay in the temp folder.
-            if (fileList != null)
-                CleanupFileList(fileList);
 
             return bReturn;
         }

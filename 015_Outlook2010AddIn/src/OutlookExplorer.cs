@@ -16,6 +16,34 @@ namespace Outlook2010AddIn
         public event System.EventHandler Close;
         
         public event System.EventHandler<OutlookExplorer.InvalidateEventArgs> InvalidateControl;
+
+        /// <summary>
+        /// Wraps an explorer: a mail item selected in it goes out as a plain note when forwarded, and Close is raised
+        /// when the explorer closes.
+        /// </summary>
+        public OutlookExplorer(Microsoft.Office.Interop.Outlook.Explorer explorer) {
+            this.MWindow = explorer;
+            this.MWindow.SelectionChange += this.SelectionChange;
+            ((Outlook.ExplorerEvents_10_Event)this.MWindow).Close += this.WindowClose;
+        }
+
+        private void SelectionChange() {
+            foreach (object item in this.MWindow.Selection) {
+                var mailItem = item as Outlook.MailItem;
+                if (mailItem != null) {
+                    ((Outlook.ItemEvents_10_Event)mailItem).Forward -= this.OutlookExplorer_Forward;
+                    ((Outlook.ItemEvents_10_Event)mailItem).Forward += this.OutlookExplorer_Forward;
+                }
+            }
+        }
+
+        private void WindowClose() {
+            this.MWindow.SelectionChange -= this.SelectionChange;
+            ((Outlook.ExplorerEvents_10_Event)this.MWindow).Close -= this.WindowClose;
+            if ((this.Close != null)) {
+                this.Close(this, System.EventArgs.Empty);
+            }
+        }
         
         private void OutlookExplorer_Forward(object Forward, ref bool Cancel) {
             ((Outlook.MailItem)(Forward)).MessageClass = "IPM.NOTE";

@@ -1,5 +1,4 @@
 namespace Outlook2010AddIn {
-    using Microsoft.VisualStudio.Tools.Applications.Runtime;
     using System;
 
     using Outlook = Microsoft.Office.Interop.Outlook;
@@ -16,6 +15,30 @@ namespace Outlook2010AddIn {
         private Microsoft.Office.Interop.Outlook.MailItem MMailItem;
         
         public event System.EventHandler Close;
+
+        /// <summary>
+        /// Wraps an inspector showing a mail item: marks its fax state when it is saved or sent, and raises Close
+        /// when the inspector closes.
+        /// </summary>
+        public OutlookInspector(Microsoft.Office.Interop.Outlook.Inspector inspector)
+        {
+            this.mWindow = inspector;
+            this.MMailItem = (Outlook.MailItem)inspector.CurrentItem;
+            this.MMailItem.Write += this.ItemWrite;
+            ((Outlook.ItemEvents_10_Event)this.MMailItem).Send += this.SendFax;
+            this.mWindow.PageChange += MWindowPageChange;
+            ((Outlook.InspectorEvents_10_Event)this.mWindow).Close += this.WindowClose;
+        }
+
+        private void WindowClose()
+        {
+            this.MMailItem.Write -= this.ItemWrite;
+            ((Outlook.ItemEvents_10_Event)this.MMailItem).Send -= this.SendFax;
+            this.mWindow.PageChange -= MWindowPageChange;
+            ((Outlook.InspectorEvents_10_Event)this.mWindow).Close -= this.WindowClose;
+            if (this.Close != null)
+                this.Close(this, System.EventArgs.Empty);
+        }
         
         private void ItemWrite(ref bool cancel)
         {

@@ -15,6 +15,8 @@ namespace OutlookAddInControls
     public FaxStatusWindow( )
       {
       InitializeComponent( );
+      // The fax viewers opened from the list are owned by this window.
+      FaxModel.parentWindow = this;
       }
 
     private void ExitMenuClick( object sender, RoutedEventArgs e )

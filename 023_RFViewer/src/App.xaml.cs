@@ -29,8 +29,8 @@ namespace RFViewer
         {
             owner = owner ?? MainWindow;
             return owner != null && owner.IsVisible
-                ? MessageBox.Show(owner, message, Properties.Resources.MainWindow_Title, buttons)
-                : MessageBox.Show(message, Properties.Resources.MainWindow_Title, buttons);
+                ? MessageBox.Show(owner, message, global::RFViewer.Properties.Resources.MainWindow_Title, buttons)
+                : MessageBox.Show(message, global::RFViewer.Properties.Resources.MainWindow_Title, buttons);
         }
     }
 }

@@ -105,7 +105,7 @@ namespace Microsoft.Office.Interop.Outlook
         public UserProperty Add(string Name, OlUserPropertyType Type, object AddToFolderFields = null, object DisplayFormat = null)
         {
             var p = Find(Name) ?? new UserPropertyClass { Name = Name, Value = "" };
-            if (!Contains(p)) Add(p);
+            if (!Contains(p)) base.Add(p);
             return p;
         }
     }
@@ -118,7 +118,7 @@ namespace Microsoft.Office.Interop.Outlook
 
     class RecipientsClass : List<Recipient>, Recipients
     {
-        public Recipient Add(string Name) { var r = new RecipientClass { Name = Name, Type = (int)OlMailRecipientType.olTo }; Add(r); return r; }
+        public Recipient Add(string Name) { var r = new RecipientClass { Name = Name, Type = (int)OlMailRecipientType.olTo }; base.Add(r); return r; }
     }
 
     class RecipientClass : Recipient
@@ -135,7 +135,7 @@ namespace Microsoft.Office.Interop.Outlook
         public Attachment Add(object Source, object Type = null, object Position = null, object DisplayName = null)
         {
             var a = new AttachmentClass { FileName = System.IO.Path.GetFileName((string)Source), DisplayName = DisplayName as string ?? System.IO.Path.GetFileName((string)Source) };
-            Add(a);
+            base.Add(a);
             return a;
         }
     }

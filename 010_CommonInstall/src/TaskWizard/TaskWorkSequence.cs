@@ -59,13 +59,16 @@ namespace TaskWizard
 
 			TaskCollection problems = worker.GetUnsolvableTasks();
 			problems.AddRange(worker.GetUserTasks());
-			if (problems.Count > 0 || worker.HasTasksToRun())
+			TaskCollection preview = worker.GetPreviewTasks().FindAll(task => task.Visible, false);
+			if (problems.Count > 0 || preview.Count > 0)
 			{
 				displayedTaskPages = true;
-				yield return new TaskListPage(worker.GetPreviewTasks(), problems.Count == 0);
+				yield return new TaskListPage(preview, problems.Count == 0);
 				if (MostRecentResult == WizardResult.Back)
 					yield break;
-
+			}
+			if (worker.HasTasksToRun())
+			{
 				WizardWorkerPage workerPage = new WizardWorkerPage(worker);
 				workerPage.Title = worker.WorkDescription;
 				workerPage.PageMessage = loc.Get("WorkerMessage", "Please wait while the changes are applied.");

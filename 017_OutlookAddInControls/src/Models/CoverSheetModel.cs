@@ -176,10 +176,9 @@ namespace OutlookAddInControls.Models
             {
                 for (coverSheetIndex = 0; coverSheetIndex < this.coverSheets.Count; ++coverSheetIndex)
                 {
-                    // Compares a lowercased name against the stored value with case-sensitive
-                    // equality, so a stored name with upper-case letters never matches and the
-                    // index stays 0.
-                    if (this.coverSheets[coverSheetIndex].RemoteShortNameExtension.ToLower() == SenderCoverSheetSelected)
+                    // Case-insensitive match against the stored name; with no match the index
+                    // stays 0.
+                    if (string.Equals(this.coverSheets[coverSheetIndex].RemoteShortNameExtension, SenderCoverSheetSelected, StringComparison.OrdinalIgnoreCase))
                     {
                         coverSheetSelectedIndex = coverSheetIndex;
                     }
@@ -247,7 +246,7 @@ namespace OutlookAddInControls.Models
                 {
                     for (coverSheetIndex = 0; coverSheetIndex < this.coverSheets.Count; ++coverSheetIndex)
                     {
-                        if (this.coverSheets[coverSheetIndex].RemoteShortNameExtension.ToLower() == SenderCoverSheetSelected)
+                        if (string.Equals(this.coverSheets[coverSheetIndex].RemoteShortNameExtension, SenderCoverSheetSelected, StringComparison.OrdinalIgnoreCase))
                         {
                             coverSheetSelectedIndex = coverSheetIndex;
                         }

@@ -23,8 +23,8 @@ namespace OutlookAddInControls.Models
     /// </summary>
     public class FaxModel : ModelBase
     {
-        private readonly Microsoft.Office.Interop.Outlook.Application currentApplication;
-        private readonly Microsoft.Office.Interop.Outlook.MailItem currentMailItem;
+        private Microsoft.Office.Interop.Outlook.Application currentApplication;
+        private Microsoft.Office.Interop.Outlook.MailItem currentMailItem;
         private Document document = null;
         private DataRow dataRow;
         private FaxStatusModel parent;
@@ -80,8 +80,11 @@ namespace OutlookAddInControls.Models
             {
                 imageFilePaths.Add(file.FullPath);
             }
-            // currentMailItem and currentApplication are never assigned in this class, so the
-            // viewer always receives null for both here.
+            // The viewer forwards through the running Outlook (the add-in sets CurrentOlApplication at
+            // startup); it builds its forwarding draft from a new mail item of that Outlook.
+            currentApplication = FaxViewerModel.CurrentOlApplication;
+            if (currentApplication != null)
+                currentMailItem = (Microsoft.Office.Interop.Outlook.MailItem)currentApplication.CreateItem(Microsoft.Office.Interop.Outlook.OlItemType.olMailItem);
             FaxViewerWindow viewer = new FaxViewerWindow(imageFilePaths, faxFolderPath, "", currentMailItem, currentApplication, document);
             viewer.Closing += new CancelEventHandler(viewer_Closing);
             viewer.Closed += new EventHandler(viewer_Closed);

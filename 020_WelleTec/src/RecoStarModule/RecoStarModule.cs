@@ -30,7 +30,7 @@ namespace RecoStarModule
             //  All items are required and separed by a space.
 
             //Lets use RegEx to get our arguments out.
-            Regex r = new Regex(@"(?<args>(?<=\-)[tiosbec]{1}\s+[\\:A-Z,a-z,0-9\. ]+\b)");
+            Regex r = new Regex(@"(?<args>(?<=\-)[tiosbec]{1}\s+[\\/:A-Z,a-z,0-9\._ ]+\b)");
             // The pattern matches across this joined string, so a value may contain spaces; it
             // runs until the last word boundary before the next "-".
             string allArgs = string.Join(" ", args);

@@ -5,6 +5,7 @@ using Hummingbird.DM.Extensions.Interop.DOCSObjects;
 using System.IO;
 using System.Windows.Forms;
 using Fax.Localization;
+using Application = Hummingbird.DM.Extensions.Interop.DOCSObjects.Application;
 
 namespace RFeDocsOMExtender
 {

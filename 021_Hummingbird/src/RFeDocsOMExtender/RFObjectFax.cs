@@ -197,7 +197,7 @@ namespace RFeDocsOMExtender
             }
             catch (Exception ex)
             {
-                log.Error(LogLevel.Full, new LocalizedString(GetType(), "SetDefaultPrinter.Error",
+                log.Error(LogLevel.Verbose, new LocalizedString(GetType(), "SetDefaultPrinter.Error",
                     "Problem setting the default printer - {0}."), ex);
             }
         }

@@ -109,10 +109,6 @@ namespace RFeDocsOMExtender
             }
         }
 
-        ~RFWrapper()
-        {
-        }
-
         /// <summary>
         /// Every failure, including a null profiles argument, is logged and shown to the user here
         /// and is never rethrown, so callers always see a normal return.
@@ -131,7 +127,7 @@ namespace RFeDocsOMExtender
             {
                 LocalizedString text = new LocalizedString(GetType(), "SendFax.Error", "Error creating fax object: {0}");
 
-                log.Error(LogLevel.None, text, e);
+                log.Error(LogLevel.Critical, text, e);
 
                 MessageBox.Show(string.Format(text, ExceptionFormatter.FormatUser(e)), errorTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
@@ -167,7 +163,7 @@ namespace RFeDocsOMExtender
             {
                 LocalizedString text = new LocalizedString(GetType(), "ImportFax.Error", "Error importing fax: {0}");
 
-                log.Error(LogLevel.None, text, e);
+                log.Error(LogLevel.Critical, text, e);
 
                 MessageBox.Show(string.Format(text, ExceptionFormatter.FormatUser(e)), errorTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
@@ -219,7 +215,7 @@ namespace RFeDocsOMExtender
             {
                 LocalizedString text = new LocalizedString(GetType(), "ImportFile.Error", "Error importing file: {0}");
 
-                log.Error(LogLevel.None, text, e);
+                log.Error(LogLevel.Critical, text, e);
 
                 MessageBox.Show(string.Format(text, ExceptionFormatter.FormatUser(e)), errorTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 success = false;                

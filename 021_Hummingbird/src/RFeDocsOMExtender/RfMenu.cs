@@ -9,6 +9,10 @@ namespace RFeDocsOMExtender
 	/// Menu extension that adds the send-fax verb to the document menu and passes the selected
 	/// profiles to the fax wrapper.
 	/// </summary>
+	[ComVisible(true)]
+	[Guid("2D89BD3C-1AEB-42CB-8F3E-81AD5776B281")]
+	[ProgId("RFeDocsOMExtender.RfMenu")]
+	[ClassInterface(ClassInterfaceType.None)]
 	public class RfMenu : IOMEventHandler, IOMDocumentMenuSink
 	{
 		private const string SendFaxVerb = "WELLETECSend";

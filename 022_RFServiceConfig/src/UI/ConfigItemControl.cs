@@ -17,6 +17,7 @@ namespace RFServiceConfig.UI
         private readonly TextBox display = new TextBox();
         private readonly Button modify = new Button();
         private bool loaded;
+        private readonly ToolTip problemTip = new ToolTip();
 
         public ConfigItemControl()
         {
@@ -58,7 +59,7 @@ namespace RFServiceConfig.UI
 
         /// <summary>
         /// Asks the logic whether it applies to the server and loads its value. When that cannot
-        /// be told, the item stays, showing why, and can be edited if its value loads.
+        /// be told, the item stays and can be edited if its value loads; the reason is its tooltip.
         /// </summary>
         public void LoadData(string serverName)
         {
@@ -87,8 +88,9 @@ namespace RFServiceConfig.UI
                 problem = (problem == null ? "" : problem + " ") + ExceptionFormatter.FormatUser(e, " ");
             }
             ShowData();
-            if (problem != null)
+            if (!loaded)
                 display.Text = problem;
+            problemTip.SetToolTip(display, problem);
         }
 
         private void ShowData()

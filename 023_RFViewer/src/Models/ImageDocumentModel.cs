@@ -356,6 +356,12 @@ namespace RFViewer.Models
         /// <summary>Renders the shown page with its annotations at the image's own size and resolution; saves it when a file is given.</summary>
         private BitmapSource RenderCurrentPage(string fileName, string format, double rotation)
         {
+            // The tabs share one ImageView: this document is shown in it first.
+            if (view == null || view.DataContext != this)
+            {
+                Main.CurrentDocument = this;
+                App.Current.MainWindow.UpdateLayout();
+            }
             view.UpdateLayout();
             if (fileName != null)
             {

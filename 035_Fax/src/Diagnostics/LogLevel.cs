@@ -18,19 +18,10 @@ namespace Fax.Diagnostics
         [EnumMember]Verbose,
         [EnumMember]Diagnostic,
 
-        // Other names callers give these levels; they serialize as the level they stand for.
+        // Other names some callers still give these levels (Fax.Imaging, RFeDocsOMExtender; they are asked to use the
+        // four names above). They serialize as the level they stand for, but ToString may print them instead.
         None = Critical,
-        Minimal = Critical,
-        Error = Critical,
-        Failed = Critical,
-        Minor = Critical,
-        Warning = Critical,
-        Short = Normal,
-        Info = Normal,
-        Notify = Normal,
         Full = Verbose,
-        Event = Verbose,
-        Debug = Diagnostic,
-        Comment = Diagnostic
+        Debug = Diagnostic
     }
 }

@@ -147,6 +147,7 @@ namespace CommonInstall.Activation.Tasks
 
 		public LicensePage(CommonInstallManager manager)
 		{
+			Name = GetType().Name;
 			this.manager = manager;
 			Title = loc.Get("Title", "License");
 			Subtitle = loc.Get("Subtitle", "The server needs a license activated for this computer.");

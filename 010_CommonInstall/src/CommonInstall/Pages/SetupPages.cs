@@ -26,6 +26,7 @@ namespace CommonInstall.Pages
 
 		protected ChoicePage(string title, string subtitle, string message, params string[] options)
 		{
+			Name = GetType().Name;
 			Title = title;
 			Subtitle = subtitle;
 			panel.Dock = DockStyle.Fill;
@@ -145,6 +146,7 @@ namespace CommonInstall.Pages
 
 		public RemovalPage(bool removeDataToo)
 		{
+			Name = GetType().Name;
 			Title = loc.Get("Title", "Remove Data");
 			Subtitle = loc.Get("Subtitle", "The server is being removed.");
 			checkData.Text = loc.Get("RemoveData", "Also &remove the server's data (database, images and settings).");
@@ -172,6 +174,7 @@ namespace CommonInstall.Pages
 
 		public FeaturePage(CommonInstallManager manager)
 		{
+			Name = GetType().Name;
 			this.manager = manager;
 			Title = loc.Get("Title", "Select Features");
 			Subtitle = loc.Get("Subtitle", "Check the features to install; uncheck the features to remove.");
@@ -262,6 +265,7 @@ namespace CommonInstall.Pages
 
 		public InstallFolderPage(CommonInstallManager manager, string folder)
 		{
+			Name = GetType().Name;
 			this.manager = manager;
 			Title = loc.Get("Title", "Installation Folder");
 			Subtitle = loc.Get("Subtitle", "Choose the folder the product is installed in.");
@@ -423,6 +427,7 @@ namespace CommonInstall.Pages
 
 		public SqlServerPage(CommonInstallManager manager)
 		{
+			Name = GetType().Name;
 			this.manager = manager;
 			labelDescription.SetBounds(10, 0, 460, 40);
 			Controls.Add(labelDescription);

@@ -21,6 +21,7 @@ namespace TaskWizard.Pages
 
 		public MessagePage(string title, string subtitle, string message, string details)
 		{
+			Name = GetType().Name;
 			Title = title;
 			Subtitle = subtitle;
 			labelMessage.Text = message;
@@ -130,6 +131,7 @@ namespace TaskWizard.Pages
 
 		public TaskListPage(TaskCollection tasks, bool canContinue)
 		{
+			Name = GetType().Name;
 			Title = loc.Get("Title", "Review Tasks");
 			Subtitle = canContinue
 				? loc.Get("CanContinue", "The following tasks will be performed. Click Next to continue.")
@@ -144,8 +146,6 @@ namespace TaskWizard.Pages
 			list.Columns.Add(loc.Get("Details", "Details"), 300);
 			foreach (Task task in tasks)
 			{
-				if (!task.Visible)
-					continue;
 				list.SmallImageList.Images.Add(task.StatusIcon);
 				ListViewItem item = new ListViewItem(new string[] { task.Name, task.StatusText, task.UserMessage }, list.SmallImageList.Images.Count - 1);
 				item.ToolTipText = task.Description;
@@ -168,6 +168,7 @@ namespace TaskWizard.Pages
 
 		protected TaskTestPage()
 		{
+			Name = GetType().Name;
 			Title = loc.Get("Title", "Review Tasks");
 			Subtitle = loc.Get("Subtitle", "These are the tasks for the chosen action.");
 			tree.Location = new Point(0, 27);

@@ -13,7 +13,6 @@ namespace Hummingbird.DM.Extensions.Interop.DOCSObjects
     [Guid("1CF0DE76-8CAE-11D1-82A2-0060083F9B01")]
     [ComVisible(true)]
     [ComImport]
-    [TypeIdentifier]
     public interface IApplication : IOMErrInfo
     {
         /// <summary>

@@ -14,7 +14,6 @@ namespace Hummingbird.DM.Extensions.Interop.DOCSObjects
     [Guid("560CC8F1-B1A4-11D1-8AF5-00609775D351")]
     [ComVisible(true)]
     [ComImport]
-    [TypeIdentifier]
     public interface IBCEnumVerbs : IEnumerable
     {
         /// <summary>

@@ -13,7 +13,6 @@ namespace Hummingbird.DM.Extensions.Interop.DOCSObjects
     [ComVisible(true)]
     [ComImport]
     [Guid("560CC8F7-B1A4-11D1-8AF5-00609775D351")]
-    [TypeIdentifier]
     public interface IBCVerb
     {
         /// <summary>

@@ -14,7 +14,6 @@ namespace Hummingbird.DM.Extensions.Interop.DOCSObjects
     [Guid("C47B9C90-9A59-11D2-A1A7-00A024746293")]
     [ComVisible(true)]
     [ComImport]
-    [TypeIdentifier]
     [DefaultMember("Item")]
     public interface IDOCSForms : IEnumerable
     {

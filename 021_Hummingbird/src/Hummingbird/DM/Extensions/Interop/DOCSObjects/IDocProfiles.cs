@@ -14,7 +14,6 @@ namespace Hummingbird.DM.Extensions.Interop.DOCSObjects
     [ComVisible(true)]
     [ComImport]
     [Guid("1CF0DE88-8CAE-11D1-82A2-0060083F9B01")]
-    [TypeIdentifier]
     public interface IDocProfiles : IEnumerable
     {
         /// <summary>

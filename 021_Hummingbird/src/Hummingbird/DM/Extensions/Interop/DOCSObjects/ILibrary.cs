@@ -8,7 +8,6 @@ namespace Hummingbird.DM.Extensions.Interop.DOCSObjects
 	/// Dispatch IDs identify members to the host, so each DispId must stay as declared even if a
 	/// member is renamed.
 	/// </summary>
-	[TypeIdentifier]
 	[Guid("1CF0DE78-8CAE-11D1-82A2-0060083F9B01")]
 	[ComImport]
 	public interface ILibrary : IOMErrInfo

@@ -8,7 +8,6 @@ namespace Hummingbird.DM.Extensions.Interop.DOCSObjects
     /// Method order here defines the vtable slots, so members must not be reordered, inserted or
     /// removed without breaking calls into the host.
     /// </summary>
-    [TypeIdentifier]
     [Guid("241ED4D0-D840-11D1-8B2B-00609775D351")]
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     [ComImport]

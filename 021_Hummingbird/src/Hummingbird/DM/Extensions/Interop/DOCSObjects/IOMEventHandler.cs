@@ -5,10 +5,9 @@ using System.Runtime.InteropServices;
 namespace Hummingbird.DM.Extensions.Interop.DOCSObjects
 {
     /// <summary>
-    /// Embedded COM type-equivalence declaration; the GUID and IUnknown layout must match the
+    /// COM interface declaration; the GUID and IUnknown layout must match the
     /// host's registered interface, or the cast from the host object fails at runtime.
     /// </summary>
-    [TypeIdentifier]
     [Guid("36954E50-D81E-11D1-8B2B-00609775D351")]
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     [ComImport]

@@ -8,7 +8,6 @@ namespace Hummingbird.DM.Extensions.Interop.DOCSObjects
     /// Only the members this add-in calls are declared; the DispId values, not their order, select
     /// the host member.
     /// </summary>
-    [TypeIdentifier]
     [Guid("1CF0DE7E-8CAE-11D1-82A2-0060083F9B01")]
     [ComImport]
     public interface IProfile : IOMErrInfo

@@ -7,7 +7,6 @@ namespace Hummingbird.DM.Extensions.Interop.DOCSObjects
 	/// <summary>
 	/// Members are bound by DispId; the gaps between the IDs are members not declared here.
 	/// </summary>
-	[TypeIdentifier]
 	[Guid("1CF0DE82-8CAE-11D1-82A2-0060083F9B01")]
 	[ComImport]
 	public interface IVersion : IOMErrInfo

@@ -1,0 +1,55 @@
+// Example for the Outlook add-in (015): plays Outlook's part here, where Outlook and the VSTO runtime can't be had.
+// It creates the add-in over the stand-in Outlook (Microsoft.Office.Interop.Outlook.ApplicationClass), raises its
+// startup, opens a fax item with the fields of the fax form (the add-in wraps the inspector and shows the fax form
+// region), saves and sends it, and prints the item's fax state.
+using System;
+using Microsoft.Office.Interop.Outlook;
+using Outlook2010AddIn;
+
+public static class Program
+{
+    static void Main()
+    {
+        var outlook = new ApplicationClass();
+        var addIn = new ThisAddIn(outlook);
+        try
+        {
+            addIn.OnStartup();
+            Console.WriteLine("Add-in started.");
+        }
+        catch (System.Exception e)
+        {
+            Console.WriteLine("Add-in startup stopped: " + e.GetType().FullName + ": " + e.Message);
+        }
+
+        var mail = (MailItem)outlook.CreateItem(OlItemType.olMailItem);
+        mail.MessageClass = "IPM.Note.WelleTec.Adv";
+        mail.Subject = "Example fax";
+        foreach (string name in ("RFState RFBI1 RFBI2 RFFaxServerName RFSendFCS RFFCSFile RFFromName RFPersonalVoiceNumber RFPersonalFaxNumber " +
+            "RFGeneralFaxNumber RFFaxRes RFLibDocList RFPreviewFax RFSmartResume RFSecureSendID RFRecipientNotifyAddress RFSecureDocsEnabled " +
+            "RFSDCreatePDF RFSDPDFPassword RFSDPDFPrint RFSDPDFChange RFSDPDFCopy RFSDPDFAnnotate RFSDPDFSaveAs RFSDUseCertifiedDelivery " +
+            "RFDelaySend RFDelaySendTime RFFormOverlay RFUseFormOverlay RFPdfAttachType").Split(' '))
+            mail.UserProperties.Add(name, OlUserPropertyType.olText).Value = "";
+        mail.UserProperties["RFState"].Value = "RF_NEW";
+        mail.UserProperties["RFSecureDocsEnabled"].Value = "1";
+        mail.UserProperties["RFSDCreatePDF"].Value = "1";
+        mail.UserProperties["RFSDPDFPassword"].Value = "secret";
+
+        try
+        {
+            mail.Display();
+        }
+        catch (System.Exception e)
+        {
+            Console.WriteLine("Showing the fax form region failed: " + e.GetType().FullName + ": " + e.Message);
+        }
+        Console.WriteLine("Open inspectors: " + outlook.Inspectors.Count);
+
+        mail.Save();
+        Console.WriteLine("After save: RFState = " + mail.UserProperties["RFState"].Value);
+        mail.Send();
+        Console.WriteLine("After send: RFState = " + mail.UserProperties["RFState"].Value + ", RFSDPDFPassword = " + mail.UserProperties["RFSDPDFPassword"].Value);
+        Console.WriteLine("Open inspectors: " + outlook.Inspectors.Count);
+        addIn.OnShutdown();
+    }
+}
