@@ -168,11 +168,15 @@ namespace WelleTec.Api.Common
 		}
 
 		/// <summary>Work request types of the server's queue.</summary>
-		public enum REQUESTS : uint
+		/// <summary>Work request types: bit flags (the work request filters OR them into one mask).</summary>
+		[Flags] public enum REQUESTS : uint
 		{
-			NONE = 0, PRINT, COMPLETE, CONVERTLIST, CONVERTPS, CONVERTPCL5, OVERLAY, MAKE_COVERSHEET, VALIDATE, DELETEFILE, ARCHIVE, DO_OCR,
-			OCR_ROUTING, FILE_ROUTING, NETWORK_MESSAGE, GENERICMAILMSG, GENERICMAILROUTE, GROUPWISEMAILMSG, GROUPWISEMAILROUTE, LOTUS_MESSAGE,
-			LOTUS_ROUTE, INTERCONNECTED, TELSVR_REPLY, EMAIL_PREVIEW, BUILD_FOD_CATALOGS, SYNCHRONISE, XDC, EXIT
+			NONE = 0, PRINT = 1u << 0, COMPLETE = 1u << 1, CONVERTLIST = 1u << 2, CONVERTPS = 1u << 3, CONVERTPCL5 = 1u << 4,
+			OVERLAY = 1u << 5, MAKE_COVERSHEET = 1u << 6, VALIDATE = 1u << 7, DELETEFILE = 1u << 8, ARCHIVE = 1u << 9, DO_OCR = 1u << 10,
+			OCR_ROUTING = 1u << 11, FILE_ROUTING = 1u << 12, NETWORK_MESSAGE = 1u << 13, GENERICMAILMSG = 1u << 14,
+			GENERICMAILROUTE = 1u << 15, GROUPWISEMAILMSG = 1u << 16, GROUPWISEMAILROUTE = 1u << 17, LOTUS_MESSAGE = 1u << 18,
+			LOTUS_ROUTE = 1u << 19, INTERCONNECTED = 1u << 20, TELSVR_REPLY = 1u << 21, EMAIL_PREVIEW = 1u << 22,
+			BUILD_FOD_CATALOGS = 1u << 23, SYNCHRONISE = 1u << 24, XDC = 1u << 25, EXIT = 1u << 26
 		}
 
 		/// <summary>Activated feature bits of the server.</summary>

@@ -257,7 +257,7 @@ namespace Fax.Imaging
                     result.Dispose();
                 }
 
-                Log.Info(LogLevel.Debug, "CreateMultipageTiff took {0} seconds to execute.", (DateTime.UtcNow - startTime).TotalSeconds);
+                Log.Info(LogLevel.Diagnostic, "CreateMultipageTiff took {0} seconds to execute.", (DateTime.UtcNow - startTime).TotalSeconds);
             }
         }
 

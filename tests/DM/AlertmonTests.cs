@@ -18,23 +18,16 @@ namespace Fax.Suite.Tests.DM
         {
             var counters = new AlertmonPerformceCounters();
             string category = "Alertmon Test " + Guid.NewGuid().ToString("N"), error;
-            try
-            {
-                Assert.True(counters.CreateCategory(category, "Alertmon test counters", Counters, out error), error);
-                // An existing category is deleted and created again.
-                Assert.True(counters.CreateCategory(category, "Alertmon test counters", Counters, out error), error);
-                Assert.Equal(2, new PerformanceCounterCategory(category).GetCounters().Length);
+            Assert.True(counters.CreateCategory(category, "Alertmon test counters", Counters, out error), error);
+            // An existing category is deleted and created again. (Mono deletes no category once one of
+            // its counters has been set, so the category stays until the process ends.)
+            Assert.True(counters.CreateCategory(category, "Alertmon test counters", Counters, out error), error);
+            Assert.Equal(2, new PerformanceCounterCategory(category).GetCounters().Length);
 
-                Assert.True(counters.UpdateCounter(category, "Alerts", null, 42, out error));
-                Assert.Equal("SUCCESS", error);
-                using (var counter = new PerformanceCounter(category, "Alerts", true))
-                    Assert.Equal(42, counter.RawValue);
-            }
-            finally
-            {
-                if (PerformanceCounterCategory.Exists(category))
-                    PerformanceCounterCategory.Delete(category);
-            }
+            Assert.True(counters.UpdateCounter(category, "Alerts", null, 42, out error));
+            Assert.Equal("SUCCESS", error);
+            using (var counter = new PerformanceCounter(category, "Alerts", true))
+                Assert.Equal(42, counter.RawValue);
         }
 
         [Fact]

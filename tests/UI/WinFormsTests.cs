@@ -17,6 +17,7 @@ namespace Fax.Suite.Tests.UI
     /// formatting, and the dialogs with their control bars. Each test runs on its own STA thread with its own message pump.
     /// Only rows of the test's own log categories are read, since other tests may log at the same time.
     /// </summary>
+    [Collection("WinForms")]
     public class WinFormsTests
     {
         static void RunSta(Action action)

@@ -16,12 +16,6 @@ namespace Fax.Diagnostics
         [EnumMember]Critical,
         [EnumMember]Normal,
         [EnumMember]Verbose,
-        [EnumMember]Diagnostic,
-
-        // Other names some callers still give these levels (Fax.Imaging, RFeDocsOMExtender; they are asked to use the
-        // four names above). They serialize as the level they stand for, but ToString may print them instead.
-        None = Critical,
-        Full = Verbose,
-        Debug = Diagnostic
+        [EnumMember]Diagnostic
     }
 }

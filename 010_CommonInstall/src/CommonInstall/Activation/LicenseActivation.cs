@@ -37,7 +37,7 @@ namespace CommonInstall.Activation.Tasks
 		{
 			get
 			{
-				return Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Lorvidex\\Licenses"),
+				return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Lorvidex", "Licenses",
 					Product.ToUpperInvariant() + ".xml");
 			}
 		}

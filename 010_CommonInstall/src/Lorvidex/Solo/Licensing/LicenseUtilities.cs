@@ -445,7 +445,8 @@ namespace Lorvidex.Solo.Licensing
                 string licenseFolder = Path.Combine(
                     Environment.GetFolderPath(
                         Environment.SpecialFolder.CommonApplicationData),
-                        LorvidexFolder);
+                        // written with the Windows separator; converted for systems using another
+                        LorvidexFolder.Replace('\\', Path.DirectorySeparatorChar));
                 return licenseFolder;
             }
         }

@@ -260,8 +260,11 @@ namespace WelleTec.Tools.Configuration
 				throw new NotSupportedException(string.Format("The service \"{0}\" is not supported for credentials storage", service));
 			}
 
-			key = Path.GetDirectoryName(prefix);
-			string valueName = Path.GetFileName(prefix);
+			// Registry paths use backslashes on every platform, so the prefix is split at the last
+			// one rather than with Path, whose separator is '/' on Unix.
+			int lastSlash = prefix.LastIndexOf('\\');
+			key = lastSlash < 0 ? string.Empty : prefix.Substring(0, lastSlash);
+			string valueName = prefix.Substring(lastSlash + 1);
 			if (prefix.Contains("$(ServiceKey)"))
 			{
 				key = key.Replace("$(ServiceKey)", GetServiceRegKey(computer, service));
@@ -430,13 +433,7 @@ namespace WelleTec.Tools.Configuration
 				new Pair("RFAXGATE", "RFaxGate"),	// RFaxGate
 				new Pair("TEMP", "Temp"),	// Temp
 				new Pair("DRUFF", "DRUFF"),	// Druff
-				new Pair("COLL", "COLL"),	// COLL
-				new Pair("USERFAX", "USERFAX"),	// Userfax
-				new Pair("USERBIN", "USERBIN"),	// Userbin
-				new Pair("COVERSHEETS", "COVERSHEETS"),	// Coversheets
-				new Pair("FORMS", "FORMS"),	// Forms
-				new Pair("SAVED", "SAVED"),	// Saved
-				new Pair("COMMINDIR", "COMMIN")	// CommInDirectory
+				new Pair("COLL", "COLL")	// COLL
 			};
 
 			// Look it up via the folder registry
@@ -478,11 +475,11 @@ namespace WelleTec.Tools.Configuration
 			{
 				strRegPath = DefaultRegKey;
 
-				// Check for a folder specification
-				i = strRegSubPath.IndexOf(Path.DirectorySeparatorChar);
+				// Check for a folder specification (registry paths use backslashes on every platform)
+				i = strRegSubPath.IndexOf('\\');
 				if (i >= 0)
 				{
-					strRegPath = Path.Combine(strRegPath, strRegSubPath.Substring(0, i));
+					strRegPath = strRegPath + "\\" + strRegSubPath.Substring(0, i);
 					strRegSubPath = strRegSubPath.Substring(i + 1);
 				}
 				strRegPath = RegistryUtil.MakeRemotePath(strComputer, strRegPath);
@@ -689,7 +686,7 @@ namespace WelleTec.Tools.Configuration
 				if (service != null)
 				{
 					string strServiceKey = GetServiceRegKey(strComputer, (Service)service, iInstance);
-					strRegPath = Path.Combine(strServiceKey, strSubPath);
+					strRegPath = strServiceKey + "\\" + strSubPath;
 				}
 				else if (string.Compare(strName, "reg", true) == 0)
 				{
@@ -702,7 +699,7 @@ namespace WelleTec.Tools.Configuration
 
 				if (strRegPath != null)
 				{
-					string strValueName = Path.GetFileName(strRegPath);
+					string strValueName = strRegPath.Substring(strRegPath.LastIndexOf('\\') + 1);
 					string strKey = strRegPath.Substring(0, strRegPath.Length - (strValueName.Length + 1));
 					strValue = RegistryUtil.GetValue<string>(strKey, strValueName, strMacro);
 					str = str.Replace(strMacro, strValue);
@@ -1326,18 +1323,18 @@ namespace WelleTec.Tools.Configuration
 			Temp = 15,
 			Druff = 16,
 			COLL = 17,
-			Userfax = 18,
-			Userbin = 19,
-			Coversheets = 20,
-			Forms = 21,
-			Saved = 22,
-			CommInDirectory = 23,
-			NumFolders = 24,
+			NumFolders = 18,
 
 			// Other names callers use for the folders above.
 			WelleTec = Root,
 			Sigs = Sig,
 			Prodinl = ProdInl,
+			Userfax = Image,
+			Userbin = Bin,
+			Coversheets = FCS,
+			Forms = Papers,
+			Saved = BFT,
+			CommInDirectory = CmdData,
 		}
 
 		public enum ProductID
@@ -1488,7 +1485,7 @@ namespace WelleTec.Tools.Configuration
 			NumModules = 51,
 
 			// Other names callers use for the services above.
-			WelleTec = Server,
+			WelleTec = Production,
 			FaxServer = Server,
 			RpcServer = RPC,
 			RPCSrv = RPC,
@@ -1496,6 +1493,9 @@ namespace WelleTec.Tools.Configuration
 			QueueServer = Queue,
 			RemoteClient = Remoting,
 			FaxApi = Remoting,
+			SqlConn = Remoting,
+			eTransport = Mimesend,
+			EBarcodeActiveX = Work,
 			Integration = Production,
 			Sap = SAPConnector,
 			AlertManager = Alerting,

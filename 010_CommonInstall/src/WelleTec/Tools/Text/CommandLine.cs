@@ -319,6 +319,9 @@ namespace WelleTec.Tools.Text
                 iValueStartIndex = iValueIndex + 1;
                 if (iValueStartIndex < strArg.Length && strArg[iValueStartIndex] == ' ') // In case we have /xxx: yyy
                     iValueStartIndex++;
+                // strArg comes without its switch character, but callers cut the value from the
+                // whole argument.
+                iValueStartIndex++;
                 iValueArgOffset /*value is embedded in the arg itself*/ = 0;
             }
             else

@@ -10,7 +10,7 @@ namespace WelleTec.Tools.Configuration
 	/// </summary>
 	public class WelleTecServiceData : DataSet
 	{
-		private static readonly string[] Columns =
+		private static readonly string[] ColumnNames =
 		{
 			"Key", "Name", "Display", "Exe", "Publisher", "Description", "StartOrder", "StopOrder", "Type",
 			"service", "maxInstances", "StartMode", "RegKey", "ServiceAccountPrefix", "RemoteRegValueName",
@@ -34,7 +34,7 @@ namespace WelleTec.Tools.Configuration
 			public WelleTecServiceInfoDataTable()
 				: base("WelleTecServiceInfo")
 			{
-				foreach (string column in Columns)
+				foreach (string column in ColumnNames)
 					Columns.Add(column, typeof(string));
 			}
 

@@ -13,5 +13,7 @@ namespace WelleTec.Tools.UI
 		ProgressBar = 0x01,
 		ErrorMessage = 0x02,
 		ThrowException = 0x04,
+		CancelButton = 0x08,
+		CancelHandling = 0x10,
 	}
 }

@@ -18,6 +18,8 @@ namespace WelleTec.Tools.UI.Wizard
 		private bool backDisabled, backHidden;
 		private bool suppressConfirmCancellation;
 		private Type customFrameType;
+		private string nextText;
+		private Control defaultControl;
 
 		public WizardPage()
 		{
@@ -100,6 +102,26 @@ namespace WelleTec.Tools.UI.Wizard
 			set { this.suppressConfirmCancellation = value; }
 		}
 
+		/// <summary>
+		/// Text of the Next button while this page is shown; null keeps the wizard's own text.
+		/// </summary>
+		[Category("Appearance"), DefaultValue(null)]
+		public string NextText
+		{
+			get { return this.nextText; }
+			set { this.nextText = value; this.ApplyButtons(); }
+		}
+
+		/// <summary>
+		/// The control that gets the focus when the page begins.
+		/// </summary>
+		[Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+		public Control DefaultControl
+		{
+			get { return this.defaultControl; }
+			set { this.defaultControl = value; }
+		}
+
 		[Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 		public Type CustomFrameType
 		{
@@ -123,6 +145,8 @@ namespace WelleTec.Tools.UI.Wizard
 			this.buttons.EnableNext = this.enableNext;
 			this.buttons.ShowCancel = this.showCancel;
 			this.buttons.EnableCancel = this.enableCancel;
+			if (this.nextText != null)
+				this.buttons.NextText = this.nextText;
 		}
 
 		public void DisableBack()
@@ -169,6 +193,8 @@ namespace WelleTec.Tools.UI.Wizard
 			this.buttons = wizardButtons;
 			this.ApplyButtons();
 			this.OnPageBegin();
+			if (this.defaultControl != null)
+				this.defaultControl.Select();
 		}
 
 		void IWizardPage.PageEnd()

@@ -1,0 +1,70 @@
+using System;
+using WelleTec.Tools.Registry;
+using WelleTec.Tools.Settings;
+using Xunit;
+
+namespace Fax.Suite.Tests.Tools
+{
+	/// <summary>
+	/// Settings objects stored in the registry and overridden from the command line, and the
+	/// registry helpers they rest on.
+	/// </summary>
+	public class SettingsRegistryTests
+	{
+		public class SampleSettings : SettingsBase
+		{
+			[Serialize("Port")]
+			int port = 8080;
+			[Serialize("Server")]
+			string server = "localhost";
+
+			public int Port { get { return port; } set { port = value; } }
+			public string Server { get { return server; } set { server = value; } }
+		}
+
+		[Fact]
+		public void SettingsSaveToTheRegistryAndTheCommandLineOverridesThem()
+		{
+			string key = @"\HKCU\Software\WelleTecToolsTests\" + Guid.NewGuid().ToString("N");
+			try
+			{
+				var saved = new SampleSettings { Port = 9100, Server = "127.0.0.1" };
+				saved.Save(key);
+				Assert.Equal(9100, RegistryUtil.GetValue(key, "Port", 0));
+
+				var loaded = SettingsBase.Create<SampleSettings>(new[] { "/settings.Port=9200" }, key);
+				Assert.Equal("127.0.0.1", loaded.Server);
+				Assert.Equal(9200, loaded.Port);
+
+				// Compare reports that the stored values differ from the object's.
+				var fresh = SettingsBase.Create<SampleSettings>(new string[0], key);
+				Assert.False(fresh.Compare(key));
+				fresh.Server = "changed";
+				Assert.True(fresh.Compare(key));
+			}
+			finally
+			{
+				RegistryUtil.Delete(key);
+			}
+		}
+
+		[Fact]
+		public void RegistryPathsNamingThisMachineOpenTheLocalRegistry()
+		{
+			string key = @"\HKCU\Software\WelleTecToolsTests\" + Guid.NewGuid().ToString("N");
+			string remoteForm = @"\\" + Environment.MachineName + key;
+			try
+			{
+				RegistryUtil.SetValue(remoteForm, "Args", new[] { "/a", "/b" });
+				Assert.Equal(new[] { "/a", "/b" }, RegistryUtil.GetValue(key, "Args", new string[0]));
+				Assert.True(RegistryUtil.Exists(key, "Args"));
+				RegistryUtil.Delete(key, "Args");
+				Assert.False(RegistryUtil.Exists(key, "Args"));
+			}
+			finally
+			{
+				RegistryUtil.Delete(key);
+			}
+		}
+	}
+}
