@@ -22,7 +22,7 @@ namespace WelleTec.Api.Client
 		public enum RequiredFieldFlags { NONE = 0, Fax = 0x1, SendFax = 0x2 }
 
 		/// <summary>Fields that can be required when sending.</summary>
-		public enum RequiredFieldNames { SenderFromName, SenderGeneralFaxNum, SenderPersonalFaxNum, SenderPersonalVoiceNum, ToName, ToCompany, ToVoice, Bi }
+		public enum RequiredFieldNames { SenderFromName, SenderGeneralFaxNum, SenderPersonalFaxNum, SenderPersonalVoiceNum, ToName, ToCompany, ToVoice, Bi1, Bi2 }
 
 		readonly ConnectionInfo m_ci;
 		WelleTec.Api.Remoting.Server m_remote;

@@ -33,6 +33,7 @@ namespace Fax.Suite.Tests.DM
             };
             info.EnvironmentVariables["ProgramFiles"] = folder;
             info.EnvironmentVariables["MONO_IOMAP"] = "all";
+            info.EnvironmentVariables["MONO_REGISTRY_PATH"] = Path.Combine(folder, "registry"); // no install settings of this machine
             using (var process = Process.Start(info))
             {
                 string output = process.StandardOutput.ReadToEnd();

@@ -41,6 +41,7 @@ namespace RFViewer.Models
 
             ShowDiagnosticsCommand = new Command(param => ShowDiagnostics());
             ToggleDiagnosticsCommand = new Command(param => ToggleDiagnostics());
+            Title = OnGetTitle();
         }
 
         #region Diagnostics
@@ -181,7 +182,7 @@ namespace RFViewer.Models
             {
                 documentName = value;
                 DoPropertyChanged(() => DocumentName);
-                DoPropertyChanged(() => Title);
+                Title = OnGetTitle();
             }
         }
 
@@ -208,9 +209,9 @@ namespace RFViewer.Models
 
         /// <summary>
         /// With no document name the title is just the base window title; otherwise both are
-        /// combined through the format resource.
+        /// combined through the format resource. ModelBase.Title holds the result.
         /// </summary>
-        protected override string OnGetTitle()
+        protected string OnGetTitle()
         {
             if (string.IsNullOrWhiteSpace(DocumentName))
             {
