@@ -1,4 +1,4 @@
-namespace WelleTec.Tools.WindowsInstaller
+namespace Fax.WindowsInstaller
 {
     public class MsiActionStartEventArgs : MsiEventArgs
     {

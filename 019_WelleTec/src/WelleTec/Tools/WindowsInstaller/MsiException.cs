@@ -1,6 +1,6 @@
 using System;
 
-namespace WelleTec.Tools.WindowsInstaller
+namespace Fax.WindowsInstaller
 {
     /// <summary>
     /// Represents an msiexec exception.
@@ -36,7 +36,7 @@ namespace WelleTec.Tools.WindowsInstaller
             get { return this.result == 3010; }
         }
 
-        public bool UserCancelled
+        public bool UserCanceled
         {
             // Windows Installer code for an install cancelled by the user.
             get { return this.result == 1602; }
