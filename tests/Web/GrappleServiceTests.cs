@@ -8,9 +8,6 @@ using Xunit;
 
 namespace Fax.Suite.Tests.Web
 {
-    // Under Mono the sixteen open services hold pool threads: run alone, so other tests' work isn't starved.
-    [CollectionDefinition(nameof(GrappleServiceTests), DisableParallelization = true)]
-    [Collection(nameof(GrappleServiceTests))]
     public class GrappleServiceTests
     {
         // The services read the database connection from this registry value; it points at SQL Server's port on
