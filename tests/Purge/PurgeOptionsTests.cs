@@ -20,11 +20,8 @@ namespace Fax.Suite.Tests.Purge
         [Fact]
         public void EachOptionPageSelectsWhatItsBoxesSay()
         {
-            Exception error = null;
-            var thread = new Thread(() =>
+            Sta.Run(() =>
             {
-                try
-                {
                     using (var form = new frmDBPurge())
                     {
                         FaxesOptions faxes = form.optionsDeletedFaxes;
@@ -61,14 +58,7 @@ namespace Fax.Suite.Tests.Purge
                         tables.SetItemChecked(1, true);
                         Assert.Equal(PurgeConfigOrphans.Tables.Notes, form.optionsOrphans.PurgeConfigOrphans.PurgeTables);
                     }
-                }
-                catch (Exception ex) { error = ex; }
             });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            thread.Join();
-            if (error != null)
-                throw new Exception("UI thread failed", error);
         }
     }
 }

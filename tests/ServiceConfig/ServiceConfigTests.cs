@@ -17,16 +17,6 @@ namespace Fax.Suite.Tests.ServiceConfig
     [Collection("WinForms")]
     public class ServiceConfigTests
     {
-        static void RunSta(Action action)
-        {
-            Exception error = null;
-            var thread = new Thread(() => { try { action(); } catch (Exception ex) { error = ex; } });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            thread.Join();
-            if (error != null)
-                throw new Exception("UI thread failed", error);
-        }
 
         static Service[] Restarts(ConfigGroup group, string title)
         {
@@ -36,7 +26,7 @@ namespace Fax.Suite.Tests.ServiceConfig
         [Fact]
         public void ServiceAccountChangeRestartsItsServiceAndNeedsAValidAccount()
         {
-            RunSta(() =>
+            Sta.Run(() =>
             {
                 using (var accounts = new ServiceAccountConfigGroup())
                 {
@@ -63,7 +53,7 @@ namespace Fax.Suite.Tests.ServiceConfig
         [Fact]
         public void GeneralSqlConnectionRestartsEveryServiceThePerServiceStringsDo()
         {
-            RunSta(() =>
+            Sta.Run(() =>
             {
                 using (var dialog = new SqlConnectionConfigDialog())
                 {

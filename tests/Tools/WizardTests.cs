@@ -33,20 +33,10 @@ namespace Fax.Suite.Tests.Tools
 			}
 		}
 
-		static void RunSta(Action action)
-		{
-			Exception error = null;
-			var thread = new Thread(() => { try { action(); } catch (Exception ex) { error = ex; } });
-			thread.SetApartmentState(ApartmentState.STA);
-			thread.Start();
-			thread.Join();
-			if (error != null)
-				throw new Exception("UI thread failed", error);
-		}
 
 		static void WithWizard(PagesSequence sequence, Action<WizardControl> steps)
 		{
-			RunSta(() =>
+			Sta.Run(() =>
 			{
 				using (var form = new Form())
 				{

@@ -20,16 +20,6 @@ namespace Fax.Suite.Tests.UI
     [Collection("WinForms")]
     public class WinFormsTests
     {
-        static void RunSta(Action action)
-        {
-            Exception error = null;
-            var thread = new Thread(() => { try { action(); } catch (Exception ex) { error = ex; } });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            thread.Join();
-            if (error != null)
-                throw new Exception("UI thread failed", error);
-        }
 
         static void Pump(int milliseconds)
         {
@@ -73,7 +63,7 @@ namespace Fax.Suite.Tests.UI
         [Fact]
         public void LogViewFiltersByTypeCategoryLevelAndText()
         {
-            RunSta(() =>
+            Sta.Run(() =>
             {
                 using (var form = new Form { Size = new Size(900, 400) })
                 {
@@ -125,7 +115,7 @@ namespace Fax.Suite.Tests.UI
         [Fact]
         public void LogViewRowsShowEntryFieldsStylesAndRelativeTimes()
         {
-            RunSta(() =>
+            Sta.Run(() =>
             {
                 using (var form = new Form { Size = new Size(900, 400) })
                 {
@@ -168,7 +158,7 @@ namespace Fax.Suite.Tests.UI
         [Fact]
         public void DialogBarsCloseAndAcceptTheirDialogs()
         {
-            RunSta(() =>
+            Sta.Run(() =>
             {
                 // As CommonInstallSettings.ShowPerformanceProfiles opens it: profile viewer with a Close bar,
                 // listing what the application's profiler recorded.
