@@ -15,7 +15,6 @@ namespace WelleTec.Api.Client
 			Inbox = 0,
 			Trash = 65534,
 			All = -1,
-			ALL_FOLDERS = All,
 			AllPlusTrash = -2
 		}
 

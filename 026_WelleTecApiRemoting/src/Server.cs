@@ -159,22 +159,22 @@ namespace WelleTec.Api.Remoting
                     m_iCommandTimeout = RegistryUtil.GetValue(regKeyRfAPi, "CommandTimeout", m_iCommandTimeout);
 
 				    var sqlConnectionStringBuilder =  CommonConnectionStringBuilder.FromSqlConnectionString(m_sqlConnectionString);
-				    sqlConnectionStringBuilder.DecryptPassword(ProductInfo.Service.FaxApi, ProductInfo.GetInstalledVersion(m_strFaxDBHost));
+				    sqlConnectionStringBuilder.DecryptPassword(ProductInfo.Service.Remoting, ProductInfo.GetInstalledVersion(m_strFaxDBHost));
 				    m_sqlConnectionString = sqlConnectionStringBuilder.ToString();
 					
 					m_TempDir = Environment.ExpandEnvironmentVariables( "%TEMP%" );
 
 				    m_astrDirs[0] = ProductInfo.GetBaseFolder(m_strFaxDBHost);
-					m_astrDirs[1] = ProductInfo.GetLogicalFolder(m_strFaxDBHost, ProductInfo.LogicalFolder.Userfax);
-					m_astrDirs[5] = ProductInfo.GetLogicalFolder(m_strFaxDBHost, ProductInfo.LogicalFolder.Userbin);
-				    m_astrDirs[2] = ProductInfo.GetLogicalFolder(m_strFaxDBHost, ProductInfo.LogicalFolder.Sigs);
-					m_astrDirs[4] = ProductInfo.GetLogicalFolder(m_strFaxDBHost, ProductInfo.LogicalFolder.Coversheets);
-				    m_astrDirs[3] = ProductInfo.GetLogicalFolder(m_strFaxDBHost, ProductInfo.LogicalFolder.Forms);
+					m_astrDirs[1] = ProductInfo.GetLogicalFolder(m_strFaxDBHost, ProductInfo.LogicalFolder.Image);
+					m_astrDirs[5] = ProductInfo.GetLogicalFolder(m_strFaxDBHost, ProductInfo.LogicalFolder.Bin);
+				    m_astrDirs[2] = ProductInfo.GetLogicalFolder(m_strFaxDBHost, ProductInfo.LogicalFolder.Sig);
+					m_astrDirs[4] = ProductInfo.GetLogicalFolder(m_strFaxDBHost, ProductInfo.LogicalFolder.FCS);
+				    m_astrDirs[3] = ProductInfo.GetLogicalFolder(m_strFaxDBHost, ProductInfo.LogicalFolder.Papers);
 				    m_astrDirs[12] = ProductInfo.GetLogicalFolder(m_strFaxDBHost, ProductInfo.LogicalFolder.Database);
                     m_astrDirs[6] = ProductInfo.GetLogicalFolder(m_strFaxDBHost, ProductInfo.LogicalFolder.Outgoing);
-                    m_astrDirs[7] = ProductInfo.GetLogicalFolder(m_strFaxDBHost, ProductInfo.LogicalFolder.Saved);
-					m_astrDirs[9] = ProductInfo.GetLogicalFolder(m_strFaxDBHost, ProductInfo.LogicalFolder.CommInDirectory);
-					m_astrDirs[11] = ProductInfo.GetLogicalFolder(m_strFaxDBHost, ProductInfo.LogicalFolder.Prodinl);
+                    m_astrDirs[7] = ProductInfo.GetLogicalFolder(m_strFaxDBHost, ProductInfo.LogicalFolder.BFT);
+					m_astrDirs[9] = ProductInfo.GetLogicalFolder(m_strFaxDBHost, ProductInfo.LogicalFolder.CmdData);
+					m_astrDirs[11] = ProductInfo.GetLogicalFolder(m_strFaxDBHost, ProductInfo.LogicalFolder.ProdInl);
 					m_astrDirs[10] = ProductInfo.GetLogicalFolder(m_strFaxDBHost, ProductInfo.LogicalFolder.Shared);
 
                     var connectionHandeledLocaly = string.Compare(m_strFaxDBHost, "localhost", true) == 0;

@@ -62,7 +62,7 @@ namespace WelleTec.DocTransport
                         RegistryUtil.Try32BitRead = true;
                         var regConn = RegistryUtil.GetValue<string>(ProductInfo.GetBaseRegKey(String.Empty), "ADO SQLConnection", String.Empty);
                         CommonConnectionStringBuilder scsb = CommonConnectionStringBuilder.FromSqlConnectionString(regConn);
-                        scsb.DecryptPassword(ProductInfo.Service.WelleTec, ProductInfo.GetInstalledVersion(String.Empty));
+                        scsb.DecryptPassword(ProductInfo.Service.Production, ProductInfo.GetInstalledVersion(String.Empty));
                         conn = scsb.ToString();
                     }
 

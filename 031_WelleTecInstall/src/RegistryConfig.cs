@@ -226,11 +226,11 @@ namespace WelleTec.Install
 			// accounts the services already run under.
 			if (!isUpgrade)
 			{
-				ProductInfo.SetServiceCredentials(string.Empty, ProductInfo.Service.FaxServer, serviceAccount);
+				ProductInfo.SetServiceCredentials(string.Empty, ProductInfo.Service.Server, serviceAccount);
 				ProductInfo.SetServiceCredentials(string.Empty, ProductInfo.Service.WorkerHost, serviceAccount);
 				ProductInfo.SetServiceCredentials(string.Empty, ProductInfo.Service.Alerting, serviceAccount);
 				ProductInfo.SetServiceCredentials(string.Empty, ProductInfo.Service.Archive, serviceAccount);
-				ProductInfo.SetServiceCredentials(string.Empty, ProductInfo.Service.SyncService, serviceAccount);
+				ProductInfo.SetServiceCredentials(string.Empty, ProductInfo.Service.Sync, serviceAccount);
 			}
 			else
 			{
@@ -324,7 +324,7 @@ namespace WelleTec.Install
 
 			if (!isUpgrade)
 			{
-				ProductInfo.SetServiceCredentials(string.Empty, ProductInfo.Service.AlertService, serviceAccount);
+				ProductInfo.SetServiceCredentials(string.Empty, ProductInfo.Service.Alerting, serviceAccount);
 			}
 		}
 
@@ -384,7 +384,7 @@ namespace WelleTec.Install
 			if (!isUpgrade)
 			{
 				Utility.WriteRegistryValue(BaseClassesKey + @"\Server", "Path", Path.Combine(installFolder, @"Shared Files"), trace);
-				ProductInfo.SetServiceCredentials(string.Empty, ProductInfo.Service.Integration, serviceAccount);
+				ProductInfo.SetServiceCredentials(string.Empty, ProductInfo.Service.Production, serviceAccount);
 				// The remoting authenticator account is set only when there was no earlier install
 				// or the earlier one is before 9.3.
 				Version Rf93 = new Version("9.3.0.0");	// RFRIN-5693

@@ -58,10 +58,12 @@ namespace Fax.Suite.Tests.ServiceConfig
                 using (var dialog = new SqlConnectionConfigDialog())
                 {
                     ConfigGroup group = dialog.ConnectionConfigGroup;
-                    Assert.Equal(new[] { Service.Server, Service.EBarcodeActiveX }, Restarts(group, "Server SQL Connection String"));
+                    Assert.Equal(new[] { Service.Server, Service.Work }, Restarts(group, "Server SQL Connection String"));
                     var perService = new[] { "Server", "DocTransport", "Remoting", "eTransport" }
                         .SelectMany(name => Restarts(group, name + " SQL Connection String"));
                     Assert.Equal(perService.OrderBy(s => s), Restarts(group, "General SQL Connection String").OrderBy(s => s));
+                    // The restart prompt lists the services one a line, by name.
+                    Assert.Equal("Server\nWork\nRemoting\nMimesend\nDocTransport", string.Join("\n", Restarts(group, "General SQL Connection String")));
                 }
             });
         }

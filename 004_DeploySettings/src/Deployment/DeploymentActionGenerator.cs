@@ -71,12 +71,12 @@ namespace DeploySettings.Deployment
                             IncludeRootValues = true
                         },
                     new ServiceStopDeploymentAction(ProductInfo.Service.DocTransport, "DocTransport"),
-                    new ServiceStopDeploymentAction(ProductInfo.Service.FaxServer, "Fax Server"),
-                    new ServiceStopDeploymentAction(ProductInfo.Service.RpcServer, "RPC Server"),
-                    new ServiceStopDeploymentAction(ProductInfo.Service.QueueServer, "Queue Handler"),
-                    new ServiceStartDeploymentAction(ProductInfo.Service.QueueServer, "Queue Handler"),
-                    new ServiceStartDeploymentAction(ProductInfo.Service.RpcServer, "RPC Server"),
-                    new ServiceStartDeploymentAction(ProductInfo.Service.FaxServer, "Fax Server"),
+                    new ServiceStopDeploymentAction(ProductInfo.Service.Server, "Fax Server"),
+                    new ServiceStopDeploymentAction(ProductInfo.Service.RPC, "RPC Server"),
+                    new ServiceStopDeploymentAction(ProductInfo.Service.Queue, "Queue Handler"),
+                    new ServiceStartDeploymentAction(ProductInfo.Service.Queue, "Queue Handler"),
+                    new ServiceStartDeploymentAction(ProductInfo.Service.RPC, "RPC Server"),
+                    new ServiceStartDeploymentAction(ProductInfo.Service.Server, "Fax Server"),
                     new ServiceStartDeploymentAction(ProductInfo.Service.DocTransport, "DocTransport")
                 };
             return output;
@@ -106,7 +106,7 @@ namespace DeploySettings.Deployment
                         {
                             IncludeRootValues = false,
                         },
-                    new ServiceRestartDeploymentAction(ProductInfo.Service.Integration, "RFPROD")
+                    new ServiceRestartDeploymentAction(ProductInfo.Service.Production, "RFPROD")
                 };
             return deploymentActions;
         }
@@ -119,19 +119,19 @@ namespace DeploySettings.Deployment
             // reached on each host through its admin share.
             List<DeploymentAction> output = new List<DeploymentAction>
                 {
-                    new ServiceStopDeploymentAction(ProductInfo.Service.Sap, "RFSAP"),
+                    new ServiceStopDeploymentAction(ProductInfo.Service.SAPConnector, "RFSAP"),
                     // STOP & uninstall on target:
                     // manipulate registry
                     // install service, start
-                    new ServiceDeploymentAction(ProductInfo.Service.Sap, "RFSAP", ServiceDeploymentAction.ServiceAction.Remove),
+                    new ServiceDeploymentAction(ProductInfo.Service.SAPConnector, "RFSAP", ServiceDeploymentAction.ServiceAction.Remove),
                     new RegistryKeyDeploymentAction(@"SAP")
                         {
                             IncludeRootValues = true
                         },
                     new FileDeploymentAction(@"SAP\SAPRFC.INI"),
                     new FileDeploymentAction(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.System), @"drivers\etc\services")),
-                    new ServiceDeploymentAction(ProductInfo.Service.Sap, "RFSAP", ServiceDeploymentAction.ServiceAction.Install),
-                    new ServiceStartDeploymentAction(ProductInfo.Service.Sap, "RFSAP")
+                    new ServiceDeploymentAction(ProductInfo.Service.SAPConnector, "RFSAP", ServiceDeploymentAction.ServiceAction.Install),
+                    new ServiceStartDeploymentAction(ProductInfo.Service.SAPConnector, "RFSAP")
                 };
             return output;
         }
@@ -142,7 +142,7 @@ namespace DeploySettings.Deployment
                        {
                            new RegistryValueDeploymentAction(String.Empty, "ADO SqlConnection"),
                            new RegistryValueDeploymentAction(String.Empty, "ODBC SqlConnection"),
-                           new ServiceRestartDeploymentAction(ProductInfo.Service.RemoteClient, "RFREMOTE")
+                           new ServiceRestartDeploymentAction(ProductInfo.Service.Remoting, "RFREMOTE")
                        };
             return output;
         }

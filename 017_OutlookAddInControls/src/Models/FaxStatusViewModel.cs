@@ -52,7 +52,7 @@ namespace OutlookAddInControls.Models
                 UserId = owner.UserID;
                 Title = new LocalizedString(this.GetType(), "FaxStatusTitle", "Real Time Fax Status");
                 SyncContext = SynchronizationContext.Current;
-                CurrentFolder = WelleTec.Api.Client.Folders.ID.ALL_FOLDERS;
+                CurrentFolder = WelleTec.Api.Client.Folders.ID.All;
                 LoadFolderList();
             }
         }

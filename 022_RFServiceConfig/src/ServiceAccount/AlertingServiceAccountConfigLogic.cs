@@ -13,7 +13,7 @@ namespace RFServiceConfig.ServiceAccount
 
       protected override ProductInfo.Service Service
       {
-         get { return ProductInfo.Service.AlertManager; }
+         get { return ProductInfo.Service.Alerting; }
       }
 
       public override string Title
@@ -26,12 +26,12 @@ namespace RFServiceConfig.ServiceAccount
       /// </summary>
       protected override IEnumerable<ProductInfo.Service> OnGetServicesToRestart()
       {
-         return new[] { ProductInfo.Service.AlertManager };
+         return new[] { ProductInfo.Service.Alerting };
       }
 
       protected override IEnumerable<ProductInfo.Service> OnGetServicesToUpdate()
       {
-         return new[] { ProductInfo.Service.AlertManager };
+         return new[] { ProductInfo.Service.Alerting };
       }
    }
 }

@@ -13,7 +13,7 @@ namespace RFServiceConfig.ServiceAccount
 
       protected override ProductInfo.Service Service
       {
-         get { return ProductInfo.Service.Integration; }
+         get { return ProductInfo.Service.Production; }
       }
 
       public override string Title
@@ -23,12 +23,12 @@ namespace RFServiceConfig.ServiceAccount
 
       protected override IEnumerable<ProductInfo.Service> OnGetServicesToRestart()
       {
-         return new[] { ProductInfo.Service.Integration };
+         return new[] { ProductInfo.Service.Production };
       }
 
       protected override IEnumerable<ProductInfo.Service> OnGetServicesToUpdate()
       {
-         return new[] { ProductInfo.Service.Integration };
+         return new[] { ProductInfo.Service.Production };
       }
    }
 }

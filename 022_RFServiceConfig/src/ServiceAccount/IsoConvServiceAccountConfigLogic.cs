@@ -119,7 +119,7 @@ namespace RFServiceConfig.ServiceAccount
       /// </summary>
       public static void UpdateDcomPermissions(WelleTec.Tools.Credentials.ServiceCredentials cred, EzTrace trace = null)
       {
-         var RFCommon = ProductInfo.GetLogicalFolder("", ProductInfo.LogicalFolder.WelleTec);
+         var RFCommon = ProductInfo.GetLogicalFolder("", ProductInfo.LogicalFolder.Root);
          var exe = Path.Combine(RFCommon, "RFDCOMPerm.exe");
 
          List<string> appIds = new List<string>

@@ -14,7 +14,7 @@ namespace RFServiceConfig.ServiceAccount
 
       protected override ProductInfo.Service Service
       {
-         get { return ProductInfo.Service.RPCSrv; }
+         get { return ProductInfo.Service.RPC; }
       }
 
       public override string Title
@@ -34,12 +34,12 @@ namespace RFServiceConfig.ServiceAccount
 
       protected override IEnumerable<ProductInfo.Service> OnGetServicesToRestart()
       {
-         return new[] { ProductInfo.Service.RPCSrv };
+         return new[] { ProductInfo.Service.RPC };
       }
 
       protected override IEnumerable<ProductInfo.Service> OnGetServicesToUpdate()
       {
-         return new[] { ProductInfo.Service.RPCSrv };
+         return new[] { ProductInfo.Service.RPC };
       }
    }
 }

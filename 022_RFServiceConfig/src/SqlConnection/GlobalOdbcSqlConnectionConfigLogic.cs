@@ -30,7 +30,7 @@ namespace RFServiceConfig.SqlConnection
 
         protected override Service Service
         {
-            get { return Service.FaxServer; }
+            get { return Service.Server; }
         }
 
         protected override void OnSaveData()
@@ -63,8 +63,8 @@ namespace RFServiceConfig.SqlConnection
             // over it, so ADO-only attributes are kept.
             CommonConnectionStringBuilder updatedBuilder = CommonConnectionStringBuilder.FromSqlConnectionString(adoConnectionString);
             updatedBuilder.ApplyAttributesFrom(CommonConnectionStringBuilder.FromOdbcConnectionStringBuilder((OdbcConnectionStringBuilder)Builder));
-            // This password is encrypted for SqlConn, not for FaxServer as the ODBC value is.
-            updatedBuilder.EncryptPassword(Service.SqlConn, ProductInfo.GetInstalledVersion(ServerName));
+            // This password is encrypted for Remoting, not for Server as the ODBC value is.
+            updatedBuilder.EncryptPassword(Service.Remoting, ProductInfo.GetInstalledVersion(ServerName));
 
             RegistryUtil.SetValue(ProductInfo.GetBaseRegKey(ServerName), valName, updatedBuilder.ToString());
         }
@@ -75,7 +75,7 @@ namespace RFServiceConfig.SqlConnection
         /// </summary>
         protected override IEnumerable<Service> OnGetServicesToRestart()
         {
-            return new[] { Service.FaxServer, Service.EBarcodeActiveX, Service.SqlConn, Service.eTransport, Service.DocTransport };
+            return new[] { Service.Server, Service.Work, Service.Remoting, Service.Mimesend, Service.DocTransport };
         }
 
         protected override bool OnIsConfigurable()

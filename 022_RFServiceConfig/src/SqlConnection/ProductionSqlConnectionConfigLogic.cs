@@ -16,7 +16,7 @@ namespace RFServiceConfig.SqlConnection
 
         protected override Service Service
         {
-            get { return Service.eTransport; }
+            get { return Service.Mimesend; }
         }
 
         protected override string RegValueName
@@ -33,7 +33,7 @@ namespace RFServiceConfig.SqlConnection
         {
             return new[]
                        {
-                           Service.eTransport 
+                           Service.Mimesend 
                        };
         }
     }

@@ -29,7 +29,7 @@ namespace RFServiceConfig.SqlConnection
 
         protected Service Service
         {
-            get { return Service.SqlConn; }
+            get { return Service.Remoting; }
         }
 
         protected override void OnLoadData()
@@ -53,7 +53,7 @@ namespace RFServiceConfig.SqlConnection
 
         protected override bool OnIsConfigurable()
         {
-            // Offered only below version 9.4 and only when instance 0 of the SqlConn service
+            // Offered only below version 9.4 and only when instance 0 of the Remoting service
             // exists.
             return ProductInfo.GetInstalledVersion(ServerName).CompareTo(new Version(9, 4)) < 0
                    &&
@@ -77,7 +77,7 @@ namespace RFServiceConfig.SqlConnection
         {
             return new[]
                        {
-                           Service.SqlConn
+                           Service.Remoting
                        };
         }
     }

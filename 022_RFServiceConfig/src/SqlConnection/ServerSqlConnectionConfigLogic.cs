@@ -16,7 +16,7 @@ namespace RFServiceConfig.SqlConnection
 
         protected override Service Service
         {
-            get { return Service.FaxServer; }
+            get { return Service.Server; }
         }
 
         protected override string RegValueName
@@ -35,8 +35,8 @@ namespace RFServiceConfig.SqlConnection
             // restart.
             return new[]
                        {
-                           Service.FaxServer,
-                           Service.EBarcodeActiveX
+                           Service.Server,
+                           Service.Work
                        };
         }
     }

@@ -74,7 +74,7 @@ namespace Fax.Configuration
                                                                                          Extension = "*",
                                                                                          Flags = IisScriptMappingFlags.ScriptEngine,
                                                                                          Path =
-                                                                                             Path.Combine(DotNetHelper.GetExeFolder(DotNetVersion.Net20), @"aspnet_isapi.dll"),
+                                                                                             Path.Combine(DotNetHelper.GetExeFolder(DotNetVersion.V20), @"aspnet_isapi.dll"),
                                                                                          Verbs = new[] { "OPTIONS,GET,HEAD,POST,PUT,DELETE,TRACE" }
                                                                                      }
                                                                              };
@@ -92,7 +92,7 @@ namespace Fax.Configuration
                                                                                          Extension = "*",
                                                                                          Flags = IisScriptMappingFlags.ScriptEngine,
                                                                                          Path =
-                                                                                             Path.Combine(DotNetHelper.GetExeFolder(DotNetVersion.Net40), @"aspnet_isapi.dll"),
+                                                                                             Path.Combine(DotNetHelper.GetExeFolder(DotNetVersion.V40), @"aspnet_isapi.dll"),
                                                                                          Verbs = new[] { "OPTIONS,GET,HEAD,POST,PUT,DELETE,TRACE" }
                                                                                      }
                                                                              };
@@ -855,7 +855,7 @@ namespace Fax.Configuration
         {
             try
             {
-                string fileName = Path.Combine(DotNetHelper.GetExeFolder(DotNetVersion.Net20), "aspnet_regiis.exe");
+                string fileName = Path.Combine(DotNetHelper.GetExeFolder(DotNetVersion.V20), "aspnet_regiis.exe");
                 // "-ir" registers ASP.NET with IIS first, and "-s" then scopes the script maps to
                 // the directory. Both runs must exit with 0, otherwise the wrapped exception is
                 // thrown.
@@ -882,7 +882,7 @@ namespace Fax.Configuration
         {
             try
             {
-                string fileName = Path.Combine(DotNetHelper.GetExeFolder(DotNetVersion.Net40), "aspnet_regiis.exe");
+                string fileName = Path.Combine(DotNetHelper.GetExeFolder(DotNetVersion.V40), "aspnet_regiis.exe");
                 // This is the same two-step order as the 2.0 registration, but it uses the 4.0
                 // aspnet_regiis. The scope path is again fixed to site 1.
                 Run(fileName, "-ir");
@@ -907,7 +907,7 @@ namespace Fax.Configuration
             {
                 // The 3.0 tool lives in a "Windows Communication Foundation" subfolder of the 3.0
                 // folder. The 4.0 tool below sits directly in the 4.0 folder.
-                string fileName = Path.Combine(DotNetHelper.GetExeFolder(DotNetVersion.Net30),
+                string fileName = Path.Combine(DotNetHelper.GetExeFolder(DotNetVersion.V30),
                     @"Windows Communication Foundation\ServiceModelReg.exe");
                 Run(fileName, "-ir");
                 // From IIS 7 onward, only the "-ir" step runs, and directoryName is ignored. Below
@@ -936,7 +936,7 @@ namespace Fax.Configuration
         {
             try
             {
-                string fileName = Path.Combine(DotNetHelper.GetExeFolder(DotNetVersion.Net40),
+                string fileName = Path.Combine(DotNetHelper.GetExeFolder(DotNetVersion.V40),
                     @"ServiceModelReg.exe");
                 Run(fileName, "-ir");
                 // As in RegisterWcf30, the scope step is skipped on IIS 7 and later.

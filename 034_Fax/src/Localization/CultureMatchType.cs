@@ -8,10 +8,5 @@ namespace Fax.Localization
         NoMatch,
         GoodMatch,
         MisMatch,
-
-        // The names LocalizationProvider gives the same matches.
-        None = NoMatch,
-        Exact = GoodMatch,
-        Partial = MisMatch,
     }
 }

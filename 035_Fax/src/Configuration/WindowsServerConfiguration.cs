@@ -13,7 +13,7 @@ namespace Fax.Configuration
         /// Adds a Windows Server 2003/2008 role to an existing installation.
         /// </summary>
         /// <param name="feature">The server feature to add.</param>
-        /// <returns>RebootStatus.RebootRequired if a reboot is needed, RebootStatus.NoReboot otherwise.</returns>
+        /// <returns>RebootStatus.Required if a reboot is needed, RebootStatus.NotRequired otherwise.</returns>
         public static RebootStatus AddServerFeature(WindowsServerFeature feature)
         {
             // The feature name is added after "-install". An unknown enum value throws before any
@@ -42,7 +42,7 @@ namespace Fax.Configuration
             int result = RunServerManagerCmd(args); 
             // Only exit code 3010 asks for a reboot. Success and "no changes" both count as no
             // reboot.
-            RebootStatus rebootStatus = (result == (int)ExitCodes.RebootRequired) ? RebootStatus.RebootRequired : RebootStatus.NoReboot;
+            RebootStatus rebootStatus = (result == (int)ExitCodes.RebootRequired) ? RebootStatus.Required : RebootStatus.NotRequired;
             return rebootStatus;
         }
 

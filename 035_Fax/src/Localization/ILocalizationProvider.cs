@@ -282,7 +282,7 @@ namespace Fax.Localization {
           info = CachedLookup(pool, key, CultureInfo.InvariantCulture, referenceValue);
           // The value counts as changed only when the invariant data came from the reader; a miss
           // falls back to the reference value itself, so it never reads as changed.
-          valueChanged = (info.Match != CultureMatchType.None) && (info.Data.Value != referenceValue);
+          valueChanged = (info.Match != CultureMatchType.NoMatch) && (info.Data.Value != referenceValue);
         }
         // When the source text has changed, the stored translations may be stale, so the new
         // source text is returned as it is.
@@ -439,7 +439,7 @@ namespace Fax.Localization {
       List<ILocalizationData> data = new List<ILocalizationData>();
       // This reads the cache without taking the lock, and only entries that have been looked up
       // since the last ClearCache are included.
-      foreach (LookupInfo info in from i in cache.Values where i.Match == CultureMatchType.None select i) {
+      foreach (LookupInfo info in from i in cache.Values where i.Match == CultureMatchType.NoMatch select i) {
         data.Add(info.Data);
       }
       return data;
@@ -506,13 +506,13 @@ namespace Fax.Localization {
       // Classify the quality of the match
       CultureMatchType result;
       if (dataCulture == null) {
-        result = CultureMatchType.None;
+        result = CultureMatchType.NoMatch;
       } else if (dataCulture.Name == requestedCulture.Name || dataCulture.IsNeutralCulture
         || (LocalizationHelper.IsInvariant(dataCulture) && LocalizationHelper.IsEnglish(requestedCulture))) {
         // The culture matched the top choice in the chain
-        result = CultureMatchType.Exact;
+        result = CultureMatchType.GoodMatch;
       } else {
-        result = CultureMatchType.Partial;
+        result = CultureMatchType.MisMatch;
       }
       return result;
     }

@@ -13,10 +13,6 @@ namespace Fax.Localization
         Children = 0x02,
         Contents = 0x04,
 
-        All = Item | Children | Contents,
-
-        // The names the XAML localizer's attached properties give the same flags.
-        ItemEnabled = Item,
-        ChildrenEnabled = Children
+        All = Item | Children | Contents
     }
 }

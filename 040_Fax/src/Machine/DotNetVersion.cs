@@ -9,10 +9,5 @@ namespace Fax.Machine
 		V30,
 		V35,
 		V40,
-
-		// The names the IIS helpers give the same versions.
-		Net20 = V20,
-		Net30 = V30,
-		Net40 = V40,
 	}
 }

@@ -39,7 +39,7 @@ namespace CommonInstall.Tasks
             using (MsiHelper msi = MsiHelper.Instance)
             {
                 msi.UIOwner = Manager.MainFormHandle;
-                msi.UILevel = Manager.Settings.ShowMsiUI ? MsiWrapper.UILevel.Full : MsiWrapper.UILevel.Silent;
+                msi.UILevel = Manager.Settings.ShowMsiUI ? MsiWrapper.UILevel.Full : MsiWrapper.UILevel.None;
                 msi.ProgressStatusChanged += new EventHandler(msi_ProgressStatusChanged);
                 msi.EventsEnabled = true;
                 try

@@ -6,11 +6,6 @@ namespace Fax.Configuration
     public enum RebootStatus
     {
         NotRequired,
-        Required,
-
-        // The names WindowsServerConfiguration gives the same states.
-        None = NotRequired,
-        NoReboot = NotRequired,
-        RebootRequired = Required
+        Required
     }
 }

@@ -11,9 +11,6 @@ namespace Fax.Diagnostics
     {
         None,
         Basic,
-        Full,
-
-        // LogEntry's name for the caller's method details that Basic logs.
-        Method = Basic
+        Full
     }
 }

@@ -107,9 +107,6 @@ namespace Fax.WindowsInstaller {
             ModifierProgressOnly = 0x40,
             ModifierHideCancel = 0x20,
             ModifierSourceResolutionOnly = 0x100,
-
-            // The name the install tasks give the level without any installer UI.
-            Silent = None,
         }
 
 		/// <summary>

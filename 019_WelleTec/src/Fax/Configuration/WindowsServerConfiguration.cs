@@ -47,8 +47,8 @@ namespace Fax.Configuration
             int exitCode = RunServerManagerCmd(args);
             // Only 3010 asks for a reboot; success and no-changes both map to None.
             return (RebootStatus) (exitCode == (int) ExitCodes.RebootRequired
-                ? RebootStatus.RebootRequired
-                : RebootStatus.None);
+                ? RebootStatus.Required
+                : RebootStatus.NotRequired);
         }
 
         /// <summary>

@@ -53,7 +53,7 @@ namespace Fax.Diagnostics
           CallerLineNumber = frame.GetFileLineNumber();
         }
 
-        if( callerLoggingOptions >= CallerLoggingOptions.Method ) {
+        if( callerLoggingOptions >= CallerLoggingOptions.Basic ) {
           var method = frame.GetMethod();
           CallerMethodName = method.Name;
 
@@ -216,21 +216,21 @@ namespace Fax.Diagnostics
             break;
 
           case "ns":
-            if( CallerLoggingOptions < CallerLoggingOptions.Method ) {
+            if( CallerLoggingOptions < CallerLoggingOptions.Basic ) {
               break;
             }
             value = string.Format( formatter.CallerNamespaceFormat, CallerNamespace );
             break;
 
           case "class":
-            if( CallerLoggingOptions < CallerLoggingOptions.Method ) {
+            if( CallerLoggingOptions < CallerLoggingOptions.Basic ) {
               break;
             }
             value = string.Format( formatter.CallerClassNameFormat, CallerClassName );
             break;
 
           case "method":
-            if( CallerLoggingOptions < CallerLoggingOptions.Method ) {
+            if( CallerLoggingOptions < CallerLoggingOptions.Basic ) {
               break;
             }
             value = string.Format( formatter.CallerMethodNameFormat, CallerMethodName );

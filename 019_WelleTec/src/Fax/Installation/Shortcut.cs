@@ -43,12 +43,7 @@ namespace Fax.Installation
             /// <summary>
             /// The common program files.
             /// </summary>
-            CommonProgramFiles,
-
-            // The names the installer's own Shortcut class gives the same locations.
-            ProgramsAllUsers = AllPrograms,
-            ProgramsCurrentUser = ProgramGroup,
-            CommonAppData = CommonApplicationData
+            CommonProgramFiles
         }
 
         /// <summary>

@@ -1324,17 +1324,6 @@ namespace WelleTec.Tools.Configuration
 			Druff = 16,
 			COLL = 17,
 			NumFolders = 18,
-
-			// Other names callers use for the folders above.
-			WelleTec = Root,
-			Sigs = Sig,
-			Prodinl = ProdInl,
-			Userfax = Image,
-			Userbin = Bin,
-			Coversheets = FCS,
-			Forms = Papers,
-			Saved = BFT,
-			CommInDirectory = CmdData,
 		}
 
 		public enum ProductID
@@ -1483,29 +1472,6 @@ namespace WelleTec.Tools.Configuration
 			SharePoint = 49,
 			WorkerHost = 50,
 			NumModules = 51,
-
-			// Other names callers use for the services above.
-			WelleTec = Production,
-			FaxServer = Server,
-			RpcServer = RPC,
-			RPCSrv = RPC,
-			WelleTecRpcServer = RPC,
-			QueueServer = Queue,
-			RemoteClient = Remoting,
-			FaxApi = Remoting,
-			SqlConn = Remoting,
-			eTransport = Mimesend,
-			EBarcodeActiveX = Work,
-			Integration = Production,
-			Sap = SAPConnector,
-			AlertManager = Alerting,
-			AlertService = Alerting,
-			SyncService = Sync,
-			WelleTecIsoConv = IsoConv,
-			WelleTecWork = Work,
-			WelleTecExchConn = ExchangeConnector,
-			WelleTecEWSService = EWSService,
-			WelleTecCapaSync = CapaSync,
 		}
 	}
 }
