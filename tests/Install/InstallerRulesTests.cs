@@ -36,8 +36,8 @@ namespace Fax.Suite.Tests.Install
 			Assert.Equal(UpgradeSituation.Upgradable, InstallVersionInfo.GetUpgradeSituation(new Version("10.6.3.3070")));
 			Assert.Equal(UpgradeSituation.TooOld, InstallVersionInfo.GetUpgradeSituation(new Version("10.5.0.0")));
 			Assert.Equal(UpgradeSituation.TooNew, InstallVersionInfo.GetUpgradeSituation(new Version("11.0.0.0")));
-			// a build of the same release at or above this one needs no upgrade
-			Assert.Equal(UpgradeSituation.NoNeedToUpgrade, InstallVersionInfo.GetUpgradeSituation(new Version("10.9.0.0")));
+			// a build of the same release newer than this one is refused too
+			Assert.Equal(UpgradeSituation.TooNew, InstallVersionInfo.GetUpgradeSituation(new Version("10.9.0.0")));
 		}
 
 		[Fact]

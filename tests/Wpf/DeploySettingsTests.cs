@@ -1,11 +1,13 @@
 using System;
+using System.Collections;
 using System.Linq;
+using System.Resources;
 using DeploySettings.Deployment;
 using Xunit;
 
 namespace Fax.Suite.Tests.Wpf
 {
-    /// <summary>DeploySettings: the steps DeploymentActionGenerator makes for a service (the window is WPF and does not run here).</summary>
+    /// <summary>DeploySettings: the steps DeploymentActionGenerator makes for a service, and the page its start opens (the window is WPF and does not run here).</summary>
     public class DeploySettingsTests
     {
         [Fact]
@@ -18,6 +20,15 @@ namespace Fax.Suite.Tests.Wpf
                 actions.Select(action => action.GetType()));
             Assert.Equal("Deleting CapaSync.", actions[1].TargetActionDescription);
             Assert.Throws<NotSupportedException>(() => DeploymentActionGenerator.GetActions("rfwork"));
+        }
+
+        [Fact]
+        public void TheStartupUriOfAppXamlNamesACompiledPage()
+        {
+            // App.xaml: StartupUri="mainwindow.xaml", resolved against the root of DeploySettings.exe
+            using (var stream = typeof(DeploymentActionGenerator).Assembly.GetManifestResourceStream("DeploySettings.g.resources"))
+            using (var reader = new ResourceReader(stream))
+                Assert.Contains("mainwindow.baml", reader.Cast<DictionaryEntry>().Select(entry => (string)entry.Key));
         }
     }
 }

@@ -49,12 +49,13 @@ namespace WelleTec.Install
                 return UpgradeSituation.TooOld;
             }
 
-            // This build, or a later build of the same release, is already installed.
-            if ((existingVersion >= ThisVersion) && (existingVersion < nextVersion))
+            if ((ThisVersion >= existingVersion) && (existingVersion < nextVersion))
             {
                 return UpgradeSituation.NoNeedToUpgrade;
             }
 
+            // Only reached when the existing version is newer than this build, so this branch
+            // always applies and the final return is never reached.
             if ((existingVersion >= nextVersion) || (existingVersion > ThisVersion))
             {
                 return UpgradeSituation.TooNew;
