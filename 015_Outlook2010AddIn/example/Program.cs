@@ -1,8 +1,12 @@
 // Example for the Outlook add-in (015): plays Outlook's part here, where Outlook and the VSTO runtime can't be had.
-// It creates the add-in over the stand-in Outlook (Microsoft.Office.Interop.Outlook.ApplicationClass), raises its
-// startup, opens a fax item with the fields of the fax form (the add-in wraps the inspector and shows the fax form
-// region), saves and sends it, and prints the item's fax state.
+// It creates the add-in over the stand-in Outlook (Microsoft.Office.Interop.Outlook.ApplicationClass), loads its ribbon
+// and presses each button of it, raises its startup, opens a fax item with the fields of the fax form (the add-in wraps
+// the inspector and shows the fax form region), saves and sends it, and prints the item's fax state.
 using System;
+using System.Linq;
+using System.Reflection;
+using System.Xml.Linq;
+using Microsoft.Office.Core;
 using Microsoft.Office.Interop.Outlook;
 using Outlook2010AddIn;
 
@@ -12,6 +16,7 @@ public static class Program
     {
         var outlook = new ApplicationClass();
         var addIn = new ThisAddIn(outlook);
+        PressRibbonButtons(addIn.OnRequestRibbon());
         try
         {
             addIn.OnStartup();
@@ -51,5 +56,40 @@ public static class Program
         Console.WriteLine("After send: RFState = " + mail.UserProperties["RFState"].Value + ", RFSDPDFPassword = " + mail.UserProperties["RFSDPDFPassword"].Value);
         Console.WriteLine("Open inspectors: " + outlook.Inspectors.Count);
         addIn.OnShutdown();
+    }
+
+    /// <summary>
+    /// As Office does with the main window's ribbon: asks for its Ribbon XML, calls its onLoad callback, then each
+    /// button's onAction callback (by the name the XML gives).
+    /// </summary>
+    static void PressRibbonButtons(IRibbonExtensibility ribbon)
+    {
+        var customUI = XElement.Parse(ribbon.GetCustomUI("Microsoft.Outlook.Explorer"));
+        ribbon.GetType().GetMethod((string)customUI.Attribute("onLoad")).Invoke(ribbon, new object[] { new RibbonUI() });
+        foreach (var button in customUI.Descendants().Where(e => e.Name.LocalName == "button"))
+        {
+            var onAction = (string)button.Attribute("onAction");
+            string result;
+            try
+            {
+                ribbon.GetType().GetMethod(onAction).Invoke(ribbon, new object[] { new RibbonControl() });
+                result = "window closed";
+            }
+            catch (System.Exception e)
+            {
+                var cause = e is TargetInvocationException ? e.InnerException : e;
+                result = "stopped: " + cause.GetType().FullName + ": " + cause.Message;
+            }
+            Console.WriteLine("Ribbon button \"" + (string)button.Attribute("label") + "\" (" + onAction + "): " + result);
+        }
+    }
+
+    class RibbonUI : IRibbonUI
+    {
+        public void InvalidateControl(string ControlID) { }
+    }
+
+    class RibbonControl : IRibbonControl
+    {
     }
 }

@@ -4,18 +4,22 @@ namespace Outlook2010AddIn
     using System.Collections.Generic;
     using Microsoft.Office.Tools.Outlook;
     using OutlookAddInControls.Models;
+    using Office = Microsoft.Office.Core;
     using Outlook = Microsoft.Office.Interop.Outlook;
 
     /// <summary>
-    /// The add-in Outlook starts. At startup it wraps the explorer (forwarded faxes go out as notes) and every
-    /// inspector that opens a fax or SMTP fax item (fax state on save and send), shows that item's form region, and
-    /// hands Outlook to the fax viewer (for forwarding).
+    /// The add-in Outlook starts. It gives Office its ribbon (FaxRibbon: fax status, faxing preferences, conversion
+    /// options). At startup it wraps the explorer (forwarded faxes go out as notes) and every inspector that opens a fax
+    /// or SMTP fax item (fax state on save and send), shows that item's form region, and hands Outlook to the fax viewer
+    /// (for forwarding).
     /// </summary>
     public partial class ThisAddIn : OutlookAddInBase
     {
         private OutlookExplorer explorer;
 
         private readonly List<OutlookInspector> inspectors = new List<OutlookInspector>();
+
+        private readonly FaxRibbon ribbon = new FaxRibbon();
 
         public ThisAddIn(Outlook.Application application) : base(application)
         {
@@ -27,8 +31,14 @@ namespace Outlook2010AddIn
         {
             Globals.ThisAddIn = this;
             this.explorer = new OutlookExplorer(this.Application.ActiveExplorer());
+            this.explorer.InvalidateControl += (s, e) => this.ribbon.InvalidateControl(e.ControlId);
             this.Application.Inspectors.NewInspector += this.Inspectors_NewInspector;
             this.SetFaxViewerApplication();
+        }
+
+        protected override Office.IRibbonExtensibility CreateRibbonExtensibilityObject()
+        {
+            return this.ribbon;
         }
 
         /// <summary>The fax viewer (OutlookAddInControls, WPF) forwards faxes through this Outlook.</summary>

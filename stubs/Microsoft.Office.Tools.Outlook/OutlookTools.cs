@@ -1,7 +1,7 @@
 // Stand-in for Microsoft.Office.Tools.Outlook.dll (the VSTO runtime's Outlook add-in and form-region types): what the
-// add-in (015) builds on. The VSTO runtime's own part (creating the add-in, raising Startup/Shutdown, raising a form
-// region's FormRegionShowing when Outlook shows it) is reduced to the public On... methods, called by whoever plays
-// Outlook's part.
+// add-in (015) builds on. The VSTO runtime's own part (creating the add-in, asking it for its ribbon, raising
+// Startup/Shutdown, raising a form region's FormRegionShowing when Outlook shows it) is reduced to the public On...
+// methods, called by whoever plays Outlook's part.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -21,6 +21,11 @@ namespace Microsoft.Office.Tools.Outlook
 
         public void OnStartup() { Startup?.Invoke(this, EventArgs.Empty); }
         public void OnShutdown() { Shutdown?.Invoke(this, EventArgs.Empty); }
+
+        /// <summary>The add-in's ribbon; the runtime asks for it when Office loads the add-in, before Startup.</summary>
+        protected virtual Microsoft.Office.Core.IRibbonExtensibility CreateRibbonExtensibilityObject() { return null; }
+
+        public Microsoft.Office.Core.IRibbonExtensibility OnRequestRibbon() { return CreateRibbonExtensibilityObject(); }
     }
 
     /// <summary>A form region shown in an Outlook inspector.</summary>
