@@ -150,14 +150,14 @@ namespace DBPurger
 				// them with AndNotFlags, so the two passes never select the same document.
 				if (deletedFaxesOnly)
 				{
-					filter.AndFlags = FAXFLAG.DELETE;
+					filter.AndFlags = FAXFLAG.F_FF_DELETE;
 					filter.StartTime = PC.DeletedFaxesConfig.StartDate;
 					filter.EndTime = PC.DeletedFaxesConfig.EndDate;
 					filter.astrUserIDs = PC.DeletedFaxesConfig.Users;
 				}
 				else
 				{
-					filter.AndNotFlags = FAXFLAG.DELETE;
+					filter.AndNotFlags = FAXFLAG.F_FF_DELETE;
 					filter.StartTime = PC.FaxesConfig.StartDate;
 					filter.EndTime = PC.FaxesConfig.EndDate;
 					filter.astrUserIDs = PC.FaxesConfig.Users;

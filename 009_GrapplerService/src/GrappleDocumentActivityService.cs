@@ -123,42 +123,42 @@ namespace GrapplerService
 
             // A null record type becomes 0, and any type without a case throws, which fails the
             // whole page.
-            switch ((HISTORYTYPE)history.TRRecType.GetValueOrDefault())
+            switch ((HISTTYPE)history.TRRecType.GetValueOrDefault())
             {
-                case HISTORYTYPE.HT_TRX:
+                case HISTTYPE.HIST_TRX:
                     documentActivity.Message = history.HistoryTRX.ToString(history.Document);
                     break;
-                case HISTORYTYPE.HT_ROUTE:
+                case HISTTYPE.HIST_ROUTE:
                     documentActivity.Message = history.HistoryRoute.ToString();
                     break;
-                case HISTORYTYPE.HT_PRINT:
+                case HISTTYPE.HIST_PRINT:
                     documentActivity.Message = history.HistoryPrint.ToString();
                     break;
-                case HISTORYTYPE.HT_CVTERROR:
+                case HISTTYPE.HIST_CONVERSION_ERROR:
                     documentActivity.Message = history.HistoryConversionError.ToString();
                     break;
-                case HISTORYTYPE.HT_OCR:
+                case HISTTYPE.HIST_OCR:
                     documentActivity.Message = history.HistoryOCR.ToString();
                     break;
-                case HISTORYTYPE.HT_NetForward:
+                case HISTTYPE.HIST_NET_FORWARD:
                     documentActivity.Message = history.HistoryNetForward.ToString();
                     break;
-                case HISTORYTYPE.HT_APPROVED:
+                case HISTTYPE.HIST_APPROVED:
                     documentActivity.Message = history.HistoryApproved.ToString();
                     break;
-                case HISTORYTYPE.HT_DISAPPROVED:
+                case HISTTYPE.HIST_DISAPPROVED:
                     documentActivity.Message = history.HistoryDisapproved.ToString();
                     break;
-                case HISTORYTYPE.HT_FILEROUTED:
+                case HISTTYPE.HIST_FILE_RORDERED:
                     documentActivity.Message = history.HistoryFileRouted.ToString();
                     break;
-                case HISTORYTYPE.HT_SECUREDOC:
+                case HISTTYPE.HIST_SECURE_DOCS:
                     documentActivity.Message = history.HistorySecureDoc.ToString();
                     break;
-                case HISTORYTYPE.HT_INTERCONNECT:
+                case HISTTYPE.HIST_INTERCONNECT:
                     documentActivity.Message = history.HistoryInterConnect.ToString();
                     break;
-                case HISTORYTYPE.HT_GENERIC:
+                case HISTTYPE.HIST_GENERIC:
                     documentActivity.Message = GetGlobalization(history.HistoryGeneric);
                     break;
 

@@ -185,7 +185,7 @@ namespace GrapplerService
                         if (document.HasCover)
                         {
                             string cover = Path.ChangeExtension(document.FCSFile, ".301");
-                            RFApi32.ErrorToEx = RFApi32.RFaxFileRead(nativeHandle, RFApi32.LOGDIR.SPOOL, cover, tempFolder);
+                            RFApi32.ErrorToEx = RFApi32.RFaxFileRead(nativeHandle, RFApi32.LOGDIR.OUTGOING_DIRECTORY, cover, tempFolder);
 
                             tempfilecover = Path.Combine(tempFolder, cover);
 
@@ -206,7 +206,7 @@ namespace GrapplerService
                             RFApi32.RFaxIntToImageExtVoid(i, sb);
 
                             string filenameTemp = Path.ChangeExtension(document.DocFile.BodyFilename, sb.ToString());
-                            RFApi32.ErrorToEx = RFApi32.RFaxFileRead(nativeHandle, RFApi32.LOGDIR.SPOOL, filenameTemp, tempFolder);
+                            RFApi32.ErrorToEx = RFApi32.RFaxFileRead(nativeHandle, RFApi32.LOGDIR.OUTGOING_DIRECTORY, filenameTemp, tempFolder);
                         }
 
                         string tempAlltheG3 = Path.Combine(tempFolder, document.DocFile.BodyFilename);
@@ -459,7 +459,7 @@ namespace GrapplerService
                             {
                                 var sb = new StringBuilder(5);
                                 RFApi32.RFaxIntToImageExtVoid(filenumber, sb);
-                                uint tempret = RFApi32.RFaxFileWrite(NativeApiHandle, RFApi32.LOGDIR.SPOOL, Path.ChangeExtension(importDocument.FileName, sb.ToString()), s);
+                                uint tempret = RFApi32.RFaxFileWrite(NativeApiHandle, RFApi32.LOGDIR.OUTGOING_DIRECTORY, Path.ChangeExtension(importDocument.FileName, sb.ToString()), s);
 
                                 if (tempret != 0)
                                 {

@@ -27,7 +27,7 @@ namespace GrapplerService
                     File.WriteAllBytes((string)(FileHelper.TempPath)file, data);
                     using (var h = new NativeApiHandle(Environment.MachineName))
                     {
-                        var ecode = RFaxFileWrite((uint)h, LOGDIR.F_SPOOL, fileName, (string)(FileHelper.TempPath)file);
+                        var ecode = RFaxFileWrite((uint)h, LOGDIR.OUTGOING_DIRECTORY, fileName, (string)(FileHelper.TempPath)file);
                         ErrorToEx = ecode;
                         if (ecode != 0)
                         {

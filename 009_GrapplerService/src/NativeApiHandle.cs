@@ -16,13 +16,13 @@ namespace GrapplerService
         {
             uint lastError = 0;
             // TCP/IP is tried first; SPX is the fallback only when that returns no handle.
-            this.hRfApi32Handle = RFApi32.RFaxCreateServerHandle(faxDbHost, COMMPROTOCOL.PROTOCOL_WIN_TCPIP, ref lastError);
+            this.hRfApi32Handle = RFApi32.RFaxCreateServerHandle(faxDbHost, COMMPROTOCOL.CP_TCPIP, ref lastError);
             if (this.hRfApi32Handle == 0U)
             {
                 // The error is reset so that, if SPX fails, the stored error comes only from the
                 // SPX attempt.
                 lastError = 0;
-                this.hRfApi32Handle = RFApi32.RFaxCreateServerHandle(faxDbHost, COMMPROTOCOL.PROTOCOL_NW_SPX, ref lastError);
+                this.hRfApi32Handle = RFApi32.RFaxCreateServerHandle(faxDbHost, COMMPROTOCOL.CP_SPX, ref lastError);
             }
             if (this.hRfApi32Handle == 0U)
             {

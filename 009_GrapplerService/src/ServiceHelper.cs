@@ -67,12 +67,12 @@ namespace GrapplerService
                         string coverSheetFile300Name = Path.ChangeExtension(document.FCSFile, "300");
 
                         var result00 = RFApi32.RFaxFileRead2((uint) rfHandle,
-                            useEnhancedImage ? RFApi32.LOGDIR.ENH : RFApi32.LOGDIR.DRUFF,
+                            useEnhancedImage ? RFApi32.LOGDIR.ENH : RFApi32.LOGDIR.USERNAME,
                             coverSheetFile301Name,
                             tempFolder, coverSheetFile300Name);
                         if (result00 != 0)
                         {
-                            result00 = RFApi32.RFaxFileRead((uint) rfHandle, RFApi32.LOGDIR.DRUFF, coverSheetFile301Name,
+                            result00 = RFApi32.RFaxFileRead((uint) rfHandle, RFApi32.LOGDIR.USERNAME, coverSheetFile301Name,
                                 tempFolder);
                             if (result00 != 0)
                             {
@@ -96,12 +96,12 @@ namespace GrapplerService
                     var docImageFilename = Path.ChangeExtension(Path.GetFileName(bodyFilename), resultImage.ToString());
 
                     var result00 = RFApi32.RFaxFileRead((uint) rfHandle,
-                        useEnhancedImage ? RFApi32.LOGDIR.ENH : RFApi32.LOGDIR.DRUFF, docImageFilename,
+                        useEnhancedImage ? RFApi32.LOGDIR.ENH : RFApi32.LOGDIR.USERNAME, docImageFilename,
                         tempFolder);
                     if (useEnhancedImage && result00 != 0)
                     {
                         // try legacy
-                        result00 = RFApi32.RFaxFileRead((uint) rfHandle, RFApi32.LOGDIR.DRUFF, docImageFilename,
+                        result00 = RFApi32.RFaxFileRead((uint) rfHandle, RFApi32.LOGDIR.USERNAME, docImageFilename,
                             tempFolder);
                     }
                     if (result00 != 0)

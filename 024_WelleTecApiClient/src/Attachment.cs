@@ -51,11 +51,11 @@ namespace WelleTec.Api.Client
         {
             get
             {
-                return get_strProp(Column.NewDocAttachments.Filename);
+                return get_strProp(Column.NewDocAttachments.FileName);
             }
             set
             {
-                set_Prop(Column.NewDocAttachments.Filename, value);
+                set_Prop(Column.NewDocAttachments.FileName, value);
             }
         }
 
@@ -90,36 +90,36 @@ namespace WelleTec.Api.Client
         {
             get
             {
-                return get_strProp(Column.NewDocAttachments.NativeFilename);
+                return get_strProp(Column.NewDocAttachments.NativeFileName);
             }
             set
             {
-                set_Prop(Column.NewDocAttachments.NativeFilename, value);
+                set_Prop(Column.NewDocAttachments.NativeFileName, value);
             }
         }
         public bool AltBody
         {
             get
             {
-                return get_boolProp(Column.NewDocAttachments.bodyAlt);
+                return get_boolProp(Column.NewDocAttachments.AltBody);
             }
             set
             {
-                set_Prop(Column.NewDocAttachments.bodyAlt, value);
+                set_Prop(Column.NewDocAttachments.AltBody, value);
             }
         }
         /// <summary>
-        /// Backed by the IsTempFile column, so setting this marks the source file as temporary.
+        /// Backed by the DeleteSource column, so setting this marks the source file as temporary.
         /// </summary>
         public bool DeleteSource
         {
             get
             {
-                return get_boolProp(Column.NewDocAttachments.IsTempFile);
+                return get_boolProp(Column.NewDocAttachments.DeleteSource);
             }
             set
             {
-                set_Prop(Column.NewDocAttachments.IsTempFile, value);
+                set_Prop(Column.NewDocAttachments.DeleteSource, value);
             }
         }
         public String Dir
@@ -237,12 +237,12 @@ namespace WelleTec.Api.Client
             bool bReadOnlyOverride = false;
             try
             {
-                Server.DemandReadPermission(RFApi32.DLGPERM_R.write);
+                Server.DemandReadPermission(RFApi32.DLGPERM_R.DLGP_VIEWDOCUMENT);
             }
             catch (NoDelegateAuthorityException)
             {
                 // If read permission is also missing, this call throws and no bytes are returned.
-                Server.DemandReadPermission(RFApi32.DLGPERM_R.read);
+                Server.DemandReadPermission(RFApi32.DLGPERM_R.DLGP_VIEWDOCUMENT);
                 bReadOnlyOverride = true;
             }
 
@@ -263,7 +263,7 @@ namespace WelleTec.Api.Client
             RFApi32.GENERICHISTORYELEMENT ghEntry = new RFApi32.GENERICHISTORYELEMENT();
             // Unix seconds from local time, e.g. 86,400 one day after 1970-01-01.
             ghEntry.dateTime = Convert.ToInt32((DateTime.Now - new DateTime(1970, 1, 1)).TotalSeconds);
-            ghEntry.HistoryType = (int)RFApi32.HISTORYTYPES.HISTTYPE_GENERIC;
+            ghEntry.HistoryType = (int)RFApi32.HISTTYPE.HIST_GENERIC;
             // Only the exact string "true" selects the historic type; any other value, null
             // included, gives the plain annotated-page type.
             ghEntry.GenHistType = (uint)(solidAnnotationUsed == "true" ? RFApi32.GENERICHISTORYTYPES.ANNOTATED_PAGE_HISTORIC : RFApi32.GENERICHISTORYTYPES.ANNOTATED_PAGE);

@@ -49,14 +49,14 @@ namespace WelleTec.Api.Client
         {
             get
             {
-                return new Attachment(this.Server, this, this.DocumentHandle, Api.Common.AttachmentType.Tiff);
+                return new Attachment(this.Server, this, this.DocumentHandle, Api.Common.AttachmentType.TIFF);
             }
         }
         public Attachment EnhancedTiffAttachment
         {
             get
             {
-                return new Attachment(this.Server, this, this.DocumentHandle, Api.Common.AttachmentType.EnhancedTiff);
+                return new Attachment(this.Server, this, this.DocumentHandle, Api.Common.AttachmentType.ENHTIFF);
             }
         }
         public Attachment New()

@@ -19,7 +19,7 @@ namespace WelleTec.Api.Client
         internal BillingCodes(Server ServerConnection, object Parent, int BillingCodeHandle)
             : this(ServerConnection, Parent)
         {
-            ExecSelect(SqlTable.BillCodesView, FormatParamEqual(SqlColumn.BillingCodesHandle, BillingCodeHandle));
+            ExecSelect(SqlTable.BillCodesView, FormatParamEqual(SqlColumn.handle, BillingCodeHandle));
         }
 
         /// <summary>

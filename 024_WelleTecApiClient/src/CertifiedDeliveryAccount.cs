@@ -27,11 +27,11 @@ namespace WelleTec.Api.Client
         {
             get
             {
-                return get_strProp(Column.SecureDocsContacts.UserName);
+                return get_strProp(Column.SecureDocsContacts.WM_EMail);
             }
             set
             {
-                set_Prop(Column.SecureDocsContacts.UserName, value);
+                set_Prop(Column.SecureDocsContacts.WM_EMail, value);
             }
         }
 
@@ -40,11 +40,11 @@ namespace WelleTec.Api.Client
             get
             {
                 // Returned exactly as stored, with no decryption here, unlike Attachment.Password.
-                return get_strProp(Column.SecureDocsContacts.Password);
+                return get_strProp(Column.SecureDocsContacts.WM_Password);
             }
             set
             {
-                set_Prop(Column.SecureDocsContacts.Password, value);
+                set_Prop(Column.SecureDocsContacts.WM_Password, value);
             }
         }
 
@@ -52,11 +52,11 @@ namespace WelleTec.Api.Client
         {
             get
             {
-                return get_datetimeProp(Column.SecureDocsContacts.LastUpdate);
+                return get_datetimeProp(Column.SecureDocsContacts.WM_Date);
             }
             set
             {
-                set_Prop(Column.SecureDocsContacts.LastUpdate, value);
+                set_Prop(Column.SecureDocsContacts.WM_Date, value);
             }
         }
 
@@ -64,11 +64,11 @@ namespace WelleTec.Api.Client
         {
             get
             {
-                return get_strProp(Column.SecureDocsContacts.RemoteAddress);
+                return get_strProp(Column.SecureDocsContacts.REMOTE_ADDR);
             }
             set
             {
-                set_Prop(Column.SecureDocsContacts.RemoteAddress, value);
+                set_Prop(Column.SecureDocsContacts.REMOTE_ADDR, value);
             }
         }
 
@@ -77,7 +77,7 @@ namespace WelleTec.Api.Client
             get
             {
                 // Stored as a short flag where only 1 means admin; any other value reads as false.
-                return get_shortProp(Column.SecureDocsContacts.IsAdmin) == 1;
+                return get_shortProp(Column.SecureDocsContacts.Admin) == 1;
             }
             set
             {
@@ -86,7 +86,7 @@ namespace WelleTec.Api.Client
                 if (value)
                     val = 1;
 
-                set_Prop(Column.SecureDocsContacts.IsAdmin, val);
+                set_Prop(Column.SecureDocsContacts.Admin, val);
             }
         }
         /// <summary>

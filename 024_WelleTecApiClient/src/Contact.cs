@@ -33,15 +33,15 @@ public class Contact:ApiBaseRow
     public void UpdateContents(Contact.Contents contents)
     {
         DataTable tableEmpty = m_server.RemoteServer.SqlGetSchema(m_server.ConnectionInfo.CallerInfo, SqlTable.DistributionLists);
-        this.Server.RemoteServer.SqlDelete(m_server.ConnectionInfo.CallerInfo,SqlTable.DistributionLists, Column.DistributionLists.DistributionListHandle.ToString() + "=" + handle);
+        this.Server.RemoteServer.SqlDelete(m_server.ConnectionInfo.CallerInfo,SqlTable.DistributionLists, Column.DistributionLists.ListHandle.ToString() + "=" + handle);
 
         foreach(DataRow rowSrc in contents.Rows)
         {
             Contact.Content content = new Content(this.Server,this,rowSrc);
             DataRow rowDest = tableEmpty.NewRow();
-            rowDest[Column.DistributionLists.DistributionListHandle.ToString()] = this.handle;
-            rowDest[Column.DistributionLists.ContactHandle.ToString()] = content.handle;
-            rowDest[Column.DistributionLists.ContentType.ToString()] = content.Type;
+            rowDest[Column.DistributionLists.ListHandle.ToString()] = this.handle;
+            rowDest[Column.DistributionLists.ItemHandle.ToString()] = content.handle;
+            rowDest[Column.DistributionLists.ContactType.ToString()] = content.Type;
             tableEmpty.Rows.Add(rowDest);
         }
         m_server.RemoteServer.SqlUpdate(m_server.ConnectionInfo.CallerInfo,tableEmpty);
@@ -63,14 +63,14 @@ public class Contact:ApiBaseRow
 
     public void DemandEdit()
     {
-        this.m_server.DemandWritePermission(DLGPERM_W.DIALOGFLAG_UPDATE);
+        this.m_server.DemandWritePermission(DLGPERM_W.DLGP_EDITDOCUMENTS);
     }
 
     public void DemandDelete()
     {
         if(this.ReadOnly)
             throw new LorvidexException(String.Format("Contact:{0} is marked read only and cannot be deleted",ID));
-        this.m_server.DemandDeletePermission(DLGPERM_D.DIALOGFLAG_DELETE);
+        this.m_server.DemandDeletePermission(DLGPERM_D.DLGP_DELETEDOCUMENTS);
     }
 
     public Contents Members
@@ -143,8 +143,8 @@ public class Contact:ApiBaseRow
 
     public int OwnerHandle
     {
-        get { return this.get_intProp(Column.Contacts.OwnerUserHandle); }
-        set { this.set_Prop(Column.Contacts.OwnerUserHandle, value); }
+        get { return this.get_intProp(Column.Contacts.OwnerHandle); }
+        set { this.set_Prop(Column.Contacts.OwnerHandle, value); }
     }
 
     public string ID
@@ -173,44 +173,44 @@ public class Contact:ApiBaseRow
 
     public string Address
     {
-        get { return this.get_strProp(Column.Contacts.Address); }
-        set { this.set_Prop(Column.Contacts.Address, value); }
+        get { return this.get_strProp(Column.Contacts.Address1); }
+        set { this.set_Prop(Column.Contacts.Address1, value); }
     }
 
     public string PrimaryFax
     {
-        get { return this.get_strProp(Column.Contacts.FaxNumber); }
-        set { this.set_Prop(Column.Contacts.FaxNumber, value); }
+        get { return this.get_strProp(Column.Contacts.PrimaryFax); }
+        set { this.set_Prop(Column.Contacts.PrimaryFax, value); }
     }
 
     public string SecondaryFax
     {
-        get { return this.get_strProp(Column.Contacts.SecondaryFaxNumber); }
-        set { this.set_Prop(Column.Contacts.SecondaryFaxNumber, value); }
+        get { return this.get_strProp(Column.Contacts.SecondaryFax); }
+        set { this.set_Prop(Column.Contacts.SecondaryFax, value); }
     }
 
     public string PrimaryVoice
     {
-        get { return this.get_strProp(Column.Contacts.VoiceNumber); }
-        set { this.set_Prop(Column.Contacts.VoiceNumber, value); }
+        get { return this.get_strProp(Column.Contacts.PrimaryVoice); }
+        set { this.set_Prop(Column.Contacts.PrimaryVoice, value); }
     }
 
     public string SecondaryVoice
     {
-        get { return this.get_strProp(Column.Contacts.SecondaryVoiceNumber); }
-        set { this.set_Prop(Column.Contacts.SecondaryVoiceNumber, value); }
+        get { return this.get_strProp(Column.Contacts.SecondaryVoice); }
+        set { this.set_Prop(Column.Contacts.SecondaryVoice, value); }
     }
 
     public string MobilePhone
     {
-        get { return this.get_strProp(Column.Contacts.MobilePhoneNumber); }
-        set { this.set_Prop(Column.Contacts.MobilePhoneNumber, value); }
+        get { return this.get_strProp(Column.Contacts.MobilePhone); }
+        set { this.set_Prop(Column.Contacts.MobilePhone, value); }
     }
 
     public string EmailAddress
     {
-        get { return this.get_strProp(Column.Contacts.Email); }
-        set { this.set_Prop(Column.Contacts.Email, value); }
+        get { return this.get_strProp(Column.Contacts.EmailAddress); }
+        set { this.set_Prop(Column.Contacts.EmailAddress, value); }
     }
 
     public string SecureCSID
@@ -221,14 +221,14 @@ public class Contact:ApiBaseRow
 
     public string BillInfo1
     {
-        get { return this.get_strProp(Column.Contacts.BillingCode1); }
-        set { this.set_Prop(Column.Contacts.BillingCode1, value); }
+        get { return this.get_strProp(Column.Contacts.BillInfo1); }
+        set { this.set_Prop(Column.Contacts.BillInfo1, value); }
     }
 
     public string BillInfo2
     {
-        get { return this.get_strProp(Column.Contacts.BillingCode2); }
-        set { this.set_Prop(Column.Contacts.BillingCode2, value); }
+        get { return this.get_strProp(Column.Contacts.BillInfo2); }
+        set { this.set_Prop(Column.Contacts.BillInfo2, value); }
     }
 
     public string Notes
@@ -264,8 +264,8 @@ public class Contact:ApiBaseRow
 
         public string Type
         {
-            get { return this.get_strProp(Column.DistributionListContents.Type); }
-            set { this.set_Prop(Column.DistributionListContents.Type, value); }
+            get { return this.get_strProp(Column.DistributionListContents.ContactType); }
+            set { this.set_Prop(Column.DistributionListContents.ContactType, value); }
         }
     }
 	public class Contents:ApiBaseTable
@@ -311,17 +311,17 @@ public class Contact:ApiBaseRow
 
         public static void CopyContact(System.Data.DataRow rowContact, Contact.Type type, ref System.Data.DataRow rowContent)
         {
-            WelleTec.Api.Common.Column.Contacts iColSrc = Column.Contacts.FaxNumber;
+            WelleTec.Api.Common.Column.Contacts iColSrc = Column.Contacts.PrimaryFax;
             switch(type)
             {
                 case Contact.Type.Fax: case Contact.Type.Invalid:
-                    iColSrc = Column.Contacts.FaxNumber;
+                    iColSrc = Column.Contacts.PrimaryFax;
                     break;
                 case Contact.Type.Email:
-                    iColSrc = Column.Contacts.Email;
+                    iColSrc = Column.Contacts.EmailAddress;
                     break;
                 case Contact.Type.SMS:
-                    iColSrc = Column.Contacts.MobilePhoneNumber;
+                    iColSrc = Column.Contacts.MobilePhone;
                     break;
                 case Contact.Type.Group:
                     iColSrc = Column.Contacts.ID;

@@ -27,28 +27,28 @@ public class Contacts:ApiBaseTable
 	internal Contacts(Server ServerConnection, object Parent, int ContactHandle):
 		base(ServerConnection,Parent)
 	{
-        this.ExecSelect(SqlTable.Contacts,ApiBaseTable.FormatParamEqual(SqlColumn.ContactHandle,ContactHandle));
+        this.ExecSelect(SqlTable.Contacts,ApiBaseTable.FormatParamEqual(SqlColumn.handle,ContactHandle));
 	}
 
     internal Contacts(Server ServerConnection, object Parent, string ContactID, string OwnerID):
         base(ServerConnection,Parent)
     {
         this.ExecSelect(SqlTable.Contacts,
-            ApiBaseTable.FormatParamEqual(SqlColumn.ContactID,ContactID),
-            ApiBaseTable.FormatParamUserHandleFromID(SqlColumn.ContactOwnerUserHandle,OwnerID));
+            ApiBaseTable.FormatParamEqual(SqlColumn.ID,ContactID),
+            ApiBaseTable.FormatParamUserHandleFromID(SqlColumn.OwnerHandle,OwnerID));
     }
 
     internal Contacts(Server ServerConnection, object Parent, string UserID):
         base(ServerConnection,Parent)
     {
-        this.ExecSelect(SqlTable.Contacts, ApiBaseTable.FormatParamUserHandleFromID(SqlColumn.ContactOwnerUserHandle,UserID));
+        this.ExecSelect(SqlTable.Contacts, ApiBaseTable.FormatParamUserHandleFromID(SqlColumn.OwnerHandle,UserID));
     }
 
     internal Contacts(Server ServerConnection, object Parent, string UserID, bool isOrdered, string orderBy):
         base(ServerConnection,Parent)
     {
         ArrayList filters = new ArrayList();
-        filters.Add(ApiBaseTable.FormatParamUserHandleFromID(SqlColumn.ContactOwnerUserHandle,UserID));
+        filters.Add(ApiBaseTable.FormatParamUserHandleFromID(SqlColumn.OwnerHandle,UserID));
 
         this.ExecSelect(SqlTable.Contacts, filters,orderBy,"");
     }
@@ -58,7 +58,7 @@ public class Contacts:ApiBaseTable
 	{
 	    this.ExecSelect(SqlTable.Contacts, 
             ApiBaseTable.FormatParamUserHandleFromID(
-                SqlColumn.ContactOwnerUserHandle,
+                SqlColumn.OwnerHandle,
                 UserID),
                 startRecord,maxRecords,
             maxRecordCount);
@@ -109,14 +109,14 @@ public class Contacts:ApiBaseTable
 
         if(filter.OtherPhonebooks == null || filter.OtherPhonebooks.Length == 0)
         {
-            Contacts.AddFilter(arFilters,@"{0} = dbo.fnUserHandleFromID('{1}')",Column.Contacts.OwnerUserHandle,filter.OwnerID);
+            Contacts.AddFilter(arFilters,@"{0} = dbo.fnUserHandleFromID('{1}')",Column.Contacts.OwnerHandle,filter.OwnerID);
         }
         else
         {
             // Construct the phonebooks OR clause
             StringBuilder sbPhonebooks = new StringBuilder();
             sbPhonebooks.Append("(");
-            sbPhonebooks.Append(String.Format(@"{0} = dbo.fnUserHandleFromID('{1}')",Column.Contacts.OwnerUserHandle,EscapeSql(filter.OwnerID)));
+            sbPhonebooks.Append(String.Format(@"{0} = dbo.fnUserHandleFromID('{1}')",Column.Contacts.OwnerHandle,EscapeSql(filter.OwnerID)));
             System.String szPublicFlags = System.Convert.ToUInt64(PHONEFLAG.PHONEFLAG_PUBLISHED).ToString();
             String strPublicPred = String.Format(@"{0} & {1} != 0",Column.Contacts.Flags,szPublicFlags);
             
@@ -128,7 +128,7 @@ public class Contacts:ApiBaseTable
                 strPhonebookUserID = strPhonebookUserID.Split(Contacts.Filter.COLUMN_DELIM)[0];
                 if(strPhonebookUserID.Length != 0)
                 {
-                    sbPhonebooks.Append(String.Format(@" OR ({0} = dbo.fnUserHandleFromID('{1}') AND {2})",Column.Contacts.OwnerUserHandle,EscapeSql(strPhonebookUserID),strPublicPred));
+                    sbPhonebooks.Append(String.Format(@" OR ({0} = dbo.fnUserHandleFromID('{1}') AND {2})",Column.Contacts.OwnerHandle,EscapeSql(strPhonebookUserID),strPublicPred));
                 }
             }
             sbPhonebooks.Append(")");
@@ -136,14 +136,14 @@ public class Contacts:ApiBaseTable
             arFilters.Add(sbPhonebooks.ToString());
         }
 
-        Contacts.AddFilter(arFilters,@"{0} = dbo.fnUserHandleFromID('{1}')",Column.Contacts.OwnerUserHandle,filter.OwnerID);
+        Contacts.AddFilter(arFilters,@"{0} = dbo.fnUserHandleFromID('{1}')",Column.Contacts.OwnerHandle,filter.OwnerID);
         Contacts.AddFilter(arFilters,@"{0} LIKE '%{1}%'", Column.Contacts.ID,filter.ID);
         Contacts.AddFilter(arFilters,@"{0} LIKE '%{1}%'", Column.Contacts.Name,filter.Name);
-        Contacts.AddFilter(arFilters,@"{0} LIKE '%{1}%' OR {2} LIKE '%{1}%'",Column.Contacts.FaxNumber,filter.FaxNumber,Column.Contacts.SecondaryFaxNumber);
-        Contacts.AddFilter(arFilters,@"{0} LIKE '%{1}%'",Column.Contacts.Email,filter.Email);
+        Contacts.AddFilter(arFilters,@"{0} LIKE '%{1}%' OR {2} LIKE '%{1}%'",Column.Contacts.PrimaryFax,filter.FaxNumber,Column.Contacts.SecondaryFax);
+        Contacts.AddFilter(arFilters,@"{0} LIKE '%{1}%'",Column.Contacts.EmailAddress,filter.Email);
         Contacts.AddFilter(arFilters,@"{0} LIKE '%{1}%'", Column.Contacts.Company,filter.Company);
-        Contacts.AddFilter(arFilters,@"{0} LIKE '%{1}%'", Column.Contacts.MobilePhoneNumber,filter.Mobile);
-        Contacts.AddFilter(arFilters,@"{0} LIKE '%{1}%' OR {2} LIKE '%{1}%'",Column.Contacts.VoiceNumber,filter.Voice,Column.Contacts.SecondaryVoiceNumber);
+        Contacts.AddFilter(arFilters,@"{0} LIKE '%{1}%'", Column.Contacts.MobilePhone,filter.Mobile);
+        Contacts.AddFilter(arFilters,@"{0} LIKE '%{1}%' OR {2} LIKE '%{1}%'",Column.Contacts.PrimaryVoice,filter.Voice,Column.Contacts.SecondaryVoice);
         Contacts.AddFilter(arFilters,@"{0} LIKE '%{1}%'", Column.Contacts.City,filter.City);
         Contacts.AddFilter(arFilters,@"({0} & {1}) != 0", Column.Contacts.Flags,(ulong)filter.Flags);
         Contacts.AddFilter(arFilters,@"({0} & {1}) = 0", Column.Contacts.Flags,(ulong)filter.NotFlags);
@@ -177,7 +177,7 @@ public class Contacts:ApiBaseTable
 
     public void DemandCreate()
     {
-        this.m_server.DemandWritePermission(DLGPERM_W.DIALOGFLAG_CREATE);
+        this.m_server.DemandWritePermission(DLGPERM_W.DLGP_CREATEDOCUMENTS);
     }
     public class Filter
     {

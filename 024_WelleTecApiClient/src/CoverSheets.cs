@@ -21,14 +21,14 @@ namespace WelleTec.Api.Client
             return typeof(CoverFile);
         }
         internal CoverSheets(Server serverConnection, object parent)
-            :base(serverConnection,parent,LogicalDirectory.CoverSheet)
+            :base(serverConnection,parent,LogicalDirectory.FCS)
         {
             ArrayList arCovers = m_server.RemoteServer.GetCoverSheetList(m_server.ConnectionInfo.CallerInfo, (uint)m_server.ConnectionInfo.ImpersonationUser.GroupID);
             for(int iCover = 0; iCover<arCovers.Count;iCover++)
             {
                 string strServerFilename = (string)arCovers[iCover];
                 string strLocalFilename = (string)arCovers[++iCover];
-                    CoverFile c = new CoverFile(this.Server, this, strServerFilename, LogicalDirectory.CoverSheet);
+                    CoverFile c = new CoverFile(this.Server, this, strServerFilename, LogicalDirectory.FCS);
                     c.RemoteNameExtension = strServerFilename;
                     c.Key = null;
                     c.RemoteShortNameExtension = strLocalFilename;

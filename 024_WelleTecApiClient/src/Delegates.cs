@@ -21,7 +21,7 @@ namespace WelleTec.Api.Client
             : this(ServerConnection, Parent)
         {
             // This selects by grant handle, so the table holds at most one row.
-            ExecSelect(SqlTable.Delegates, FormatParamEqual(SqlColumn.Handle, DelegateHandle));
+            ExecSelect(SqlTable.Delegates, FormatParamEqual(SqlColumn.handle, DelegateHandle));
         }
         internal Delegates(Server ServerConnection, object Parent, string DelegatorID)
             : this(ServerConnection, Parent)

@@ -158,11 +158,11 @@ namespace WelleTec.Api.Client
         {
             get
             {
-                return get_strProp(Column.DocFiles.BFTFilename);
+                return get_strProp(Column.DocFiles.BFTFile);
             }
             set
             {
-                set_Prop(Column.DocFiles.BFTFilename, value);
+                set_Prop(Column.DocFiles.BFTFile, value);
             }
         }
 
@@ -171,11 +171,11 @@ namespace WelleTec.Api.Client
         {
             get
             {
-                return get_strProp(Column.DocFiles.BodyFileName);
+                return get_strProp(Column.DocFiles.BodyFilename);
             }
             set
             {
-                set_Prop(Column.DocFiles.BodyFileName, value);
+                set_Prop(Column.DocFiles.BodyFilename, value);
             }
         }
 
@@ -251,7 +251,7 @@ namespace WelleTec.Api.Client
                 Form frm = null;
                 if ((Flags & DocFile.FileFlags.NeedsPaperConvert) != 0)
                 {
-                    int nFormNum = (int)get_intProp(Column.DocFiles.FormNum);
+                    int nFormNum = (int)get_intProp(Column.DocFiles.PaperNum);
                     if (nFormNum >= 0)
                     {
                         frm = Server.LoadForm(nFormNum);
@@ -267,7 +267,7 @@ namespace WelleTec.Api.Client
                 {
                     nFormNum = value.Num;
                 }
-                set_Prop(Column.DocFiles.FormNum, nFormNum);
+                set_Prop(Column.DocFiles.PaperNum, nFormNum);
                 if (nFormNum != -1)
                 {
                     Flags |= DocFile.FileFlags.NeedsPaperConvert;
@@ -277,7 +277,7 @@ namespace WelleTec.Api.Client
 
         public LocalFiles GetBFTFiles(string strDir)
         {
-            RemoteFiles filesToGet = new RemoteFiles(Server, this, LogicalDirectory.MessageFileDir, BFTFilename);
+            RemoteFiles filesToGet = new RemoteFiles(Server, this, LogicalDirectory.BFT, BFTFilename);
             return filesToGet.Download(strDir);
         }
 
@@ -285,8 +285,8 @@ namespace WelleTec.Api.Client
         {
             User owner = m_server.LoadUser(OwnerHandle);
             m_server.DemandPrivacy(owner.UserID);
-            m_server.DemandReadPermission(DLGPERM_R.READ_DOC);
-            RemoteFiles filesToGet = new RemoteFiles(Server, this, LogicalDirectory.BodyFileDir, SMSBodyFileName);
+            m_server.DemandReadPermission(DLGPERM_R.DLGP_VIEWDOCUMENT);
+            RemoteFiles filesToGet = new RemoteFiles(Server, this, LogicalDirectory.Image, SMSBodyFileName);
             return filesToGet.Download(strDir);
 
         }
@@ -312,7 +312,7 @@ namespace WelleTec.Api.Client
 
         internal DocFiles(Server ServerConnection, object Parent, int DocFileOwnerHandle, int DocFileHandle) : this(ServerConnection, Parent, DocFileOwnerHandle)
         {
-            ExecSelect(SqlTable.DocFiles, FormatParamEqual(Column.DocFiles.Handle, DocFileHandle));
+            ExecSelect(SqlTable.DocFiles, FormatParamEqual(Column.DocFiles.handle, DocFileHandle));
         }
 
         internal DocFiles(Server ServerConnection, object Parent, string strWhere) : base(ServerConnection, Parent)

@@ -236,23 +236,23 @@ namespace WelleTec.Api.Client
 				DocFile dfile = DocFile;
 
 				if(dfile.HasAttachment && dfile.BFTFilename != null && dfile.BFTFilename.Length > 0)
-					files.AddFile(dfile.BFTFilename, LogicalDirectory.Binary, "BFT");
+					files.AddFile(dfile.BFTFilename, LogicalDirectory.BFT, "BFT");
 
 				for(int x = 0; x < DocFile.NumPages; x++)
-					files.AddFile(dfile.GetBodyFileName(x), LogicalDirectory.Body, "Body Page:" + x); 
+					files.AddFile(dfile.GetBodyFileName(x), LogicalDirectory.Image, "Body Page:" + x); 
 
 				if(HasPDF)
-					files.AddFile(dfile.PDFBodyFileName, LogicalDirectory.Body, "PDF"); 
+					files.AddFile(dfile.PDFBodyFileName, LogicalDirectory.Image, "PDF"); 
 
 				if(DocType == DocumentType.SMS)
-					files.AddFile(dfile.SMSBodyFileName, LogicalDirectory.Body, "Notes");
+					files.AddFile(dfile.SMSBodyFileName, LogicalDirectory.Image, "Notes");
 
 				if(HasCoverSheet)
-					files.AddFile(FCSFilename, LogicalDirectory.Body, "FCS"); 
+					files.AddFile(FCSFilename, LogicalDirectory.Image, "FCS"); 
 
 				if(CmdDataFilename != null && CmdDataFilename.Length > 0)
 				{
-					File f = files.AddFile(CmdDataFilename, LogicalDirectory.Command, "CmdData");
+					File f = files.AddFile(CmdDataFilename, LogicalDirectory.CmdData, "CmdData");
 
 					string cmdFile = System.Text.Encoding.Default.GetString(m_server.RemoteServer.LoadFile(m_server.ConnectionInfo.CallerInfo, f.RemoteNameExtension, f.RemoteLogDir));
 
@@ -301,7 +301,7 @@ namespace WelleTec.Api.Client
 		{
 			get
 			{
-                return (ushort)this.get_intProp(Column.Documents.USRChannelNumber);
+                return (ushort)this.get_intProp(Column.Documents.NotifyChannel);
 			}
 		}
 
@@ -310,8 +310,8 @@ namespace WelleTec.Api.Client
 		/// </summary>
 		public string Comment
 		{
-			get { return this.get_strProp(Column.Documents.ACT_Comment); }
-            set { this.set_Prop(Column.Documents.ACT_Comment, value); }
+			get { return this.get_strProp(Column.Documents.Comment); }
+            set { this.set_Prop(Column.Documents.Comment, value); }
 		}
 		
 		/// <summary>
@@ -349,9 +349,9 @@ namespace WelleTec.Api.Client
 		/// </summary>
 		public int OwnerID 
 		{
-			get { return this.get_intProp(WelleTec.Api.Common.Column.Documents.DMOwnerID); }
+			get { return this.get_intProp(WelleTec.Api.Common.Column.Documents.OwnerID); }
 			set {
-                this.set_Prop(WelleTec.Api.Common.Column.Documents.DMOwnerID, value);
+                this.set_Prop(WelleTec.Api.Common.Column.Documents.OwnerID, value);
 				m_owner = null;
 				}
 		}
@@ -361,8 +361,8 @@ namespace WelleTec.Api.Client
 		/// </summary>
 		public int DocFileDBA
 		{
-			get { return this.get_intProp(WelleTec.Api.Common.Column.Documents.DMDocFileDBA); }
-            set { this.set_Prop(WelleTec.Api.Common.Column.Documents.DMDocFileDBA, value); }
+			get { return this.get_intProp(WelleTec.Api.Common.Column.Documents.DocFileDBA); }
+            set { this.set_Prop(WelleTec.Api.Common.Column.Documents.DocFileDBA, value); }
 		}
 
 		/// <summary>
@@ -372,9 +372,9 @@ namespace WelleTec.Api.Client
 		{
 			get 
 			{
-				return this.get_intProp(WelleTec.Api.Common.Column.Documents.DMNoteDBA);
+				return this.get_intProp(WelleTec.Api.Common.Column.Documents.NoteDBA);
 			}
-            set { this.set_Prop(WelleTec.Api.Common.Column.Documents.DMNoteDBA, value); }
+            set { this.set_Prop(WelleTec.Api.Common.Column.Documents.NoteDBA, value); }
 		}
 
 		/// <summary>
@@ -384,8 +384,8 @@ namespace WelleTec.Api.Client
 		{
 			get
 			{
-				ulong lowOrd = this.get_ulongProp(WelleTec.Api.Common.Column.Documents.DMFlags);
-				ulong highOrd = this.get_ulongProp(WelleTec.Api.Common.Column.Documents.DMFlagsHi);
+				ulong lowOrd = this.get_ulongProp(WelleTec.Api.Common.Column.Documents.Flags);
+				ulong highOrd = this.get_ulongProp(WelleTec.Api.Common.Column.Documents.FRFlags2);
 
 				return (DocumentFlags)(lowOrd  | (highOrd << 32));			
 			}
@@ -394,8 +394,8 @@ namespace WelleTec.Api.Client
 				Int64 lowOrd = unchecked((Int64)(ulong)value & 0xFFFFFFFF);
 				Int64 highOrd = unchecked((Int64)(ulong)value >> 32);
 
-                this.set_Prop(WelleTec.Api.Common.Column.Documents.DMFlags, lowOrd);
-                this.set_Prop(WelleTec.Api.Common.Column.Documents.DMFlagsHi, highOrd);
+                this.set_Prop(WelleTec.Api.Common.Column.Documents.Flags, lowOrd);
+                this.set_Prop(WelleTec.Api.Common.Column.Documents.FRFlags2, highOrd);
 			}
 		}
 
@@ -419,8 +419,8 @@ namespace WelleTec.Api.Client
 		/// </summary>
 		public string FCSFilename 
 		{
-			get { return this.get_strProp(WelleTec.Api.Common.Column.Documents.ACT_FCSFilename) + ".301"; }
-            set { this.set_Prop(WelleTec.Api.Common.Column.Documents.ACT_FCSFilename, Path.GetFileNameWithoutExtension(value)); }
+			get { return this.get_strProp(WelleTec.Api.Common.Column.Documents.FCSFile) + ".301"; }
+            set { this.set_Prop(WelleTec.Api.Common.Column.Documents.FCSFile, Path.GetFileNameWithoutExtension(value)); }
 		}
 
 		///<summary>
@@ -428,22 +428,22 @@ namespace WelleTec.Api.Client
 		///</summary>
 		public string CmdDataFilename
 		{
-			get { return this.get_strProp(WelleTec.Api.Common.Column.Documents.ACT_CmdDataFilename); }
-			set { this.set_Prop(WelleTec.Api.Common.Column.Documents.ACT_CmdDataFilename, value); }
+			get { return this.get_strProp(WelleTec.Api.Common.Column.Documents.CmdData); }
+			set { this.set_Prop(WelleTec.Api.Common.Column.Documents.CmdData, value); }
 		}
 
 		/// <summary>
 		/// The folder containing the document
 		/// </summary>
 		public int FolderIndex {
-			get { return this.get_intProp(WelleTec.Api.Common.Column.Documents.DMFolderIndex); }
+			get { return this.get_intProp(WelleTec.Api.Common.Column.Documents.FolderIndex); }
 			set {
 				if(value != 65534)
 					DemandMove();
 				else
 					DemandDelete();
 
-                this.set_Prop(WelleTec.Api.Common.Column.Documents.DMFolderIndex, value);
+                this.set_Prop(WelleTec.Api.Common.Column.Documents.FolderIndex, value);
 			}
 		}
 
@@ -452,8 +452,8 @@ namespace WelleTec.Api.Client
 		/// </summary>
 		public string FaxDIDNum
 		{
-			get { return this.get_strProp(WelleTec.Api.Common.Column.Documents.ACT_FaxNum); }
-			set { this.set_Prop(WelleTec.Api.Common.Column.Documents.ACT_FaxNum, value); }
+			get { return this.get_strProp(WelleTec.Api.Common.Column.Documents.FaxDIDNum); }
+			set { this.set_Prop(WelleTec.Api.Common.Column.Documents.FaxDIDNum, value); }
 		}
 
 		/// <summary>
@@ -461,8 +461,8 @@ namespace WelleTec.Api.Client
 		/// </summary>
 		public string GeneralFaxNum
 		{
-			get { return this.get_strProp(WelleTec.Api.Common.Column.Documents.ACT_MainNum); }
-			set { this.set_Prop(WelleTec.Api.Common.Column.Documents.ACT_MainNum, value); }
+			get { return this.get_strProp(WelleTec.Api.Common.Column.Documents.GeneralFaxNum); }
+			set { this.set_Prop(WelleTec.Api.Common.Column.Documents.GeneralFaxNum, value); }
 		}
 
 		/// <summary>
@@ -470,8 +470,8 @@ namespace WelleTec.Api.Client
 		/// </summary>
 		public string OperatorNum
 		{
-			get { return this.get_strProp(WelleTec.Api.Common.Column.Documents.ACT_MainVoice); }
-			set { this.set_Prop(WelleTec.Api.Common.Column.Documents.ACT_MainVoice, value); }
+			get { return this.get_strProp(WelleTec.Api.Common.Column.Documents.OperatorNum); }
+			set { this.set_Prop(WelleTec.Api.Common.Column.Documents.OperatorNum, value); }
 		}
 
 		/// <summary>
@@ -479,8 +479,8 @@ namespace WelleTec.Api.Client
 		/// </summary>
 		public string FromName
 		{
-			get { return this.get_strProp(WelleTec.Api.Common.Column.Documents.ACT_FromName); }
-			set { this.set_Prop(WelleTec.Api.Common.Column.Documents.ACT_FromName, value); }
+			get { return this.get_strProp(WelleTec.Api.Common.Column.Documents.FromName); }
+			set { this.set_Prop(WelleTec.Api.Common.Column.Documents.FromName, value); }
 		}
 
 		/// <summary>
@@ -488,8 +488,8 @@ namespace WelleTec.Api.Client
 		/// </summary>
 		public string FromPhoneNum
 		{
-			get { return this.get_strProp(WelleTec.Api.Common.Column.Documents.ACT_DIDRef); }
-			set { this.set_Prop(WelleTec.Api.Common.Column.Documents.ACT_DIDRef, value); }
+			get { return this.get_strProp(WelleTec.Api.Common.Column.Documents.FromPhoneNum); }
+			set { this.set_Prop(WelleTec.Api.Common.Column.Documents.FromPhoneNum, value); }
 		}
 
 		/// <summary>
@@ -497,8 +497,8 @@ namespace WelleTec.Api.Client
 		/// </summary>
 		public string ToName
 		{
-			get { return this.get_strProp(WelleTec.Api.Common.Column.Documents.ACT_ToName); }
-			set { this.set_Prop(WelleTec.Api.Common.Column.Documents.ACT_ToName, value); }
+			get { return this.get_strProp(WelleTec.Api.Common.Column.Documents.ToName); }
+			set { this.set_Prop(WelleTec.Api.Common.Column.Documents.ToName, value); }
 		}
 
 		/// <summary>
@@ -520,8 +520,8 @@ namespace WelleTec.Api.Client
 		/// </summary>
 		public string ToCompany
 		{
-			get { return this.get_strProp(WelleTec.Api.Common.Column.Documents.ACT_ToCompany); }
-			set { this.set_Prop(WelleTec.Api.Common.Column.Documents.ACT_ToCompany, value); }
+			get { return this.get_strProp(WelleTec.Api.Common.Column.Documents.ToCompany); }
+			set { this.set_Prop(WelleTec.Api.Common.Column.Documents.ToCompany, value); }
 		}
 
 		/// <summary>
@@ -529,8 +529,8 @@ namespace WelleTec.Api.Client
 		/// </summary>
 		public string ToContactNum
 		{
-			get { return this.get_strProp(WelleTec.Api.Common.Column.Documents.ACT_ToDocNum); }
-			set { this.set_Prop(WelleTec.Api.Common.Column.Documents.ACT_ToDocNum, value); }
+			get { return this.get_strProp(WelleTec.Api.Common.Column.Documents.ToContactNum); }
+			set { this.set_Prop(WelleTec.Api.Common.Column.Documents.ToContactNum, value); }
 		}
 
 		/// <summary>
@@ -538,8 +538,8 @@ namespace WelleTec.Api.Client
 		/// </summary>
 		public string ToCity
 		{
-			get { return this.get_strProp(WelleTec.Api.Common.Column.Documents.ACT_ToLoc); }
-			set { this.set_Prop(WelleTec.Api.Common.Column.Documents.ACT_ToLoc, value); }
+			get { return this.get_strProp(WelleTec.Api.Common.Column.Documents.ToCityState); }
+			set { this.set_Prop(WelleTec.Api.Common.Column.Documents.ToCityState, value); }
 		}
 
 		/// <summary>
@@ -547,8 +547,8 @@ namespace WelleTec.Api.Client
 		/// </summary>
 		public string ToAltDestination
 		{
-			get { return this.get_strProp(WelleTec.Api.Common.Column.Documents.CMDToDestinationAlt); }
-			set { this.set_Prop(WelleTec.Api.Common.Column.Documents.CMDToDestinationAlt, value); }
+			get { return this.get_strProp(WelleTec.Api.Common.Column.Documents.AltDestination); }
+			set { this.set_Prop(WelleTec.Api.Common.Column.Documents.AltDestination, value); }
 		}
 
 		/// <summary>
@@ -560,12 +560,12 @@ namespace WelleTec.Api.Client
 			{
 				if (( Flags & DocumentFlags.Email) != 0)
 				{
-					return this.get_strProp(WelleTec.Api.Common.Column.Documents.CMDToDestination) + this.ToAltDestination;
+					return this.get_strProp(WelleTec.Api.Common.Column.Documents.Destination) + this.ToAltDestination;
 				}
 				else
-					return this.get_strProp(WelleTec.Api.Common.Column.Documents.CMDToDestination);						
+					return this.get_strProp(WelleTec.Api.Common.Column.Documents.Destination);						
 			}
-            set { this.set_Prop(WelleTec.Api.Common.Column.Documents.CMDToDestination, value); }
+            set { this.set_Prop(WelleTec.Api.Common.Column.Documents.Destination, value); }
 		}
 		
 		/// <summary>
@@ -573,8 +573,8 @@ namespace WelleTec.Api.Client
 		/// </summary>
 		public string RemoteID
 		{
-			get { return this.get_strProp(WelleTec.Api.Common.Column.Documents.ACT_EmailFromAddr); }
-			set { this.set_Prop(WelleTec.Api.Common.Column.Documents.ACT_EmailFromAddr, value); }
+			get { return this.get_strProp(WelleTec.Api.Common.Column.Documents.RemoteID); }
+			set { this.set_Prop(WelleTec.Api.Common.Column.Documents.RemoteID, value); }
 		}
 
 		/// <summary>
@@ -585,7 +585,7 @@ namespace WelleTec.Api.Client
 			get
 			{
 				if(Received)
-					return this.get_strProp(WelleTec.Api.Common.Column.Documents.ACT_EmailFromAddr);
+					return this.get_strProp(WelleTec.Api.Common.Column.Documents.RemoteID);
 				else
 					return ToDestination;
 			}
@@ -596,8 +596,8 @@ namespace WelleTec.Api.Client
 		/// </summary>
 		public string SecureCSID
 		{
-			get { return this.get_strProp(WelleTec.Api.Common.Column.Documents.ACT_SecureCS); }
-			set { this.set_Prop(WelleTec.Api.Common.Column.Documents.ACT_SecureCS, value); }
+			get { return this.get_strProp(WelleTec.Api.Common.Column.Documents.SecureCSID); }
+			set { this.set_Prop(WelleTec.Api.Common.Column.Documents.SecureCSID, value); }
 		}
 
 		/// <summary> 
@@ -605,8 +605,8 @@ namespace WelleTec.Api.Client
 		/// </summary>
 		public string BillInfo1
 		{
-			get { return this.get_strProp(WelleTec.Api.Common.Column.Documents.ACT_BillCode); }
-			set { this.set_Prop(WelleTec.Api.Common.Column.Documents.ACT_BillCode, value); }
+			get { return this.get_strProp(WelleTec.Api.Common.Column.Documents.BillInfo1); }
+			set { this.set_Prop(WelleTec.Api.Common.Column.Documents.BillInfo1, value); }
 		}
 
 		/// <summary>
@@ -614,8 +614,8 @@ namespace WelleTec.Api.Client
 		/// </summary>
 		public string BillInfo2
 		{
-			get { return this.get_strProp(WelleTec.Api.Common.Column.Documents.ACT_BillCode2); }
-			set { this.set_Prop(WelleTec.Api.Common.Column.Documents.ACT_BillCode2, value); }
+			get { return this.get_strProp(WelleTec.Api.Common.Column.Documents.BillInfo2); }
+			set { this.set_Prop(WelleTec.Api.Common.Column.Documents.BillInfo2, value); }
 		}
 
 		/// <summary>
@@ -623,8 +623,8 @@ namespace WelleTec.Api.Client
 		/// </summary>
 		public string UniqueID
 		{
-			get { return this.get_strProp(WelleTec.Api.Common.Column.Documents.ACT_UniqueID); }
-			set { this.set_Prop(WelleTec.Api.Common.Column.Documents.ACT_UniqueID, value); }
+			get { return this.get_strProp(WelleTec.Api.Common.Column.Documents.UniqueID); }
+			set { this.set_Prop(WelleTec.Api.Common.Column.Documents.UniqueID, value); }
 		}
 
 		/// <summary>
@@ -632,8 +632,8 @@ namespace WelleTec.Api.Client
 		/// </summary>
 		public Guid ServerGuid
 		{
-			get { return this.get_guidProp(WelleTec.Api.Common.Column.Documents.ACT_DBGuid); }
-			set { this.set_Prop(WelleTec.Api.Common.Column.Documents.ACT_DBGuid, value); }
+			get { return this.get_guidProp(WelleTec.Api.Common.Column.Documents.ServerGUID); }
+			set { this.set_Prop(WelleTec.Api.Common.Column.Documents.ServerGUID, value); }
 		}
 
 		/// <summary>
@@ -641,8 +641,8 @@ namespace WelleTec.Api.Client
 		/// </summary>
 		public Guid FaxGuid
 		{
-			get { return this.get_guidProp(WelleTec.Api.Common.Column.Documents.ACT_FaxGuid); }
-			set { this.set_Prop(WelleTec.Api.Common.Column.Documents.ACT_FaxGuid, value); }
+			get { return this.get_guidProp(WelleTec.Api.Common.Column.Documents.FaxGUID); }
+			set { this.set_Prop(WelleTec.Api.Common.Column.Documents.FaxGUID, value); }
 		}
 
         #region Flag Based Properties
@@ -806,33 +806,33 @@ namespace WelleTec.Api.Client
 		public FAXSTAT Status
 		{
 			get{
-                if (m_row[Column.Documents.ACT_FaxStatus.ToString()] != DBNull.Value)
+                if (m_row[Column.Documents.Status.ToString()] != DBNull.Value)
                     return (FAXSTAT)Convert.ToUInt16(
-                        m_row[Column.Documents.ACT_FaxStatus.ToString()]);
+                        m_row[Column.Documents.Status.ToString()]);
 				else
 					return 0;
 
 			}
 			set{
-                m_row[Column.Documents.ACT_FaxStatus.ToString()] = Convert.ToInt32(value);
+                m_row[Column.Documents.Status.ToString()] = Convert.ToInt32(value);
 			}
 		}
 		public string GetStatusString()
 		{
-			FAXFLAG flag = (FAXFLAG)Convert.ToInt64(m_row[Column.Documents.DMFlags.ToString()]);
+			FAXFLAG flag = (FAXFLAG)Convert.ToInt64(m_row[Column.Documents.Flags.ToString()]);
 			uint dtime = 0;
 			if((flag & FAXFLAG.FAXFLAG_EVENT_DELAY) != 0)
-				dtime = (uint)Server.LocalTimeToCTime((DateTime)m_row[Column.Documents.ACT_DelayUntilDate.ToString()]);
+				dtime = (uint)Server.LocalTimeToCTime((DateTime)m_row[Column.Documents.DelaySendUntilTime.ToString()]);
 	
 			STATUS_TYPE st = STATUS_TYPE.STATUS_TYPE_DOC_FINAL;
 
-			string str = Server.GetStatus( Convert.ToUInt16(m_row[Column.Documents.ACT_FaxStatus.ToString()]),
-				Convert.ToUInt16(m_row[Column.Documents.ACT_ErrorCode.ToString()]),
+			string str = Server.GetStatus( Convert.ToUInt16(m_row[Column.Documents.Status.ToString()]),
+				Convert.ToUInt16(m_row[Column.Documents.ErrorCode.ToString()]),
 				(uint)flag,
 				dtime,
-				Convert.ToUInt16(m_row[Column.Documents.ACT_Retries.ToString()]),
-				Convert.ToUInt32(m_row[Column.Documents.DMFlagsHi.ToString()]),
-				m_row[Column.Documents.ACT_ToName.ToString()] != null ? (string)m_row[Column.Documents.ACT_ToName.ToString()] : "",
+				Convert.ToUInt16(m_row[Column.Documents.PagesInFront.ToString()]),
+				Convert.ToUInt32(m_row[Column.Documents.FRFlags2.ToString()]),
+				m_row[Column.Documents.ToName.ToString()] != null ? (string)m_row[Column.Documents.ToName.ToString()] : "",
 				ref st);
 
 			return str;
@@ -844,14 +844,14 @@ namespace WelleTec.Api.Client
 		public PRIORITY Priority 
 		{
 			get { 
-				if( m_row[Column.Documents.USRPriority.ToString()] != DBNull.Value )
+				if( m_row[Column.Documents.Priority.ToString()] != DBNull.Value )
 					return (PRIORITY)Convert.ToByte(
-						m_row[Column.Documents.USRPriority.ToString()]);
+						m_row[Column.Documents.Priority.ToString()]);
 				else
 					return 0;
 			}
 			set	{ 
-				m_row[Column.Documents.USRPriority.ToString()] = Convert.ToByte(value);
+				m_row[Column.Documents.Priority.ToString()] = Convert.ToByte(value);
 			}
 
 		}
@@ -861,16 +861,16 @@ namespace WelleTec.Api.Client
 		public NOTIFY_SND SendNotify
 		{
 			get { 
-				if( m_row[Column.Documents.ACT_NotifySndFlags.ToString()] != DBNull.Value )
+				if( m_row[Column.Documents.SendNotify.ToString()] != DBNull.Value )
 					return (NOTIFY_SND)Convert.ToUInt16(
-						m_row[Column.Documents.ACT_NotifySndFlags.ToString()]);
+						m_row[Column.Documents.SendNotify.ToString()]);
 				else
 					return 0;
 
 			}
 			set
 			{ 
-				m_row[Column.Documents.ACT_NotifySndFlags.ToString()] = Convert.ToInt32(value);
+				m_row[Column.Documents.SendNotify.ToString()] = Convert.ToInt32(value);
 			}
 		}
 
@@ -880,12 +880,12 @@ namespace WelleTec.Api.Client
 		public bool CallBack
 		{
 			get{ 
-				if (this.get_shortProp(WelleTec.Api.Common.Column.Documents.ACT_CBRequest) != 0)
+				if (this.get_shortProp(WelleTec.Api.Common.Column.Documents.CallBack) != 0)
 					return true;
 				else
 					return false;
 			}
-			set{ this.set_Prop(WelleTec.Api.Common.Column.Documents.ACT_CBRequest, value ? 1 : 0); }
+			set{ this.set_Prop(WelleTec.Api.Common.Column.Documents.CallBack, value ? 1 : 0); }
 		}
 
 		/// <summary>
@@ -893,8 +893,8 @@ namespace WelleTec.Api.Client
 		/// </summary>
 		public DateTime CreationTime
 		{
-			get { return get_datetimeProp(WelleTec.Api.Common.Column.Documents.ACT_SendInitRealDate);}
-			set{ this.set_Prop(WelleTec.Api.Common.Column.Documents.ACT_SendInitRealDate, value); }
+			get { return get_datetimeProp(WelleTec.Api.Common.Column.Documents.CreationTime);}
+			set{ this.set_Prop(WelleTec.Api.Common.Column.Documents.CreationTime, value); }
 		}
 
 		/// <summary>
@@ -902,8 +902,8 @@ namespace WelleTec.Api.Client
 		/// </summary>
 		public DateTime DelaySendUntilTime
 		{
-			get{return get_datetimeProp(WelleTec.Api.Common.Column.Documents.ACT_DelayUntilDate);}
-			set{ this.set_Prop(WelleTec.Api.Common.Column.Documents.ACT_DelayUntilDate, value); }
+			get{return get_datetimeProp(WelleTec.Api.Common.Column.Documents.DelaySendUntilTime);}
+			set{ this.set_Prop(WelleTec.Api.Common.Column.Documents.DelaySendUntilTime, value); }
 			
 		}
 
@@ -913,14 +913,14 @@ namespace WelleTec.Api.Client
 		public ushort ErrorCode
 		{
 			get { 
-				if( m_row[Column.Documents.ACT_ErrorCode.ToString()] != DBNull.Value )
+				if( m_row[Column.Documents.ErrorCode.ToString()] != DBNull.Value )
 					return Convert.ToUInt16(
-						m_row[Column.Documents.ACT_ErrorCode.ToString()]);
+						m_row[Column.Documents.ErrorCode.ToString()]);
 				else
 					return 0;
 			}
 			set { 
-				m_row[Column.Documents.ACT_ErrorCode.ToString()] = Convert.ToUInt16(value);
+				m_row[Column.Documents.ErrorCode.ToString()] = Convert.ToUInt16(value);
 			}
 
 		}
@@ -931,14 +931,14 @@ namespace WelleTec.Api.Client
 		public ushort PagesInFront
 		{
 			get { 
-				if( m_row[Column.Documents.ACT_AttachPages.ToString()] != DBNull.Value )
+				if( m_row[Column.Documents.PagesInFront.ToString()] != DBNull.Value )
 					return Convert.ToUInt16(
-						m_row[Column.Documents.ACT_AttachPages.ToString()]);
+						m_row[Column.Documents.PagesInFront.ToString()]);
 				else
 					return 0;
 			}
 			set { 
-				m_row[Column.Documents.ACT_AttachPages.ToString()] = Convert.ToUInt16(value);
+				m_row[Column.Documents.PagesInFront.ToString()] = Convert.ToUInt16(value);
 			}
 		}
 
@@ -947,8 +947,8 @@ namespace WelleTec.Api.Client
 		/// </summary>
 		public string CoverTemplate
 		{
-			get { return this.get_strProp(WelleTec.Api.Common.Column.Documents.ACT_CoverSheetTemplate); }
-			set { this.set_Prop(WelleTec.Api.Common.Column.Documents.ACT_CoverSheetTemplate, value); }
+			get { return this.get_strProp(WelleTec.Api.Common.Column.Documents.fcstype); }
+			set { this.set_Prop(WelleTec.Api.Common.Column.Documents.fcstype, value); }
 		}
 
 		/// <summary>
@@ -956,8 +956,8 @@ namespace WelleTec.Api.Client
 		/// </summary>
 		public Recipient.NotificationMethod RecipientNotifyType
 		{
-			get { return (Recipient.NotificationMethod)this.get_enumProp(WelleTec.Api.Common.Column.Documents.USRRecipientNotifyType, typeof(Recipient.NotificationMethod), Recipient.NotificationMethod.None); }
-			set { this.set_Prop(WelleTec.Api.Common.Column.Documents.USRRecipientNotifyType, (int)value); }	
+			get { return (Recipient.NotificationMethod)this.get_enumProp(WelleTec.Api.Common.Column.Documents.RecNotType, typeof(Recipient.NotificationMethod), Recipient.NotificationMethod.None); }
+			set { this.set_Prop(WelleTec.Api.Common.Column.Documents.RecNotType, (int)value); }	
 		}
 
 		/// <summary>
@@ -965,8 +965,8 @@ namespace WelleTec.Api.Client
 		/// </summary>
 		public string RecipientNotifyDestination
 		{
-			get { return this.get_strProp(WelleTec.Api.Common.Column.Documents.USRRecipientDestination); }
-			set { this.set_Prop(WelleTec.Api.Common.Column.Documents.USRRecipientDestination, value); }
+			get { return this.get_strProp(WelleTec.Api.Common.Column.Documents.RecNotAddr); }
+			set { this.set_Prop(WelleTec.Api.Common.Column.Documents.RecNotAddr, value); }
 		}
 
 #endregion
@@ -1017,16 +1017,16 @@ namespace WelleTec.Api.Client
 		/// </summary>
 		public string DelegateID
 		{
-			get { return this.get_strProp(WelleTec.Api.Common.Column.Documents.ACT_DelegateID); }
-			set { this.set_Prop(WelleTec.Api.Common.Column.Documents.ACT_DelegateID, value); }
+			get { return this.get_strProp(WelleTec.Api.Common.Column.Documents.DelegateID); }
+			set { this.set_Prop(WelleTec.Api.Common.Column.Documents.DelegateID, value); }
 		}
 		/// <summary>
 		/// The USN Created
 		/// </summary>
 		public Int64 UsnCreated
 		{
-			get { return get_longProp(m_row,WelleTec.Api.Common.Column.Documents.CustomUsnCreated); }
-			set { this.set_Prop(WelleTec.Api.Common.Column.Documents.CustomUsnCreated, value); }
+			get { return get_longProp(m_row,WelleTec.Api.Common.Column.Documents.UsnCreated); }
+			set { this.set_Prop(WelleTec.Api.Common.Column.Documents.UsnCreated, value); }
 		}
 
 		#endregion Properties
@@ -1089,7 +1089,7 @@ namespace WelleTec.Api.Client
 		/// </summary>
 		public void DemandDelete()
 		{
-			m_server.DemandDeletePermission(DLGPERM_D.DLGPERM_D_DELETE);
+			m_server.DemandDeletePermission(DLGPERM_D.DLGP_DELETEDOCUMENTS);
 			m_server.DemandOption(User.Options.ALLOWDELETE);
 		}
 
@@ -1560,7 +1560,7 @@ namespace WelleTec.Api.Client
 				faxStat = FAXSTAT.FAXSTAT_DOC_RECEIPT_UNREAD;
 				error = 30;
 			}
-			uint flags = (uint)FAXFLAG.FAXFLAG_DELETED;
+			uint flags = (uint)FAXFLAG.F_FF_DELETE;
 
 			m_server.RemoteServer.UpdateDocumentStatus(m_server.ConnectionInfo.CallerInfo, handle, faxStat, error, flags, false);
 		}
@@ -1634,8 +1634,8 @@ namespace WelleTec.Api.Client
 		/// </summary>
 		public void DemandPrint()
 		{
-			m_server.DemandReadPermission(DLGPERM_R.DLGPERM_R_EDIT);
-			m_server.DemandReadPermission(DLGPERM_R.DLGPERM_R_PRINT);
+			m_server.DemandReadPermission(DLGPERM_R.DLGP_VIEWDOCUMENT);
+			m_server.DemandReadPermission(DLGPERM_R.DLGP_PRINTDOCUMENTS);
 		}
 
 		/// <summary>
@@ -1644,8 +1644,8 @@ namespace WelleTec.Api.Client
 		/// </summary>
 		public void DemandExport()
 		{
-			m_server.DemandReadPermission(DLGPERM_R.DLGPERM_R_EDIT);
-			m_server.DemandReadPermission(DLGPERM_R.DLGPERM_R_EXPORT);
+			m_server.DemandReadPermission(DLGPERM_R.DLGP_VIEWDOCUMENT);
+			m_server.DemandReadPermission(DLGPERM_R.DLGP_EXPORTIMAGES);
 		}
 
 		/// <summary>
@@ -1654,7 +1654,7 @@ namespace WelleTec.Api.Client
 		/// </summary>
 		public void DemandEdit()
 		{
-			m_server.DemandWritePermission(DLGPERM_W.DLGPERM_W_EDIT);
+			m_server.DemandWritePermission(DLGPERM_W.DLGP_EDITDOCUMENTS);
 		}
 
 		/// <summary>
@@ -1663,7 +1663,7 @@ namespace WelleTec.Api.Client
 		/// </summary>
 		public void DemandUpdateStatus()
 		{
-			m_server.DemandWritePermission(DLGPERM_W.DLGPERM_W_MANAGE);
+			m_server.DemandWritePermission(DLGPERM_W.DLGP_UPDATEDOCUMENTSTATUS);
 		}
 
 		/// <summary>
@@ -1672,7 +1672,7 @@ namespace WelleTec.Api.Client
 		/// </summary>
 		public void DemandForwardOrRoute()
 		{
-			m_server.DemandWritePermission(DLGPERM_W.DLGPERM_W_ROUTE);
+			m_server.DemandWritePermission(DLGPERM_W.DLGP_FWDORROUTEDOCUMENTS);
 		}
 
 		/// <summary>
@@ -1681,7 +1681,7 @@ namespace WelleTec.Api.Client
 		/// </summary>
 		public void DemandOCR()
 		{
-			m_server.DemandWritePermission(DLGPERM_W.DLGPERM_W_OCR);
+			m_server.DemandWritePermission(DLGPERM_W.DLGP_OCRDOCUMENTS);
 		}
 
 		/// <summary>
@@ -1690,7 +1690,7 @@ namespace WelleTec.Api.Client
 		/// </summary>
 		public void DemandApprove()
 		{
-			m_server.DemandMiscPermission(DLGPERM_M.DLGPERM_M_DOC_APPROVAL);
+			m_server.DemandMiscPermission(DLGPERM_M.DLGP_APPROVEDOCUMENTS);
 		}
 
 		public void DemandNoApprovalRestriction()
@@ -1712,15 +1712,15 @@ namespace WelleTec.Api.Client
 			bool bSubordinateCheck = false;
 			try
 			{
-				m_server.DemandReadPermission(DLGPERM_R.DLGPERM_R_EDIT);
+				m_server.DemandReadPermission(DLGPERM_R.DLGP_VIEWDOCUMENT);
 			}
 			catch(NoDelegateAuthorityException)
 			{
-				m_server.DemandReadPermission(DLGPERM_R.DLGPERM_R_POST_ALL);
+				m_server.DemandReadPermission(DLGPERM_R.DLGP_BROWSEALLFOLDERS);
 				bSubordinateCheck = true;
 			}
 
-			RemoteFiles rf = new RemoteFiles(Server, this, LogicalDirectory.ExportedTIFF);
+			RemoteFiles rf = new RemoteFiles(Server, this, LogicalDirectory.Outgoing);
 			rf.AddFiles(
 				Server.RemoteServer.GetDocumentImages(
 					m_server.ConnectionInfo.CallerInfo,
@@ -1740,7 +1740,7 @@ namespace WelleTec.Api.Client
 		public void DemandPrivacy()
 		{
 			m_server.DemandPrivacy(Owner.UserID);
-			m_server.DemandReadPermission(DLGPERM_R.DLGPERM_R_EDIT);
+			m_server.DemandReadPermission(DLGPERM_R.DLGP_VIEWDOCUMENT);
 		}
 
 		/// <summary>
@@ -1749,7 +1749,7 @@ namespace WelleTec.Api.Client
 		/// </summary>
 		public void DemandAnnotate()
 		{
-			m_server.DemandWritePermission(DLGPERM_W.DLGPERM_W_ANNOTATE);
+			m_server.DemandWritePermission(DLGPERM_W.DLGP_ANNOTATEDOCUMENTS);
 
 			if(!m_server.ConnectionInfo.UseImpersonation && this.Owner.AllowAnnotation == false)
 				throw new LorvidexException("User does not have annotation permission.");
@@ -1761,7 +1761,7 @@ namespace WelleTec.Api.Client
 		/// </summary>
 		public void DemandMove()
 		{
-			m_server.DemandWritePermission(DLGPERM_W.DLGPERM_W_MOVE);
+			m_server.DemandWritePermission(DLGPERM_W.DLGP_MOVEDOCUMENT);
 		}
 
 		#region Data

@@ -129,7 +129,7 @@ namespace WelleTec.Api.Client
         {
             string strFROM = @"join users on documents.OwnerID = users.handle join DocFiles on documents.docFileDBA = DocFiles.handle ";
             strFROM += @"left join delegates on documents.ownerID = delegates.delegator and delegates.delegatee = 0";
-            ExecSelect(SqlTable.Documents, FormatParamIn(Column.Documents.Handle, DocumentHandles, "documents"), strFROM, true);
+            ExecSelect(SqlTable.Documents, FormatParamIn(Column.Documents.handle, DocumentHandles, "documents"), strFROM, true);
         }
 
         /// <summary>Creates a new Documents table based on the documents visible in a given account.</summary>
@@ -206,10 +206,10 @@ namespace WelleTec.Api.Client
 
                 //Logic taken from SQL Function fnFlagsDerivedTypeNum
                 string[] DocumentTypesMasks = new string[] { 
-                    string.Format("({0} & 0x{1:x}) = 0",         Column.Documents.frFlags2, (int)(FAXFLAG2.EMAIL    | FAXFLAG2.SMS_FCS | FAXFLAG2.TOPAGER)) ,
-                    string.Format("({0} & 0x{1:x}) = 0x{1:x}",   Column.Documents.frFlags2, (int)FAXFLAG2.EMAIL) ,
-                    string.Format("({0} & 0x{1:x}) = 0x{1:x}",   Column.Documents.frFlags2, (int)FAXFLAG2.SMS_FCS) ,
-                    string.Format("({0} & 0x{1:x}) = 0x{1:x}",   Column.Documents.frFlags2, (int)FAXFLAG2.TOPAGER) 
+                    string.Format("({0} & 0x{1:x}) = 0",         Column.Documents.FRFlags2, (int)(FAXFLAG2.EMAIL    | FAXFLAG2.SMS_FCS | FAXFLAG2.TOPAGER)) ,
+                    string.Format("({0} & 0x{1:x}) = 0x{1:x}",   Column.Documents.FRFlags2, (int)FAXFLAG2.EMAIL) ,
+                    string.Format("({0} & 0x{1:x}) = 0x{1:x}",   Column.Documents.FRFlags2, (int)FAXFLAG2.SMS_FCS) ,
+                    string.Format("({0} & 0x{1:x}) = 0x{1:x}",   Column.Documents.FRFlags2, (int)FAXFLAG2.TOPAGER) 
                 };
 
                 ArrayList DocTypesWhereConditions = new ArrayList();
@@ -271,7 +271,7 @@ namespace WelleTec.Api.Client
                 for (int i = 0; i < filter.astrGroupIDs.Length; i++)
                 {
                     alUserWhere.Add(string.Format(
-                        "{0} IN (SELECT {1} FROM dbo.fnGroupMembersFromID('{2}') )", Column.Documents.OwnerID.ToString(), Column.Documents.Handle.ToString(), EscapeSqlLiteral(filter.astrGroupIDs[i]))
+                        "{0} IN (SELECT {1} FROM dbo.fnGroupMembersFromID('{2}') )", Column.Documents.OwnerID.ToString(), Column.Documents.handle.ToString(), EscapeSqlLiteral(filter.astrGroupIDs[i]))
                     );
                 }
             }

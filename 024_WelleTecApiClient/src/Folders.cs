@@ -38,7 +38,7 @@ namespace WelleTec.Api.Client
 		static DataTable Children(DataTable all, int iParentFolder)
 		{
 			DataTable children = all.Clone();
-			foreach (DataRow row in all.Select(string.Format("{0} = {1} AND {2} <> {1}", Column.UserFolders.ParentFolderIndex, iParentFolder, Column.UserFolders.FolderIndex)))
+			foreach (DataRow row in all.Select(string.Format("{0} = {1} AND {2} <> {1}", Column.UserFolders.ParentID, iParentFolder, Column.UserFolders.ID)))
 				children.ImportRow(row);
 			return children;
 		}
@@ -63,7 +63,7 @@ namespace WelleTec.Api.Client
 
 		public Folders.ID ID
 		{
-			get { return (Folders.ID)get_intProp(Column.UserFolders.FolderIndex); }
+			get { return (Folders.ID)get_intProp(Column.UserFolders.ID); }
 		}
 
 		public string FolderName

@@ -31,11 +31,11 @@ namespace WelleTec.Api.Client
 		{
 			get 
 			{
-				return get_strProp(WelleTec.Api.Common.Column.Groups.AdminID);
+				return get_strProp(WelleTec.Api.Common.Column.Groups.Admin);
 			}
 			set 
 			{ 
-				set_Prop(WelleTec.Api.Common.Column.Groups.AdminID, value); 
+				set_Prop(WelleTec.Api.Common.Column.Groups.Admin, value); 
 			}
 		}
 
@@ -43,11 +43,11 @@ namespace WelleTec.Api.Client
 		{
 			get 
 			{
-				return get_strProp(WelleTec.Api.Common.Column.Groups.AltAdminID);
+				return get_strProp(WelleTec.Api.Common.Column.Groups.AltAdmin);
 			}
 			set 
 			{ 
-				set_Prop(WelleTec.Api.Common.Column.Groups.AltAdminID, value); 
+				set_Prop(WelleTec.Api.Common.Column.Groups.AltAdmin, value); 
 			}
 		}
 
@@ -55,7 +55,7 @@ namespace WelleTec.Api.Client
 		{
 			get
 			{
-				if ((get_intProp(WelleTec.Api.Common.Column.Groups.UsePolicy) & 2) == 2)
+				if ((get_intProp(WelleTec.Api.Common.Column.Groups.Flags) & 2) == 2)
 					return true;
 				else
 					return false;
@@ -66,7 +66,7 @@ namespace WelleTec.Api.Client
 		{
 			get
 			{
-				if ((get_intProp(WelleTec.Api.Common.Column.Groups.UsePolicy) & 4) == 4)
+				if ((get_intProp(WelleTec.Api.Common.Column.Groups.Flags) & 4) == 4)
 					return true;
 				else
 					return false;
@@ -77,7 +77,7 @@ namespace WelleTec.Api.Client
 		{
 			get
 			{
-				if ((get_intProp(WelleTec.Api.Common.Column.Groups.UsePolicy) & 16) == 16)
+				if ((get_intProp(WelleTec.Api.Common.Column.Groups.Flags) & 16) == 16)
 					return true;
 				else
 					return false;
@@ -88,7 +88,7 @@ namespace WelleTec.Api.Client
 		{
 			get
 			{
-				if ((get_intProp(WelleTec.Api.Common.Column.Groups.CoverEditable) & 2048) == 2048)
+				if ((get_intProp(WelleTec.Api.Common.Column.Groups.FCSDlgCtrl1) & 2048) == 2048)
 					return true;
 				else
 					return false;
@@ -99,7 +99,7 @@ namespace WelleTec.Api.Client
 		{
 			get
 			{
-				if ((get_intProp(WelleTec.Api.Common.Column.Groups.CoverEditable2) & 2) == 2)
+				if ((get_intProp(WelleTec.Api.Common.Column.Groups.FCSDlgCtrl2) & 2) == 2)
 					return true;
 				else
 					return false;
@@ -110,7 +110,7 @@ namespace WelleTec.Api.Client
 		{
 			get
 			{
-				if ((get_intProp(WelleTec.Api.Common.Column.Groups.CoverEditable2) & 1) == 1)
+				if ((get_intProp(WelleTec.Api.Common.Column.Groups.FCSDlgCtrl2) & 1) == 1)
 					return true;
 				else
 					return false;

@@ -19,7 +19,7 @@ namespace WelleTec.Api.Client
 
 		internal Groups(Server ServerConnection, Object Parent, int GroupHandle) : base(ServerConnection, Parent)
 		{
-			ExecSelect(SqlTable.Groups, FormatParamEqual(SqlColumn.GroupsHandle, GroupHandle));
+			ExecSelect(SqlTable.Groups, FormatParamEqual(SqlColumn.handle, GroupHandle));
 		}
 
 		internal Groups(Server ServerConnection, Object Parent, int startRecord, int maxRecords, int maxRecordCount) : base(ServerConnection, Parent)
@@ -47,13 +47,13 @@ namespace WelleTec.Api.Client
 		{
 			ArrayList al = new ArrayList();
 			if (!String.IsNullOrEmpty(IDFilter))
-				al.Add(FormatParamLike(SqlColumn.GroupsID, IDFilter));
+				al.Add(FormatParamLike(SqlColumn.GroupID, IDFilter));
 			if (!String.IsNullOrEmpty(AdminFilter) && !String.IsNullOrEmpty(AltAdminFilter))
-				al.Add(String.Format("(dbo.fnUserHandleFromID('{0}') in (SELECT UserTarget FROM GroupUsers WHERE GroupOwner = Groups.handle) OR {1} = '{0}' OR {2} = '{0}')", AdminFilter.Replace("'", "''"), SqlColumn.GroupsAdminID, SqlColumn.GroupsAltAdminID));
+				al.Add(String.Format("(dbo.fnUserHandleFromID('{0}') in (SELECT UserTarget FROM GroupUsers WHERE GroupOwner = Groups.handle) OR {1} = '{0}' OR {2} = '{0}')", AdminFilter.Replace("'", "''"), SqlColumn.Admin, SqlColumn.AltAdmin));
 			else if (!String.IsNullOrEmpty(AdminFilter))
-				al.Add(String.Format("(dbo.fnUserHandleFromID('{0}') in (SELECT UserTarget FROM GroupUsers WHERE GroupOwner = Groups.handle AND Type = 'admin') OR {1} = '{0}')", AdminFilter.Replace("'", "''"), SqlColumn.GroupsAdminID));
+				al.Add(String.Format("(dbo.fnUserHandleFromID('{0}') in (SELECT UserTarget FROM GroupUsers WHERE GroupOwner = Groups.handle AND Type = 'admin') OR {1} = '{0}')", AdminFilter.Replace("'", "''"), SqlColumn.Admin));
 			else if (!String.IsNullOrEmpty(AltAdminFilter))
-				al.Add(String.Format("(dbo.fnUserHandleFromID('{0}') in (SELECT UserTarget FROM GroupUsers WHERE GroupOwner = Groups.handle AND Type = 'altadmin') OR {1} = '{0}')", AltAdminFilter.Replace("'", "''"), SqlColumn.GroupsAltAdminID));
+				al.Add(String.Format("(dbo.fnUserHandleFromID('{0}') in (SELECT UserTarget FROM GroupUsers WHERE GroupOwner = Groups.handle AND Type = 'altadmin') OR {1} = '{0}')", AltAdminFilter.Replace("'", "''"), SqlColumn.AltAdmin));
 			if (!String.IsNullOrEmpty(GeneralFilter))
 				al.Add(GeneralFilter);
 			string customSortColumn = String.Empty;

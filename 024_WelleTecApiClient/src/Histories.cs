@@ -22,7 +22,7 @@ namespace WelleTec.Api.Client
 		{
 			// This script will get all the history rows for the document or user with the given handle
 
-			ExecSelect(WelleTec.Api.Common.SqlTable.History, ApiBaseTable.FormatParamEqual(Column.History.OwnerHandle, OwnerHandle));
+			ExecSelect(WelleTec.Api.Common.SqlTable.History, ApiBaseTable.FormatParamEqual(Column.History.Owner, OwnerHandle));
 		}
 
 		#endregion
@@ -41,7 +41,7 @@ namespace WelleTec.Api.Client
                 // The type column is read as a 16-bit value and cast to HISTTYPE. A value outside
                 // the cases below reaches the default branch and throws, so adding a new history
                 // type on the server needs a case here too.
-                switch ((WelleTec.Api.Common.RFApi32.HISTTYPE)Convert.ToInt16(ntRow[Column.History.Type.ToString()]))
+                switch ((WelleTec.Api.Common.RFApi32.HISTTYPE)Convert.ToInt16(ntRow[Column.History.TRRecType.ToString()]))
 				{
 					case HISTTYPE.HIST_PRINT:
 						// A new wrapper is built on every access, so two reads of the same index

@@ -16,7 +16,7 @@ namespace WelleTec.Api.Client
 
 		internal History(Server ServerConnection, Object Parent, DataRow HistoryRow) : base(ServerConnection, Parent, HistoryRow)
 		{
-			m_server.DemandReadPermission(RFApi32.DLGPERM_R.HISTORY);
+			m_server.DemandReadPermission(RFApi32.DLGPERM_R.DLGP_VIEWHISTORY);
 		}
 
 		public DataRow ChildRow
@@ -29,11 +29,11 @@ namespace WelleTec.Api.Client
 		{
 			get
 			{
-				return get_datetimeProp(Column.History.Time);
+				return get_datetimeProp(Column.History.TRDateTime);
 			}
 			set
 			{
-				set_Prop(Column.History.Time, value);
+				set_Prop(Column.History.TRDateTime, value);
 			}
 		}
 
@@ -41,7 +41,7 @@ namespace WelleTec.Api.Client
 		{
 			get
 			{
-				return get_intProp(Column.History.OwnerHandle);
+				return get_intProp(Column.History.Owner);
 			}
 		}
 

@@ -21,20 +21,20 @@ namespace WelleTec.Api.Client
 
 		public int Flags
 		{
-			get { return ApiBaseRow.get_intProp(ChildRow, WelleTec.Api.Common.SqlColumn.flags); }
-			set { set_Prop(ChildRow, WelleTec.Api.Common.SqlColumn.flags, value); }
+			get { return ApiBaseRow.get_intProp(ChildRow, WelleTec.Api.Common.SqlColumn.Flags); }
+			set { set_Prop(ChildRow, WelleTec.Api.Common.SqlColumn.Flags, value); }
 		}
 
 		public string ApproverID
 		{
-			get { return ApiBaseRow.get_strProp(ChildRow, WelleTec.Api.Common.SqlColumn.approverID); }
-			set { set_Prop(ChildRow, WelleTec.Api.Common.SqlColumn.approverID, value); }
+			get { return ApiBaseRow.get_strProp(ChildRow, WelleTec.Api.Common.SqlColumn.ApproverID); }
+			set { set_Prop(ChildRow, WelleTec.Api.Common.SqlColumn.ApproverID, value); }
 		}
 
 		public string Notes
 		{
-			get { return ApiBaseRow.get_strProp(ChildRow, WelleTec.Api.Common.SqlColumn.notes); }
-			set { set_Prop(ChildRow, WelleTec.Api.Common.SqlColumn.notes, value); }
+			get { return ApiBaseRow.get_strProp(ChildRow, WelleTec.Api.Common.SqlColumn.Notes); }
+			set { set_Prop(ChildRow, WelleTec.Api.Common.SqlColumn.Notes, value); }
 		}
 
 		public override string ToString()

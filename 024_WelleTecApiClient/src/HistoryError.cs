@@ -22,12 +22,12 @@ namespace WelleTec.Api.Client
 		{
 			get
 			{
-				return get_intProp(ChildRow, Column.History.All.Flags);
+				return get_intProp(ChildRow, Column.HistoryPrint.Flags);
 			}
 
 			set
 			{
-				set_Prop(ChildRow, Column.History.All.Flags, value);
+				set_Prop(ChildRow, Column.HistoryPrint.Flags, value);
 			}
 		}
 
@@ -35,11 +35,11 @@ namespace WelleTec.Api.Client
 		{
 			get
 			{
-				return get_ulongProp(ChildRow, Column.History.All.Error1);
+				return get_ulongProp(ChildRow, Column.HistoryPrint.Error1);
 			}
 			set
 			{
-				set_Prop(ChildRow, Column.History.All.Error1, value);
+				set_Prop(ChildRow, Column.HistoryPrint.Error1, value);
 			}
 		}
 
@@ -47,11 +47,11 @@ namespace WelleTec.Api.Client
 		{
 			get
 			{
-				return get_ulongProp(ChildRow, Column.History.All.Error2);
+				return get_ulongProp(ChildRow, Column.HistoryPrint.Error2);
 			}
 			set
 			{
-				set_Prop(ChildRow, Column.History.All.Error2, value);
+				set_Prop(ChildRow, Column.HistoryPrint.Error2, value);
 			}
 		}
 
@@ -59,11 +59,11 @@ namespace WelleTec.Api.Client
 		{
 			get
 			{
-				return get_intProp(ChildRow, Column.History.All.TimeToPrint);
+				return get_intProp(ChildRow, Column.HistoryPrint.TimeToPrint);
 			}
 			set
 			{
-				set_Prop(ChildRow, Column.History.All.TimeToPrint, value);
+				set_Prop(ChildRow, Column.HistoryPrint.TimeToPrint, value);
 			}
 		}
 
@@ -71,11 +71,11 @@ namespace WelleTec.Api.Client
 		{
 			get
 			{
-				return get_strProp(ChildRow, Column.History.All.sServerPrinter);
+				return get_strProp(ChildRow, Column.HistoryPrint.NetPrintID);
 			}
 			set
 			{
-				set_Prop(ChildRow, Column.History.All.sServerPrinter, value);
+				set_Prop(ChildRow, Column.HistoryPrint.NetPrintID, value);
 			}
 		}
 
@@ -83,11 +83,11 @@ namespace WelleTec.Api.Client
 		{
 			get
 			{
-				return get_strProp(ChildRow, Column.History.All.Message);
+				return get_strProp(ChildRow, Column.HistoryPrint.Msg);
 			}
 			set
 			{
-				set_Prop(ChildRow, Column.History.All.Message, value);
+				set_Prop(ChildRow, Column.HistoryPrint.Msg, value);
 			}
 		}
 
@@ -128,11 +128,11 @@ namespace WelleTec.Api.Client
 		{
 			get
 			{
-				return get_strProp(ChildRow, Column.History.All.sConversionType);
+				return get_strProp(ChildRow, Column.HistoryConversionError.ConvType);
 			}
 			set
 			{
-				set_Prop(ChildRow, Column.History.All.sConversionType, value);
+				set_Prop(ChildRow, Column.HistoryConversionError.ConvType, value);
 			}
 		}
 
@@ -140,12 +140,12 @@ namespace WelleTec.Api.Client
 		{
 			get
 			{
-				return get_intProp(ChildRow, Column.History.All.Error1);
+				return get_intProp(ChildRow, Column.HistoryConversionError.Error1);
 			}
 
 			set
 			{
-				set_Prop(ChildRow, Column.History.All.Error1, value);
+				set_Prop(ChildRow, Column.HistoryConversionError.Error1, value);
 			}
 		}
 
@@ -153,12 +153,12 @@ namespace WelleTec.Api.Client
 		{
 			get
 			{
-				return get_intProp(ChildRow, Column.History.All.Error2);
+				return get_intProp(ChildRow, Column.HistoryConversionError.Error2);
 			}
 
 			set
 			{
-				set_Prop(ChildRow, Column.History.All.Error2, value);
+				set_Prop(ChildRow, Column.HistoryConversionError.Error2, value);
 			}
 		}
 
@@ -166,12 +166,12 @@ namespace WelleTec.Api.Client
 		{
 			get
 			{
-				return get_strProp(ChildRow, Column.History.All.sErrorMessage);
+				return get_strProp(ChildRow, Column.HistoryConversionError.ErrorMsg);
 			}
 
 			set
 			{
-				set_Prop(ChildRow, Column.History.All.sErrorMessage, value);
+				set_Prop(ChildRow, Column.HistoryConversionError.ErrorMsg, value);
 			}
 		}
 
@@ -179,12 +179,12 @@ namespace WelleTec.Api.Client
 		{
 			get
 			{
-				return get_strProp(ChildRow, Column.History.All.Message);
+				return get_strProp(ChildRow, Column.HistoryConversionError.ErrorMsg);
 			}
 
 			set
 			{
-				set_Prop(ChildRow, Column.History.All.Message, value);
+				set_Prop(ChildRow, Column.HistoryConversionError.ErrorMsg, value);
 			}
 		}
 
@@ -225,12 +225,12 @@ namespace WelleTec.Api.Client
 		{
 			get
 			{
-				return get_intProp(ChildRow, Column.History.All.Flags);
+				return get_intProp(ChildRow, Column.HistorySecureDocs.Flags);
 			}
 
 			set
 			{
-				set_Prop(ChildRow, Column.History.All.Flags, value);
+				set_Prop(ChildRow, Column.HistorySecureDocs.Flags, value);
 			}
 		}
 
@@ -238,11 +238,11 @@ namespace WelleTec.Api.Client
 		{
 			get
 			{
-				return get_strProp(ChildRow, Column.History.All.SMTPSender);
+				return get_strProp(ChildRow, Column.HistorySecureDocs.SMTPSender);
 			}
 			set
 			{
-				set_Prop(ChildRow, Column.History.All.SMTPSender, value);
+				set_Prop(ChildRow, Column.HistorySecureDocs.SMTPSender, value);
 			}
 		}
 
@@ -250,11 +250,11 @@ namespace WelleTec.Api.Client
 		{
 			get
 			{
-				return get_strProp(ChildRow, Column.History.All.SMTPHost);
+				return get_strProp(ChildRow, Column.HistorySecureDocs.SMTPHost);
 			}
 			set
 			{
-				set_Prop(ChildRow, Column.History.All.SMTPHost, value);
+				set_Prop(ChildRow, Column.HistorySecureDocs.SMTPHost, value);
 			}
 		}
 
@@ -262,11 +262,11 @@ namespace WelleTec.Api.Client
 		{
 			get
 			{
-				return get_strProp(ChildRow, Column.History.All.SecureDocsRemoteIP);
+				return get_strProp(ChildRow, Column.HistorySecureDocs.RemoteIP);
 			}
 			set
 			{
-				set_Prop(ChildRow, Column.History.All.SecureDocsRemoteIP, value);
+				set_Prop(ChildRow, Column.HistorySecureDocs.RemoteIP, value);
 			}
 		}
 
@@ -274,11 +274,11 @@ namespace WelleTec.Api.Client
 		{
 			get
 			{
-				return get_strProp(ChildRow, Column.History.All.SecureDocsUserAgent);
+				return get_strProp(ChildRow, Column.HistorySecureDocs.UserAgent);
 			}
 			set
 			{
-				set_Prop(ChildRow, Column.History.All.SecureDocsUserAgent, value);
+				set_Prop(ChildRow, Column.HistorySecureDocs.UserAgent, value);
 			}
 		}
 
@@ -286,11 +286,11 @@ namespace WelleTec.Api.Client
 		{
 			get
 			{
-				return get_strProp(ChildRow, Column.History.All.sCurrentStatus);
+				return get_strProp(ChildRow, Column.HistorySecureDocs.CurrentStatus);
 			}
 			set
 			{
-				set_Prop(ChildRow, Column.History.All.sCurrentStatus, value);
+				set_Prop(ChildRow, Column.HistorySecureDocs.CurrentStatus, value);
 			}
 		}
 
@@ -298,11 +298,11 @@ namespace WelleTec.Api.Client
 		{
 			get
 			{
-				return get_strProp(ChildRow, Column.History.All.sExtendStatus);
+				return get_strProp(ChildRow, Column.HistorySecureDocs.ExtendStatus);
 			}
 			set
 			{
-				set_Prop(ChildRow, Column.History.All.sExtendStatus, value);
+				set_Prop(ChildRow, Column.HistorySecureDocs.ExtendStatus, value);
 			}
 		}
 
@@ -310,11 +310,11 @@ namespace WelleTec.Api.Client
 		{
 			get
 			{
-				return get_intProp(ChildRow, Column.History.All.lTermStat);
+				return get_intProp(ChildRow, Column.HistorySecureDocs.TermStat);
 			}
 			set
 			{
-				set_Prop(ChildRow, Column.History.All.lTermStat, value);
+				set_Prop(ChildRow, Column.HistorySecureDocs.TermStat, value);
 			}
 		}
 

@@ -23,20 +23,20 @@ namespace WelleTec.Api.Client
 
 		public int Flags
 		{
-			get { return ApiBaseRow.get_intProp(ChildRow, WelleTec.Api.Common.SqlColumn.flags); }
-			set { set_Prop(ChildRow, WelleTec.Api.Common.SqlColumn.flags, value); }
+			get { return ApiBaseRow.get_intProp(ChildRow, WelleTec.Api.Common.SqlColumn.Flags); }
+			set { set_Prop(ChildRow, WelleTec.Api.Common.SqlColumn.Flags, value); }
 		}
 
 		public int Error
 		{
-			get { return ApiBaseRow.get_intProp(ChildRow, WelleTec.Api.Common.SqlColumn.error); }
-			set { set_Prop(ChildRow, WelleTec.Api.Common.SqlColumn.error, value); }
+			get { return ApiBaseRow.get_intProp(ChildRow, WelleTec.Api.Common.SqlColumn.Error); }
+			set { set_Prop(ChildRow, WelleTec.Api.Common.SqlColumn.Error, value); }
 		}
 
 		public string RoutePath
 		{
-			get { return ApiBaseRow.get_strProp(ChildRow, WelleTec.Api.Common.SqlColumn.routeString); }
-			set { set_Prop(ChildRow, WelleTec.Api.Common.SqlColumn.routeString, value); }
+			get { return ApiBaseRow.get_strProp(ChildRow, WelleTec.Api.Common.SqlColumn.RoutePath); }
+			set { set_Prop(ChildRow, WelleTec.Api.Common.SqlColumn.RoutePath, value); }
 		}
 
 		public override string ToString()

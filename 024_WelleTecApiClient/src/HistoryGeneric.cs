@@ -95,20 +95,20 @@ namespace WelleTec.Api.Client
 
 		public int GenericType
 		{
-			get { return ApiBaseRow.get_intProp(ChildRow , WelleTec.Api.Common.SqlColumn.genType); }
-			set { set_Prop(ChildRow, WelleTec.Api.Common.SqlColumn.genType, value); }
+			get { return ApiBaseRow.get_intProp(ChildRow , WelleTec.Api.Common.SqlColumn.GenType); }
+			set { set_Prop(ChildRow, WelleTec.Api.Common.SqlColumn.GenType, value); }
 		}
 
 		public string UserID
 		{
-			get { return ApiBaseRow.get_strProp(ChildRow , WelleTec.Api.Common.SqlColumn.userID); }
-			set { set_Prop(ChildRow, WelleTec.Api.Common.SqlColumn.userID, value); }
+			get { return ApiBaseRow.get_strProp(ChildRow , WelleTec.Api.Common.SqlColumn.UserID); }
+			set { set_Prop(ChildRow, WelleTec.Api.Common.SqlColumn.UserID, value); }
 		}
 
 		public int ErrCode
 		{
-			get { return ApiBaseRow.get_intProp(ChildRow , WelleTec.Api.Common.SqlColumn.errCode); }
-			set { set_Prop(ChildRow, WelleTec.Api.Common.SqlColumn.errCode, value); }
+			get { return ApiBaseRow.get_intProp(ChildRow , WelleTec.Api.Common.SqlColumn.ErrCode); }
+			set { set_Prop(ChildRow, WelleTec.Api.Common.SqlColumn.ErrCode, value); }
 		}
 
 		/// <summary>
@@ -122,28 +122,28 @@ namespace WelleTec.Api.Client
 				if (m_numbers == null)
 				{
 					m_numbers = new int[8];
-					m_numbers[0] = ApiBaseRow.get_intProp(ChildRow , WelleTec.Api.Common.SqlColumn.number1);
-					m_numbers[1] = ApiBaseRow.get_intProp(ChildRow , WelleTec.Api.Common.SqlColumn.number2);
-					m_numbers[2] = ApiBaseRow.get_intProp(ChildRow , WelleTec.Api.Common.SqlColumn.number3);
-					m_numbers[3] = ApiBaseRow.get_intProp(ChildRow , WelleTec.Api.Common.SqlColumn.number4);
-					m_numbers[4] = ApiBaseRow.get_intProp(ChildRow , WelleTec.Api.Common.SqlColumn.number5);
-					m_numbers[5] = ApiBaseRow.get_intProp(ChildRow , WelleTec.Api.Common.SqlColumn.number6);
-					m_numbers[6] = ApiBaseRow.get_intProp(ChildRow , WelleTec.Api.Common.SqlColumn.number7);
-					m_numbers[7] = ApiBaseRow.get_intProp(ChildRow , WelleTec.Api.Common.SqlColumn.number8);
+					m_numbers[0] = ApiBaseRow.get_intProp(ChildRow , WelleTec.Api.Common.SqlColumn.Number1);
+					m_numbers[1] = ApiBaseRow.get_intProp(ChildRow , WelleTec.Api.Common.SqlColumn.Number2);
+					m_numbers[2] = ApiBaseRow.get_intProp(ChildRow , WelleTec.Api.Common.SqlColumn.Number3);
+					m_numbers[3] = ApiBaseRow.get_intProp(ChildRow , WelleTec.Api.Common.SqlColumn.Number4);
+					m_numbers[4] = ApiBaseRow.get_intProp(ChildRow , WelleTec.Api.Common.SqlColumn.Number5);
+					m_numbers[5] = ApiBaseRow.get_intProp(ChildRow , WelleTec.Api.Common.SqlColumn.Number6);
+					m_numbers[6] = ApiBaseRow.get_intProp(ChildRow , WelleTec.Api.Common.SqlColumn.Number7);
+					m_numbers[7] = ApiBaseRow.get_intProp(ChildRow , WelleTec.Api.Common.SqlColumn.Number8);
 				}
 				return m_numbers;
 			}
 			// The setter reads indexes 0 to 7, so the array must have at least eight elements.
 			set
 			{ 
-				set_Prop( ChildRow , WelleTec.Api.Common.SqlColumn.number1 , value[0]);
-				set_Prop( ChildRow , WelleTec.Api.Common.SqlColumn.number2, value[1]);
-				set_Prop(ChildRow , WelleTec.Api.Common.SqlColumn.number3 , value[2]);
-				set_Prop( ChildRow , WelleTec.Api.Common.SqlColumn.number4 , value[3]);
-				set_Prop( ChildRow , WelleTec.Api.Common.SqlColumn.number5 , value[4]);
-				set_Prop(ChildRow , WelleTec.Api.Common.SqlColumn.number6 , value[5]);
-				set_Prop( ChildRow , WelleTec.Api.Common.SqlColumn.number7 , value[6]);
-				set_Prop( ChildRow , WelleTec.Api.Common.SqlColumn.number8 , value[7]);
+				set_Prop( ChildRow , WelleTec.Api.Common.SqlColumn.Number1 , value[0]);
+				set_Prop( ChildRow , WelleTec.Api.Common.SqlColumn.Number2, value[1]);
+				set_Prop(ChildRow , WelleTec.Api.Common.SqlColumn.Number3 , value[2]);
+				set_Prop( ChildRow , WelleTec.Api.Common.SqlColumn.Number4 , value[3]);
+				set_Prop( ChildRow , WelleTec.Api.Common.SqlColumn.Number5 , value[4]);
+				set_Prop(ChildRow , WelleTec.Api.Common.SqlColumn.Number6 , value[5]);
+				set_Prop( ChildRow , WelleTec.Api.Common.SqlColumn.Number7 , value[6]);
+				set_Prop( ChildRow , WelleTec.Api.Common.SqlColumn.Number8 , value[7]);
 			}
 		}
 
@@ -158,23 +158,23 @@ namespace WelleTec.Api.Client
 				if (m_strings == null)
 				{
 					m_strings = new string[6];
-					m_strings[0] = ApiBaseRow.get_strProp(ChildRow , WelleTec.Api.Common.SqlColumn.string1);
-					m_strings[1] = ApiBaseRow.get_strProp(ChildRow , WelleTec.Api.Common.SqlColumn.string2);
-					m_strings[2] = ApiBaseRow.get_strProp(ChildRow , WelleTec.Api.Common.SqlColumn.string3);
-					m_strings[3] = ApiBaseRow.get_strProp(ChildRow , WelleTec.Api.Common.SqlColumn.string4);
-					m_strings[4] = ApiBaseRow.get_strProp(ChildRow , WelleTec.Api.Common.SqlColumn.string5);
-					m_strings[5] = ApiBaseRow.get_strProp(ChildRow , WelleTec.Api.Common.SqlColumn.string6);
+					m_strings[0] = ApiBaseRow.get_strProp(ChildRow , WelleTec.Api.Common.SqlColumn.String1);
+					m_strings[1] = ApiBaseRow.get_strProp(ChildRow , WelleTec.Api.Common.SqlColumn.String2);
+					m_strings[2] = ApiBaseRow.get_strProp(ChildRow , WelleTec.Api.Common.SqlColumn.String3);
+					m_strings[3] = ApiBaseRow.get_strProp(ChildRow , WelleTec.Api.Common.SqlColumn.String4);
+					m_strings[4] = ApiBaseRow.get_strProp(ChildRow , WelleTec.Api.Common.SqlColumn.String5);
+					m_strings[5] = ApiBaseRow.get_strProp(ChildRow , WelleTec.Api.Common.SqlColumn.String6);
 				}
 				return m_strings;
 			}
 			set
 			{
-				set_Prop(ChildRow , WelleTec.Api.Common.SqlColumn.string1 , value[0]);
-				set_Prop(ChildRow , WelleTec.Api.Common.SqlColumn.string2 , value[1]);
-				set_Prop(ChildRow , WelleTec.Api.Common.SqlColumn.string3 , value[2]);
-				set_Prop(ChildRow , WelleTec.Api.Common.SqlColumn.string4 , value[3]);
-				set_Prop(ChildRow , WelleTec.Api.Common.SqlColumn.string5 , value[4]);
-				set_Prop(ChildRow , WelleTec.Api.Common.SqlColumn.string6 , value[5]);
+				set_Prop(ChildRow , WelleTec.Api.Common.SqlColumn.String1 , value[0]);
+				set_Prop(ChildRow , WelleTec.Api.Common.SqlColumn.String2 , value[1]);
+				set_Prop(ChildRow , WelleTec.Api.Common.SqlColumn.String3 , value[2]);
+				set_Prop(ChildRow , WelleTec.Api.Common.SqlColumn.String4 , value[3]);
+				set_Prop(ChildRow , WelleTec.Api.Common.SqlColumn.String5 , value[4]);
+				set_Prop(ChildRow , WelleTec.Api.Common.SqlColumn.String6 , value[5]);
 			}
 		}
 

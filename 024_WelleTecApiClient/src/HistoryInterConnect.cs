@@ -23,7 +23,7 @@ namespace WelleTec.Api.Client
 		/// </summary>
 		public bool SentType
 		{
-			get { return (ApiBaseRow.get_intProp(ChildRow, WelleTec.Api.Common.SqlColumn.flags) == 0); }
+			get { return (ApiBaseRow.get_intProp(ChildRow, WelleTec.Api.Common.SqlColumn.Flags) == 0); }
 		}
 
 		public bool ReceivedType
@@ -38,14 +38,14 @@ namespace WelleTec.Api.Client
 
 		public int ErrCode
 		{
-			get { return ApiBaseRow.get_intProp(ChildRow, WelleTec.Api.Common.SqlColumn.error); }
-			set { set_Prop(ChildRow, WelleTec.Api.Common.SqlColumn.error, value); }
+			get { return ApiBaseRow.get_intProp(ChildRow, WelleTec.Api.Common.SqlColumn.ErrCode); }
+			set { set_Prop(ChildRow, WelleTec.Api.Common.SqlColumn.ErrCode, value); }
 		}
 
 		public string ServerName
 		{
-			get { return ApiBaseRow.get_strProp(ChildRow, WelleTec.Api.Common.SqlColumn.serverName); }
-			set { set_Prop(ChildRow, WelleTec.Api.Common.SqlColumn.serverName, value); }
+			get { return ApiBaseRow.get_strProp(ChildRow, WelleTec.Api.Common.SqlColumn.FromServer); }
+			set { set_Prop(ChildRow, WelleTec.Api.Common.SqlColumn.FromServer, value); }
 		}
 
 		public override string ToString()

@@ -21,26 +21,26 @@ namespace WelleTec.Api.Client
 
 		public int Flags
 		{
-			get { return ApiBaseRow.get_intProp(ChildRow, WelleTec.Api.Common.SqlColumn.flags); }
-			set { set_Prop(ChildRow, WelleTec.Api.Common.SqlColumn.flags, value); }
+			get { return ApiBaseRow.get_intProp(ChildRow, WelleTec.Api.Common.SqlColumn.Flags); }
+			set { set_Prop(ChildRow, WelleTec.Api.Common.SqlColumn.Flags, value); }
 		}
 
 		public string PrevOwnerID
 		{
-			get { return ApiBaseRow.get_strProp(ChildRow, WelleTec.Api.Common.SqlColumn.prevOwnerID); }
-			set { set_Prop(ChildRow, WelleTec.Api.Common.SqlColumn.prevOwnerID, value); }
+			get { return ApiBaseRow.get_strProp(ChildRow, WelleTec.Api.Common.SqlColumn.PrevOwnerID); }
+			set { set_Prop(ChildRow, WelleTec.Api.Common.SqlColumn.PrevOwnerID, value); }
 		}
 
 		public string UsersForwardedTo
 		{
-			get { return ApiBaseRow.get_strProp(ChildRow, WelleTec.Api.Common.SqlColumn.usersForwardedTo); }
-			set { set_Prop(ChildRow, WelleTec.Api.Common.SqlColumn.usersForwardedTo, value); }
+			get { return ApiBaseRow.get_strProp(ChildRow, WelleTec.Api.Common.SqlColumn.UsersForwardedTo); }
+			set { set_Prop(ChildRow, WelleTec.Api.Common.SqlColumn.UsersForwardedTo, value); }
 		}
 
 		public string Notes
 		{
-			get { return ApiBaseRow.get_strProp(ChildRow, WelleTec.Api.Common.SqlColumn.notes); }
-			set { set_Prop(ChildRow, WelleTec.Api.Common.SqlColumn.notes, value); }
+			get { return ApiBaseRow.get_strProp(ChildRow, WelleTec.Api.Common.SqlColumn.Notes); }
+			set { set_Prop(ChildRow, WelleTec.Api.Common.SqlColumn.Notes, value); }
 		}
 
 		public override string ToString()

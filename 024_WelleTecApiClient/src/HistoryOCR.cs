@@ -21,20 +21,20 @@ namespace WelleTec.Api.Client
 
 		public int TimeToOCR
 		{
-			get { return ApiBaseRow.get_intProp(ChildRow, WelleTec.Api.Common.SqlColumn.timeToOcr); }
-			set { set_Prop(ChildRow, WelleTec.Api.Common.SqlColumn.timeToOcr, value); }
+			get { return ApiBaseRow.get_intProp(ChildRow, WelleTec.Api.Common.SqlColumn.TimeToOCR); }
+			set { set_Prop(ChildRow, WelleTec.Api.Common.SqlColumn.TimeToOCR, value); }
 		}
 
 		public UInt64 Error1
 		{
-			get { return ApiBaseRow.get_ulongProp(ChildRow, WelleTec.Api.Common.SqlColumn.errCode0); }
-			set { set_Prop(ChildRow, WelleTec.Api.Common.SqlColumn.errCode0, value); }
+			get { return ApiBaseRow.get_ulongProp(ChildRow, WelleTec.Api.Common.SqlColumn.Error1); }
+			set { set_Prop(ChildRow, WelleTec.Api.Common.SqlColumn.Error1, value); }
 		}
 
 		public string Msg
 		{
-			get { return ApiBaseRow.get_strProp(ChildRow, WelleTec.Api.Common.SqlColumn.status); }
-			set { set_Prop(ChildRow, WelleTec.Api.Common.SqlColumn.status, value); }
+			get { return ApiBaseRow.get_strProp(ChildRow, WelleTec.Api.Common.SqlColumn.Msg); }
+			set { set_Prop(ChildRow, WelleTec.Api.Common.SqlColumn.Msg, value); }
 		}
 		
 		

@@ -119,8 +119,8 @@ namespace WelleTec.Api.Client
 		{
 			// The date is compared on the server against the current time after it is converted to
 			// database time. See LibraryDocuments.DBDate.
-			get { return get_datetimeProp(Column.LibraryDocuments.ActivationDate); }
-			set { set_Prop(Column.LibraryDocuments.ActivationDate, value); }
+			get { return get_datetimeProp(Column.LibraryDocuments.EmbargoDate); }
+			set { set_Prop(Column.LibraryDocuments.EmbargoDate, value); }
 		}
 
 		/// <summary>
@@ -129,8 +129,8 @@ namespace WelleTec.Api.Client
 		/// <value>The expiration date.</value>
 		public DateTime ExpirationDate
 		{
-			get { return get_datetimeProp(Column.LibraryDocuments.ExpirationDate); }
-			set { set_Prop(Column.LibraryDocuments.ExpirationDate, value); }
+			get { return get_datetimeProp(Column.LibraryDocuments.ExpireDate); }
+			set { set_Prop(Column.LibraryDocuments.ExpireDate, value); }
 		}
 
 		/// <summary>
@@ -142,8 +142,8 @@ namespace WelleTec.Api.Client
 		{
 			// This ID is also the value matched exactly by the LibraryDocuments constructor that
 			// takes a string ID.
-			get { return get_strProp(Column.LibraryDocuments.ID); }
-			set { set_Prop(Column.LibraryDocuments.ID, value); }
+			get { return get_strProp(Column.LibraryDocuments.ObjectID); }
+			set { set_Prop(Column.LibraryDocuments.ObjectID, value); }
 		}
 
 		/// <summary>

@@ -39,7 +39,7 @@ namespace WelleTec.Api.Client
 		{
 			// Every query reads from the group-filtered source rather than the raw table, so a
 			// document outside the login user's group is not found even by handle.
-			ExecSelect("*", SqlTable.LibDocs, FilteredLIbDocsDataSource, new[]{FormatParamEqual(Column.LibraryDocuments.Handle, LibraryDocumentHandle)}, string.Empty, string.Empty, 0, 0, 0, string.Empty);
+			ExecSelect("*", SqlTable.LibDocs, FilteredLIbDocsDataSource, new[]{FormatParamEqual(Column.LibraryDocuments.handle, LibraryDocumentHandle)}, string.Empty, string.Empty, 0, 0, 0, string.Empty);
 		}
 
 		/// <summary>
@@ -52,7 +52,7 @@ namespace WelleTec.Api.Client
 		internal LibraryDocuments(Server ServerConnection, object Parent, string LibraryDocumentId)
 			: base(ServerConnection, Parent)
 		{
-			ExecSelect("*", SqlTable.LibDocs, FilteredLIbDocsDataSource, new[]{FormatParamEqual(Column.LibraryDocuments.ID, LibraryDocumentId)}, string.Empty, string.Empty, 0, 0, 0, string.Empty);
+			ExecSelect("*", SqlTable.LibDocs, FilteredLIbDocsDataSource, new[]{FormatParamEqual(Column.LibraryDocuments.ObjectID, LibraryDocumentId)}, string.Empty, string.Empty, 0, 0, 0, string.Empty);
 		}
 
 		/// <summary>
@@ -94,7 +94,7 @@ namespace WelleTec.Api.Client
 			// here, so callers must pass an empty string instead.
 			if (IDFilter.Length > 0)
 			{
-				paramList.Add(FormatParamLike(Column.LibraryDocuments.ID, IDFilter));
+				paramList.Add(FormatParamLike(Column.LibraryDocuments.ObjectID, IDFilter));
 			}
 
 			if (DescriptionFilter.Length > 0)
@@ -115,14 +115,14 @@ namespace WelleTec.Api.Client
                 // The expression keeps a document when its activation flag is off or its
                 // activation date is already past. For example, a document with activation set for
                 // tomorrow is left out today.
-                paramList.Add(string.Format("(({0} & {1} = 0) OR ({2} < {3}))", Column.LibraryDocuments.Flags, (int)GFLAG.GFLAG_DATES_ACTIVE, Column.LibraryDocuments.ActivationDate, DBDate(DateTime.Now)));
+                paramList.Add(string.Format("(({0} & {1} = 0) OR ({2} < {3}))", Column.LibraryDocuments.Flags, (int)GFLAG.GFLAG_DATES_ACTIVE, Column.LibraryDocuments.EmbargoDate, DBDate(DateTime.Now)));
             }
 
             if ((flags & GFLAG.GFLAG_DATES_EXPIRE) != 0)
             {
                 // The expression keeps a document when its expiry flag is off or its expiry date
                 // is still ahead of the current time.
-                paramList.Add(string.Format("(({0} & {1} = 0) OR ({2} > {3}))", Column.LibraryDocuments.Flags, (int)GFLAG.GFLAG_DATES_EXPIRE, Column.LibraryDocuments.ExpirationDate, DBDate(DateTime.Now)));
+                paramList.Add(string.Format("(({0} & {1} = 0) OR ({2} > {3}))", Column.LibraryDocuments.Flags, (int)GFLAG.GFLAG_DATES_EXPIRE, Column.LibraryDocuments.ExpireDate, DBDate(DateTime.Now)));
             }
 
 			ExecSelect("*", SqlTable.LibDocs, FilteredLIbDocsDataSource, paramList.ToArray(), OrderBy, string.Empty, startRecord, maxRecords, maxRecordCount, string.Empty);
@@ -149,7 +149,7 @@ namespace WelleTec.Api.Client
 
 			if (IDFilter.Length > 0)
 			{
-				paramList.Add(FormatParamLike(Column.LibraryDocuments.ID, IDFilter));
+				paramList.Add(FormatParamLike(Column.LibraryDocuments.ObjectID, IDFilter));
 			}
 
 			if (DescriptionFilter.Length > 0)
@@ -168,12 +168,12 @@ namespace WelleTec.Api.Client
 
             if ((flags & GFLAG.GFLAG_DATES_ACTIVE) != 0)
             {
-                paramList.Add(string.Format("(({0} & {1} = 0) OR ({2} < {3}))", Column.LibraryDocuments.Flags, (int)GFLAG.GFLAG_DATES_ACTIVE, Column.LibraryDocuments.ActivationDate, DBDate(DateTime.Now)));
+                paramList.Add(string.Format("(({0} & {1} = 0) OR ({2} < {3}))", Column.LibraryDocuments.Flags, (int)GFLAG.GFLAG_DATES_ACTIVE, Column.LibraryDocuments.EmbargoDate, DBDate(DateTime.Now)));
             }
 
             if ((flags & GFLAG.GFLAG_DATES_EXPIRE) != 0)
             {
-                paramList.Add(string.Format("(({0} & {1} = 0) OR ({2} > {3}))", Column.LibraryDocuments.Flags, (int)GFLAG.GFLAG_DATES_EXPIRE, Column.LibraryDocuments.ExpirationDate, DBDate(DateTime.Now)));
+                paramList.Add(string.Format("(({0} & {1} = 0) OR ({2} > {3}))", Column.LibraryDocuments.Flags, (int)GFLAG.GFLAG_DATES_EXPIRE, Column.LibraryDocuments.ExpireDate, DBDate(DateTime.Now)));
             }
 
 			ExecSelect("*", SqlTable.LibDocs, FilteredLIbDocsDataSource, paramList.ToArray(), OrderBy, string.Empty, startRecord, maxRecords, maxRecordCount, string.Empty);

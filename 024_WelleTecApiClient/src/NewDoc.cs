@@ -159,10 +159,10 @@ namespace WelleTec.Api.Client
 		/// <value>The ID of the owner.</value>
 		public int OwnerID
 		{
-			get { return get_intProp(Column.NewDocs.OwnerID); }
+			get { return get_intProp(Column.NewDocs.UserHandle); }
 			set
 			{
-				set_Prop(Column.NewDocs.OwnerID, value);
+				set_Prop(Column.NewDocs.UserHandle, value);
 				// Clearing the cache makes the next Owner access load the user that matches the
 				// new ID.
 				m_owner = null;
@@ -181,7 +181,7 @@ namespace WelleTec.Api.Client
 				// Reading Notes needs both privacy access to the owner and read permission. Either
 				// demand can throw before the value is returned.
 				this.Server.DemandPrivacy(Owner.UserID);
-				this.Server.DemandReadPermission(DLGPERM_R.DLGPERM_R_MAY_READ);
+				this.Server.DemandReadPermission(DLGPERM_R.DLGP_VIEWDOCUMENT);
 				return get_strProp(Column.NewDocs.Notes);
 			}
 			set
@@ -221,8 +221,8 @@ namespace WelleTec.Api.Client
 		/// <remarks>API member sets to local server when Initialize() is called- but user can modify if desired.</remarks>
 		public Guid ServerGuid
 		{
-			get { return get_guidProp(Column.NewDocs.ServerGuid); }
-			set { set_Prop(Column.NewDocs.ServerGuid, value); }
+			get { return get_guidProp(Column.NewDocs.ServerGUID); }
+			set { set_Prop(Column.NewDocs.ServerGUID, value); }
 		}
 
 		/// <summary>
@@ -304,8 +304,8 @@ namespace WelleTec.Api.Client
 		/// <remarks>Unimplemented</remarks>
 		public bool Forward
 		{
-			get { return get_boolProp(Column.NewDocs.Forwarding); }
-			set { set_Prop(Column.NewDocs.Forwarding, value); }
+			get { return get_boolProp(Column.NewDocs.Forward); }
+			set { set_Prop(Column.NewDocs.Forward, value); }
 		}
 
 		/// <summary>
@@ -325,8 +325,8 @@ namespace WelleTec.Api.Client
 		/// <remarks>i.e. Resent documents refer to the originally sent document.</remarks>
 		public int ReferenceDocument
 		{
-			get { return get_intProp(Column.NewDocs.ReferenceDocument); }
-			set { set_Prop(Column.NewDocs.ReferenceDocument, value); }
+			get { return get_intProp(Column.NewDocs.DocumentHandle); }
+			set { set_Prop(Column.NewDocs.DocumentHandle, value); }
 		}
 
 		/// <summary>
@@ -549,7 +549,7 @@ namespace WelleTec.Api.Client
                 UpdateRecipients(recipientDefaults);
 				// Attachments are saved after renaming to their unique remote names, then uploaded
 				// into the outgoing logical directory.
-				filesLocal = new LocalFiles(this.Server, this, LogicalDirectory.ldir_Outgoing);	// Original Attachments
+				filesLocal = new LocalFiles(this.Server, this, LogicalDirectory.Outgoing);	// Original Attachments
 				UpdateAttachments(filesLocal);
 				filesRemote = filesLocal.Upload();
 
@@ -666,14 +666,14 @@ namespace WelleTec.Api.Client
 		/// </summary>
 		public void DemandCreate()
 		{
-			m_server.DemandWritePermission(DLGPERM_W.DLGPERM_W_MAY_CREATE);
+			m_server.DemandWritePermission(DLGPERM_W.DLGP_CREATEDOCUMENTS);
 		}
 		/// <summary>
 		/// Demands permission to edit a document.
 		/// </summary>
 		public void DemandEdit()
 		{
-			m_server.DemandWritePermission(DLGPERM_W.DLGPERM_W_MAY_EDIT);
+			m_server.DemandWritePermission(DLGPERM_W.DLGP_EDITDOCUMENTS);
 		}
 
 		/// <summary>
@@ -681,7 +681,7 @@ namespace WelleTec.Api.Client
 		/// </summary>
 		public void DemandRouteOrForward()
 		{
-			m_server.DemandWritePermission(DLGPERM_W.DLGPERM_W_MAY_FORWARD);
+			m_server.DemandWritePermission(DLGPERM_W.DLGP_FWDORROUTEDOCUMENTS);
 		}
 
 		/// <summary>
@@ -689,7 +689,7 @@ namespace WelleTec.Api.Client
 		/// </summary>
 		public void DemandNoApprovalRestriction()
 		{
-			m_server.DemandMiscPermission(DLGPERM_M.DLGPERM_M_NO_APPROVAL);
+			m_server.DemandMiscPermission(DLGPERM_M.DLGP_REQUIRESAPPROVAL);
 		}
 
 		/// <summary>
@@ -705,7 +705,7 @@ namespace WelleTec.Api.Client
             // The time is stored as whole seconds since 1970-01-01 using local time, not UTC.
             // Convert.ToInt32 rounds and overflows in 2038.
             hist[0].dateTime = Convert.ToInt32((DateTime.Now - new DateTime(1970, 1, 1, 0, 0, 0, 0)).TotalSeconds);
-			hist[0].HistoryType = (uint)FAXHISTORYTYPE.HIST_GENERIC;
+			hist[0].HistoryType = (uint)HISTTYPE.HIST_GENERIC;
 			hist[0].GenHistType = histType;
 			hist[0].UserID = userID;
 			hist[0].handle = (uint)hOwner;

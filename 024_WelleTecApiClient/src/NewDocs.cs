@@ -18,7 +18,7 @@ namespace WelleTec.Api.Client
 		 */
 		internal NewDocs ( Server ServerConnection, object Parent) : base(ServerConnection, Parent)
 		{
-			GetSchema(SqlTable.NEWDOCS); 
+			GetSchema(SqlTable.NewDocs); 
 		}
 		//=========================================================================
 		/**
@@ -26,7 +26,7 @@ namespace WelleTec.Api.Client
 		 */
 		internal NewDocs (Server ServerConnection, object Parent, params int[] aiHandles) : base(ServerConnection, Parent)
 		{
-			ExecSelect(SqlTable.NEWDOCS, FormatParamIn(Column.NewDocs.HANDLE, aiHandles));		
+			ExecSelect(SqlTable.NewDocs, FormatParamIn(Column.NewDocs.handle, aiHandles));		
 		}
 
 		/**
@@ -70,11 +70,11 @@ namespace WelleTec.Api.Client
 			ArrayList conditions = new ArrayList();
 			if (filter.StartTime != DateTime.MinValue)
 			{
-				conditions.Add(string.Format("({0} >= {1})", Column.NewDocs.STARTTIME, filter.StartTime.ToString("d"))); 
+				conditions.Add(string.Format("({0} >= {1})", Column.NewDocs.CreationTime, filter.StartTime.ToString("d"))); 
 			}
 			if (filter.EndTime != DateTime.MaxValue)
 			{
-				conditions.Add(string.Format("({0} < {1})", Column.NewDocs.STARTTIME, filter.EndTime.ToString("d"))); 
+				conditions.Add(string.Format("({0} < {1})", Column.NewDocs.CreationTime, filter.EndTime.ToString("d"))); 
 			}
 
 			ArrayList ids = new ArrayList();
@@ -85,14 +85,14 @@ namespace WelleTec.Api.Client
 				{
 					strIDs[i] = "\'" + (filter.astrUserIDs[i] ?? string.Empty).Replace("'", "''") + "\'";
 				}
-				ids.Add(string.Format("(dbo.fnUserIDFromHandle({0}) IN ({1}) )", Column.NewDocs.USERHANDLE, string.Join(",", strIDs))); 
+				ids.Add(string.Format("(dbo.fnUserIDFromHandle({0}) IN ({1}) )", Column.NewDocs.UserHandle, string.Join(",", strIDs))); 
 			}
 
 			if (filter.astrGroupIDs != null && filter.astrGroupIDs.Length > 0)
 			{
 				for (int i=0; i<filter.astrGroupIDs.Length; i++)
 				{
-					ids.Add(string.Format("{0} IN (SELECT {1} FROM dbo.fnGroupMembersFromID(\'{2}\') )", Column.NewDocs.USERHANDLE, Column.NewDocs.HANDLE, (filter.astrGroupIDs[i] ?? string.Empty).Replace("'", "''"))); 
+					ids.Add(string.Format("{0} IN (SELECT {1} FROM dbo.fnGroupMembersFromID(\'{2}\') )", Column.NewDocs.UserHandle, Column.NewDocs.handle, (filter.astrGroupIDs[i] ?? string.Empty).Replace("'", "''"))); 
 				}
 			}
 
@@ -109,7 +109,7 @@ namespace WelleTec.Api.Client
 
 			if (filter.folder != Folders.ID.All)
 			{
-				conditions.Add(FormatParamEqual(Column.NewDocs.FOLDERINDEX, (int)filter.folder));
+				conditions.Add(FormatParamEqual(Column.NewDocs.FolderIndex, (int)filter.folder));
 			}
 
 			string strOrderTransform;
@@ -132,7 +132,7 @@ namespace WelleTec.Api.Client
 					break;
 			}
 
-			ExecSelect(SqlTable.NEWDOCS, conditions, filter.strOrderBy, strOrderTransform, filter.iStartRecord, filter.iMaxRecords, filter.iMaxRecordCount);
+			ExecSelect(SqlTable.NewDocs, conditions, filter.strOrderBy, strOrderTransform, filter.iStartRecord, filter.iMaxRecords, filter.iMaxRecordCount);
 		}
 
 		//=========================================================================

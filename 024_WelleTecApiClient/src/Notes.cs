@@ -35,7 +35,7 @@ namespace WelleTec.Api.Client
 
         internal Notes(Server ServerConnection, object Parent, int NoteHandle) : this(ServerConnection, Parent)
         {
-            ExecSelect(SqlTable.Notes, FormatParamEqual(Column.Notes.Handle, NoteHandle));
+            ExecSelect(SqlTable.Notes, FormatParamEqual(Column.Notes.handle, NoteHandle));
         }
 
         internal Notes(Server ServerConnection, object Parent, string strWhere) : base(ServerConnection, Parent)

@@ -25,24 +25,24 @@ namespace WelleTec.Api.Client
 		 */
 		public PRINTERTYPE PrinterType
 		{
-			get { return (m_row[SqlColumn.PRINTERTYPE.ToString()] != System.DBNull.Value ? (PRINTERTYPE)System.Convert.ToInt16(m_row[SqlColumn.PRINTERTYPE.ToString()]) : PRINTERTYPE.PRINTERTYPE_T30); }
-			set { m_row[SqlColumn.PRINTERTYPE.ToString()] = System.Convert.ToInt16(value); }
+			get { return (m_row[SqlColumn.PrinterType.ToString()] != System.DBNull.Value ? (PRINTERTYPE)System.Convert.ToInt16(m_row[SqlColumn.PrinterType.ToString()]) : PRINTERTYPE.PRINTERTYPE_T30); }
+			set { m_row[SqlColumn.PrinterType.ToString()] = System.Convert.ToInt16(value); }
 		}
 
 		public int DefaultSize
 		{
-			get { return get_shortProp(SqlColumn.DEFAULTSIZE); }			
-			set { set_Prop(SqlColumn.DEFAULTSIZE, value); }
+			get { return get_shortProp(SqlColumn.DefSize); }			
+			set { set_Prop(SqlColumn.DefSize, value); }
 		}
 		public int DefaultSource
 		{
-			get { return get_shortProp(SqlColumn.DEFAULTSOURCE); }			
-			set { set_Prop(SqlColumn.DEFAULTSOURCE, value); }
+			get { return get_shortProp(SqlColumn.DefSource); }			
+			set { set_Prop(SqlColumn.DefSource, value); }
 		}
 		public string PrinterID
 		{
-			get { return get_strProp(SqlColumn.NETPRINTID); }			
-			set { set_Prop(SqlColumn.NETPRINTID, value); }
+			get { return get_strProp(SqlColumn.NetPrintID); }			
+			set { set_Prop(SqlColumn.NetPrintID, value); }
 		}
 
 		public enum Capability

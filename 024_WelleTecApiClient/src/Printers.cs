@@ -12,22 +12,22 @@ namespace WelleTec.Api.Client
 	{
 		internal Printers(Server ServerConnection, object Parent) : base(ServerConnection, Parent)
 		{
-			GetSchema(SqlTable.PRINTERS);
+			GetSchema(SqlTable.Printers);
 		}
 		//=========================================================================
 		internal Printers(Server ServerConnection, object Parent, int PrinterHandle) : base(ServerConnection, Parent)
 		{
-			ExecSelect(SqlTable.PRINTERS, FormatParamEqual(SqlColumn.HANDLE, PrinterHandle));
+			ExecSelect(SqlTable.Printers, FormatParamEqual(SqlColumn.handle, PrinterHandle));
 		}
 		//=========================================================================
 		internal Printers(Server ServerConnection, object Parent, string NetPrintID) : base(ServerConnection, Parent)
 		{
-			ExecSelect(SqlTable.PRINTERS, FormatParamEqual(SqlColumn.NETPRINTID, NetPrintID));
+			ExecSelect(SqlTable.Printers, FormatParamEqual(SqlColumn.NetPrintID, NetPrintID));
 		}
 		//=========================================================================
 		internal Printers(Server ServerConnection, object Parent, int startRecord, int maxRecords, int maxRecordCount) : base(ServerConnection, Parent)
 		{
-			ExecSelect(SqlTable.PRINTERS, new string[] {}, startRecord, maxRecords, maxRecordCount);
+			ExecSelect(SqlTable.Printers, new string[] {}, startRecord, maxRecords, maxRecordCount);
 		}
 		//=========================================================================
 		/**

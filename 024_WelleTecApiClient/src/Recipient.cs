@@ -28,38 +28,38 @@ namespace WelleTec.Api.Client
 
 		public string ToName
 		{
-			get { return get_strProp(Column.NewDocRecipients.TOFIRSTNAME); }
-			set { set_Prop(Column.NewDocRecipients.TOFIRSTNAME, value); }
+			get { return get_strProp(Column.NewDocRecipients.ToName); }
+			set { set_Prop(Column.NewDocRecipients.ToName, value); }
 		}
 
 		public string ToCompany
 		{
-			get { return get_strProp(Column.NewDocRecipients.TOCOMPANY); }
-			set { set_Prop(Column.NewDocRecipients.TOCOMPANY, value); }
+			get { return get_strProp(Column.NewDocRecipients.ToCompany); }
+			set { set_Prop(Column.NewDocRecipients.ToCompany, value); }
 		}
 
 		public string ToContactNum
 		{
-			get { return get_strProp(Column.NewDocRecipients.TOCONTACTNUM); }
-			set { set_Prop(Column.NewDocRecipients.TOCONTACTNUM, value); }
+			get { return get_strProp(Column.NewDocRecipients.ToContactNum); }
+			set { set_Prop(Column.NewDocRecipients.ToContactNum, value); }
 		}
 
 		public string ToCity
 		{
-			get { return get_strProp(Column.NewDocRecipients.TOSECONDNAME); }
-			set { set_Prop(Column.NewDocRecipients.TOSECONDNAME, value); }
+			get { return get_strProp(Column.NewDocRecipients.ToCityState); }
+			set { set_Prop(Column.NewDocRecipients.ToCityState, value); }
 		}
 
 		public string ToAltDestination
 		{
-			get { return get_strProp(Column.NewDocRecipients.ALTDIDNUM); }
-			set { set_Prop(Column.NewDocRecipients.ALTDIDNUM, value); }
+			get { return get_strProp(Column.NewDocRecipients.ToAltDestination); }
+			set { set_Prop(Column.NewDocRecipients.ToAltDestination, value); }
 		}
 
 		public string ToDestination
 		{
-			get { return get_strProp(Column.NewDocRecipients.FAXDIDNUM); }
-			set { set_Prop(Column.NewDocRecipients.FAXDIDNUM, value); }
+			get { return get_strProp(Column.NewDocRecipients.ToDestination); }
+			set { set_Prop(Column.NewDocRecipients.ToDestination, value); }
 		}
 
 		/// <summary>
@@ -67,165 +67,165 @@ namespace WelleTec.Api.Client
 		/// </summary>
 		public string ToDestinationType
 		{
-			get { return get_strProp(Column.NewDocRecipients.ADDRESSTYPE); }
-			set { set_Prop(Column.NewDocRecipients.ADDRESSTYPE, value); }
+			get { return get_strProp(Column.NewDocRecipients.Type); }
+			set { set_Prop(Column.NewDocRecipients.Type, value); }
 		}
 
 		public bool CC
 		{
-			get { return get_boolProp(Column.NewDocRecipients.ISCC); }
-			set { set_Prop(Column.NewDocRecipients.ISCC, value); }
+			get { return get_boolProp(Column.NewDocRecipients.CC); }
+			set { set_Prop(Column.NewDocRecipients.CC, value); }
 		}
 
 		public PRIORITY Priority
 		{
-			get { return (PRIORITY)(byte)get_enumProp(Column.NewDocRecipients.PRIORITY, typeof(PRIORITY), PRIORITY.PRIORITY_NORMAL); }
-			set { set_Prop(Column.NewDocRecipients.PRIORITY, value); }
+			get { return (PRIORITY)(byte)get_enumProp(Column.NewDocRecipients.Priority, typeof(PRIORITY), PRIORITY.PRIORITY_NORMAL); }
+			set { set_Prop(Column.NewDocRecipients.Priority, value); }
 		}
 
 		public string FromDestination
 		{
-			get { return get_strProp(Column.NewDocRecipients.FROMDIDNUM); }
-			set { set_Prop(Column.NewDocRecipients.FROMDIDNUM, value); }
+			get { return get_strProp(Column.NewDocRecipients.FromDestination); }
+			set { set_Prop(Column.NewDocRecipients.FromDestination, value); }
 		}
 
 		public string FromName
 		{
-			get { return get_strProp(Column.NewDocRecipients.FROMNAME); }
-			set { set_Prop(Column.NewDocRecipients.FROMNAME, value); }
+			get { return get_strProp(Column.NewDocRecipients.FromName); }
+			set { set_Prop(Column.NewDocRecipients.FromName, value); }
 		}
 
 		public string FromPhoneNum
 		{
-			get { return get_strProp(Column.NewDocRecipients.FROMPHONENUM); }
-			set { set_Prop(Column.NewDocRecipients.FROMPHONENUM, value); }
+			get { return get_strProp(Column.NewDocRecipients.FromPhoneNum); }
+			set { set_Prop(Column.NewDocRecipients.FromPhoneNum, value); }
 		}
 
 		public string BillInfo1
 		{
-			get { return get_strProp(Column.NewDocRecipients.BILLINFO1); }
-			set { set_Prop(Column.NewDocRecipients.BILLINFO1, value); }
+			get { return get_strProp(Column.NewDocRecipients.BillInfo1); }
+			set { set_Prop(Column.NewDocRecipients.BillInfo1, value); }
 		}
 
 		public string BillInfo2
 		{
-			get { return get_strProp(Column.NewDocRecipients.BILLINFO2); }
-			set { set_Prop(Column.NewDocRecipients.BILLINFO2, value); }
+			get { return get_strProp(Column.NewDocRecipients.BillInfo2); }
+			set { set_Prop(Column.NewDocRecipients.BillInfo2, value); }
 		}
 
 		public int NewDocHandle
 		{
-			get { return get_intProp(Column.NewDocRecipients.NEWDOCHANDLE); }
-			set { set_Prop(Column.NewDocRecipients.NEWDOCHANDLE, value); }
+			get { return get_intProp(Column.NewDocRecipients.NewDocHandle); }
+			set { set_Prop(Column.NewDocRecipients.NewDocHandle, value); }
 		}
 
 		public bool Certified
 		{
-			get { return get_boolProp(Column.NewDocRecipients.CERTIFIED); }
-			set { set_Prop(Column.NewDocRecipients.CERTIFIED, value); }
+			get { return get_boolProp(Column.NewDocRecipients.Certified); }
+			set { set_Prop(Column.NewDocRecipients.Certified, value); }
 		}
 
 		public DateTime DelaySendUntil
 		{
-			get { return get_datetimeProp(Column.NewDocRecipients.SENDTIME); }
-			set { set_Prop(Column.NewDocRecipients.SENDTIME, value); }
+			get { return get_datetimeProp(Column.NewDocRecipients.DelaySendUntil); }
+			set { set_Prop(Column.NewDocRecipients.DelaySendUntil, value); }
 		}
 
 		public bool AutoDeleteSuccess
 		{
-			get { return get_boolProp(Column.NewDocRecipients.DELETEONSUCCESS); }
-			set { set_Prop(Column.NewDocRecipients.DELETEONSUCCESS, value); }
+			get { return get_boolProp(Column.NewDocRecipients.AutoDeleteSuccess); }
+			set { set_Prop(Column.NewDocRecipients.AutoDeleteSuccess, value); }
 		}
 
 		public bool AutoDeleteFailure
 		{
-			get { return get_boolProp(Column.NewDocRecipients.DELETEONFAILURE); }
-			set { set_Prop(Column.NewDocRecipients.DELETEONFAILURE, value); }
+			get { return get_boolProp(Column.NewDocRecipients.AutoDeleteFailure); }
+			set { set_Prop(Column.NewDocRecipients.AutoDeleteFailure, value); }
 		}
 
 		public bool CompletionEvent
 		{
-			get { return get_boolProp(Column.NewDocRecipients.COMPLETIONEVENT); }
-			set { set_Prop(Column.NewDocRecipients.COMPLETIONEVENT, value); }
+			get { return get_boolProp(Column.NewDocRecipients.CompletionEvent); }
+			set { set_Prop(Column.NewDocRecipients.CompletionEvent, value); }
 		}
 
 		public bool CoverSheet
 		{
-			get { return get_boolProp(Column.NewDocRecipients.COVERSHEET); }
-			set { set_Prop(Column.NewDocRecipients.COVERSHEET, value); }
+			get { return get_boolProp(Column.NewDocRecipients.CoverSheet); }
+			set { set_Prop(Column.NewDocRecipients.CoverSheet, value); }
 		}
 
 		public string SecureCSID
 		{
-			get { return get_strProp(Column.NewDocRecipients.SECURECSIDNUM); }
-			set { set_Prop(Column.NewDocRecipients.SECURECSIDNUM, value); }
+			get { return get_strProp(Column.NewDocRecipients.SecureCSID); }
+			set { set_Prop(Column.NewDocRecipients.SecureCSID, value); }
 		}
 
 		// Values of Recipient.NotificationMethod: None, SMS.
 		public string RecipientNotifyType
 		{
-			get { return get_strProp(Column.NewDocRecipients.RECIPIENTNOTIFYTYPE); }
-			set { set_Prop(Column.NewDocRecipients.RECIPIENTNOTIFYTYPE, value); }
+			get { return get_strProp(Column.NewDocRecipients.RecipientNotifyType); }
+			set { set_Prop(Column.NewDocRecipients.RecipientNotifyType, value); }
 		}
 
 		public string RecipientNotifyDestination
 		{
-			get { return get_strProp(Column.NewDocRecipients.RECIPIENTNOTIFYDESTINATION); }
-			set { set_Prop(Column.NewDocRecipients.RECIPIENTNOTIFYDESTINATION, value); }
+			get { return get_strProp(Column.NewDocRecipients.RecipientNotifyDestination); }
+			set { set_Prop(Column.NewDocRecipients.RecipientNotifyDestination, value); }
 		}
 
 		public string OwnerPassword
 		{
-			get { return WelleTec.Api.Common.RFApi32.strDecrypt(get_strProp(Column.NewDocRecipients.OWNERPASSWORD), WelleTec.Api.Common.RFApi32.GetEncryptionKey()); }
-			set { set_Prop(Column.NewDocRecipients.OWNERPASSWORD, WelleTec.Api.Common.RFApi32.strEncryptFixedLen(value, WelleTec.Api.Common.RFApi32.GetEncryptionKey(), 256)); }
+			get { return WelleTec.Api.Common.RFApi32.strDecrypt(get_strProp(Column.NewDocRecipients.OwnerPassword), WelleTec.Api.Common.RFApi32.GetEncryptionKey()); }
+			set { set_Prop(Column.NewDocRecipients.OwnerPassword, WelleTec.Api.Common.RFApi32.strEncryptFixedLen(value, WelleTec.Api.Common.RFApi32.GetEncryptionKey(), 256)); }
 		}
 
 		public string UserPassword
 		{
-			get { return WelleTec.Api.Common.RFApi32.strDecrypt(get_strProp(Column.NewDocRecipients.USERPASSWORD), WelleTec.Api.Common.RFApi32.GetEncryptionKey()); }
-			set { set_Prop(Column.NewDocRecipients.USERPASSWORD, WelleTec.Api.Common.RFApi32.strEncryptFixedLen(value, WelleTec.Api.Common.RFApi32.GetEncryptionKey(), 256)); }
+			get { return WelleTec.Api.Common.RFApi32.strDecrypt(get_strProp(Column.NewDocRecipients.UserPassword), WelleTec.Api.Common.RFApi32.GetEncryptionKey()); }
+			set { set_Prop(Column.NewDocRecipients.UserPassword, WelleTec.Api.Common.RFApi32.strEncryptFixedLen(value, WelleTec.Api.Common.RFApi32.GetEncryptionKey(), 256)); }
 		}
 
 		public bool PermAllowPrinting
 		{
-			get { return get_boolProp(Column.NewDocRecipients.PERM_PRINT); }
-			set { set_Prop(Column.NewDocRecipients.PERM_PRINT, value); }
+			get { return get_boolProp(Column.NewDocRecipients.PermAllowPrinting); }
+			set { set_Prop(Column.NewDocRecipients.PermAllowPrinting, value); }
 		}
 
 		public bool PermAllowModification
 		{
-			get { return get_boolProp(Column.NewDocRecipients.PERM_MODIFYCONTENTS); }
-			set { set_Prop(Column.NewDocRecipients.PERM_MODIFYCONTENTS, value); }
+			get { return get_boolProp(Column.NewDocRecipients.PermAllowModification); }
+			set { set_Prop(Column.NewDocRecipients.PermAllowModification, value); }
 		}
 
 		public bool PermAllowExtraction
 		{
-			get { return get_boolProp(Column.NewDocRecipients.PERM_EXTRACTCONTENTS); }
-			set { set_Prop(Column.NewDocRecipients.PERM_EXTRACTCONTENTS, value); }
+			get { return get_boolProp(Column.NewDocRecipients.PermAllowExtraction); }
+			set { set_Prop(Column.NewDocRecipients.PermAllowExtraction, value); }
 		}
 
 		public bool PermAllowAnnotation
 		{
-			get { return get_boolProp(Column.NewDocRecipients.PERM_ANNOTATE); }
-			set { set_Prop(Column.NewDocRecipients.PERM_ANNOTATE, value); }
+			get { return get_boolProp(Column.NewDocRecipients.PermAllowAnnotation); }
+			set { set_Prop(Column.NewDocRecipients.PermAllowAnnotation, value); }
 		}
 
 		public bool PermAllowSaveAs
 		{
-			get { return get_boolProp(Column.NewDocRecipients.PERM_SAVEAS); }
-			set { set_Prop(Column.NewDocRecipients.PERM_SAVEAS, value); }
+			get { return get_boolProp(Column.NewDocRecipients.PermAllowSaveAs); }
+			set { set_Prop(Column.NewDocRecipients.PermAllowSaveAs, value); }
 		}
 
 		public string PreferredContentType
 		{
-			get { return get_strProp(Column.NewDocRecipients.PREFERREDCONTENTTYPE); }
-			set { set_Prop(Column.NewDocRecipients.PREFERREDCONTENTTYPE, value); }
+			get { return get_strProp(Column.NewDocRecipients.PreferredContentType); }
+			set { set_Prop(Column.NewDocRecipients.PreferredContentType, value); }
 		}
 
 		public string JobID
 		{
-			get { return get_strProp(Column.NewDocRecipients.JOBID); }
-			set { set_Prop(Column.NewDocRecipients.JOBID, value); }
+			get { return get_strProp(Column.NewDocRecipients.JobID); }
+			set { set_Prop(Column.NewDocRecipients.JobID, value); }
 		}
 
 		/**

@@ -16,7 +16,7 @@ namespace WelleTec.Api.Client
 		{
 			NewDoc doc = Parent as NewDoc;
 			if (doc != null && doc.Row != null && doc.handle != 0)
-				ExecSelect(SqlTable.NewDocRecipients, FormatParamEqual(Column.NewDocRecipients.NEWDOCHANDLE, doc.handle));
+				ExecSelect(SqlTable.NewDocRecipients, FormatParamEqual(Column.NewDocRecipients.NewDocHandle, doc.handle));
 			else
 				GetSchema(SqlTable.NewDocRecipients);
 		}
@@ -40,15 +40,15 @@ namespace WelleTec.Api.Client
 		/// </summary>
 		public static void CopyContact(DataRow rowContact, Contact.Type type, ref DataRow rowRecipient)
 		{
-			Column.Contacts colDest = type == Contact.Type.Email ? Column.Contacts.Email
-				: type == Contact.Type.SMS ? Column.Contacts.MobilePhoneNumber
-				: type == Contact.Type.Group ? Column.Contacts.ID : Column.Contacts.FaxNumber;
+			Column.Contacts colDest = type == Contact.Type.Email ? Column.Contacts.EmailAddress
+				: type == Contact.Type.SMS ? Column.Contacts.MobilePhone
+				: type == Contact.Type.Group ? Column.Contacts.ID : Column.Contacts.PrimaryFax;
 			ApiBaseRow.CopyFields(new Enum[] {
-				Column.Contacts.Name, Column.NewDocRecipients.TOFIRSTNAME,
-				Column.Contacts.Company, Column.NewDocRecipients.TOCOMPANY,
-				Column.Contacts.ID, Column.NewDocRecipients.TOCONTACTNUM,
-				colDest, Column.NewDocRecipients.FAXDIDNUM }, rowContact, rowRecipient);
-			rowRecipient[Column.NewDocRecipients.ADDRESSTYPE.ToString()] = type.ToString();
+				Column.Contacts.Name, Column.NewDocRecipients.ToName,
+				Column.Contacts.Company, Column.NewDocRecipients.ToCompany,
+				Column.Contacts.ID, Column.NewDocRecipients.ToContactNum,
+				colDest, Column.NewDocRecipients.ToDestination }, rowContact, rowRecipient);
+			rowRecipient[Column.NewDocRecipients.Type.ToString()] = type.ToString();
 		}
 
 		public static Contact.Type RecipientToContactType(Recipient.Type type)

@@ -469,7 +469,7 @@ namespace WelleTec.Api.Client
 		{
 			object o = RemoteServer.ExecuteScalar(m_ci.CallerInfo, string.Format(
 				"SELECT ISNULL(MAX({0}), 0) + 1 FROM {1} WHERE {2} = {3}",
-				Column.UserViews.VIEW_ID, SqlTable.UserViews, Column.UserViews.OWNERID, OwnerHandle));
+				Column.UserViews.ID, SqlTable.UserViews, Column.UserViews.Owner, OwnerHandle));
 			return Convert.ToUInt64(o);
 		}
 

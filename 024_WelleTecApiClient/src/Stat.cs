@@ -557,7 +557,7 @@ namespace WelleTec.Api.Client
             int iNumRows = Server.RemoteServer.ExecuteNonQuery(
                 Server.ConnectionInfo.CallerInfo,
                 string.Format("UPDATE {0} SET {1} = '{2}' WHERE {3} = '{4}'  ",
-                Api.Common.SqlTable.SYNCSETTING, Api.Common.SqlColumn.ForceAsapToken, 0, Api.Common.SqlColumn.SyncId, syncId)
+                Api.Common.SqlTable.SYNCSETTING, Api.Common.SqlColumn.ForceAsap, 0, Api.Common.SqlColumn.SyncId, syncId)
                 );
 
             if (iNumRows == 1)

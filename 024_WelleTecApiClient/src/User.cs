@@ -132,9 +132,9 @@ namespace WelleTec.Api.Client
 
 		public string PersonalFaxNum
 		{
-			get { return get_strProp(SqlColumn.PersonalFaxNum); }
+			get { return get_strProp(SqlColumn.STDIDNum); }
 
-			set { set_Prop(SqlColumn.PersonalFaxNum, value); }
+			set { set_Prop(SqlColumn.STDIDNum, value); }
 		}
 
 		public string GeneralFaxNum
@@ -146,9 +146,9 @@ namespace WelleTec.Api.Client
 
 		public string GeneralVoiceNum
 		{
-			get { return get_strProp(SqlColumn.GeneralVoiceNum); }
+			get { return get_strProp(SqlColumn.STOperNum); }
 
-			set { set_Prop(SqlColumn.GeneralVoiceNum, value); }
+			set { set_Prop(SqlColumn.STOperNum, value); }
 		}
 
 		public string FromName
@@ -160,23 +160,23 @@ namespace WelleTec.Api.Client
 
 		public string PersonalVoiceNum
 		{
-			get { return get_strProp(SqlColumn.PersonalVoiceNum); }
+			get { return get_strProp(SqlColumn.STFromPhone); }
 
-			set { set_Prop(SqlColumn.PersonalVoiceNum, value); }
+			set { set_Prop(SqlColumn.STFromPhone, value); }
 		}
 
 		public string ToCompany
 		{
-			get { return get_strProp(SqlColumn.ToCompany); }
+			get { return get_strProp(SqlColumn.STToCompany); }
 
-			set { set_Prop(SqlColumn.ToCompany, value); }
+			set { set_Prop(SqlColumn.STToCompany, value); }
 		}
 
 		public string ToCityState
 		{
-			get { return get_strProp(SqlColumn.ToCityState); }
+			get { return get_strProp(SqlColumn.STToCityState); }
 
-			set { set_Prop(SqlColumn.ToCityState, value); }
+			set { set_Prop(SqlColumn.STToCityState, value); }
 		}
 
 		/// <summary>
@@ -220,7 +220,7 @@ namespace WelleTec.Api.Client
 		{
 			get
 			{
-				string cover = get_strProp(SqlColumn.CoverModelName);
+				string cover = get_strProp(SqlColumn.FCSModelName);
 				// This reads the Group property, which can be null when GroupID is 0, and a null
 				// group makes this throw.
 				if ((cover == null) || (cover.Length == 0))
@@ -234,35 +234,35 @@ namespace WelleTec.Api.Client
 				return cover;
 			}
 
-			set { set_Prop(SqlColumn.CoverModelName, value); }
+			set { set_Prop(SqlColumn.FCSModelName, value); }
 		}
 
 		public string CoverModelName
 		{
 			get
 			{
-				string cover = get_strProp(SqlColumn.CoverModelName);
+				string cover = get_strProp(SqlColumn.FCSModelName);
 				if ((cover == null) || (cover.Length == 0))
 					cover = Group.GroupFCS;
 
 				return cover;
 			}
 
-			set { set_Prop(SqlColumn.CoverModelName, value); }
+			set { set_Prop(SqlColumn.FCSModelName, value); }
 		}
 
 		public string DefaultBillingInfo1
 		{
-			get { return get_strProp(SqlColumn.BillingInfo1); }
+			get { return get_strProp(SqlColumn.DefaultBI1); }
 
-			set { set_Prop(SqlColumn.BillingInfo1, value); }
+			set { set_Prop(SqlColumn.DefaultBI1, value); }
 		}
 
 		public string DefaultBillingInfo2
 		{
-			get { return get_strProp(SqlColumn.BillingInfo2); }
+			get { return get_strProp(SqlColumn.DefaultBI2); }
 
-			set { set_Prop(SqlColumn.BillingInfo2, value); }
+			set { set_Prop(SqlColumn.DefaultBI2, value); }
 		}
 
 		#region Users2 Table
@@ -287,21 +287,21 @@ namespace WelleTec.Api.Client
 
 		public string AssociatedNTAccountSID
 		{
-			get { return get_strProp(Column.Users.AssociatedNTAccountSID); }
-			set { set_Prop(Column.Users.AssociatedNTAccountSID, value); }
+			get { return get_strProp(Column.Users.SID); }
+			set { set_Prop(Column.Users.SID, value); }
 		}
 
 		public bool DeleteAfterSuccessfulRoute
 		{
-			get { return get_shortProp(Column.Users.DeleteAfterSuccessfulRoute) != 0; }
-			set { set_Prop(Column.Users.DeleteAfterSuccessfulRoute, (value ? 1 : 0)); }
+			get { return get_shortProp(Column.Users.RouteDeleteAfter) != 0; }
+			set { set_Prop(Column.Users.RouteDeleteAfter, (value ? 1 : 0)); }
 		}
 
 		public string DistinguishedName
 		{
-			get { return get_strProp(Column.Users.DistinguishedName); }
+			get { return get_strProp(Column.Users.NWDSName); }
 
-			set { set_Prop(Column.Users.DistinguishedName, value); }
+			set { set_Prop(Column.Users.NWDSName, value); }
 		}
 
 		public EmailRouteFormType EmailRouteForm
@@ -327,9 +327,9 @@ namespace WelleTec.Api.Client
 
 		public ulong VoiceMailSubscriberID
 		{
-			get { return get_ulongProp(Column.Users.VoiceNotificationSubscriberID); }
+			get { return get_ulongProp(Column.Users.SubscriberID); }
 
-			set { set_Prop(Column.Users.VoiceNotificationSubscriberID, value); }
+			set { set_Prop(Column.Users.SubscriberID, value); }
 		}
 
 		/// <summary>
@@ -337,72 +337,72 @@ namespace WelleTec.Api.Client
 		/// </summary>
 		public Int64 BigVoiceMailSubscriberID
 		{
-			get { return get_I64Prop(Column.Users.VoiceNotificationSubscriberID); }
+			get { return get_I64Prop(Column.Users.SubscriberID); }
 
-			set { set_Prop(Column.Users.VoiceNotificationSubscriberID, value); }
+			set { set_Prop(Column.Users.SubscriberID, value); }
 		}
 
 		public ROUTEFMT PreferredImageViewingFormat
 		{
-			get { return (ROUTEFMT)(short)get_enumProp(Column.Users.PreferredImageViewingFormat, typeof(ROUTEFMT), ROUTEFMT.rfRouteOldFormat); }
+			get { return (ROUTEFMT)(short)get_enumProp(Column.Users.WebImageFormat, typeof(ROUTEFMT), ROUTEFMT.rfRouteOldFormat); }
 
-			set { set_Prop(Column.Users.PreferredImageViewingFormat, value); }
+			set { set_Prop(Column.Users.WebImageFormat, value); }
 		}
 
 		public string OtherPhonebookUserID1
 		{
-			get { return get_strProp(Column.Users.OtherPhonebookUserID1); }
+			get { return get_strProp(Column.Users.OtherPBID_0); }
 
-			set { set_Prop(Column.Users.OtherPhonebookUserID1, value); }
+			set { set_Prop(Column.Users.OtherPBID_0, value); }
 		}
 
 		public string OtherPhonebookUserID2
 		{
-			get { return get_strProp(Column.Users.OtherPhonebookUserID2); }
+			get { return get_strProp(Column.Users.OtherPBID_1); }
 
-			set { set_Prop(Column.Users.OtherPhonebookUserID2, value); }
+			set { set_Prop(Column.Users.OtherPBID_1, value); }
 		}
 
 		public string OtherPhonebookUserID3
 		{
-			get { return get_strProp(Column.Users.OtherPhonebookUserID3); }
+			get { return get_strProp(Column.Users.OtherPBID_2); }
 
-			set { set_Prop(Column.Users.OtherPhonebookUserID3, value); }
+			set { set_Prop(Column.Users.OtherPBID_2, value); }
 		}
 
 		public string OtherPhonebookUserID4
 		{
-			get { return get_strProp(Column.Users.OtherPhonebookUserID4); }
+			get { return get_strProp(Column.Users.OtherPBID_3); }
 
-			set { set_Prop(Column.Users.OtherPhonebookUserID4, value); }
+			set { set_Prop(Column.Users.OtherPBID_3, value); }
 		}
 
 		public string OtherPhonebookPassword1
 		{
-			get { return get_strProp(Column.Users.OtherPhonebookPassword1); }
+			get { return get_strProp(Column.Users.OtherPBPass_0); }
 
-			set { set_Prop(Column.Users.OtherPhonebookPassword1, value); }
+			set { set_Prop(Column.Users.OtherPBPass_0, value); }
 		}
 
 		public string OtherPhonebookPassword2
 		{
-			get { return get_strProp(Column.Users.OtherPhonebookPassword2); }
+			get { return get_strProp(Column.Users.OtherPBPass_1); }
 
-			set { set_Prop(Column.Users.OtherPhonebookPassword2, value); }
+			set { set_Prop(Column.Users.OtherPBPass_1, value); }
 		}
 
 		public string OtherPhonebookPassword3
 		{
-			get { return get_strProp(Column.Users.OtherPhonebookPassword3); }
+			get { return get_strProp(Column.Users.OtherPBPass_2); }
 
-			set { set_Prop(Column.Users.OtherPhonebookPassword3, value); }
+			set { set_Prop(Column.Users.OtherPBPass_2, value); }
 		}
 
 		public string OtherPhonebookPassword4
 		{
-			get { return get_strProp(Column.Users.OtherPhonebookPassword4); }
+			get { return get_strProp(Column.Users.OtherPBPass_3); }
 
-			set { set_Prop(Column.Users.OtherPhonebookPassword4, value); }
+			set { set_Prop(Column.Users.OtherPBPass_3, value); }
 		}
 
 
@@ -440,139 +440,139 @@ namespace WelleTec.Api.Client
 		/// </summary>
 		public bool AllowBillingCodeLookup
 		{
-			get { return !get_Flag(Column.Users.Flags, 0x2000000L); }
+			get { return !get_Flag(Column.Users.UserFlags, 0x2000000L); }
 
-			set { set_Flag(Column.Users.Flags, 0x2000000L, !value); }
+			set { set_Flag(Column.Users.UserFlags, 0x2000000L, !value); }
 		}
 
 		public bool AllowBillingCodeEdit
 		{
-			get { return !get_Flag(Column.Users.Flags4, 0x400L); }
+			get { return !get_Flag(Column.Users.UserFlags2, 0x400L); }
 
-			set { set_Flag(Column.Users.Flags4, 0x400L, !value); }
+			set { set_Flag(Column.Users.UserFlags2, 0x400L, !value); }
 		}
 
 		public bool AllowAnnotation
 		{
-			get { return !get_Flag(Column.Users.Flags4, 0x200L); }
+			get { return !get_Flag(Column.Users.UserFlags2, 0x200L); }
 
-			set { set_Flag(Column.Users.Flags4, 0x200L, !value); }
+			set { set_Flag(Column.Users.UserFlags2, 0x200L, !value); }
 		}
 
 		public bool AllowSMS
 		{
-			get { return get_Flag(Column.Users.Flags4, 0x10000L); }
+			get { return get_Flag(Column.Users.UserFlags2, 0x10000L); }
 
-			set { set_Flag(Column.Users.Flags4, 0x10000L, value); }
+			set { set_Flag(Column.Users.UserFlags2, 0x10000L, value); }
 		}
 
 		public bool AllowModifyLibrary
 		{
-			get { return get_Flag(Column.Users.Flags, 0x2L); }
+			get { return get_Flag(Column.Users.UserFlags, 0x2L); }
 
-			set { set_Flag(Column.Users.Flags, 0x2L, value); }
+			set { set_Flag(Column.Users.UserFlags, 0x2L, value); }
 		}
 
 		public bool AllowModifyForm
 		{
-			get { return get_Flag(Column.Users.Flags, 0x4L); }
+			get { return get_Flag(Column.Users.UserFlags, 0x4L); }
 
-			set { set_Flag(Column.Users.Flags, 0x4L, value); }
+			set { set_Flag(Column.Users.UserFlags, 0x4L, value); }
 		}
 
 		public bool AllowHighPriority
 		{
-			get { return get_Flag(Column.Users.Flags, 0x10L); }
+			get { return get_Flag(Column.Users.UserFlags, 0x10L); }
 
-			set { set_Flag(Column.Users.Flags, 0x10L, value); }
+			set { set_Flag(Column.Users.UserFlags, 0x10L, value); }
 		}
 
 		public bool AllowViewAllPages
 		{
-			get { return !get_Flag(Column.Users.Flags, 0x200L); }
+			get { return !get_Flag(Column.Users.UserFlags, 0x200L); }
 
-			set { set_Flag(Column.Users.Flags, 0x200L, !value); }
+			set { set_Flag(Column.Users.UserFlags, 0x200L, !value); }
 		}
 
 		public bool AllowChangeCover
 		{
-			get { return get_Flag(Column.Users.Flags, 0x100000L); }
+			get { return get_Flag(Column.Users.UserFlags, 0x100000L); }
 
-			set { set_Flag(Column.Users.Flags, 0x100000L, value); }
+			set { set_Flag(Column.Users.UserFlags, 0x100000L, value); }
 		}
 
 		public bool AllowOCR
 		{
-			get { return get_Flag(Column.Users.Flags, 0x400000L); }
+			get { return get_Flag(Column.Users.UserFlags, 0x400000L); }
 
-			set { set_Flag(Column.Users.Flags, 0x400000L, value); }
+			set { set_Flag(Column.Users.UserFlags, 0x400000L, value); }
 		}
 
 		public bool AllowDelete
 		{
-			get { return !get_Flag(Column.Users.Flags, 0x800000L); }
+			get { return !get_Flag(Column.Users.UserFlags, 0x800000L); }
 
-			set { set_Flag(Column.Users.Flags, 0x800000L, !value); }
+			set { set_Flag(Column.Users.UserFlags, 0x800000L, !value); }
 		}
 
 		public bool AllowRunReports
 		{
-			get { return get_Flag(SqlColumn.Flags4, 0x100L); }
+			get { return get_Flag(SqlColumn.UserFlags2, 0x100L); }
 
-			set { set_Flag(SqlColumn.Flags4, 0x100L, value); }
+			set { set_Flag(SqlColumn.UserFlags2, 0x100L, value); }
 		}
 
 		public bool AllowNotificationChanges
 		{
-			get { return !get_Flag(SqlColumn.Flags4, 0x40000L); }
+			get { return !get_Flag(SqlColumn.UserFlags2, 0x40000L); }
 
-			set { set_Flag(SqlColumn.Flags4, 0x40000L, !value); }
+			set { set_Flag(SqlColumn.UserFlags2, 0x40000L, !value); }
 		}
 
 		public bool AllowModifyDelegates
 		{
-			get { return !get_Flag(SqlColumn.Flags4, 0x80000L); }
+			get { return !get_Flag(SqlColumn.UserFlags2, 0x80000L); }
 
-			set { set_Flag(SqlColumn.Flags4, 0x80000L, !value); }
+			set { set_Flag(SqlColumn.UserFlags2, 0x80000L, !value); }
 		}
 
 		public bool AllowModifyPhonebook
 		{
-			get { return !get_Flag(SqlColumn.Flags4, 0x100000L); }
+			get { return !get_Flag(SqlColumn.UserFlags2, 0x100000L); }
 
-			set { set_Flag(SqlColumn.Flags4, 0x100000L, !value); }
+			set { set_Flag(SqlColumn.UserFlags2, 0x100000L, !value); }
 		}
 
 		public bool Marked
 		{
-			get { return get_Flag(Column.Users.Flags, 0x20L); }
+			get { return get_Flag(Column.Users.UserFlags, 0x20L); }
 
-			set { set_Flag(Column.Users.Flags, 0x20L, value); }
+			set { set_Flag(Column.Users.UserFlags, 0x20L, value); }
 		}
 
 		public bool MailBoxProtected
 		{
-			get { return !get_Flag(Column.Users.Flags, 0x40L); }
+			get { return !get_Flag(Column.Users.UserFlags, 0x40L); }
 
-			set { set_Flag(Column.Users.Flags, 0x40L, !value); }
+			set { set_Flag(Column.Users.UserFlags, 0x40L, !value); }
 		}
 
 		public bool BillingCodeVerified
 		{
-			get { return !get_Flag(Column.Users.Flags, 0x80L); }
+			get { return !get_Flag(Column.Users.UserFlags, 0x80L); }
 
-			set { set_Flag(Column.Users.Flags, 0x80L, !value); }
+			set { set_Flag(Column.Users.UserFlags, 0x80L, !value); }
 		}
 
 		/// <summary>
-		/// Read only. Unlike the other flag properties, this reads Flags4 through get_intProp and
+		/// Read only. Unlike the other flag properties, this reads UserFlags2 through get_intProp and
 		/// tests bit 0x20000 directly.
 		/// </summary>
 		public bool AllowPrivacyBypass
 		{
 			get
 			{
-				long privacyOpts = get_intProp(Column.Users.Flags4);
+				long privacyOpts = get_intProp(Column.Users.UserFlags2);
 				if ((privacyOpts & 0x20000L) != 0)
 					return true;
 				else
@@ -582,153 +582,153 @@ namespace WelleTec.Api.Client
 
 		public bool AutoForward
 		{
-			get { return get_Flag(SqlColumn.Flags3, 0x1000L); }
+			get { return get_Flag(SqlColumn.UserFlags, 0x1000L); }
 
-			set { set_Flag(SqlColumn.Flags3, 0x1000L, value); }
+			set { set_Flag(SqlColumn.UserFlags, 0x1000L, value); }
 		}
 
 		public bool AutoUpdate
 		{
-			get { return get_Flag(SqlColumn.Flags3, 0x2000L); }
+			get { return get_Flag(SqlColumn.UserFlags, 0x2000L); }
 
-			set { set_Flag(SqlColumn.Flags3, 0x2000L, value); }
+			set { set_Flag(SqlColumn.UserFlags, 0x2000L, value); }
 		}
 
 		public bool Cover
 		{
-			get { return get_Flag(SqlColumn.Flags3, 0x800L); }
+			get { return get_Flag(SqlColumn.UserFlags, 0x800L); }
 
-			set { set_Flag(SqlColumn.Flags3, 0x800L, value); }
+			set { set_Flag(SqlColumn.UserFlags, 0x800L, value); }
 		}
 
 		public bool FineBody
 		{
-			get { return get_Flag(SqlColumn.Flags3, 0x100L); }
+			get { return get_Flag(SqlColumn.UserFlags, 0x100L); }
 
-			set { set_Flag(SqlColumn.Flags3, 0x100L, value); }
+			set { set_Flag(SqlColumn.UserFlags, 0x100L, value); }
 		}
 
 		public bool FineCover
 		{
-			get { return get_Flag(SqlColumn.Flags3, 0x8000L); }
-			set { set_Flag(SqlColumn.Flags3, 0x8000L, value); }
+			get { return get_Flag(SqlColumn.UserFlags, 0x8000L); }
+			set { set_Flag(SqlColumn.UserFlags, 0x8000L, value); }
 		}
 
 		public bool RequiresPassword
 		{
-			get { return get_Flag(SqlColumn.Flags3, 0x40000L); }
-			set { set_Flag(SqlColumn.Flags3, 0x40000L, value); }
+			get { return get_Flag(SqlColumn.UserFlags, 0x40000L); }
+			set { set_Flag(SqlColumn.UserFlags, 0x40000L, value); }
 		}
 
 		public bool ArchiveSent
 		{
-			get { return get_Flag(SqlColumn.Flags3, 0x80000L); }
-			set { set_Flag(SqlColumn.Flags3, 0x80000L, value); }
+			get { return get_Flag(SqlColumn.UserFlags, 0x80000L); }
+			set { set_Flag(SqlColumn.UserFlags, 0x80000L, value); }
 		}
 
 		public bool CreatedViaSychronization
 		{
-			get { return get_Flag(SqlColumn.Flags3, 0x40000000L); }
-			set { set_Flag(SqlColumn.Flags3, 0x40000000L, value); }
+			get { return get_Flag(SqlColumn.UserFlags, 0x40000000L); }
+			set { set_Flag(SqlColumn.UserFlags, 0x40000000L, value); }
 		}
 
 		public bool SmartResume
 		{
-			get { return get_Flag(SqlColumn.Flags3, 0x1000000L); }
-			set { set_Flag(SqlColumn.Flags3, 0x1000000L, value); }
+			get { return get_Flag(SqlColumn.UserFlags, 0x1000000L); }
+			set { set_Flag(SqlColumn.UserFlags, 0x1000000L, value); }
 		}
 
 		public bool UseTrash
 		{
-			get { return get_Flag(SqlColumn.Flags4, 0x1L); }
-			set { set_Flag(SqlColumn.Flags4, 0x1L, value); }
+			get { return get_Flag(SqlColumn.UserFlags2, 0x1L); }
+			set { set_Flag(SqlColumn.UserFlags2, 0x1L, value); }
 		}
 
 		public bool EmptyTrashOnExit
 		{
-			get { return get_Flag(SqlColumn.Flags4, 0x2L); }
-			set { set_Flag(SqlColumn.Flags4, 0x2L, value); }
+			get { return get_Flag(SqlColumn.UserFlags2, 0x2L); }
+			set { set_Flag(SqlColumn.UserFlags2, 0x2L, value); }
 		}
 
 		public bool WebSendTIFF
 		{
-			get { return get_Flag(SqlColumn.Flags4, 0x4L); }
-			set { set_Flag(SqlColumn.Flags4, 0x4L, value); }
+			get { return get_Flag(SqlColumn.UserFlags2, 0x4L); }
+			set { set_Flag(SqlColumn.UserFlags2, 0x4L, value); }
 		}
 
 		public bool WebSendRFX
 		{
-			get { return get_Flag(SqlColumn.Flags4, 0x8L); }
-			set { set_Flag(SqlColumn.Flags4, 0x8L, value); }
+			get { return get_Flag(SqlColumn.UserFlags2, 0x8L); }
+			set { set_Flag(SqlColumn.UserFlags2, 0x8L, value); }
 		}
 
 		public bool SmartFaxDistribution
 		{
-			get { return get_Flag(SqlColumn.Flags4, 0x20L); }
-			set { set_Flag(SqlColumn.Flags4, 0x20L, value); }
+			get { return get_Flag(SqlColumn.UserFlags2, 0x20L); }
+			set { set_Flag(SqlColumn.UserFlags2, 0x20L, value); }
 		}
 
 		public bool NeedsSendApproval
 		{
-			get { return get_Flag(SqlColumn.Flags4, 0x40L); }
-			set { set_Flag(SqlColumn.Flags4, 0x40L, value); }
+			get { return get_Flag(SqlColumn.UserFlags2, 0x40L); }
+			set { set_Flag(SqlColumn.UserFlags2, 0x40L, value); }
 		}
 
 		public bool ExcludeDocsFromAging
 		{
-			get { return get_Flag(SqlColumn.Flags4, 0x80L); }
-			set { set_Flag(SqlColumn.Flags4, 0x80L, value); }
+			get { return get_Flag(SqlColumn.UserFlags2, 0x80L); }
+			set { set_Flag(SqlColumn.UserFlags2, 0x80L, value); }
 		}
 
 		public bool UseDefaultBillingInfo
 		{
-			get { return get_Flag(SqlColumn.Flags4, 0x800L); }
-			set { set_Flag(SqlColumn.Flags4, 0x800L, value); }
+			get { return get_Flag(SqlColumn.UserFlags2, 0x800L); }
+			set { set_Flag(SqlColumn.UserFlags2, 0x800L, value); }
 		}
 
 		public bool StampReceivedPages
 		{
 			get
 			{
-				return get_Flag(SqlColumn.Flags4, 0x2000L);
+				return get_Flag(SqlColumn.UserFlags2, 0x2000L);
 			}
 
-			set { set_Flag(SqlColumn.Flags4, 0x2000L, value); }
+			set { set_Flag(SqlColumn.UserFlags2, 0x2000L, value); }
 		}
 
 		public bool EDCReceives
 		{
-			get { return get_Flag(SqlColumn.Flags4, 0x4000L); }
+			get { return get_Flag(SqlColumn.UserFlags2, 0x4000L); }
 
-			set { set_Flag(SqlColumn.Flags4, 0x4000L, value); }
+			set { set_Flag(SqlColumn.UserFlags2, 0x4000L, value); }
 		}
 
 		public bool EDCSends
 		{
-			get { return get_Flag(SqlColumn.Flags4, 0x8000L); }
+			get { return get_Flag(SqlColumn.UserFlags2, 0x8000L); }
 
-			set { set_Flag(SqlColumn.Flags4, 0x8000L, value); }
+			set { set_Flag(SqlColumn.UserFlags2, 0x8000L, value); }
 		}
 
 		public bool IsAdministrator
 		{
-			get { return get_Flag(SqlColumn.Flags3, 0x1L); }
+			get { return get_Flag(SqlColumn.UserFlags, 0x1L); }
 
-			set { set_Flag(SqlColumn.Flags3, 0x1L, value); }
+			set { set_Flag(SqlColumn.UserFlags, 0x1L, value); }
 		}
 
 		public bool AutoPrint
 		{
-			get { return get_Flag(SqlColumn.Flags3, 0x400L); }
+			get { return get_Flag(SqlColumn.UserFlags, 0x400L); }
 
-			set { set_Flag(SqlColumn.Flags3, 0x400L, value); }
+			set { set_Flag(SqlColumn.UserFlags, 0x400L, value); }
 		}
 
 		public string AutoPrintSentPrinter
 		{
-			get { return get_strProp(Column.Users.AutoPrintSentPrinter); }
+			get { return get_strProp(Column.Users.AutoSentPrinter); }
 
-			set { set_Prop(Column.Users.AutoPrintSentPrinter, value); }
+			set { set_Prop(Column.Users.AutoSentPrinter, value); }
 		}
 
 		/// <summary>
@@ -801,104 +801,104 @@ namespace WelleTec.Api.Client
 
 		public string AutoPrintReceivePrinter
 		{
-			get { return get_strProp(Column.Users.AutoPrintReceivePrinter); }
-			set { set_Prop(Column.Users.AutoPrintReceivePrinter, value); }
+			get { return get_strProp(Column.Users.AutoPrintNetPrintID); }
+			set { set_Prop(Column.Users.AutoPrintNetPrintID, value); }
 		}
 
 		public PRINTSOURCE DefaultPrintSource
 		{
-			get { return (PRINTSOURCE)(byte)get_intProp(Column.Users.DefaultPrintSource); }
-			set { set_Prop(Column.Users.DefaultPrintSource, value); }
+			get { return (PRINTSOURCE)(byte)get_intProp(Column.Users.RPOSource); }
+			set { set_Prop(Column.Users.RPOSource, value); }
 		}
 
 		public PRINTRES DefaultPrintQuality
 		{
-			get { return (PRINTRES)(byte)get_intProp(Column.Users.DefaultPrintQuality); }
-			set { set_Prop(Column.Users.DefaultPrintQuality, value); }
+			get { return (PRINTRES)(byte)get_intProp(Column.Users.RPORes); }
+			set { set_Prop(Column.Users.RPORes, value); }
 		}
 
 		public PRINTSIZE DefaultPrintSize
 		{
-			get { return (PRINTSIZE)(byte)get_intProp(Column.Users.DefaultPrintPaperSize); }
-			set { set_Prop(Column.Users.DefaultPrintPaperSize, value); }
+			get { return (PRINTSIZE)(byte)get_intProp(Column.Users.RPOSize); }
+			set { set_Prop(Column.Users.RPOSize, value); }
 		}
 
 		public PRIORITY DefaultPrintPriority
 		{
-			get { return (PRIORITY)(byte)get_intProp(Column.Users.DefaultPrintPriority); }
-			set { set_Prop(Column.Users.DefaultPrintPriority, value); }
+			get { return (PRIORITY)(byte)get_intProp(Column.Users.RPOPriority); }
+			set { set_Prop(Column.Users.RPOPriority, value); }
 		}
 
 		public PRINTOUTPUT DefaultPrintOutputBin
 		{
-			get { return (PRINTOUTPUT)(byte)get_intProp(Column.Users.DefaultPrintOutputBin); }
-			set { set_Prop(Column.Users.DefaultPrintOutputBin, value); }
+			get { return (PRINTOUTPUT)(byte)get_intProp(Column.Users.RPOOutputBin); }
+			set { set_Prop(Column.Users.RPOOutputBin, value); }
 		}
 
 		public PRINTDUPLEX DefaultPrintDuplex
 		{
-			get { return (PRINTDUPLEX)(byte)get_intProp(Column.Users.DefaultPrintDuplex); }
-			set { set_Prop(Column.Users.DefaultPrintDuplex, value); }
+			get { return (PRINTDUPLEX)(byte)get_intProp(Column.Users.RPODuplex); }
+			set { set_Prop(Column.Users.RPODuplex, value); }
 		}
 
 		public int DefaultPrintSecurityCode
 		{
-			get { return get_intProp(Column.Users.DefaultPrintSecurityCode); }
-			set { set_Prop(Column.Users.DefaultPrintSecurityCode, value); }
+			get { return get_intProp(Column.Users.RPOSecurityCode); }
+			set { set_Prop(Column.Users.RPOSecurityCode, value); }
 		}
 
 		public int DefaultPrintCopies
 		{
-			get { return get_intProp(Column.Users.DefaultPrintCopies); }
-			set { set_Prop(Column.Users.DefaultPrintCopies, value); }
+			get { return get_intProp(Column.Users.RPOCopies); }
+			set { set_Prop(Column.Users.RPOCopies, value); }
 		}
 
 		/// <summary>
 		/// The staple, collate and auto scale print settings are stored as bits of the
-		/// OtherPhonebookPhoneTypes column, not in a column of their own.
+		/// RPOFlags column, not in a column of their own.
 		/// </summary>
 		public bool DefaultPrintStaple
 		{
-			get { return get_Flag(Column.Users.OtherPhonebookPhoneTypes, 0x2L); }
-			set { set_Flag(Column.Users.OtherPhonebookPhoneTypes, 0x2L, value); }
+			get { return get_Flag(Column.Users.RPOFlags, 0x2L); }
+			set { set_Flag(Column.Users.RPOFlags, 0x2L, value); }
 		}
 
 		public bool DefaultPrintCollate
 		{
-			get { return get_Flag(Column.Users.OtherPhonebookPhoneTypes, 0x4L); }
-			set { set_Flag(Column.Users.OtherPhonebookPhoneTypes, 0x4L, value); }
+			get { return get_Flag(Column.Users.RPOFlags, 0x4L); }
+			set { set_Flag(Column.Users.RPOFlags, 0x4L, value); }
 		}
 
 		public bool DefaultPrintAutoScale
 		{
-			get { return !get_Flag(Column.Users.OtherPhonebookPhoneTypes, 0x80L); }
-			set { set_Flag(Column.Users.OtherPhonebookPhoneTypes, 0x80L, !value); }
+			get { return !get_Flag(Column.Users.RPOFlags, 0x80L); }
+			set { set_Flag(Column.Users.RPOFlags, 0x80L, !value); }
 		}
 
 		public bool AutoOCR
 		{
-			get { return get_Flag(SqlColumn.Flags3, 0x200000L); }
-			set { set_Flag(SqlColumn.Flags3, 0x200000L, value); }
+			get { return get_Flag(SqlColumn.UserFlags, 0x200000L); }
+			set { set_Flag(SqlColumn.UserFlags, 0x200000L, value); }
 		}
 
 		public bool CallbackRequested
 		{
 			get
 			{
-				if (get_shortProp(SqlColumn.NotifyRequestCallback) == 0)
+				if (get_shortProp(SqlColumn.STCallBack) == 0)
 					return false;
 				else
 					return true;
 			}
 
-			set { set_Prop(SqlColumn.NotifyRequestCallback, (value ? 1 : 0)); }
+			set { set_Prop(SqlColumn.STCallBack, (value ? 1 : 0)); }
 		}
 
 		public bool RequiresNTAuth
 		{
-			get { return get_Flag(SqlColumn.Flags4, 0x1000L); }
+			get { return get_Flag(SqlColumn.UserFlags2, 0x1000L); }
 
-			set { set_Flag(SqlColumn.Flags4, 0x1000L, value); }
+			set { set_Flag(SqlColumn.UserFlags2, 0x1000L, value); }
 		}
 
 		#endregion
@@ -915,13 +915,13 @@ namespace WelleTec.Api.Client
 		{
 			get
 			{
-				if (m_row[SqlColumn.WebDefaultPriority.ToString()] != System.DBNull.Value)
-					return (PRIORITY)Convert.ToByte(m_row[SqlColumn.WebDefaultPriority.ToString()]);
+				if (m_row[SqlColumn.DefaultPriority.ToString()] != System.DBNull.Value)
+					return (PRIORITY)Convert.ToByte(m_row[SqlColumn.DefaultPriority.ToString()]);
 				else
 					return PRIORITY.rfLowestPriority;
 			}
 
-			set { m_row[SqlColumn.WebDefaultPriority.ToString()] = Convert.ToInt16(value); }
+			set { m_row[SqlColumn.DefaultPriority.ToString()] = Convert.ToInt16(value); }
 		}
 
 		/// <summary>
@@ -944,13 +944,13 @@ namespace WelleTec.Api.Client
 		{
 			get
 			{
-				if (m_row[SqlColumn.AutoDeleteDocuments.ToString()] != System.DBNull.Value)
-					return (AUTODELETE)Convert.ToUInt32(m_row[SqlColumn.AutoDeleteDocuments.ToString()]);
+				if (m_row[SqlColumn.AutoDelete.ToString()] != System.DBNull.Value)
+					return (AUTODELETE)Convert.ToUInt32(m_row[SqlColumn.AutoDelete.ToString()]);
 				else
 					return 0;
 			}
 
-			set { m_row[SqlColumn.AutoDeleteDocuments.ToString()] = Convert.ToInt32(value); }
+			set { m_row[SqlColumn.AutoDelete.ToString()] = Convert.ToInt32(value); }
 		}
 
 		public OCRLAYOUT AutoOCRLayout
@@ -994,9 +994,9 @@ namespace WelleTec.Api.Client
 
 		public string AutoOCRExt
 		{
-			get { return get_strProp(SqlColumn.OCRFormatExt); }
+			get { return get_strProp(SqlColumn.AutoOCRExt); }
 
-			set { set_Prop(SqlColumn.OCRFormatExt, value); }
+			set { set_Prop(SqlColumn.AutoOCRExt, value); }
 		}
 
 		/// <summary>
@@ -1020,7 +1020,7 @@ namespace WelleTec.Api.Client
 		}
 
 		/// <summary>
-		/// Stored as two bits of NotifyFlags: 0x01 means Once and 0x02 means Periodically. When
+		/// Stored as two bits of SendNotify: 0x01 means Once and 0x02 means Periodically. When
 		/// both are set the getter reports Once. The setter always leaves at most one of them set
 		/// and keeps every other bit as it was.
 		/// </summary>
@@ -1028,7 +1028,7 @@ namespace WelleTec.Api.Client
 		{
 			get
 			{
-				long flags = get_Flags(Column.Users.NotifyFlags);
+				long flags = get_Flags(Column.Users.SendNotify);
 
 				if ((flags & 0x01) != 0)
 					return NotifyMode.Once;
@@ -1040,7 +1040,7 @@ namespace WelleTec.Api.Client
 
 			set
 			{
-				long flags = get_Flags(Column.Users.NotifyFlags);
+				long flags = get_Flags(Column.Users.SendNotify);
 
 				if (value == NotifyMode.Once)
 				{
@@ -1057,7 +1057,7 @@ namespace WelleTec.Api.Client
 					flags &= ~(0x03);
 				}
 
-				set_Prop(Column.Users.NotifyFlags, flags);
+				set_Prop(Column.Users.SendNotify, flags);
 			}
 		}
 
@@ -1069,7 +1069,7 @@ namespace WelleTec.Api.Client
 		{
 			get
 			{
-				long flags = get_Flags(Column.Users.NotifyFlags);
+				long flags = get_Flags(Column.Users.SendNotify);
 
 				if ((flags & 0x04) != 0)
 					return NotifyMode.Once;
@@ -1081,7 +1081,7 @@ namespace WelleTec.Api.Client
 
 			set
 			{
-				long flags = get_Flags(Column.Users.NotifyFlags);
+				long flags = get_Flags(Column.Users.SendNotify);
 
 				if (value == NotifyMode.Once)
 				{
@@ -1098,36 +1098,36 @@ namespace WelleTec.Api.Client
 					flags &= ~(0x0c);
 				}
 
-				set_Prop(Column.Users.NotifyFlags, flags);
+				set_Prop(Column.Users.SendNotify, flags);
 			}
 		}
 
 		public NotifyMode NotifyReceived
 		{
-			get { return (NotifyMode)get_enumProp(Column.Users.NotifyReceived, typeof(NotifyMode), NotifyMode.Never); }
+			get { return (NotifyMode)get_enumProp(Column.Users.ReceiveNotify, typeof(NotifyMode), NotifyMode.Never); }
 
-			set { set_Prop(Column.Users.NotifyReceived, value); }
+			set { set_Prop(Column.Users.ReceiveNotify, value); }
 		}
 
 		public bool NotifySendErrorRetry
 		{
-			get { return get_Flag(SqlColumn.NotifySend, 16); }
+			get { return get_Flag(SqlColumn.SendNotify, 16); }
 
-			set { set_Flag(SqlColumn.NotifySend, 16, value); }
+			set { set_Flag(SqlColumn.SendNotify, 16, value); }
 		}
 
 		public bool NotifySendErrorAbandoned
 		{
-			get { return get_Flag(SqlColumn.NotifySend, 64); }
+			get { return get_Flag(SqlColumn.SendNotify, 64); }
 
-			set { set_Flag(SqlColumn.NotifySend, 64, value); }
+			set { set_Flag(SqlColumn.SendNotify, 64, value); }
 		}
 
 		public bool NotifySentOk
 		{
-			get { return get_Flag(SqlColumn.NotifySend, 32); }
+			get { return get_Flag(SqlColumn.SendNotify, 32); }
 
-			set { set_Flag(SqlColumn.NotifySend, 32, value); }
+			set { set_Flag(SqlColumn.SendNotify, 32, value); }
 		}
 
 		/// <summary>
@@ -1135,23 +1135,23 @@ namespace WelleTec.Api.Client
 		/// </summary>
 		public bool NotifySendHeldForPreview
 		{
-			get { return !get_Flag(SqlColumn.NotifySend, 128); }
+			get { return !get_Flag(SqlColumn.SendNotify, 128); }
 
-			set { set_Flag(SqlColumn.NotifySend, 128, !value); }
+			set { set_Flag(SqlColumn.SendNotify, 128, !value); }
 		}
 
 		public bool NotifySendNeedsApproval
 		{
-			get { return get_Flag(SqlColumn.NotifySend, 256); }
+			get { return get_Flag(SqlColumn.SendNotify, 256); }
 
-			set { set_Flag(SqlColumn.NotifySend, 256, value); }
+			set { set_Flag(SqlColumn.SendNotify, 256, value); }
 		}
 
 		public bool NotifyReceivedAltUser
 		{
-			get { return get_Flag(SqlColumn.Flags3, 16384); }
+			get { return get_Flag(SqlColumn.UserFlags, 16384); }
 
-			set { set_Flag(SqlColumn.Flags3, 16384, value); }
+			set { set_Flag(SqlColumn.UserFlags, 16384, value); }
 		}
 
 		public string NotifyInfo
@@ -1164,9 +1164,9 @@ namespace WelleTec.Api.Client
 
 		public string AltUser
 		{
-			get { return get_strProp(SqlColumn.AltUser); }
+			get { return get_strProp(SqlColumn.NewDocNotifyUser); }
 
-			set { set_Prop(SqlColumn.AltUser, value); }
+			set { set_Prop(SqlColumn.NewDocNotifyUser, value); }
 		}
 
 		#region object helpers
@@ -1183,14 +1183,14 @@ namespace WelleTec.Api.Client
 
 		public string EmailAddress
 		{
-			get { return get_strProp(Column.Users.Email); }
-			set { set_Prop(Column.Users.Email, value); }
+			get { return get_strProp(Column.Users.EmailAddr); }
+			set { set_Prop(Column.Users.EmailAddr, value); }
 		}
 
 		public string MobileAddress
 		{
-			get { return get_strProp(Column.Users.Mobile); }
-			set { set_Prop(Column.Users.Mobile, value); }
+			get { return get_strProp(Column.Users.MobileAddr); }
+			set { set_Prop(Column.Users.MobileAddr, value); }
 		}
 		public string RouteInfo
 		{
@@ -1208,9 +1208,9 @@ namespace WelleTec.Api.Client
 
 		public ROUTEFMT RouteFormat
 		{
-			get { return (ROUTEFMT)(short)get_enumProp(Column.Users.RouteFormat, typeof(ROUTEFMT), ROUTEFMT.rfRouteOldFormat); }
+			get { return (ROUTEFMT)(short)get_enumProp(Column.Users.RouteFmt, typeof(ROUTEFMT), ROUTEFMT.rfRouteOldFormat); }
 
-			set { set_Prop(Column.Users.RouteFormat, value); }
+			set { set_Prop(Column.Users.RouteFmt, value); }
 		}
 
 		public string RouteCode

@@ -23,23 +23,23 @@ namespace WelleTec.Api.Client
 		internal Users( Server ServerConnection, object Parent, int UserHandle ) : base( ServerConnection, Parent )
 		{
 			IncludeInternalUsers = true;
-			ExecSelect( Common.SqlTable.Users, FormatParamEqual( Common.Column.Users.Handle, UserHandle ) );
+			ExecSelect( Common.SqlTable.Users, FormatParamEqual( Common.Column.Users.handle, UserHandle ) );
 		}
 
 		internal Users( Server ServerConnection, object Parent, string UserID ) : base( ServerConnection, Parent )
 		{
 			IncludeInternalUsers = true;
-			ExecSelect( Common.SqlTable.Users, FormatParamEqual( Common.Column.Users.ID, UserID ) );
+			ExecSelect( Common.SqlTable.Users, FormatParamEqual( Common.Column.Users.UserID, UserID ) );
 		}
 
 		internal Users( Server ServerConnection, object Parent, string[] UserIds ) : base( ServerConnection, Parent )
 		{
-			ExecSelect( Common.SqlTable.Users, FormatParamInString( Common.Column.Users.ID, UserIds ) );
+			ExecSelect( Common.SqlTable.Users, FormatParamInString( Common.Column.Users.UserID, UserIds ) );
 		}
 
 		internal Users( Server ServerConnection, object Parent, int[] UserHandles ) : base( ServerConnection, Parent )
 		{
-			ExecSelect( Common.SqlTable.Users, FormatParamIn( Common.Column.Users.Handle, UserHandles ) );
+			ExecSelect( Common.SqlTable.Users, FormatParamIn( Common.Column.Users.handle, UserHandles ) );
 		}
 
 		/// <summary>
@@ -58,7 +58,7 @@ namespace WelleTec.Api.Client
 			: base(ServerConnection, Parent)
 		{
 			string safeGroupID = GroupID == null ? null : GroupID.Replace("'", "''");
-			ExecSelect(Common.SqlTable.Users, FormatParam(Common.Column.Users.GroupHandle, "=", "dbo.fnGroupHandleFromID('{0}')", safeGroupID), startRecord, maxRecords, maxRecordCount);
+			ExecSelect(Common.SqlTable.Users, FormatParam(Common.Column.Users.GroupID, "=", "dbo.fnGroupHandleFromID('{0}')", safeGroupID), startRecord, maxRecords, maxRecordCount);
 		}
 
 		internal Users( Server ServerConnection, object Parent, int startRecord, int maxRecords, int maxRecordCount ) : base( ServerConnection, Parent )
@@ -80,15 +80,15 @@ namespace WelleTec.Api.Client
 		{
 			ArrayList aFilters = new ArrayList();
 			if (IDFilter.Length > 0)
-				aFilters.Add(FormatParamLike(Column.Users.ID, IDFilter));
+				aFilters.Add(FormatParamLike(Column.Users.UserID, IDFilter));
 			if (NameFilter.Length > 0)
-				aFilters.Add(FormatParamLike(Column.Users.LongName, NameFilter));
+				aFilters.Add(FormatParamLike(Column.Users.UserName, NameFilter));
 			if (FaxFilter.Length > 0)
-				aFilters.Add(FormatParamLike(Column.Users.Fax, FaxFilter));
+				aFilters.Add(FormatParamLike(Column.Users.STDIDNum, FaxFilter));
 			if (EmailFilter.Length > 0)
-				aFilters.Add(FormatParamLike(Column.Users.Email, EmailFilter));
+				aFilters.Add(FormatParamLike(Column.Users.EmailAddr, EmailFilter));
 			if (VoiceFilter.Length > 0)
-				aFilters.Add(FormatParamLike(Column.Users.Voice, VoiceFilter));
+				aFilters.Add(FormatParamLike(Column.Users.STFromPhone, VoiceFilter));
 			if (strGeneralFilter.Length > 0)
 				aFilters.Add(strGeneralFilter);
 			ExecSelect(Common.SqlTable.Users, aFilters, OrderBy, string.Empty, startRecord, maxRecords, maxRecordCount);
@@ -141,7 +141,7 @@ namespace WelleTec.Api.Client
 			if ( list != null )
 				aList.AddRange( list );
 			if ( !includeInternalUsers )
-				aList.Add( string.Format( "({0} & {1}) = 0", Column.Users.USRFLAGS__2, 16 ) );
+				aList.Add( string.Format( "({0} & {1}) = 0", Column.Users.UserFlags2, 16 ) );
 			return (string[])aList.ToArray(typeof(string));
 		}
 
@@ -178,7 +178,7 @@ namespace WelleTec.Api.Client
 		/// <param name="GUID"></param>
 		public void LoadBySyncGuid(string GUID)
 		{
-			ExecSelect(SqlTable.Users, FormatParamEqual(Column.Users.SYNCGUID, GUID));
+			ExecSelect(SqlTable.Users, FormatParamEqual(Column.Users.SyncGuid, GUID));
 		}
 
 		/// <summary>
@@ -188,7 +188,7 @@ namespace WelleTec.Api.Client
 		/// <param name="RouteInfo"></param>
 		public void LoadByRouteInfo(string RouteInfo)
 		{
-			ExecSelect(SqlTable.Users, FormatParamEqual(Column.Users.ROUTEINFO, RouteInfo));
+			ExecSelect(SqlTable.Users, FormatParamEqual(Column.Users.RouteInfo, RouteInfo));
 		}
 	}
 }

@@ -18,8 +18,8 @@ namespace WelleTec.Api.Client
 
 		internal View(Server ServerConnection, object Parent) : base(ServerConnection, Parent)
 		{
-			m_row[Column.UserViews.START_TIME.ToString()] = System.DBNull.Value;
-			m_row[Column.UserViews.END_TIME.ToString()] = System.DBNull.Value;
+			m_row[Column.UserViews.StartTime.ToString()] = System.DBNull.Value;
+			m_row[Column.UserViews.EndTime.ToString()] = System.DBNull.Value;
 		}
 
         /// <summary>
@@ -47,8 +47,8 @@ namespace WelleTec.Api.Client
         /// </summary>
         public ulong ID
         {
-            get { return get_ulongProp(Column.UserViews.VIEW_ID); }
-            set { set_Prop(Column.UserViews.VIEW_ID, value); }
+            get { return get_ulongProp(Column.UserViews.ID); }
+            set { set_Prop(Column.UserViews.ID, value); }
         }
 
         /// <summary>
@@ -56,8 +56,8 @@ namespace WelleTec.Api.Client
         /// </summary>
         public String ViewName
         {
-            get { return get_strProp(Column.UserViews.VIEW_NAME); }
-            set { set_Prop(Column.UserViews.VIEW_NAME, value); }
+            get { return get_strProp(Column.UserViews.ViewName); }
+            set { set_Prop(Column.UserViews.ViewName, value); }
         }
 
         /// <summary>
@@ -65,8 +65,8 @@ namespace WelleTec.Api.Client
         /// </summary>
         public String Comment
         {
-            get { return get_strProp(Column.UserViews.COMMENT); }
-            set { set_Prop(Column.UserViews.COMMENT, value); }
+            get { return get_strProp(Column.UserViews.Comment); }
+            set { set_Prop(Column.UserViews.Comment, value); }
         }
 
         /// <summary>
@@ -74,8 +74,8 @@ namespace WelleTec.Api.Client
         /// </summary>
         public Int32 Owner
         {
-            get { return get_intProp(Column.UserViews.OWNERID); }
-            set { set_Prop(Column.UserViews.OWNERID, value); }
+            get { return get_intProp(Column.UserViews.Owner); }
+            set { set_Prop(Column.UserViews.Owner, value); }
         }
 
         /// <summary>
@@ -86,26 +86,26 @@ namespace WelleTec.Api.Client
             get
             {
                 Documents.Filter filter = new Documents.Filter();
-                filter.AndFlags = (FAXFLAG)get_Flags(Column.UserViews.AND_FLAGS);
-                filter.AndNotFlags = (FAXFLAG)get_Flags(Column.UserViews.ANDNOT_FLAGS);
-                filter.OrFlags = (FAXFLAG)get_Flags(Column.UserViews.OR_FLAGS);
-                filter.OrNotFlags = (FAXFLAG)get_Flags(Column.UserViews.ORNOT_FLAGS);
-                filter.AndFlags2 = (FAXFLAG2)get_Flags(Column.UserViews.AND_FLAGS2);
-                filter.AndNotFlags2 = (FAXFLAG2)get_Flags(Column.UserViews.ANDNOT_FLAGS2);
-                filter.OrFlags2 = (FAXFLAG2)get_Flags(Column.UserViews.OR_FLAGS2);
-                filter.OrNotFlags2 = (FAXFLAG2)get_Flags(Column.UserViews.ORNOT_FLAGS2);
+                filter.AndFlags = (FAXFLAG)get_Flags(Column.UserViews.AndFlags);
+                filter.AndNotFlags = (FAXFLAG)get_Flags(Column.UserViews.AndNotFlags);
+                filter.OrFlags = (FAXFLAG)get_Flags(Column.UserViews.OrFlags);
+                filter.OrNotFlags = (FAXFLAG)get_Flags(Column.UserViews.OrNotFlags);
+                filter.AndFlags2 = (FAXFLAG2)get_Flags(Column.UserViews.AndFlags2);
+                filter.AndNotFlags2 = (FAXFLAG2)get_Flags(Column.UserViews.AndNotFlags2);
+                filter.OrFlags2 = (FAXFLAG2)get_Flags(Column.UserViews.OrFlags2);
+                filter.OrNotFlags2 = (FAXFLAG2)get_Flags(Column.UserViews.OrNotFlags2);
 
-                filter.StartTime = get_nullableDatetimeProp(Column.UserViews.START_TIME);
-                filter.EndTime = get_nullableDatetimeProp(Column.UserViews.END_TIME);
+                filter.StartTime = get_nullableDatetimeProp(Column.UserViews.StartTime);
+                filter.EndTime = get_nullableDatetimeProp(Column.UserViews.EndTime);
 
-				filter.aStatuses = StatusStringToArray(get_strProp(Column.UserViews.STATUSES));
-				filter.aNotStatuses = StatusStringToArray(get_strProp(Column.UserViews.NOTSTATUSES));
+				filter.aStatuses = StatusStringToArray(get_strProp(Column.UserViews.StatusList));
+				filter.aNotStatuses = StatusStringToArray(get_strProp(Column.UserViews.StatusNotList));
 
-                filter.DocTypes = (Documents.Filter.DocumentTypes)get_Flags(Column.UserViews.DOCTYPES);
-                filter.astrUserIDs = StringToFilterList(get_strProp(Column.UserViews.USERIDS));
-                filter.astrGroupIDs = StringToFilterList(get_strProp(Column.UserViews.GROUPIDS));
-                filter.astrGeneral = StringToFilterList(get_strProp(Column.UserViews.GENERALS));
-                filter.AniData = get_strProp(Column.UserViews.ANI_DATA);
+                filter.DocTypes = (Documents.Filter.DocumentTypes)get_Flags(Column.UserViews.DocTypes);
+                filter.astrUserIDs = StringToFilterList(get_strProp(Column.UserViews.UserIDList));
+                filter.astrGroupIDs = StringToFilterList(get_strProp(Column.UserViews.GroupIDList));
+                filter.astrGeneral = StringToFilterList(get_strProp(Column.UserViews.GeneralList));
+                filter.AniData = get_strProp(Column.UserViews.AniMatch);
 
                 filter.folder = Folders.ID.AllPlusTrash;
 
@@ -114,25 +114,25 @@ namespace WelleTec.Api.Client
             set
             {
                 Documents.Filter filter = value;
-                set_Prop(Column.UserViews.AND_FLAGS, filter.AndFlags);
-                set_Prop(Column.UserViews.ANDNOT_FLAGS, filter.AndNotFlags);
-                set_Prop(Column.UserViews.OR_FLAGS, filter.OrFlags);
-                set_Prop(Column.UserViews.ORNOT_FLAGS, filter.OrNotFlags);
-                set_Prop(Column.UserViews.AND_FLAGS2, filter.AndFlags2);
-                set_Prop(Column.UserViews.ANDNOT_FLAGS2, filter.AndNotFlags2);
-                set_Prop(Column.UserViews.OR_FLAGS2, filter.OrFlags2);
-                set_Prop(Column.UserViews.ORNOT_FLAGS2, filter.OrNotFlags2);
-                set_Prop(Column.UserViews.START_TIME, filter.StartTime);
-                set_Prop(Column.UserViews.END_TIME, filter.EndTime);
+                set_Prop(Column.UserViews.AndFlags, filter.AndFlags);
+                set_Prop(Column.UserViews.AndNotFlags, filter.AndNotFlags);
+                set_Prop(Column.UserViews.OrFlags, filter.OrFlags);
+                set_Prop(Column.UserViews.OrNotFlags, filter.OrNotFlags);
+                set_Prop(Column.UserViews.AndFlags2, filter.AndFlags2);
+                set_Prop(Column.UserViews.AndNotFlags2, filter.AndNotFlags2);
+                set_Prop(Column.UserViews.OrFlags2, filter.OrFlags2);
+                set_Prop(Column.UserViews.OrNotFlags2, filter.OrNotFlags2);
+                set_Prop(Column.UserViews.StartTime, filter.StartTime);
+                set_Prop(Column.UserViews.EndTime, filter.EndTime);
 
-				set_Prop(Column.UserViews.STATUSES, StatusArrayToString(filter.aStatuses));
-				set_Prop(Column.UserViews.NOTSTATUSES, StatusArrayToString(filter.aNotStatuses));
+				set_Prop(Column.UserViews.StatusList, StatusArrayToString(filter.aStatuses));
+				set_Prop(Column.UserViews.StatusNotList, StatusArrayToString(filter.aNotStatuses));
 
-				set_Prop(Column.UserViews.DOCTYPES, filter.DocTypes);
-				set_Prop(Column.UserViews.USERIDS, FilterListToString(filter.astrUserIDs));
-				set_Prop(Column.UserViews.GROUPIDS, FilterListToString(filter.astrGroupIDs));
-				set_Prop(Column.UserViews.GENERALS, FilterListToString(filter.astrGeneral));
-				set_Prop(Column.UserViews.ANI_DATA, filter.AniData);
+				set_Prop(Column.UserViews.DocTypes, filter.DocTypes);
+				set_Prop(Column.UserViews.UserIDList, FilterListToString(filter.astrUserIDs));
+				set_Prop(Column.UserViews.GroupIDList, FilterListToString(filter.astrGroupIDs));
+				set_Prop(Column.UserViews.GeneralList, FilterListToString(filter.astrGeneral));
+				set_Prop(Column.UserViews.AniMatch, filter.AniData);
 			}
         }
 
@@ -153,7 +153,7 @@ namespace WelleTec.Api.Client
         /// </summary>
         public void DemandEdit()
         {
-            m_server.DemandWritePermission(DLGPERM_W.V);
+            m_server.DemandWritePermission(DLGPERM_W.DLGP_RENAMEFOLDERS);
         }
 
         /// <summary>
@@ -161,7 +161,7 @@ namespace WelleTec.Api.Client
         /// </summary>
         public void DemandDelete()
         {
-            m_server.DemandDeletePermission(DLGPERM_D.V);
+            m_server.DemandDeletePermission(DLGPERM_D.DLGP_DELETEFOLDERS);
         }
 
         private static FAXSTAT[] StatusStringToArray(string statusString)
@@ -194,7 +194,7 @@ namespace WelleTec.Api.Client
                     case "17": status[j] = FAXSTAT.PROCESSINGERROR; i++; break; 
                     case "18": status[j] = FAXSTAT.RETVERSIONERROR; i++; break; 
                     case "19": status[j] = FAXSTAT.RECEIVED; i++; break;
-                    case "20": status[j] = FAXSTAT.NEW; i++; break;        
+                    case "20": status[j] = FAXSTAT.FAX_NEW; i++; break;        
                 }
             }
             FAXSTAT[] pStatus = null;
@@ -253,7 +253,7 @@ namespace WelleTec.Api.Client
             ExecSelectFunction(SqlTable.User_Views, 
                 string.Format("dbo.fnGetUserViews({0})", OwnerID), 
                 null, 
-                Column.UserViews.VIEW_NAME.ToString());
+                Column.UserViews.ViewName.ToString());
         }
         
         internal Views(Server ServerConnection, object Parent, int OwnerID, ulong ID) : base(ServerConnection, Parent)
@@ -261,7 +261,7 @@ namespace WelleTec.Api.Client
             ExecSelectFunction(SqlTable.User_Views,
                 string.Format("dbo.fnGetUserViewFromID({0}, {1})", ID, OwnerID), 
                 null, 
-                Column.UserViews.VIEW_NAME.ToString());
+                Column.UserViews.ViewName.ToString());
         }
 
         /// <summary>
@@ -277,8 +277,8 @@ namespace WelleTec.Api.Client
         internal Views(Server ServerConnection, object Parent, int OwnerID, string viewName) : base(ServerConnection, Parent)
         {
             ArrayList aFilterParams = new ArrayList();
-            aFilterParams.Add(FormatParamEqual(Column.UserViews.OWNERID, OwnerID));
-            aFilterParams.Add(FormatParamEqual(Column.UserViews.VIEW_NAME, viewName));
+            aFilterParams.Add(FormatParamEqual(Column.UserViews.Owner, OwnerID));
+            aFilterParams.Add(FormatParamEqual(Column.UserViews.ViewName, viewName));
             ExecSelect(SqlTable.User_Views, aFilterParams);
         }
 
@@ -317,8 +317,8 @@ namespace WelleTec.Api.Client
 		/// </summary>
 		public void DemandCreate()
 		{
-			m_server.DemandReadPermission(DLGPERM_R.V);
-			m_server.DemandWritePermission(DLGPERM_W.VC);
+			m_server.DemandReadPermission(DLGPERM_R.DLGP_BROWSEALLFOLDERS);
+			m_server.DemandWritePermission(DLGPERM_W.DLGP_CREATEFOLDERS);
 		}
 
 	}
@@ -331,7 +331,7 @@ namespace WelleTec.Api.Client
 		internal ViewsFlat(Server ServerConnection, object Parent, int OwnerID) : base(ServerConnection, Parent)
 		{
 			ArrayList aFilterParams = new ArrayList();
-			aFilterParams.Add(FormatParamEqual(Column.UserViews.OWNERID, OwnerID));
+			aFilterParams.Add(FormatParamEqual(Column.UserViews.Owner, OwnerID));
 			ExecSelect(SqlTable.User_Views, aFilterParams, "ID", string.Empty);
 		}
 

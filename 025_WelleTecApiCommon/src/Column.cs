@@ -78,18 +78,7 @@ namespace WelleTec.Api.Common
             SecondaryVoice,			// 15
             Notes,					// 16
             SecureCSID,				// 17
-            ContactType, // 18 - type of contact (ie. Fax, EMail, SMS etc.)
-            // Added for the callers: new names take the next free values; a name differing only in case is the same column.
-            OwnerUserHandle = 19,
-            Address = 20,
-            FaxNumber = 21,
-            SecondaryFaxNumber = 22,
-            VoiceNumber = 23,
-            SecondaryVoiceNumber = 24,
-            MobilePhoneNumber = 25,
-            Email = 26,
-            BillingCode1 = 27,
-            BillingCode2 = 28
+            ContactType				// 18 - type of contact (ie. Fax, EMail, SMS etc.)
         }
 
         /// Table: Delegates
@@ -122,10 +111,8 @@ namespace WelleTec.Api.Common
             /// <summary>
             /// For a user entry this holds the formatted user ID, not an address.
             /// </summary>
-            Destination, // 4 - fax number, email, sms for contact, formatted user id for the user
+            Destination				// 4 - fax number, email, sms for contact, formatted user id for the user
             // IsGroup is insured to be FALSE since groups are not permitted in a DL
-            // Added for the callers: new names take the next free values; a name differing only in case is the same column.
-            Type = 5
         }
 
         /// Table: DistributionLists
@@ -140,11 +127,7 @@ namespace WelleTec.Api.Common
             ListHandle,		// 0
             ItemHandle,		// 1
             Extension,		// 2
-            ContactType, // 3
-            // Added for the callers: new names take the next free values; a name differing only in case is the same column.
-            DistributionListHandle = 4,
-            ContactHandle = 5,
-            ContentType = 6
+            ContactType		// 3
         }
 
         /// Table: DocFiles
@@ -166,14 +149,7 @@ namespace WelleTec.Api.Common
             BFTFile,				// 11
             BFTBytes,				// 12
             OrigBFTName,			// 13
-            ImageBytes, // 14
-            // Added for the callers: new names take the next free values; a name differing only in case is the same column.
-            BFTFilename = 15,
-            BodyFileName = BodyFilename,
-            FormNum = 16,
-            Handle = handle,
-            File = 17,
-            Pages = 18
+            ImageBytes				// 14
         }
 
         /// Table: Documents
@@ -257,64 +233,7 @@ namespace WelleTec.Api.Common
             ServerGuid,             // 63
             DelegateID,             // 64
             FaxGUID,                // 65
-            UsnCreated, // 66
-            // Added for the callers: new names take the next free values; a name differing only in case is the same column.
-            USRChannelNumber = 67,
-            ACT_Comment = 68,
-            DMOwnerID = 69,
-            DMDocFileDBA = 70,
-            DMNoteDBA = 71,
-            DMFlags = 72,
-            DMFlagsHi = 73,
-            ACT_FCSFilename = 74,
-            ACT_CmdDataFilename = 75,
-            DMFolderIndex = 76,
-            ACT_FaxNum = 77,
-            ACT_MainNum = 78,
-            ACT_MainVoice = 79,
-            ACT_FromName = 80,
-            ACT_DIDRef = 81,
-            ACT_ToName = 82,
-            ACT_ToCompany = 83,
-            ACT_ToDocNum = 84,
-            ACT_ToLoc = 85,
-            CMDToDestinationAlt = 86,
-            CMDToDestination = 87,
-            ACT_EmailFromAddr = 88,
-            ACT_SecureCS = 89,
-            ACT_BillCode = 90,
-            ACT_BillCode2 = 91,
-            ACT_UniqueID = 92,
-            ACT_DBGuid = 93,
-            ACT_FaxGuid = 94,
-            ACT_FaxStatus = 95,
-            ACT_DelayUntilDate = 96,
-            ACT_ErrorCode = 97,
-            ACT_Retries = 98,
-            USRPriority = 99,
-            ACT_NotifySndFlags = 100,
-            ACT_CBRequest = 101,
-            ACT_SendInitRealDate = 102,
-            ACT_AttachPages = 103,
-            ACT_CoverSheetTemplate = 104,
-            USRRecipientNotifyType = 105,
-            USRRecipientDestination = 106,
-            ACT_DelegateID = 107,
-            CustomUsnCreated = 108,
-            Handle = handle,
-            frFlags2 = FRFlags2,
-            BillingCode1 = 109,
-            BillingCode2 = 110,
-            DocFlags = 111,
-            DocFlags2 = 112,
-            DocHandle = 113,
-            FromCompany = 114,
-            LPRTime = 115,
-            MessageID = 116,
-            PagesSent = 117,
-            StatusCode = 118,
-            StatusGeneral = 119,
-            ToFaxNumber = 120
+            UsnCreated              // 66
         }
 
         /// Table: ExpandedContacts
@@ -420,43 +339,18 @@ namespace WelleTec.Api.Common
             INCSentDocAge,					// 21
             FCSDlgCtrl1,					// 22
             FCSDlgCtrl2,					// 23
-            HotLinkDocAge, // 24
-            // Added for the callers: new names take the next free values; a name differing only in case is the same column.
-            AdminID = 25,
-            AltAdminID = 26,
-            UsePolicy = 27,
-            CoverEditable = 28,
-            CoverEditable2 = 29
+            HotLinkDocAge					// 24
         }
 
         /// <summary>
         /// Table: History
         /// </summary>
-        public class History
+        public enum History
         {
-            /// <summary>
-            /// The History table's columns; History.All names the columns of the history detail
-            /// tables that the callers read through it.
-            /// </summary>
-            public enum Columns
-            {
-                handle,					// 0
-                Owner,					// 1
-                TRDateTime,				// 2
-                TRRecType, // 3
-                // Added for the callers: new names take the next free values.
-                OwnerHandle = 4,
-                Type = 5,
-                Time = 6
-            }
-            public const Columns handle = Columns.handle, Owner = Columns.Owner, TRDateTime = Columns.TRDateTime, TRRecType = Columns.TRRecType,
-                OwnerHandle = Columns.OwnerHandle, Type = Columns.Type, Time = Columns.Time;
-
-            public enum All
-            {
-                Flags, Error1, Error2, TimeToPrint, sServerPrinter, Message, sConversionType, sErrorMessage, lTermStat,
-                sCurrentStatus, sExtendStatus, SMTPHost, SMTPSender, SecureDocsRemoteIP, SecureDocsUserAgent
-            }
+            handle,					// 0
+            Owner,					// 1
+            TRDateTime,				// 2
+            TRRecType				// 3
         }
 
         public enum HistoryApproved
@@ -625,12 +519,7 @@ namespace WelleTec.Api.Common
             /// <summary>
             /// Implicit value 15, following FodPassword at 14.
             /// </summary>
-            ServerGUID,
-            // Added for the callers: new names take the next free values; a name differing only in case is the same column.
-            ActivationDate = 16,
-            ExpirationDate = 17,
-            ID = 18,
-            Handle = handle
+            ServerGUID
         }
 
         public enum Locks
@@ -645,11 +534,7 @@ namespace WelleTec.Api.Common
             /// ObjectGUID is 6 and ServerGUID is 7 by implicit numbering.
             /// </summary>
             ObjectGUID,
-            ServerGUID,
-            // Added for the callers: new names take the next free values; a name differing only in case is the same column.
-            DelegateID = 8,
-            Time0 = 9,
-            Time1 = 10
+            ServerGUID
         }
 
         /// Table: NewDocAttachments
@@ -670,12 +555,7 @@ namespace WelleTec.Api.Common
             AltBody,				// 7
             DeleteSource,			// 8
             Lib,					// 9
-            Usage, // 10 - NEW FOR TASKSPECIFICATION
-            // Added for the callers: new names take the next free values; a name differing only in case is the same column.
-            Filename = FileName,
-            NativeFilename = NativeFileName,
-            bodyAlt = 11,
-            IsTempFile = 12
+            Usage					// 10 - NEW FOR TASKSPECIFICATION
         }
 
         /// Table: NewDocRecipients
@@ -722,41 +602,7 @@ namespace WelleTec.Api.Common
             /// Certified is 35 and ObjectGUID is 36 by implicit numbering.
             /// </summary>
             Certified,
-            ObjectGUID,
-            // Added for the callers: new names take the next free values; a name differing only in case is the same column.
-            TOFIRSTNAME = 37,
-            TOCOMPANY = ToCompany,
-            TOCONTACTNUM = ToContactNum,
-            TOSECONDNAME = 38,
-            ALTDIDNUM = 39,
-            FAXDIDNUM = 40,
-            ADDRESSTYPE = 41,
-            ISCC = 42,
-            PRIORITY = Priority,
-            FROMDIDNUM = 43,
-            FROMNAME = FromName,
-            FROMPHONENUM = FromPhoneNum,
-            BILLINFO1 = BillInfo1,
-            BILLINFO2 = BillInfo2,
-            NEWDOCHANDLE = NewDocHandle,
-            CERTIFIED = Certified,
-            SENDTIME = 44,
-            DELETEONSUCCESS = 45,
-            DELETEONFAILURE = 46,
-            COMPLETIONEVENT = CompletionEvent,
-            COVERSHEET = CoverSheet,
-            SECURECSIDNUM = 47,
-            RECIPIENTNOTIFYTYPE = RecipientNotifyType,
-            RECIPIENTNOTIFYDESTINATION = RecipientNotifyDestination,
-            OWNERPASSWORD = OwnerPassword,
-            USERPASSWORD = UserPassword,
-            PERM_PRINT = 48,
-            PERM_MODIFYCONTENTS = 49,
-            PERM_EXTRACTCONTENTS = 50,
-            PERM_ANNOTATE = 51,
-            PERM_SAVEAS = 52,
-            PREFERREDCONTENTTYPE = PreferredContentType,
-            JOBID = JobID
+            ObjectGUID
         }
 
         /// Table: NewDocs
@@ -794,25 +640,13 @@ namespace WelleTec.Api.Common
             /// DelegateID is 22 and PDFAttachType is 23.
             /// </summary>
             DelegateID,
-            PDFAttachType,
-            // Added for the callers: new names take the next free values; a name differing only in case is the same column.
-            OwnerID = 24,
-            ServerGuid = ServerGUID,
-            Forwarding = 25,
-            ReferenceDocument = 26,
-            HANDLE = handle,
-            STARTTIME = 27,
-            USERHANDLE = UserHandle,
-            FOLDERINDEX = FolderIndex,
-            Handle = handle
+            PDFAttachType
         }
 
         public enum Notes
         {
             handle,					// 0
-            Text, // 1
-            // Added for the callers: new names take the next free values; a name differing only in case is the same column.
-            Handle = handle
+            Text					// 1
         }
 
         /// <summary>
@@ -840,14 +674,7 @@ namespace WelleTec.Api.Common
             WM_Password,					// 1
             WM_Date,						// 2
             REMOTE_ADDR,					// 3
-            Admin, // 4
-            // Added for the callers: new names take the next free values; a name differing only in case is the same column.
-            UserName = 5,
-            Password = 6,
-            LastUpdate = 7,
-            RemoteAddress = 8,
-            IsAdmin = 9,
-            HandBackID = 10
+            Admin							// 4
         }
 
         public enum SecureDocsRecipients
@@ -905,10 +732,7 @@ namespace WelleTec.Api.Common
             Type,			// 2
             FolderName,		// 3
             ID,				// 4
-            ParentID, // 5
-            // Added for the callers: new names take the next free values; a name differing only in case is the same column.
-            ParentFolderIndex = 6,
-            FolderIndex = 7
+            ParentID		// 5
         }
 
         public enum UserFoldersLoc
@@ -951,29 +775,7 @@ namespace WelleTec.Api.Common
             UserIDList,					// 18
             GroupIDList,				// 19
             GeneralList,				// 20
-            AniMatch, // 21
-            // Added for the callers: new names take the next free values; a name differing only in case is the same column.
-            START_TIME = 22,
-            END_TIME = 23,
-            VIEW_ID = 24,
-            VIEW_NAME = 25,
-            COMMENT = Comment,
-            OWNERID = 26,
-            AND_FLAGS = 27,
-            ANDNOT_FLAGS = 28,
-            OR_FLAGS = 29,
-            ORNOT_FLAGS = 30,
-            AND_FLAGS2 = 31,
-            ANDNOT_FLAGS2 = 32,
-            OR_FLAGS2 = 33,
-            ORNOT_FLAGS2 = 34,
-            STATUSES = 35,
-            NOTSTATUSES = 36,
-            DOCTYPES = DocTypes,
-            USERIDS = 37,
-            GROUPIDS = 38,
-            GENERALS = 39,
-            ANI_DATA = 40
+            AniMatch					// 21
         }
 
         /// Table: Users
@@ -1069,50 +871,10 @@ namespace WelleTec.Api.Common
             SyncGuid,
             SyncSource,
             SyncUSN,
-            // Added for the callers: new names take the next free values; a name differing only in case is the same column.
-            AssociatedNTAccountSID = 81,
-            DeleteAfterSuccessfulRoute = 82,
-            DistinguishedName = 83,
-            VoiceNotificationSubscriberID = 84,
-            PreferredImageViewingFormat = 85,
-            OtherPhonebookUserID1 = 86,
-            OtherPhonebookUserID2 = 87,
-            OtherPhonebookUserID3 = 88,
-            OtherPhonebookUserID4 = 89,
-            OtherPhonebookPassword1 = 90,
-            OtherPhonebookPassword2 = 91,
-            OtherPhonebookPassword3 = 92,
-            OtherPhonebookPassword4 = 93,
-            AutoForwardType = 94,
-            AutoForwardInfo = 95,
-            Flags = 96,
-            Flags4 = 97,
-            AutoPrintSentPrinter = 98,
-            AutoPrintReceivePrinter = 99,
-            DefaultPrintSource = 100,
-            DefaultPrintQuality = 101,
-            DefaultPrintPaperSize = 102,
-            DefaultPrintPriority = 103,
-            DefaultPrintOutputBin = 104,
-            DefaultPrintDuplex = 105,
-            DefaultPrintSecurityCode = 106,
-            DefaultPrintCopies = 107,
-            OtherPhonebookPhoneTypes = 108,
-            NotifyFlags = 109,
-            NotifyReceived = 110,
-            Email = 111,
-            Mobile = 112,
-            RouteFormat = 113,
-            RouteCode = 114,
-            Handle = handle,
-            ID = 115,
-            GroupHandle = 116,
-            LongName = 117,
-            Fax = 118,
-            Voice = 119,
-            USRFLAGS__2 = 120,
-            SYNCGUID = SyncGuid,
-            ROUTEINFO = RouteInfo
+            // Added for the callers: new names take the next free values.
+            AutoForwardType = 81,
+            AutoForwardInfo = 82,
+            RouteCode = 83
         }
 
         /// Table: Requests

@@ -18,11 +18,6 @@ namespace WelleTec.Api.Common
         G3			= 4,
         GIF			= 5,
         ENHTIFF		= 6,
-        // Names the API client and server use: FAX is the fax image as TIFF.
-        Tiff		= TIFF,
-        FAX			= TIFF,
-        Gif			= GIF,
-        EnhancedTiff	= ENHTIFF,
         Archive		= 7
     }
 
@@ -53,17 +48,7 @@ namespace WelleTec.Api.Common
         /// NumDirs is the count of directories and not a directory itself; add new members before
         /// it and raise it by one.
         /// </summary>
-        NumDirs   = 15,
-        // Names the API client and server use for the directories above.
-        Userfax = Image, Body = Image, BodyFileDir = Image,
-        Sigs = Sig,
-        Forms = Papers,
-        Coversheets = FCS, CoverSheets = FCS, CoverSheet = FCS,
-        Userbin = Bin,
-        ldir_Outgoing = Outgoing, ExportedTIFF = Outgoing,
-        Saved = BFT, Binary = BFT, MessageFileDir = BFT,
-        CommInDirectory = CmdData, Command = CmdData,
-        Prodinl = ProdInl
+        NumDirs   = 15
     }
 
     /// <summary>
@@ -244,73 +229,14 @@ namespace WelleTec.Api.Common
         ForceAsap = 166,
         WorkerId = 167,
         GroupDelegatee = 168,
-        // Added for the callers: new names take the next free values; a name differing only in case is the same column.
-        BillingCodesHandle = 169,
-        ContactHandle = 170,
-        ContactID = 171,
-        ContactOwnerUserHandle = 172,
-        Handle = handle,
-        GroupsHandle = 173,
-        GroupsID = 174,
-        GroupsAdminID = 175,
-        GroupsAltAdminID = 176,
-        flags = Flags,
-        approverID = ApproverID,
-        notes = Notes,
-        error = Error,
-        routeString = 177,
-        genType = GenType,
-        userID = UserID,
-        errCode = ErrCode,
-        number1 = Number1,
-        number2 = Number2,
-        number3 = Number3,
-        number4 = Number4,
-        number5 = Number5,
-        number6 = Number6,
-        number7 = Number7,
-        number8 = Number8,
-        string1 = String1,
-        string2 = String2,
-        string3 = String3,
-        string4 = String4,
-        string5 = String5,
-        string6 = String6,
-        serverName = 178,
-        prevOwnerID = PrevOwnerID,
-        usersForwardedTo = UsersForwardedTo,
-        timeToOcr = TimeToOCR,
-        errCode0 = 179,
-        status = Status,
-        PRINTERTYPE = PrinterType,
-        DEFAULTSIZE = 180,
-        DEFAULTSOURCE = 181,
-        NETPRINTID = NetPrintID,
-        HANDLE = handle,
-        PersonalFaxNum = 182,
-        GeneralVoiceNum = 183,
-        PersonalVoiceNum = 184,
-        ToCompany = 185,
-        ToCityState = 186,
-        CoverModelName = 187,
-        BillingInfo1 = 188,
-        BillingInfo2 = 189,
-        Flags4 = 190,
-        Flags3 = 191,
-        NotifyRequestCallback = 192,
-        WebDefaultPriority = 193,
-        AutoDeleteDocuments = 194,
-        OCRFormatExt = 195,
-        NotifySend = 196,
-        AltUser = 197,
-        FAX_STATUS = 198,
-        ForceAsapToken = 199
+        // Added for the callers: new names take the next free values.
+        FAX_STATUS = 169
     };
 
     public enum SqlStoredProcedure : int
     {
         PurgeDocument = 0,
-        // Added for the callers: new names take the next free values; a name differing only in case is the same column.
+        // Added for the callers: new names take the next free values.
         GetPurgeStoraged = 1
     }
 
@@ -366,7 +292,7 @@ namespace WelleTec.Api.Common
         SyncSchedules = 44,
         SyncSettings = 45,
         UserUsers = 46,
-        // Added for the callers: new names take the next free values; a name differing only in case is the same column.
+        // Added for the callers: new names take the next free values.
         AccountGroupView = 47,
         AccountGroup = 48,
         AccountGroups = 49,
@@ -378,8 +304,6 @@ namespace WelleTec.Api.Common
         CertifiedDocsContacts = 55,
         CertDocsRecipientsView = 56,
         LibDocs = 57,
-        NEWDOCS = NewDocs,
-        PRINTERS = Printers,
         User_Views = 58,
         Requests = 59,
         Faxes = 60,

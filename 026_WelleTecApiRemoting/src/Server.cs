@@ -240,9 +240,9 @@ namespace WelleTec.Api.Remoting
 				if( mytable.Rows.Count > 0 )
 				{
 					m_strDBLockingModule = mytable.Rows[0][Column.Locks.Module.ToString()] as string;
-					m_strDBLockingUserID = mytable.Rows[0][Column.Locks.DelegateID.ToString()] as string;
-					object	objTime0 = mytable.Rows[0][Column.Locks.Time0.ToString()];
-					object	objTime1 = mytable.Rows[0][Column.Locks.Time1.ToString()];
+					m_strDBLockingUserID = mytable.Rows[0][Column.Locks.UserID.ToString()] as string;
+					object	objTime0 = mytable.Rows[0][Column.Locks.BlockReads.ToString()];
+					object	objTime1 = mytable.Rows[0][Column.Locks.BlockWrites.ToString()];
 					m_dblockstatus = 
 						(objTime0==null?DBLockStatus.NoLock:DBLockStatus.NoReads) | 
 						(objTime1!=null?DBLockStatus.NoWrites:DBLockStatus.NoLock);
@@ -265,16 +265,16 @@ namespace WelleTec.Api.Remoting
 			public string InstallDir { get{ ReadRegistry(); return GetLogDir(LogicalDirectory.Root); }}
 			public string TempDir { get{ ReadRegistry(); return m_TempDir; }}
 
-			public string ImageDir { get{ ReadRegistry(); return GetLogDir(LogicalDirectory.Userfax); }}
-			public string BinDir { get{ ReadRegistry(); return GetLogDir(LogicalDirectory.Userbin); }}
-			public string SigDir { get{ ReadRegistry(); return GetLogDir(LogicalDirectory.Sigs); }}
-			public string FCSDir { get{ ReadRegistry(); return GetLogDir(LogicalDirectory.Coversheets); }}
-			public string FormDir { get{ ReadRegistry(); return GetLogDir(LogicalDirectory.Forms); }}
+			public string ImageDir { get{ ReadRegistry(); return GetLogDir(LogicalDirectory.Image); }}
+			public string BinDir { get{ ReadRegistry(); return GetLogDir(LogicalDirectory.Bin); }}
+			public string SigDir { get{ ReadRegistry(); return GetLogDir(LogicalDirectory.Sig); }}
+			public string FCSDir { get{ ReadRegistry(); return GetLogDir(LogicalDirectory.FCS); }}
+			public string FormDir { get{ ReadRegistry(); return GetLogDir(LogicalDirectory.Papers); }}
 			public string DatabaseDir { get{ ReadRegistry(); return GetLogDir(LogicalDirectory.Database); }}
 			public string OutgoingDir { get{ ReadRegistry(); return GetLogDir(LogicalDirectory.Outgoing); }}
-			public string BFTDir { get{ ReadRegistry(); return GetLogDir(LogicalDirectory.Saved); }}
-			public string CmdDataDir { get { ReadRegistry(); return GetLogDir(LogicalDirectory.CommInDirectory); } }
-			public string ProdInlDir { get { ReadRegistry(); return GetLogDir(LogicalDirectory.Prodinl); } }
+			public string BFTDir { get{ ReadRegistry(); return GetLogDir(LogicalDirectory.BFT); }}
+			public string CmdDataDir { get { ReadRegistry(); return GetLogDir(LogicalDirectory.CmdData); } }
+			public string ProdInlDir { get { ReadRegistry(); return GetLogDir(LogicalDirectory.ProdInl); } }
 			public string SharedDir { get { ReadRegistry(); return GetLogDir(LogicalDirectory.Shared); } }
             public string SharedGuid { get { ReadRegistry(); return m_strSharedGuid; } }
             public string NodeGuid { get { ReadRegistry(); return m_strNodeGuid; } }
@@ -1082,8 +1082,8 @@ namespace WelleTec.Api.Remoting
 
 			switch( attachmentType )
 			{
-				case AttachmentType.FAX:
-				case AttachmentType.Gif:
+				case AttachmentType.TIFF:
+				case AttachmentType.GIF:
 				case AttachmentType.Archive:
 					ErrorToEx = WelleTec.Api.Common.RFApi32.RFaxG3ToTiffEx(
 						bIncludeCover ? tempFile : "",
@@ -1114,7 +1114,7 @@ namespace WelleTec.Api.Remoting
 				CleanupTempFiles( tempFile );
 			CleanupTempFiles( body );
 
-			if( attachmentType == AttachmentType.Gif )
+			if( attachmentType == AttachmentType.GIF )
 			{
 				//First we create an Image object. This allows us to read the page count ...
 				using( System.Drawing.Image img = System.Drawing.Image.FromFile( tempFileName ) )
@@ -1157,7 +1157,7 @@ namespace WelleTec.Api.Remoting
 			if (fileNamesTable.Rows.Count != 1)
 				throw new Exception( "Unable to load requested file." );
 			DataRow dr = fileNamesTable.Rows[ 0 ];
-			strBodyFile = (string)dr[ Column.DocFiles.File.ToString() ];
+			strBodyFile = (string)dr[ Column.DocFiles.BodyFilename.ToString() ];
 			strFcsFile = dr.IsNull( Column.Documents.FCSFile.ToString() ) ? string.Empty : (string)dr[ Column.Documents.FCSFile.ToString() ];
 		}
 
@@ -1166,24 +1166,24 @@ namespace WelleTec.Api.Remoting
 			return Path.Combine(PhysicalLocation.FindFolder(strFilename, specialLocation), strFilename);
 		}
 
-		public byte[] GetDocument( CallerInfo ci, int docHandle, AttachmentType attachmentType, AttachmentType optionalSrcType = AttachmentType.FAX, bool bFirstPageOnly = false )
+		public byte[] GetDocument( CallerInfo ci, int docHandle, AttachmentType attachmentType, AttachmentType optionalSrcType = AttachmentType.TIFF, bool bFirstPageOnly = false )
 		{
 			return GetDocumentPages(ci, docHandle, attachmentType, optionalSrcType, bFirstPageOnly);
 		}
 
 		public byte[] GetDocument(CallerInfo ci, int docHandle, AttachmentType attachmentType, bool bFirstPageOnly = false)
 		{
-			return GetDocument(ci, docHandle, attachmentType, AttachmentType.FAX, bFirstPageOnly);
+			return GetDocument(ci, docHandle, attachmentType, AttachmentType.TIFF, bFirstPageOnly);
 		}
 
 		public byte[] GetDocumentCover(CallerInfo ci, int docHandle, AttachmentType attachmentType)
 		{
-			return GetDocumentPages(ci, docHandle, attachmentType, AttachmentType.FAX, true, coverOnly: true);
+			return GetDocumentPages(ci, docHandle, attachmentType, AttachmentType.TIFF, true, coverOnly: true);
 		}
 
 		public byte[] GetDocumentBody(CallerInfo ci, int docHandle, AttachmentType attachmentType, int? currentPage = null)
 		{
-			return GetDocumentPages(ci, docHandle, attachmentType, AttachmentType.FAX, false, skipCover: true, pageNumber: currentPage);
+			return GetDocumentPages(ci, docHandle, attachmentType, AttachmentType.TIFF, false, skipCover: true, pageNumber: currentPage);
 		}
 
 		public byte[] GetCmdFile(CallerInfo ci, int docHandle)
@@ -1249,15 +1249,15 @@ namespace WelleTec.Api.Remoting
 			if (activeDocTable.Rows.Count != 1)
 				throw new Exception( "Unable to load requested file." );
 			DataRow dr = activeDocTable.Rows[ 0 ];
-			string strBodyFile = (string)dr[ Column.DocFiles.File.ToString() ];
+			string strBodyFile = (string)dr[ Column.DocFiles.BodyFilename.ToString() ];
 			string strFcsFile = dr.IsNull( Column.Documents.FCSFile.ToString() ) ? string.Empty : (string)dr[ Column.Documents.FCSFile.ToString() ];
 			if( loadOnlyFirstPage )
 			{
-				dr[ Column.DocFiles.Pages.ToString() ] = 1;
+				dr[ Column.DocFiles.NumPages.ToString() ] = 1;
 			}
 			else
 			{
-				int iNumPages	= Convert.ToInt32( dr[ Column.DocFiles.Pages.ToString() ] );
+				int iNumPages	= Convert.ToInt32( dr[ Column.DocFiles.NumPages.ToString() ] );
 			}
 
 			string tempFile = Path.GetTempFileName();
@@ -1320,7 +1320,7 @@ namespace WelleTec.Api.Remoting
 
 		public void SaveDocumentPage( CallerInfo ci, int Handle, AttachmentType attachmentType, byte[] imageBytes, int pageNum )
 		{
-			if( attachmentType.Equals( AttachmentType.FAX ) )
+			if( attachmentType.Equals( AttachmentType.TIFF ) )
 			{
 				string statement = string.Format( 
 					"SELECT d.FCSFile, df.* FROM Documents d INNER JOIN DocFiles df ON d.DocFileDBA = df.handle WHERE d.handle = {0}", 
@@ -1331,7 +1331,7 @@ namespace WelleTec.Api.Remoting
 					throw new Exception( "Unable to load the request document." );
 
 				DataRow dr = activeDocTable.Rows[ 0 ];
-				string strBodyFile = (string)dr[ Column.DocFiles.File.ToString() ];
+				string strBodyFile = (string)dr[ Column.DocFiles.BodyFilename.ToString() ];
 				string strFcsFile = dr.IsNull( Column.Documents.FCSFile.ToString() ) ? 
 					string.Empty : (string)dr[ Column.Documents.FCSFile.ToString() ];
 
@@ -1367,7 +1367,7 @@ namespace WelleTec.Api.Remoting
 
 		public void SaveDocument( CallerInfo ci, int Handle, AttachmentType attachmentType, byte[] imageBytes )
 		{
-			if( attachmentType.Equals( AttachmentType.FAX ) )
+			if( attachmentType.Equals( AttachmentType.TIFF ) )
 			{
 				string statement = string.Format( 
 					"SELECT d.FCSFile, df.* FROM Documents d INNER JOIN DocFiles df ON d.DocFileDBA = df.handle WHERE d.handle = {0}", 
@@ -1378,7 +1378,7 @@ namespace WelleTec.Api.Remoting
 					throw new Exception( "Unable to load the request document." );
 
 				DataRow dr = activeDocTable.Rows[ 0 ];
-				string strBodyFile = (string)dr[ Column.DocFiles.File.ToString() ];
+				string strBodyFile = (string)dr[ Column.DocFiles.BodyFilename.ToString() ];
 				string strFcsFile = dr.IsNull( Column.Documents.FCSFile.ToString() ) ? 
 					string.Empty : (string)dr[ Column.Documents.FCSFile.ToString() ];
 
@@ -1838,7 +1838,7 @@ namespace WelleTec.Api.Remoting
 			string	sqlstat = string.Format( "SELECT COUNT(*) FROM {0} FULL OUTER JOIN {1} ON {2} = {3} AND {4} = {5} WHERE {6} = {7} AND {8} = {9} AND ({10}.{11} & 0x08) = 0",
 				SqlTable.Documents.ToString(), SqlTable.UserFolders.ToString(), 
 				Column.UserFolders.Owner, hOwner,
-				Column.UserFolders.ParentFolderIndex, iFolderID,
+				Column.UserFolders.ParentID, iFolderID,
 				Column.Documents.OwnerID, hOwner,
 				Column.Documents.FolderIndex, iFolderID,
 				SqlTable.Documents.ToString(), Column.Documents.Status.ToString() );
@@ -1855,7 +1855,7 @@ namespace WelleTec.Api.Remoting
             {
                 string sqlstat =
                     string.Format("{0} = {1} AND {2} = {3}",
-                    Column.UserFolders.Owner, hOwner, Column.UserFolders.FolderIndex, iFolderID);
+                    Column.UserFolders.Owner, hOwner, Column.UserFolders.ID, iFolderID);
 
                 bRetVal = SqlDelete(ci, SqlTable.UserFolders, sqlstat) > 0;
             }
@@ -1884,7 +1884,7 @@ namespace WelleTec.Api.Remoting
         public bool DeleteNewDoc( CallerInfo ci, int hNewDoc )
 		{
 			string sqlstat =
-				string.Format("{0} = {1}", Column.NewDocs.Handle, hNewDoc );
+				string.Format("{0} = {1}", Column.NewDocs.handle, hNewDoc );
 
 			return SqlDelete(ci, SqlTable.NewDocs, sqlstat) > 0;
 		}
@@ -1892,7 +1892,7 @@ namespace WelleTec.Api.Remoting
 		public bool DeleteCertifiedDeliveryAccount(CallerInfo ci, string UserName)
 		{
 			string sqlstat =
-				string.Format("{0} = '{1}'", Column.SecureDocsContacts.HandBackID, (UserName ?? string.Empty).Replace("'", "''"));
+				string.Format("{0} = '{1}'", Column.SecureDocsContacts.WM_EMail, (UserName ?? string.Empty).Replace("'", "''"));
 
 			return SqlDelete(ci, SqlTable.SecureDocsContacts, sqlstat) > 0;
 		}
@@ -2330,31 +2330,31 @@ namespace WelleTec.Api.Remoting
 
 			switch( logicalDirectory )
 			{
-				case LogicalDirectory.Userfax:
+				case LogicalDirectory.Image:
 					logdir = LOGDIR.USERNAME;
 					break;
-				case LogicalDirectory.Sigs:
+				case LogicalDirectory.Sig:
 					logdir = LOGDIR.SIGNATURE_FILES;
 					break;
-				case LogicalDirectory.Forms:
+				case LogicalDirectory.Papers:
 					logdir = LOGDIR.FORM_FILES;
 					break;
-				case LogicalDirectory.Coversheets:
+				case LogicalDirectory.FCS:
 					logdir = LOGDIR.COVERSHEET_FILES;
 					break;
-				case LogicalDirectory.Userbin:
+				case LogicalDirectory.Bin:
 					logdir = LOGDIR.USERBINARYIMAGE_DIRECTORY;
 					break;
 				case LogicalDirectory.Outgoing:
 					logdir = LOGDIR.OUTGOING_DIRECTORY;
 					break;
-				case LogicalDirectory.Saved:
+				case LogicalDirectory.BFT:
 					logdir = LOGDIR.SAVED_DIRECTORY;
 					break;
 				case LogicalDirectory.MachineName_Override_Client:
 					logdir = LOGDIR.MACHINENAME_OVERRIDE_CLIENT;
 					break;
-				case LogicalDirectory.CommInDirectory:
+				case LogicalDirectory.CmdData:
 					logdir = LOGDIR.COMM_IN_DIRECTORY;
 					break;
 				default:
@@ -2492,7 +2492,7 @@ namespace WelleTec.Api.Remoting
 			{
 				string srcFilename = Path.Combine( zipfolder, nfi.OriginalFileName );
 
-				byte[] data = LoadFile( ci, nfi.SystemFileName, LogicalDirectory.CommInDirectory );
+				byte[] data = LoadFile( ci, nfi.SystemFileName, LogicalDirectory.CmdData );
 
 				SaveTempFileBytes( srcFilename , data );
 

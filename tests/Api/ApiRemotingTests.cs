@@ -1,10 +1,14 @@
 using System;
+using System.Data;
 using System.Data.SqlClient;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.Remoting;
+using System.Runtime.Serialization;
+using System.Text.RegularExpressions;
 using System.Threading;
 using WelleTec.Api.Client;
 using WelleTec.Api.Common;
@@ -79,6 +83,38 @@ namespace Fax.Suite.Tests.Api
             IStat stat = new Stat();
             stat.OpenConnection("127.0.0.1", "ADMIN", "secret");
             Assert.Throws<SqlException>(() => stat.Setup("Pages", "Pages sent", 3600, false, ""));
+        }
+
+        /// <summary>
+        /// A Document reads its row by the column names of the Documents query, in both of its select
+        /// lists (server builds below 2658 and from 2658). The document's row is set directly, since
+        /// the constructor loads the owner and files from a database.
+        /// </summary>
+        [Fact]
+        public void DocumentReadsTheDocumentsQueryColumns()
+        {
+            const BindingFlags member = BindingFlags.NonPublic | BindingFlags.Instance;
+            foreach (uint build in new uint[] { 2657, 2658 })
+            {
+                var server = (Server)FormatterServices.GetUninitializedObject(typeof(Server));
+                typeof(Server).GetField("m_uiServerVersion", member).SetValue(server, build);
+                var documents = (Documents)FormatterServices.GetUninitializedObject(typeof(Documents));
+                typeof(ApiBase).GetField("m_server", member).SetValue(documents, server);
+                var table = new DataTable();
+                foreach (string field in (string[])typeof(Documents).GetMethod("GetSelectionFields", member).Invoke(documents, null))
+                    table.Columns.Add(Regex.Match(field, @"\w+$").Value);
+                for (int i = 1; i <= 2; i++)
+                {
+                    DataRow row = table.Rows.Add();
+                    row["OwnerID"] = 100 * i; row["DocFileDBA"] = 200 * i; row["Flags"] = 0x10 * i; row["FRFlags2"] = 0x100 * i;
+                    row["FolderIndex"] = 3 * i; row["Status"] = 10 + i; row["ToName"] = "Name" + i; row["ToCompany"] = "Company" + i;
+                    var doc = (Document)FormatterServices.GetUninitializedObject(typeof(Document));
+                    typeof(ApiBaseRow).GetField("m_row", member).SetValue(doc, row);
+                    Assert.Equal(new object[] { 100 * i, 200 * i, (Document.DocumentFlags)(0x10UL * (ulong)i | 0x100UL * (ulong)i << 32),
+                        3 * i, (RFApi32.FAXSTAT)(10 + i), "Name" + i, "Company" + i },
+                        new object[] { doc.OwnerID, doc.DocFileDBA, doc.Flags, doc.FolderIndex, doc.Status, doc.ToName, doc.ToCompany });
+                }
+            }
         }
 
         /// <summary>

@@ -81,7 +81,7 @@ namespace OutlookAddInControls.Models
             // The "{System Default}" entry is appended after the server's sheets, so it is the
             // last option, not index 0; the index lists in CoverSheetOptions and coverSheets stay
             // aligned only because both are filled in this order.
-            this.coverSheets.AddFile(new LocalizedString(GetType(), "SystemDefaultCoverSheetLabel", "{System Default}"), WelleTec.Api.Common.LogicalDirectory.CoverSheets, null, "");
+            this.coverSheets.AddFile(new LocalizedString(GetType(), "SystemDefaultCoverSheetLabel", "{System Default}"), WelleTec.Api.Common.LogicalDirectory.FCS, null, "");
             coverSheetSelectedIndex = 0;
 
             this.CoverSheetOptions = new ObservableCollection<string>();

@@ -57,7 +57,7 @@ namespace OutlookAddInControls.Models
                 // The Document may already be cached by an earlier view or page count load;
                 // otherwise it is fetched by the handle stored in the row.
                 if (document == null)
-                    document = parent.Connection.Server.LoadDocument((int)dataRow[Documents.DocHandle.ToString()]);
+                    document = parent.Connection.Server.LoadDocument((int)dataRow[Documents.handle.ToString()]);
                 document.Delete();
                 // The list is rebuilt from the server, so this model and its row are dropped after
                 // a delete.
@@ -73,7 +73,7 @@ namespace OutlookAddInControls.Models
             if (!Directory.Exists(faxFolderPath))
                 Directory.CreateDirectory(faxFolderPath);
             if (document == null)
-                document = parent.Connection.Server.LoadDocument((int)dataRow[Documents.DocHandle.ToString()]);
+                document = parent.Connection.Server.LoadDocument((int)dataRow[Documents.handle.ToString()]);
             LocalFiles imageFiles = document.GetImageFiles(faxFolderPath);
             List<string> imageFilePaths = new List<string>();
             foreach (WelleTec.Api.Client.File file in imageFiles)
@@ -125,8 +125,8 @@ namespace OutlookAddInControls.Models
         }
 
         /// <summary>
-        /// Combines two 32-bit flag columns into one 64-bit value: DocFlags fills bits 0 to 31 and
-        /// DocFlags2 bits 32 to 63. For example, DocFlags 0x1 and DocFlags2 0x2 give
+        /// Combines two 32-bit flag columns into one 64-bit value: Flags fills bits 0 to 31 and
+        /// FRFlags2 bits 32 to 63. For example, Flags 0x1 and FRFlags2 0x2 give
         /// 0x0000000200000001.
         /// </summary>
         protected Document.DocumentFlags Flags
@@ -137,8 +137,8 @@ namespace OutlookAddInControls.Models
                // project enables checked arithmetic.
                unchecked
                {
-                   UInt64 hiword = System.Convert.ToUInt64(dataRow[Documents.DocFlags.ToString()]);
-                   UInt64 loword = System.Convert.ToUInt64(dataRow[Documents.DocFlags2.ToString()]);
+                   UInt64 hiword = System.Convert.ToUInt64(dataRow[Documents.Flags.ToString()]);
+                   UInt64 loword = System.Convert.ToUInt64(dataRow[Documents.FRFlags2.ToString()]);
                    return (Document.DocumentFlags)(hiword | (loword << 32));
                }
             }
@@ -148,8 +148,8 @@ namespace OutlookAddInControls.Models
         public RelayCommand ViewFaxCommand{get; private set;}
         public RelayCommand DeleteFaxCommand{get; private set;}
         public DateTime TransmissionTime { get { return (DateTime)dataRow[Documents.CreationTime.ToString()]; } }
-        public string ToFrom { get { return (string)dataRow[Documents.FromCompany.ToString()]; } }
-        public string Number { get { return (string)dataRow[Documents.ToFaxNumber.ToString()]; } }
+        public string ToFrom { get { return (string)dataRow[Documents.ToCompany.ToString()]; } }
+        public string Number { get { return (string)dataRow[Documents.Destination.ToString()]; } }
         /// <summary>
         /// Empty until the Document is loaded; the first read queues a background load, and the
         /// list refreshes through the "Pages" change notice GetPageCount posts.
@@ -170,9 +170,9 @@ namespace OutlookAddInControls.Models
         }
         public bool Viewed { get { return (this.Flags & Document.DocumentFlags.Viewed) != 0; } }
         public bool Printed { get { return (this.Flags & Document.DocumentFlags.Printed) != 0; } }
-        public string BillingCode1 { get { return (string)dataRow[Documents.BillingCode1.ToString()]; } }
-        public string BillingCode2 { get { return (string)dataRow[Documents.BillingCode2.ToString()]; } }
-        public string UniqueID { get { return (string)dataRow[Documents.MessageID.ToString()]; } }
+        public string BillingCode1 { get { return (string)dataRow[Documents.BillInfo1.ToString()]; } }
+        public string BillingCode2 { get { return (string)dataRow[Documents.BillInfo2.ToString()]; } }
+        public string UniqueID { get { return (string)dataRow[Documents.UniqueID.ToString()]; } }
         public string Status { get { return GetStatusString(); } }
         
         /// <summary>
@@ -181,27 +181,28 @@ namespace OutlookAddInControls.Models
         /// </summary>
         public void GetPageCount()
         {
-            document = parent.Connection.Server.LoadDocument((int)dataRow[Documents.DocHandle.ToString()]);
+            document = parent.Connection.Server.LoadDocument((int)dataRow[Documents.handle.ToString()]);
             SyncContext.Post(delegate(object a) { DoPropertyChanged("Pages"); }, null);
         }
 
         /// <summary>
-        /// Only the low flag word is passed as flags here; DocFlags2 goes in separately. LPRTime is
-        /// read and converted only for voice requests, and otherwise the status time stays 0.
+        /// Only the low flag word is passed as flags here; FRFlags2 goes in separately.
+        /// DelaySendUntilTime is read and converted only for voice requests, and otherwise the
+        /// status time stays 0.
         /// </summary>
         public string GetStatusString()
         {
-            FAXFLAG flags = (FAXFLAG)Convert.ToInt64(dataRow[Documents.DocFlags.ToString()]);
+            FAXFLAG flags = (FAXFLAG)Convert.ToInt64(dataRow[Documents.Flags.ToString()]);
             UInt32 statusTime = 0;
             if ((flags & FAXFLAG.VOICE_REQUEST) != 0)
-                statusTime = Convert.ToUInt32(parent.Connection.Server.LocalTimeToCTime((DateTime)dataRow[Documents.LPRTime.ToString()]));
+                statusTime = Convert.ToUInt32(parent.Connection.Server.LocalTimeToCTime((DateTime)dataRow[Documents.DelaySendUntilTime.ToString()]));
             STATUS_TYPE type = STATUS_TYPE.FAX_UI;
-            return parent.Connection.Server.GetStatus(Convert.ToUInt16(dataRow[Documents.StatusGeneral.ToString()]),
-                Convert.ToUInt16((int)dataRow[Documents.StatusCode.ToString()]),
+            return parent.Connection.Server.GetStatus(Convert.ToUInt16(dataRow[Documents.Status.ToString()]),
+                Convert.ToUInt16((int)dataRow[Documents.ErrorCode.ToString()]),
                 (UInt32)flags, statusTime, 
-                Convert.ToUInt16(dataRow[Documents.PagesSent.ToString()]),
-                Convert.ToUInt32(dataRow[Documents.DocFlags2.ToString()]), 
-                dataRow[Documents.ToFaxNumber.ToString()] != null ? (string)dataRow[Documents.ToFaxNumber.ToString()] : "",
+                Convert.ToUInt16(dataRow[Documents.PagesInFront.ToString()]),
+                Convert.ToUInt32(dataRow[Documents.FRFlags2.ToString()]), 
+                dataRow[Documents.Destination.ToString()] != null ? (string)dataRow[Documents.Destination.ToString()] : "",
                 ref type);
         }
     }

@@ -77,7 +77,7 @@ namespace OutlookAddInControls.Models
             Filter filter = new Filter()
             {
                 folder = CurrentFolder,
-                AndNotFlags = FAXFLAG.DELETED,
+                AndNotFlags = FAXFLAG.F_FF_DELETE,
                 strOrderBy = "Documents.CreationTime DESC",
                 astrUserIDs = new string[] { UserId },
                 iMaxRecords = 1000
