@@ -167,8 +167,7 @@ namespace WelleTec.Api.Common
 			DLGPERM_M_DOC_APPROVAL = DLGP_APPROVEDOCUMENTS, DLGPERM_M_NO_APPROVAL = DLGP_REQUIRESAPPROVAL, DLGPERM_M_NO_APPROVAL_RESTRICTION = 0x20
 		}
 
-		/// <summary>Work request types of the server's queue.</summary>
-		/// <summary>Work request types: bit flags (the work request filters OR them into one mask).</summary>
+		/// <summary>Work request types of the server's queue: bit flags (the work request filters OR them into one mask).</summary>
 		[Flags] public enum REQUESTS : uint
 		{
 			NONE = 0, PRINT = 1u << 0, COMPLETE = 1u << 1, CONVERTLIST = 1u << 2, CONVERTPS = 1u << 3, CONVERTPCL5 = 1u << 4,
