@@ -39,7 +39,7 @@ namespace AlraVia.Orca.P2PPeers
 
         public void Dispose()
         {
-            _host?.Abort();
+            _host?.Close();
         }
 
         public InitiateTransmissionResponse InitiateTransmission(InitiateTransmissionRequest request)
