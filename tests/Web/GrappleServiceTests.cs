@@ -57,7 +57,13 @@ namespace Fax.Suite.Tests.Web
 
         private static ExceptionDetail Fault(Action call)
         {
-            return Assert.Throws<FaultException<ExceptionDetail>>(call).Detail;
+            return Assert.Throws<FaultException<ExceptionDetail>>(() =>
+            {
+                // Under Mono the host at times closes a kept-alive connection just after its answer, as the next call
+                // goes out on it: that call is reset before it reaches a service and is made once more.
+                try { call(); }
+                catch (WebException) { call(); }
+            }).Detail;
         }
     }
 }
