@@ -60,7 +60,7 @@ namespace Fax.Suite.Tests.Web
             return Assert.Throws<FaultException<ExceptionDetail>>(() =>
             {
                 // Under Mono the host at times closes a kept-alive connection just after its answer, as the next call
-                // goes out on it: that call is reset before it reaches a service and is made once more.
+                // goes out on it: that call is reset, and is made once more on a new connection.
                 try { call(); }
                 catch (WebException) { call(); }
             }).Detail;
