@@ -290,12 +290,17 @@ namespace DBPurge
 
 				try
 				{
+					ConnectionInfo tryCI = new ConnectionInfo(System.Globalization.CultureInfo.CurrentUICulture);
+					tryCI.ServerName = dlgOpenServer.ServerName;
+					tryCI.LoginUserID = dlgOpenServer.UserID;
+					tryCI.UseNTAuthorization = dlgOpenServer.UseNTAuth;
+					tryCI.LoginPassword = dlgOpenServer.Password;
+					Server cServer = new Server(tryCI);
+					cServer.OpenConnection();
 					CurCI.ServerName = dlgOpenServer.ServerName;
 					CurCI.LoginUserID = dlgOpenServer.UserID;
 					CurCI.UseNTAuthorization = dlgOpenServer.UseNTAuth;
 					CurCI.LoginPassword = dlgOpenServer.Password;
-					Server cServer = new Server(CurCI);
-					cServer.OpenConnection();
 					bConnected = true;
 					// The server name is stored only after the connection opened.
 					if (dlgOpenServer.ServerName != string.Empty)
