@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.IO;
 using System.Linq;
 using System.Resources;
 using DeploySettings.Deployment;
@@ -20,6 +21,25 @@ namespace Fax.Suite.Tests.Wpf
                 actions.Select(action => action.GetType()));
             Assert.Equal("Deleting CapaSync.", actions[1].TargetActionDescription);
             Assert.Throws<NotSupportedException>(() => DeploymentActionGenerator.GetActions("rfwork"));
+        }
+
+        [Fact]
+        public void AFolderDeployedToItsOwnHostIsLeftAsItIs()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "DeployDir" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            try
+            {
+                File.WriteAllText(Path.Combine(folder, "a.ini"), "x");
+                var action = new DirectoryDeploymentAction(folder);
+                action.DoSourceAction("FAX1").Wait();
+                action.DoTargetAction("fax1").Wait();
+                Assert.Equal("x", File.ReadAllText(Path.Combine(folder, "a.ini")));
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
         }
 
         [Fact]

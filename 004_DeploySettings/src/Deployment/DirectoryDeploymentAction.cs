@@ -70,6 +70,10 @@ namespace DeploySettings.Deployment
                             {
                                 string sourcePath = GetFullPath(SourceHost);
                                 string targetPath = GetFullPath(targetHost);
+                                if (string.Equals(sourcePath, targetPath, StringComparison.OrdinalIgnoreCase))
+                                {
+                                    return;
+                                }
                                 foreach (string file in Directory.GetFiles(sourcePath))
                                 {
                                     string fileName = Path.GetFileName(file);
