@@ -119,10 +119,11 @@ namespace GrapplerService
             using (WelleTecEntities context = new WelleTecEntities(true))
             {
                 int forUserHandle = Int32.Parse(forUserId);
-                Contact contact = context.Contacts.SingleOrDefault(c => c.ID == handle.ToString() && c.OwnerHandle == forUserHandle);
+                Contact contact = context.Contacts.SingleOrDefault(c => c.handle == handle && c.OwnerHandle == forUserHandle);
                 if (contact == null)
                 {
-                    contact = context.Contacts.SingleOrDefault(c => c.ID == handle.ToString());
+                    List<int> otherUsersContacts = GetOtherUsersContacts(forUserHandle);
+                    contact = context.Contacts.SingleOrDefault(c => c.handle == handle && ((c.Flags & SharedFlag) > 0 || otherUsersContacts.Contains(c.OwnerHandle)));
                     if (contact == null)
                     {
                         throw new FaultException<GrapplerFaults.ItemNotFoundFault>(
@@ -214,7 +215,8 @@ namespace GrapplerService
             }
             else
             {
-                id = contact.Name + contact.Company.Substring(0, Math.Min(contact.Company.Length, 18 - contact.Name.Length));
+                string combined = contact.Name + contact.Company;
+                id = combined.Substring(0, Math.Min(combined.Length, 18));
             }
             Contact contactToSave = new Contact()
             {
@@ -267,15 +269,22 @@ namespace GrapplerService
                     }
 
                     int handle = Int32.Parse(contact.Id);
-                    Contact contactToUpdate = context.Contacts.First(c => c.handle == handle);
+                    List<int> allowedOwners = GetOtherUsersContacts(uhandle);
+                    allowedOwners.Add(uhandle);
+                    int newOwnerHandle = Convert.ToInt32(contact.UserId);
+                    if (!allowedOwners.Contains(newOwnerHandle))
+                    {
+                        throw new DbUpdateException("You do not have permission to create or edit contacts.");
+                    }
+                    Contact contactToUpdate = context.Contacts.First(c => c.handle == handle && allowedOwners.Contains(c.OwnerHandle));
 
                     contactToUpdate.ID = contact.Name;
-                    contactToUpdate.OwnerHandle = Convert.ToInt32(contact.UserId);
+                    contactToUpdate.OwnerHandle = newOwnerHandle;
                     contactToUpdate.Name = contact.Name;
                     contactToUpdate.PrimaryVoice = contact.PhoneNumber;
                     contactToUpdate.PrimaryFax = contact.FaxNumber;
                     contactToUpdate.Company = contact.Company;
-                    contactToUpdate.Flags = contact.IsGroup ? GroupFlag : 0;
+                    contactToUpdate.Flags = ((contactToUpdate.Flags ?? 0) & SharedFlag) | (contact.IsGroup ? GroupFlag : 0);
 
                     context.SaveChanges();
                 }
