@@ -196,7 +196,7 @@ namespace GrapplerService
                 {
                     // The first template starts the builder; later ones are appended, with a line
                     // break after each except the last.
-                    if (!string.IsNullOrEmpty(documentActivityMessage.ToString()))
+                    if (!string.IsNullOrEmpty(documentActivityMessage.ToString()) || taskRecordErrors.Count == 1)
                     {
                         if (taskRecordErrors.IndexOf(rerr) == taskRecordErrors.Count - 1)
                             documentActivityMessage.Append(rerr.Data);
