@@ -62,7 +62,7 @@ namespace GrapplerService
                 switch (grapplerWhere.Filter)
                 {
                 case GrappleDocumentFilter.All:
-                    faxes = faxes.Where(d => d.Status != RFStatus.RF_STATUS_SUCCESS && d.Status != RFStatus.RF_SOMESENT);
+                    faxes = faxes.Where(doc => true);
                     break;
 
                 case GrappleDocumentFilter.Successful:
@@ -74,7 +74,7 @@ namespace GrapplerService
                     break;
 
                 case GrappleDocumentFilter.Unread:
-                    faxes = faxes.Where(doc => (doc.Flags.Value & DocumentFlags.FAX_IS_RECEIVED_BIT) != 0 && doc.FolderIndex != (int) FolderIndex.FAX_TRASH);
+                    faxes = faxes.Where(doc => (doc.Flags.Value & DocumentFlags.FAX_IS_RECEIVED_BIT) != 0 && (doc.Flags.Value & DocumentFlags.FAX_IS_UNREAD_BIT) != 0 && doc.FolderIndex != (int) FolderIndex.FAX_TRASH);
                     break;
 
                 case GrappleDocumentFilter.MonitorFaxReceived:
@@ -84,7 +84,7 @@ namespace GrapplerService
                         faxes = faxes.Where(
                             doc =>
                             doc.Histories.Where(h => h.HistoryTRX != null).Max(h => h.TRDateTime) > grapplerWhere.MinTransmitTime &&
-                            doc.Histories.Where(h => h.HistoryTRX != null).Max(h => h.TRDateTime) <= grapplerWhere.MaxTransmitTime);
+                            (!grapplerWhere.MaxTransmitTime.HasValue || doc.Histories.Where(h => h.HistoryTRX != null).Max(h => h.TRDateTime) <= grapplerWhere.MaxTransmitTime));
                     }
                     break;
 
@@ -158,8 +158,8 @@ namespace GrapplerService
 
         public GrappleResultSet<GrappleDocumentPage> GetPages(string id, double? hdpi, double? vdpi, int? width, int? height, int? skip, int? take)
         {
-            List<GrappleDocumentPage> pages = GetPagesLocal(id, hdpi, vdpi, width, height, skip, take).ToList();
-            return new GrappleResultSet<GrappleDocumentPage> {Items = pages.ToList(), TotalCount = pages.Count()};
+            List<GrappleDocumentPage> pages = GetPagesLocal(id, hdpi, vdpi, width, height, null, null).ToList();
+            return new GrappleResultSet<GrappleDocumentPage> {Items = pages.Skip(skip ?? 0).Take(take ?? pages.Count).ToList(), TotalCount = pages.Count()};
         }
 
         public byte[] GetDocument(string id, GrappleDocumentFileFormat format)
