@@ -31,7 +31,7 @@ namespace GrapplerService
                         ErrorToEx = ecode;
                         if (ecode != 0)
                         {
-                            var sb = new StringBuilder();
+                            var sb = new StringBuilder(128);
                             RFaxStringRFaxErr(ecode, sb, 128);
                             // The error text is read into a 128-character buffer and added to the
                             // message.
@@ -78,7 +78,7 @@ namespace GrapplerService
                 ErrorToEx = ecode;
                 if (ecode != 0)
                 {
-                    var sb = new StringBuilder();
+                    var sb = new StringBuilder(128);
                     RFaxStringRFaxErr(ecode, sb, 128);
                     throw new InvalidOperationException("Failed to get unique filename. " + sb);
                 }

@@ -115,7 +115,7 @@ namespace GrapplerService
 
         public static void ThrowWelleTecException(uint result, string message)
         {
-            StringBuilder buffer = new StringBuilder();
+            StringBuilder buffer = new StringBuilder(32);
             RFApi32.RFaxStringRFaxErr(result, buffer, 32);
             throw new FaultException<GeneralFault>(new GeneralFault(new Exception(message + ". " + buffer)));
         }
@@ -170,7 +170,7 @@ namespace GrapplerService
                     return uniqueFileNumber.ToString("x8");
                 }
 
-                var buffer = new StringBuilder();
+                var buffer = new StringBuilder(128);
                 RFApi32.RFaxStringRFaxErr(result, buffer, 128);
                 throw new InvalidOperationException("Failed to get unique filename. " + buffer);
             }
