@@ -41,9 +41,7 @@ namespace GrapplerService
         {
             using (var db = new WelleTecEntities(true))
             {
-                var handle = int.Parse(id);
-
-                var result = db.Printers.First(p => p.handle == handle);
+                var result = db.Printers.First(p => p.NetPrintID == id);
 
                 return new GrapplePrinter
                 {
