@@ -13,7 +13,7 @@ namespace GrapplerService
             {
                 IQueryable<CoverSheet> results = db.CoverSheets;
 
-                var page = results;
+                IQueryable<CoverSheet> page = results.OrderBy(c => c.handle);
 
                 if (skip.HasValue)
                     page = page.Skip(skip.Value);
@@ -34,14 +34,14 @@ namespace GrapplerService
         {
             using (var stream = new System.IO.MemoryStream(Properties.Resources.SamplePage1_png))
             using (var srcBitmap = new System.Drawing.Bitmap(stream))
-            using (var resizedBitmap = new System.Drawing.Bitmap(srcBitmap, width ?? 0, height ?? 0))
+            using (var resizedBitmap = new System.Drawing.Bitmap(srcBitmap, width ?? srcBitmap.Width, height ?? srcBitmap.Height))
             using (var ms = new System.IO.MemoryStream())
             {
-                resizedBitmap.SetResolution(height ?? 0, width ?? 0);
+                resizedBitmap.SetResolution(height ?? srcBitmap.Height, width ?? srcBitmap.Width);
 
                 mediaType = "image/png";
                 resizedBitmap.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
-                return ms.GetBuffer();
+                return ms.ToArray();
             }
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.ServiceModel;
@@ -42,6 +43,9 @@ namespace Fax.Suite.Tests.Web
                     Assert.Equal("System.Data.SqlClient.SqlException", account.InnerException.Type);
                     Assert.Equal(account.Message, Fault(() => new GrappleBillingCodeServiceClient(null).Remote.Get(0, 10)).Message);
                     Assert.Equal(account.Message, Fault(() => new GrappleContactServiceClient(null).Remote.Get("1", null, null, 0, 10, new GrappleContactOrder(), null)).Message);
+                    // A name longer than the 18-character contact ID still gets as far as the database.
+                    var contact = new GrappleContact { Name = "Alexandra Richardson", Company = "Acme", UserId = "1" };
+                    Assert.Equal(account.Type, Record.Exception(() => new GrapplerService.GrappleContactService().Create(contact, "1")).GetType().FullName);
 
                     // The document service needs the fax server's native library first.
                     var documents = Fault(() => new GrappleDocumentServiceClient(null).Remote.GetSingle("1", false));
@@ -53,6 +57,17 @@ namespace Fax.Suite.Tests.Web
                     if (saved != null) key.SetValue(ConnectionValue, saved); else key.DeleteValue(ConnectionValue);
                 }
             }
+        }
+
+        [Theory]
+        [InlineData(null, null)]
+        [InlineData(850, 1100)]
+        public void TemplateImageIsAWholePngWithOrWithoutASize(int? width, int? height)
+        {
+            string mediaType;
+            var png = new GrapplerService.GrappleTemplateService().GetImage("1", null, null, width, height, out mediaType);
+            // A PNG ends with its IEND chunk's checksum, and nothing follows it.
+            Assert.Equal(new byte[] { 0xAE, 0x42, 0x60, 0x82 }, png.Skip(png.Length - 4));
         }
 
         private static ExceptionDetail Fault(Action call)
