@@ -62,8 +62,7 @@ namespace GrapplerService
 
                 //Paging of the result set, first Skip, then Take.
                 var query1 = users;
-                // Paging is applied before the usage and group filters below, so a page can come
-                // back shorter than take, or even empty, while later rows still match.
+                // The group filters below page again after filtering.
                 if (skip != null)
                 {
                     query1 = query1.Skip((int) skip);
@@ -107,7 +106,8 @@ namespace GrapplerService
                                 // Single throws if the filter handle matches no user or more than
                                 // one.
                                 var groupFilterHandle = ctx.Users.Single(u => u.handle == filterhandle).GroupID;
-                                query1 = query1.Where(u => u.GroupID == groupFilterHandle);
+                                users = users.Where(u => u.GroupID == groupFilterHandle);
+                                query1 = Page(users, skip, take);
                                 return new GrappleResultSet<GrappleUser>
                                 {
                                     Items = query1.ToList().Select(UserToOwner).ToList(),
@@ -125,24 +125,24 @@ namespace GrapplerService
                             // Get a list of all the Groups this user can administer
 
                         List<int> groupsWhereAdmin = ctx.Groups
-                                .Where(g => String.Compare(g.Admin, requestingUser.UserID, StringComparison.OrdinalIgnoreCase) == 0
-                                   || String.Compare(g.AltAdmin, requestingUser.UserID, StringComparison.OrdinalIgnoreCase) == 0)
+                                .Where(g => g.Admin.ToUpper() == requestingUser.UserID.ToUpper()
+                                   || g.AltAdmin.ToUpper() == requestingUser.UserID.ToUpper())
                             .Select(gr=> gr.handle).ToList();
 
                             // The groups list is read into memory first, so this Contains becomes
                             // a SQL IN list of group handles. An empty list returns no items.
-                            query1 = query1.Where(u => groupsWhereAdmin.Contains((int)u.GroupID));
+                            users = users.Where(u => groupsWhereAdmin.Contains((int)u.GroupID));
 
                             // The group filter narrows the administered groups further; it never
                             // widens them.
                             if (isfilter)
                             {
                                 var groupFilterHandle = ctx.Users.Single(u => u.handle == filterhandle).GroupID;
-                                query1 = query1.Where(u => u.GroupID == groupFilterHandle);
+                                users = users.Where(u => u.GroupID == groupFilterHandle);
                             }
+                            query1 = Page(users, skip, take);
                             
-                            // TotalCount ignores the admin-group and filter restrictions, so it
-                            // can count users the caller cannot see.
+                            // TotalCount counts only the users the caller can see, before paging.
                             return new GrappleResultSet<GrappleUser>
                             {
                                 Items = query1.ToList().Select(UserToOwner).ToList(),
@@ -154,25 +154,27 @@ namespace GrapplerService
                     case GrappleUserUsage.Sender:
                         //We don't want to be able to use our selves for sender. But for SenderRecipient we want to be able to
                         //send it to ourselves as well.
-                        users = query1.Where(u => u.handle != requestingHandle);
-                        // The reassigned users only changes TotalCount in the Peer case; the items
-                        // still come from query1, which keeps the requesting user.
+                        users = users.Where(u => u.handle != requestingHandle);
+                        query1 = Page(users, skip, take);
+                        // The reassigned users and query1 both exclude the requesting user in the
+                        // Peer case.
                         goto case GrappleUserUsage.Peer;
 
                     //If Recipient, exclude the requesting user
                     case GrappleUserUsage.Recipient:
                         //We don't want to be able to use our selves for sender. But for SenderRecipient we want to be able to
                         //send it to ourselves as well.
-                        users = query1.Where(u => u.handle != requestingHandle);
+                        users = users.Where(u => u.handle != requestingHandle);
+                        query1 = Page(users, skip, take);
                         goto case GrappleUserUsage.Peer;
 
                     //If Admin, exclude all users but the Admin account.
                     case GrappleUserUsage.Administrator:// Admin account
-                        // This filter runs in memory after paging, so the administrator account
-                        // shows up only when it falls within the requested page.
+                        // This filter runs before paging, so the administrator account is found
+                        // wherever it sorts.
                         return new GrappleResultSet<GrappleUser>
                         {
-                            Items = query1.ToList().Where(u => u.UserID == "ADMINISTRATOR").Select(UserToOwner).ToList(),
+                            Items = Page(users.Where(u => u.UserID == "ADMINISTRATOR"), skip, take).ToList().Select(UserToOwner).ToList(),
                             TotalCount = users.Count()
                         };
 
@@ -180,7 +182,7 @@ namespace GrapplerService
                     case GrappleUserUsage.Port:// Admin account
                         return new GrappleResultSet<GrappleUser>
                         {
-                            Items = query1.ToList().Where(u => u.UserID == "ADMINISTRATOR").Select(UserToOwner).ToList(),
+                            Items = Page(users.Where(u => u.UserID == "ADMINISTRATOR"), skip, take).ToList().Select(UserToOwner).ToList(),
                             TotalCount = users.Count()
                         };
 
@@ -256,6 +258,19 @@ namespace GrapplerService
                 handle = int.Parse(user.Id),
                 UserName = user.DisplayName,
             };
+        }
+
+        private static IQueryable<User> Page(IQueryable<User> query, int? skip, int? take)
+        {
+            if (skip != null)
+            {
+                query = query.Skip((int) skip);
+            }
+            if (take != null)
+            {
+                query = query.Take((int) take);
+            }
+            return query;
         }
 
         private static IQueryable<User> OrderBy(IQueryable<User> query, GrappleUserOrder order)
