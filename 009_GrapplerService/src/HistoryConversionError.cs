@@ -24,8 +24,8 @@ namespace GrapplerService
         public override string ToString()
         {
             var result = new StringBuilder().AppendLine(History.GetGlobalizedString("HistoryConversionError.Title"));
-            // A null ErrorMsg throws here; an empty one prints only the title.
-            if(ErrorMsg.Length > 0)
+            // A null or empty ErrorMsg prints only the title.
+            if(!string.IsNullOrEmpty(ErrorMsg))
                 result.Append("\t" + ErrorMsg);
             return result.ToString();
         }
