@@ -203,9 +203,8 @@ namespace GrapplerService
                         break;
 
                     case 265: case 266: case 267:
-                        // This maps hangup 265..267 onto ids 26..28. For example, 265 gives 26,
-                        // which is the same id that T37 hangup 260 produces.
-                        id = (int)HangupStatus - 267 + 28;
+                        // This maps hangup 265..267 onto ids 28..30. For example, 265 gives 28.
+                        id = (int)HangupStatus - 265 + 28;
                         break;
 
                     case 301: // T38HangupStatusRefused - L_GAMMA_T38_REMOTE_HANGUP2

@@ -782,11 +782,10 @@ namespace WelleTec.Api.Client
 				case 259: new_code = (int)HangupStatus - 258 + 24; break;   // BADLINE:NODIALTONE
 				case 260: new_code = (int)HangupStatus - 258 + 24; break;   // BADLINE:NODCPRESENT
 				case 261: new_code = (int)HangupStatus - 258 + 24; break;   // BADLINE:NOLINEVOLTAGE
-				// The offset here is anchored at 267, so 265, 266 and 267 become 26, 27 and 28.
-				// This differs from the 258 range, which starts at 24.
-				case 265: new_code = (int)HangupStatus - 267 + 28; break;   // BADLINE:LINECOLLISION
-				case 266: new_code = (int)HangupStatus - 267 + 28; break;   // BADLINE:REFUSEDTOANSWER
-				case 267: new_code = (int)HangupStatus - 267 + 28; break;   // BADLINE:TOOMANYREFUSED
+				// 265, 266 and 267 become 28, 29 and 30.
+				case 265: new_code = (int)HangupStatus - 265 + 28; break;   // BADLINE:LINECOLLISION
+				case 266: new_code = (int)HangupStatus - 265 + 28; break;   // BADLINE:REFUSEDTOANSWER
+				case 267: new_code = (int)HangupStatus - 265 + 28; break;   // BADLINE:TOOMANYREFUSED
 				case 301: new_code = (int)HangupStatus - 301 + 1; break;    // BADRING:NODOUBLERINGWITHIN15SEC	 // Special60 error.. "no DR with 60 sec"
 				case 302: new_code = (int)HangupStatus - 301 + 1; break;    // BADRING:NODOUBLERINGWITHIN30SEC
 				case 303: new_code = (int)HangupStatus - 301 + 1; break;    // BADRING:NODOUBLERINGWITHIN45SEC
