@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Security.Cryptography;
 using System.Security.Cryptography.Xml;
 using System.Xml;
@@ -7,6 +8,7 @@ using CommonInstall;
 using CommonInstall.Activation.Tasks;
 using CommonInstall.Features;
 using Lorvidex.Solo.Licensing;
+using TaskWizard;
 using WelleTec.Install;
 using Xunit;
 
@@ -67,6 +69,35 @@ namespace Fax.Suite.Tests.Install
 			{
 				File.Delete(file);
 			}
+		}
+
+		[Fact]
+		public void WindowsVersionSwitchAndPropertyTakeTheNamedVersion()
+		{
+			var environment = new CommonInstallEnvironment();
+			environment.Parse(new[] { "-windowsVersion:xp" });
+			Assert.Equal(WindowsVersion.WindowsXP, environment.Windows);
+			environment.Windows = WindowsVersion.Windows2012;
+			Assert.Equal(WindowsProduct.Windows2012Server, environment.Product);
+		}
+
+		class FixedTask : TaskWizard.Task
+		{
+			public FixedTask(TaskVerdict verdict)
+			{
+				typeof(TaskWizard.Task).GetField("verdict", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(this, verdict);
+			}
+		}
+
+		[Fact]
+		public void TasksDoNotRunWhileASubtaskIsBlocked()
+		{
+			var task = new FixedTask(TaskVerdict.Run);
+			task.PreTasks.Add(new FixedTask(TaskVerdict.Unsolvable));
+			var tasks = new TaskCollection();
+			tasks.Add(task);
+			Assert.Equal(TaskVerdict.Unsolvable, tasks.RecursiveVerdict);
+			Assert.Throws<InvalidOperationException>(() => tasks.Run(null, true));
 		}
 	}
 }

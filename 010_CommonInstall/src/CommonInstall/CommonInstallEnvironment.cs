@@ -293,13 +293,13 @@ namespace CommonInstall
 						this.windows = WindowsVersion.WindowsOlder;
 						break;
 					case "2000":
-						this.windows = WindowsVersion.WindowsOlder;
+						this.windows = WindowsVersion.Windows2000;
 						break;
 					case "xp":
-						this.windows = WindowsVersion.WindowsOlder;
+						this.windows = WindowsVersion.WindowsXP;
 						break;
 					case "2003":
-						this.windows = WindowsVersion.WindowsOlder;
+						this.windows = WindowsVersion.Windows2003;
 						break;
 					case "2008":
 						this.windows = WindowsVersion.Windows2008;
@@ -314,7 +314,7 @@ namespace CommonInstall
 						this.product = WindowsProduct.WindowsVista;
 						break;
 					case "newer":
-						this.windows = WindowsVersion.WindowsOlder;
+						this.windows = WindowsVersion.WindowsNewer;
 						break;
 					default:
 						throw new InvalidOperationException(string.Format("Unsupported value '{0}' specified for '{1}' command line parameter.", windowsVerArg, WindowsArg));
@@ -416,7 +416,11 @@ namespace CommonInstall
 					return WindowsProduct.None;
 
 				case WindowsVersion.Windows2008:
+				case WindowsVersion.Windows2008R2:
 					return WindowsProduct.Windows2008Server;
+
+				case WindowsVersion.Windows2012:
+					return WindowsProduct.Windows2012Server;
 
 				case WindowsVersion.WindowsNewer:
 					return WindowsProduct.None;
