@@ -251,9 +251,9 @@ namespace CommonInstall
 
 			if (Settings.ExistingVersion != null)
 			{
-				// Any existing version at or below the minimum is rejected before the switch, even
+				// Any existing version below the minimum is rejected before the switch, even
 				// for upgrade, modify, removal or repair.
-				if (Settings.ExistingVersion <= InstallVersionInfo.MinimumUpgradeVersion)
+				if (Settings.ExistingVersion < InstallVersionInfo.MinimumUpgradeVersion)
 				{
 					throw new Exception(string.Format(loc.Get("CantUpgradeTooOld",
 						"Cannot directly upgrade versions of {0} prior to {1}.  See the Installation Guide for information about migrating from older versions."),
