@@ -143,8 +143,8 @@ namespace CommonInstall
 					}
 
 					yield return modifyPage;
-					// These flags are only ever set here, never cleared. Choosing a different mode
-					// after going Back leaves the earlier flag set too.
+					// Setting one of these flags clears the other two, so choosing a different mode
+					// after going Back leaves only the new mode's flag set.
 					switch (modifyPage.SelectedMode)
 					{
 						case ModifyMode.Repair:
