@@ -113,7 +113,8 @@ namespace CommonInstall.Features
                     IISConfig.ConfigureDashboard(Manager.Settings.InstallFolder, Manager.Settings.WelleTecServerName, Manager.Log);
 
                     // These folders are filled by PreBackupTask during an upgrade and are emptied
-                    // here once configuration is finished.
+                    // here once configuration is finished, except RFREST_Old on an upgrade, which
+                    // PostBackupTask still needs.
                     string tempDashboardDir = Path.Combine(Manager.Settings.InstallFolder, @"WebApps\Dashboard_Old" );
                     string tempRestDashboardDir = Path.Combine(Manager.Settings.InstallFolder, @"WebApps\RFREST_Old");
 
@@ -126,7 +127,7 @@ namespace CommonInstall.Features
                         }
 
                         // Cleaning temp directory
-                        if (Directory.Exists(tempRestDashboardDir))
+                        if (!Manager.Settings.IsUpgrade && Directory.Exists(tempRestDashboardDir))
                         {
                             Directory.Delete(tempRestDashboardDir, true);
                         }
@@ -242,7 +243,9 @@ namespace CommonInstall.Features
                     try
                     {
                         // The order matters: the new file has to be moved out first, because
-                        // File.Move fails when the destination already exists.
+                        // File.Move fails when the destination already exists. A web.config.new
+                        // left in RFREST_Old by an earlier upgrade is removed for the same reason.
+                        File.Delete(restDashboardTempDir + @"/web.config.new");
                         File.Move(restDashboardOrigDir + @"/web.config", restDashboardTempDir + @"/web.config.new");
                         File.Move(restDashboardTempDir + @"/web.config", restDashboardOrigDir + @"/web.config");
                     }
