@@ -134,6 +134,7 @@ namespace CommonInstall.Features
                         // backup exist; otherwise the backup folder is left as it is.
                         if (Directory.Exists(bkupDirEDC) && Directory.Exists(srcDirEDC))
                         {
+                            bool allRestored = true;
                             //directories
                             foreach (string dir in directories)
                             {
@@ -151,9 +152,14 @@ namespace CommonInstall.Features
                                     {
                                         Directory.Move(srcDir, dstDir);
                                     }
+                                    else if (Directory.Exists(srcDir))
+                                    {
+                                        allRestored = false;
+                                    }
                                 }
                                 catch (Exception)
                                 {
+                                    allRestored = false;
                                     Manager.Log.Error($"Error moving {srcDir} directory.");
                                 }
                             }
@@ -179,10 +185,11 @@ namespace CommonInstall.Features
                             }
 
                             //cleanup
+                            if (allRestored)
                             try
                             {
-                                // The backup is deleted even when some moves failed, and those
-                                // failures are only logged.
+                                // The backup is deleted only when every backed-up folder was moved
+                                // back; otherwise it is kept so its data is not lost.
                                 Directory.Delete(srcDirEDC, true);
                             }
                             catch (Exception)
