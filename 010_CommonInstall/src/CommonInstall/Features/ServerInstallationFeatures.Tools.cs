@@ -107,12 +107,13 @@ namespace CommonInstall.Features
                     // absent.
                     string whitelist_config_file = Path.Combine(install_path, "ProtectedModeWhitelistConfig.txt");
 
-                    // No newline is written before or after the entry, so a file that does not end
-                    // in a newline gets this entry joined to its last line, and each run appends
-                    // the entry again.
+                    // The entry is appended on its own line, only when the file does not already
+                    // hold it.
                     string data = @"FILES_ALLOW_ANY=" + printer_port;
 
-                    File.AppendAllText(whitelist_config_file, data);
+                    string existing = File.Exists(whitelist_config_file) ? File.ReadAllText(whitelist_config_file) : "";
+                    if (!existing.Split(new[] { '\r', '\n' }).Any(l => l.Trim() == data))
+                        File.AppendAllText(whitelist_config_file, (existing.Length > 0 && !existing.EndsWith("\n") ? Environment.NewLine : "") + data + Environment.NewLine);
 
                     // The FeatureLockDown policy value 1 makes Reader use the whitelist file
                     // written above.
