@@ -219,6 +219,9 @@ namespace CommonInstall.Features
                     // Other install types read the connection string from the registry; the test
                     // result is not checked, so the tables are removed either way.
                     sqlConnectionString = Utility.ReadRegistryValue("\\HKLM\\Software\\WelleTec", "ADO SqlConnection", string.Empty, Manager.Log);
+                    var connectionStringBuilder = CommonConnectionStringBuilder.FromDbConnectionString(sqlConnectionString);
+                    connectionStringBuilder.DecryptPassword(ProductInfo.Service.Server, null);
+                    sqlConnectionString = connectionStringBuilder.ToSqlConnectionString();
                     var sqlTester = new SqlTester(Manager);
                     sqlTester.TestDatabaseConnection(sqlConnectionString, ServiceCredentials.ExecutingUser, WorkMonitorFeatures.ThrowException);
 
