@@ -38,6 +38,9 @@ namespace CommonInstall.Pages
                     initiallySelectedAction = value;
                 else
                 {
+                    updatingSelectedAction = true;
+                    comboTaskActions.SelectedItem = value;
+                    updatingSelectedAction = false;
                     selectedAction = value;
                     PopulateTaskTree();
                 }
