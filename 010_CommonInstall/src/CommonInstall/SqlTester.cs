@@ -159,8 +159,10 @@ namespace CommonInstall
                 }
                 manager.Log.Verbose(string.Format("Testing \"{0}\" integrated security SQL connection string via impersonation of {1}", scs, args.integratedSecurityUser));
                 // A named user account: the connection runs under impersonation of that user.
-                WelleTecImpersonation.Impersonate(args.integratedSecurityUser);
-                return TryConnecting(args);
+                using (WelleTecImpersonation.Impersonate(args.integratedSecurityUser))
+                {
+                    return TryConnecting(args);
+                }
             }
             // SQL authentication does not depend on the Windows identity.
             manager.Log.Verbose(string.Format("Testing \"{0}\" SQL security SQL connection string as executing user", scs));

@@ -6,14 +6,13 @@ using Fax.Security;
 namespace WelleTec.Tools.Security
 {
 	/// <summary>
-	/// The Impersonate call below returns a disposable that the using block disposes at once, so
-	/// impersonation does not last beyond this method. The method only fails if the credentials are
-	/// rejected.
+	/// Impersonation lasts until the returned disposable is disposed. The method only fails if the
+	/// credentials are rejected.
 	/// </summary>
 	public static class WelleTecImpersonation
 	{
 		[PermissionSet(System.Security.Permissions.SecurityAction.Demand, Name = "FullTrust")]
-		public static void Impersonate(ServiceCredentials user)
+		public static IDisposable Impersonate(ServiceCredentials user)
 		{
 			string username = user.UsernameResolved;
 			string password = user.PasswordResolved;
@@ -39,9 +38,7 @@ namespace WelleTec.Tools.Security
 				account = cred[0];
 			}
 
-			using (Impersonation.Impersonate(domain, account, password, true))
-			{
-			}
+			return Impersonation.Impersonate(domain, account, password, true);
 		}
 
 	}
