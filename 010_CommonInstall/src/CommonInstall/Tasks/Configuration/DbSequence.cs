@@ -129,8 +129,8 @@ namespace CommonInstall.Tasks.Configuration
 		#region Common Pages
 
 		/// <summary>
-		/// The ignore option is enabled, but every caller here treats any result other than Back as
-		/// unreachable.
+		/// The flag shows the Back button; the error page keeps Next disabled, so every caller here
+		/// treats any result other than Back as unreachable.
 		/// </summary>
 		public static PageError GetWrongDatabaseVersionPage(string databaseName, Version version, Version thisVersion)
 		{
