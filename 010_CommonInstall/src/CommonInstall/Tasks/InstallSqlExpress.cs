@@ -179,9 +179,9 @@ namespace CommonInstall.Tasks
             if (!string.IsNullOrEmpty(instance))
                 parms += string.Format( "/INSTANCENAME={0} ", instance);
 
-            //always include this one
+            //always include this one (the install action only when not upgrading)
             //Install local instance of Microsoft SQL Server Express with NT AUTHORITY as admin 
-            parms += string.Format("/ACTION=Install /FEATURES=SQLEngine /ADDCURRENTUSERASSQLADMIN" +
+            parms += string.Format((upgrade ? "" : "/ACTION=Install ") + "/FEATURES=SQLEngine /ADDCURRENTUSERASSQLADMIN" +
                                                                          " /IACCEPTSQLSERVERLICENSETERMS" +
                                                                          " /UPDATEENABLED=FALSE ");
 
@@ -191,6 +191,11 @@ namespace CommonInstall.Tasks
                 parms += string.Format(@"/SQLSVCACCOUNT=""{0}"" ", sqlAccount);
                 parms += string.Format(@"/AGTSVCACCOUNT=""{0}"" ", sqlAccount);
                 parms += string.Format(@"/SQLSYSADMINACCOUNTS=""{0}"" ", sqlAccount);
+                if (!string.IsNullOrEmpty(sqlPassword))
+                {
+                    parms += string.Format(@"/SQLSVCPASSWORD=""{0}"" ", sqlPassword);
+                    parms += string.Format(@"/AGTSVCPASSWORD=""{0}"" ", sqlPassword);
+                }
             }
          
             try
