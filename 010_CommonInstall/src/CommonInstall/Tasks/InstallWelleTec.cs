@@ -69,14 +69,13 @@ using System.Runtime.Serialization;
         #endregion
 
         /// <summary>
-        /// Called at the start of evaluate, to allow skipping this task.
+        /// Called at the start of evaluate, to tell whether this task needs the user's input.
         /// </summary>
-        /// <returns>True to proceed evaluating, False to skip this task.</returns>
+        /// <returns>True to show the install folder page, False to evaluate without input.</returns>
         protected override bool OnPreflight()
         {
-            // Proceeds only when no feature is above the Advertised state and the run is not an
-            // upgrade; an upgrade always skips this task's evaluation, even when features are
-            // installed.
+            // Asks for the install folder only on a fresh install: no feature has reached the
+            // Advertised state and the run is not an upgrade, which keeps the existing folder.
             return ((int)Manager.Features.GetHighestFeatureState() < (int)MsiProductState.Advertised &&
                 !Manager.Settings.IsUpgrade);
         }
