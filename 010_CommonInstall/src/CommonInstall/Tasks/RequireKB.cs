@@ -59,8 +59,8 @@ namespace CommonInstall.Tasks
             // becomes its argument.
             updateFilePath = @"wusa.exe";
 
-            // The update is launched only on 2008. On 2008 R2 only the reboot check runs.
-            if (Manager.Environment.Windows == WindowsVersion.Windows2008)
+            // The update is launched on 2008 and 2008 R2, then the reboot check runs.
+            if (Manager.Environment.Windows == WindowsVersion.Windows2008 || Manager.Environment.Windows == WindowsVersion.Windows2008R2)
             {
                 try
                 {
@@ -71,7 +71,7 @@ namespace CommonInstall.Tasks
                     Manager.Log.Error(string.Format("LaunchInstall:Exception error {0}.  Unable to install update '{1}'.", ex.Message, updateFile));
                 }
             }
-            else if (IsRebootRequired)
+            if (IsRebootRequired)
             {
                 throw new TaskWizardRebootException(loc.Get("WinInstallRequiresReboot", "The Windows Installer requires a reboot."));
             }
