@@ -16,6 +16,7 @@ namespace CommonInstall.Tasks
 
         public ShortcutTask(Fax.Installation.Shortcut.ShortcutLocation location, string subdirectory, string targetPath, string arguments, string shortcutName, string shortcutDescription)
         {
+            shortcut = new Shortcut();
             shortcut.Location = location;
             shortcut.Subdirectory = subdirectory;
             shortcut.Arguments = arguments;
