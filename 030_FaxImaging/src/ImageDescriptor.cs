@@ -207,9 +207,9 @@ namespace Fax.Imaging
 						"XPS document must have pages."));
 				}
 
-				// Once -1 is resolved the array is sized to the pages actually found. An explicit
-				// pageCount larger than the pages left makes GetPageDescriptor index past the end.
-				if (pageCount == -1)
+				// With -1, or a pageCount larger than the pages left, the array is sized to the
+				// pages actually found.
+				if (pageCount == -1 || pageCount > pageTotal)
 				{
 					pageCount = pageTotal;
 				}

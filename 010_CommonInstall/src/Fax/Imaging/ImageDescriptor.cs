@@ -164,9 +164,9 @@ namespace Fax.Imaging
                         );
                 }
 
-                // With -1 the array is sized from the pages actually found. An explicit pageCount
-                // larger than the number found makes the loop index past the end of sequence.
-                if (pageCount == -1)
+                // With -1, or a pageCount larger than the number found, the array is sized from
+                // the pages actually found.
+                if (pageCount == -1 || pageCount > documentPageCount)
                 {
                     pageCount = documentPageCount;
                 }
@@ -223,9 +223,9 @@ namespace Fax.Imaging
                     ));
             }
 
-            // The value is parsed with the current culture, so a comma decimal separator changes
-            // how the value is read.
-            return Double.Parse(resultString);
+            // The value is parsed with the invariant culture, so the current culture's decimal
+            // separator does not change how the value is read.
+            return Double.Parse(resultString, System.Globalization.CultureInfo.InvariantCulture);
         }
 
 
