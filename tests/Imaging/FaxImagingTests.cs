@@ -125,6 +125,16 @@ namespace Fax.Suite.Tests.Imaging
         }
 
         [Fact]
+        public void LeavesCallersStreamOpen()
+        {
+            using (var stream = File.OpenRead(WriteFax(PathOf("fax.tif"), 1)))
+            {
+                using (new TiffFile(stream)) { }
+                Assert.True(stream.CanRead);
+            }
+        }
+
+        [Fact]
         public void TellsWhyPageIsNotFaxable()
         {
             var coarse = WriteFax(PathOf("coarse.tif"), 1, resolution: 100);

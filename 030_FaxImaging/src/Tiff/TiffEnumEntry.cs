@@ -142,13 +142,15 @@ namespace Fax.Imaging.Tiff
         {
             if (this.reader != null)
             {
-                this.reader.Close();
+                // Closing the reader or writer also closes the stream, so a caller's stream is
+                // only flushed.
+                if (this.disposeStreamWhenDone) this.reader.Close();
                 this.reader = null;
             }
 
             if (this.writer != null)
             {
-                this.writer.Close();
+                if (this.disposeStreamWhenDone) this.writer.Close(); else this.writer.Flush();
                 this.writer = null;
             }
 

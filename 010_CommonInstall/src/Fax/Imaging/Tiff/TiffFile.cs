@@ -69,15 +69,15 @@ namespace Fax.Imaging.Tiff
         {
             if (this.reader != null)
             {
-                // Closing the reader also closes the underlying stream, even when the caller owns
-                // it and disposeStreamWhenDone is false.
-                this.reader.Close();
+                // Closing the reader also closes the underlying stream, so it is closed only when
+                // disposeStreamWhenDone is true.
+                if (this.disposeStreamWhenDone) this.reader.Close();
                 this.reader = null;
             }
 
             if (this.writer != null)
             {
-                this.writer.Close();
+                if (this.disposeStreamWhenDone) this.writer.Close(); else this.writer.Flush();
                 this.writer = null;
             }
 
