@@ -17,8 +17,8 @@ namespace Fax.Imaging.Tiff
             switch (this.ValueType)
             {
                 case TiffValueType.Byte:
-                    // Byte values are not sign-extended, so a stored 0xFF reads as 255, not -1.
-                    return bytes.Select(i => (int)i).ToList();
+                    // Byte values are read as signed bytes, so a stored 0xFF becomes -1.
+                    return bytes.Select(i => (int)(sbyte)i).ToList();
 
                 case TiffValueType.UShort:
                     // Two-byte values are read as signed shorts, so 0xFFFF becomes -1.
