@@ -129,7 +129,7 @@ namespace Fax.Imaging.Tiff {
         public static void Rewrite(string file) {
             // The copy is written to a temp file first, so the original is touched only after a
             // full copy succeeds.
-            string destinationFileName = Path.GetTempFileName();
+            string destinationFileName = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(file)), Path.GetRandomFileName());
             
             try {
                 using (TiffFile destinationFile = new TiffFile(destinationFileName, TiffFileMode.Create, Endian.Little))

@@ -162,7 +162,7 @@ namespace Fax.Imaging.Tiff
         {
             // The whole copy is built in a temporary file first, so the original is replaced only
             // after every page has been written.
-            var temporaryFile = Path.GetTempFileName();
+            var temporaryFile = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(file)), Path.GetRandomFileName());
             try
             {
                 using (var destination = new TiffFile(temporaryFile, TiffFileMode.Create, Endian.Little))
