@@ -141,7 +141,7 @@ namespace Fax.Imaging
         /// <returns>The number of pages saved.</returns>
         public int Save(string outputFilename, EncoderValue compression)
         {
-            return CreateMultipageTiff(outputFilename, compression, tags, Pages);
+            return CreateMultipageTiff(outputFilename, compression, tags, Pages, false);
         }
 
         /// <summary>
@@ -172,6 +172,14 @@ namespace Fax.Imaging
             Justification = "Detects any file error and prevents trying to delete a file that wasn't created.")]
         public static int CreateMultipageTiff(string outputFilename, EncoderValue compression, IEnumerable<PropertyItem> tags, IEnumerable<Image> pagesToEnumerate)
         {
+            return CreateMultipageTiff(outputFilename, compression, tags, pagesToEnumerate, true);
+        }
+
+        /// <summary>
+        /// Creates a multipage tiff, optionally leaving the enumerated source pages undisposed.
+        /// </summary>
+        private static int CreateMultipageTiff(string outputFilename, EncoderValue compression, IEnumerable<PropertyItem> tags, IEnumerable<Image> pagesToEnumerate, bool disposePages)
+        {
             DateTime startTime = DateTime.UtcNow;
 
             EncoderParameters encoderParameters = new EncoderParameters(2);
@@ -199,6 +207,7 @@ namespace Fax.Imaging
             saveParameters.Param[0] = new EncoderParameter(Encoder.SaveFlag, (long)EncoderValue.Flush);
 
             Image result = null;
+            Image firstPage = null;
             int imageCount;
 
             try
@@ -214,10 +223,7 @@ namespace Fax.Imaging
                     {
                         if (imageToAdd.PixelFormat != PixelFormat.Format1bppIndexed)
                         {
-                            using (imageToAdd)
-                            {
-                                blended = ConvertToBitonal((Bitmap) imageToAdd);
-                            }
+                            blended = ConvertToBitonal((Bitmap) imageToAdd);
                         }
                     }
 
@@ -231,6 +237,7 @@ namespace Fax.Imaging
                         blended.Save(outputFilename, tiffCodec, encoderParameters);
 
                         result = blended;
+                        firstPage = imageToAdd;
                     }
                     else
                     {
@@ -252,9 +259,14 @@ namespace Fax.Imaging
             }
             finally
             {
-                if (result != null)
+                if (result != null && (disposePages || result != firstPage))
                 {
                     result.Dispose();
+                }
+
+                if (firstPage != null && disposePages && firstPage != result)
+                {
+                    firstPage.Dispose();
                 }
 
                 Log.Info(LogLevel.Diagnostic, "CreateMultipageTiff took {0} seconds to execute.", (DateTime.UtcNow - startTime).TotalSeconds);

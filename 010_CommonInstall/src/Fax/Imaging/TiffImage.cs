@@ -221,7 +221,7 @@ namespace Fax.Imaging
         /// <returns>Number of pages in combined Tiff.</returns>
         public int Save(string outputFilename, EncoderValue compression)
         {
-            return CreateMultipageTiff(outputFilename, compression, tags, Pages);
+            return CreateMultipageTiff(outputFilename, compression, tags, Pages, false);
         }
 
         /// <summary>
@@ -246,6 +246,14 @@ namespace Fax.Imaging
         /// <returns>Number of pages added to tiff.</returns>
         public static int CreateMultipageTiff(string outputFilename, EncoderValue compression, IEnumerable<PropertyItem> tags, IEnumerable<Image> pagesToEnumerate)
         {
+            return CreateMultipageTiff(outputFilename, compression, tags, pagesToEnumerate, true);
+        }
+
+        /// <summary>
+        /// Creates a multipage tiff, optionally leaving the enumerated source pages undisposed.
+        /// </summary>
+        private static int CreateMultipageTiff(string outputFilename, EncoderValue compression, IEnumerable<PropertyItem> tags, IEnumerable<Image> pagesToEnumerate, bool disposePages)
+        {
             var start = DateTime.UtcNow;
             var firstParams = new EncoderParameters(2);
             var multipageIntermediateParams = new EncoderParameters(2);
@@ -264,6 +272,7 @@ namespace Fax.Imaging
             multipageFinalParams.Param[0] = new EncoderParameter(Encoder.SaveFlag, (Int32)EncoderValue.Flush);
 
             Image compressedImage = null;
+            Image firstPage = null;
 
             try
             {
@@ -275,10 +284,7 @@ namespace Fax.Imaging
                     {
                         if (image.PixelFormat != PixelFormat.Format1bppIndexed)
                         {
-                            using (image)
-                            {
-                                image2 = ConvertToBitonal((Bitmap)image);
-                            }
+                            image2 = ConvertToBitonal((Bitmap)image);
                         }
                     }
 
@@ -292,6 +298,7 @@ namespace Fax.Imaging
                         // First image -- create the file with SaveFlag = MultiFrame.
                         image2.Save(outputFilename, codecInfo, firstParams);
                         compressedImage = image2;
+                        firstPage = image;
                     }
                     else
                     {
@@ -317,9 +324,14 @@ namespace Fax.Imaging
             }
             finally
             {
-                if (compressedImage != null)
+                if (compressedImage != null && (disposePages || compressedImage != firstPage))
                 {
                     compressedImage.Dispose();
+                }
+
+                if (firstPage != null && disposePages && firstPage != compressedImage)
+                {
+                    firstPage.Dispose();
                 }
 
                 Log.Info(LogLevel.Debug, "CreateMultipageTiff took {0} seconds to execute.", (DateTime.UtcNow - start).TotalSeconds);
