@@ -163,13 +163,13 @@ namespace Fax.Imaging {
 
 			var offset = new Point((targetSize.Width - fittedSize.Width)/2, (targetSize.Height - fittedSize.Height)/2);
 
-			string docViewport = string.Format("{0},{1},{2},{3}",
+			string docViewport = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0},{1},{2},{3}",
 				offset.X,
 				offset.Y,
 				fittedSize.Width,
 				fittedSize.Height);
 
-			string docViewbox = string.Format("0,0,{0},{1}",
+			string docViewbox = string.Format(System.Globalization.CultureInfo.InvariantCulture, "0,0,{0},{1}",
 				sourceDescriptor.Width*96,
 				sourceDescriptor.Height*96);
 

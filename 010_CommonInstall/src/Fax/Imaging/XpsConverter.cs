@@ -222,13 +222,12 @@ namespace Fax.Imaging
                 (targetPageBounds.Width - sz.Width)/2,
                 (targetPageBounds.Height - sz.Height)/2);
 
-            // string.Format uses the current culture, so on locales with a comma decimal separator
-            // fractional values would merge with the list separators; the page size attributes use
-            // InvariantCulture instead.
-            var strAdjusted = string.Format("{0},{1},{2},{3}", position.X, position.Y, sz.Width, sz.Height);
+            // InvariantCulture keeps the decimal separator distinct from the list separators, as
+            // the page size attributes do.
+            var strAdjusted = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3}", position.X, position.Y, sz.Width, sz.Height);
 
                 //Since the dpi are now all at dpi, the actual box that the source needs to fit into is the same as the Source image pixel width/height,
-            string strSourceRect = string.Format("0,0,{0},{1}",
+            string strSourceRect = string.Format(CultureInfo.InvariantCulture, "0,0,{0},{1}",
                                                  // Step 5: Place the final rectangle in XPS Compatible Coorindates
                                                  // stick to the source image pixel width
                                                  sourceDescriptor.Width*dpi, sourceDescriptor.Height*dpi);
