@@ -36,12 +36,13 @@ namespace Fax.Imaging
 
                 // Any of these statuses ends the wait, so a blocked, offline or failed job returns
                 // without an error being raised.
-                while (info.JobStatus != PrintJobStatus.Blocked
-                   && info.JobStatus != PrintJobStatus.UserIntervention
-                   && info.JobStatus != PrintJobStatus.Deleted
-                   && info.JobStatus != PrintJobStatus.Error
-                   && info.JobStatus != PrintJobStatus.Offline
-                   && info.JobStatus != PrintJobStatus.Completed)
+                while ((info.JobStatus & (PrintJobStatus.Blocked
+                   | PrintJobStatus.UserIntervention
+                   | PrintJobStatus.Deleted
+                   | PrintJobStatus.Error
+                   | PrintJobStatus.Offline
+                   | PrintJobStatus.Printed
+                   | PrintJobStatus.Completed)) == 0)
                 {
                     // The cancel check also paces the loop; a check that returns at once makes
                     // this a busy spin.

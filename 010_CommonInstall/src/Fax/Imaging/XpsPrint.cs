@@ -49,14 +49,15 @@ namespace Fax.Imaging
 					// Status is cached on the job object, so it must be refreshed before each
 					// check or the loop would spin on stale state.
 					jobInfo.Refresh();
-					// Blocked, needing intervention, deleted, error, offline and completed all end
+					// Blocked, needing intervention, deleted, error, offline, printed and completed all end
 					// the wait without cancelling and without reporting failure.
-					if (jobInfo.JobStatus == PrintJobStatus.Blocked ||
-						jobInfo.JobStatus == PrintJobStatus.UserIntervention ||
-						jobInfo.JobStatus == PrintJobStatus.Deleted ||
-						jobInfo.JobStatus == PrintJobStatus.Error ||
-						jobInfo.JobStatus == PrintJobStatus.Offline ||
-						jobInfo.JobStatus == PrintJobStatus.Completed)
+					if ((jobInfo.JobStatus & (PrintJobStatus.Blocked |
+						PrintJobStatus.UserIntervention |
+						PrintJobStatus.Deleted |
+						PrintJobStatus.Error |
+						PrintJobStatus.Offline |
+						PrintJobStatus.Printed |
+						PrintJobStatus.Completed)) != 0)
 						break;
 					//If told to stop, cancel the job and stop waiting.
 					if (!canContinue(jobInfo.JobStatus))
