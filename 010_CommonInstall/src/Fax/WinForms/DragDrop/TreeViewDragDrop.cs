@@ -207,7 +207,8 @@ namespace Fax.WinForms.DragDrop
     protected override void OnItemDrag(ItemDragEventArgs e)
     {
 	    base.OnItemDrag (e);
-      if ( e.Button == MouseButtons.Left && SelectedNode != null && NodeCanBeDrug( SelectedNode ) )
+      TreeNode tnDragged = e.Item as TreeNode;
+      if ( e.Button == MouseButtons.Left && tnDragged != null && NodeCanBeDrug( tnDragged ) )
       {
         DoDragDrop( e.Item, DragDropEffects.Move | DragDropEffects.Copy );
       }
@@ -313,6 +314,8 @@ namespace Fax.WinForms.DragDrop
       g.DrawLine( p, dlc.LeftEdge + 1, dlc.LineVPosition - 2, dlc.LeftEdge + 1, dlc.LineVPosition + 1);
       g.DrawLine( p, dlc.RightEdge, dlc.LineVPosition - 3, dlc.RightEdge, dlc.LineVPosition + 2);
       g.DrawLine( p, dlc.RightEdge - 1, dlc.LineVPosition - 2, dlc.RightEdge - 1, dlc.LineVPosition + 1);
+      g.Dispose();
+      p.Dispose();
     }
     #endregion Helper functions
 
