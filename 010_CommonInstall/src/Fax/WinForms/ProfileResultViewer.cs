@@ -216,7 +216,7 @@ namespace Fax.WinForms
             long delta = maxValue - minValue;
             if (delta == 0)
             {
-                delta = minValue;
+                delta = 1;
             }
             foreach (ListViewItem item in resultsList.Items)
             {
