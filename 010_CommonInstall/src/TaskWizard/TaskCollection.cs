@@ -98,9 +98,9 @@ namespace TaskWizard
 
 				foreach (Task task in this)
 				{
-					if (task.Verdict.IsWorse(verdict))
+					if (task.RecursiveVerdict.IsWorse(verdict))
 					{
-						verdict = task.Verdict;
+						verdict = task.RecursiveVerdict;
 					}
 				}
 
