@@ -178,9 +178,9 @@ namespace WelleTec.Install.Base
                         searchText = "[X] ISAPI Extensions  [Web-ISAPI-Ext]";
                         searchText2 = "[X] ISAPI Extensions                        Web-ISAPI-Ext";
                         break;
-                    case ServerFeature.DOTNETTHREEOH: //Not a real feature..it's the same as ISAPI
+                    case ServerFeature.DOTNETTHREEOH:
                         searchText = "[X] .NET Framework 3.0  [NET-Framework-Core]";
-                        searchText2 = "[X] ISAPI Extensions                        Web-ISAPI-Ext";
+                        searchText2 = searchText;
                         break;
                     case ServerFeature.FTPSERVERIIS70: //Not a real feature in 2012
                         searchText = "[X] FTP Publishing Service  [Web-Ftp-Publishing]";

@@ -191,8 +191,8 @@ namespace WelleTec.Install.Base
                         break;
                     case ServerFeature.DOTNETTHREEOH:
                         isPresentForWin2xxx = @"[X] .NET Framework 3.0  [NET-Framework-Core]";
-                        // This Server 2012 string is the same one used for ISAPIEXT.
-                        isPresentForWin2012 = @"[X] ISAPI Extensions                        Web-ISAPI-Ext";
+                        // No Server 2012 string is set here, so the Length check below skips it.
+                        isPresentForWin2012 = "";
                         break;
                     case ServerFeature.FTPSERVERIIS70:
                         // No Server 2012 string is set here, so the Length check below skips it.
