@@ -247,9 +247,8 @@ namespace WelleTec.Install.Base
         [System.Runtime.InteropServices.ComVisible(false)]
         public void CreateShortcut(string programGroup)
         {
-            // Only the target path is expanded, while Arguments is passed as set, with its tags
-            // still in place.
-            var newShortcut = new Fax.Installation.Shortcut(Location, Subdirectory, TargetPathExpanded, Arguments, Name, Description);
+            // The target path and the arguments are both passed with their tags expanded.
+            var newShortcut = new Fax.Installation.Shortcut(Location, Subdirectory, TargetPathExpanded, Arguments == null ? null : ArgumentsExpanded, Name, Description);
             newShortcut.CreateShortcut(programGroup);
         }
 
