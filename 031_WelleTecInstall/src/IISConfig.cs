@@ -451,7 +451,7 @@ namespace WelleTec.Install {
           Server2K8.AddServerFeature(ServerFeature.ASPDOTNET, traceLog);
         }
 
-        if (iisVersion == IIS_EIGHT) {
+        if (iisVersion != IIS_SEVEN && iisVersion != IIS_SEVEN_5) {
           Server2K8.AddServerFeature(ServerFeature.ASPDOTNET45, traceLog);
           SetIIS8ClassicNet45AppPool(name, traceLog);
         }
@@ -566,7 +566,7 @@ namespace WelleTec.Install {
 
           needsReboot |= needBoot;
         }
-        else if (iisVersion == IIS_EIGHT) {
+        else {
           CreateIIS7App(name, folderSecureDocs, traceLog);
 
           Server2K8.InstallPath = installFolder;
@@ -630,14 +630,16 @@ namespace WelleTec.Install {
 
         IIS.DotNet40OnlyRegIIS(traceLog);
 
+        int iisVersion = IISVersion();
+        bool iis8 = iisVersion >= IIS_EIGHT && iisVersion != IIS_SEVEN_5;
         if (IIS.ExistsVirtualDir(@"/XeroxDIB/")) {
-          SetIIS7ClassicNet40AppPool("XeroxDIB", traceLog);
+          if (iis8) SetIIS8ClassicNet45AppPool("XeroxDIB", traceLog); else SetIIS7ClassicNet40AppPool("XeroxDIB", traceLog);
         }
         if (IIS.ExistsVirtualDir(@"/RicohDIB/")) {
-          SetIIS7ClassicNet40AppPool("RicohDIB", traceLog);
+          if (iis8) SetIIS8ClassicNet45AppPool("RicohDIB", traceLog); else SetIIS7ClassicNet40AppPool("RicohDIB", traceLog);
         }
         if (IIS.ExistsVirtualDir(@"/DIB/")) {
-          SetIIS7ClassicNet40AppPool("DIB", traceLog);
+          if (iis8) SetIIS8ClassicNet45AppPool("DIB", traceLog); else SetIIS7ClassicNet40AppPool("DIB", traceLog);
         }
 
       }
@@ -954,7 +956,7 @@ namespace WelleTec.Install {
 
       //remove the Temp folder
       folderWebUtil = Path.Combine(folderWebUtil, @"Temporary Files");
-      System.IO.Directory.Delete(folderWebUtil, true);
+      if (System.IO.Directory.Exists(folderWebUtil)) System.IO.Directory.Delete(folderWebUtil, true);
     }
 
     /// <summary>

@@ -612,14 +612,13 @@ namespace WelleTec.Install
 				
 				WelleTec.Install.Base.Server2K8.InstallPath = installFolder;
 				WelleTec.Install.Base.Server2K8.AddServerFeature(Install.Base.ServerFeature.ISAPIEXT, traceLog);
-				// IIS 7.x adds ASP.NET here, but the pool choice below depends only on whether the
-				// version equals 8. IIS 10 therefore gets the 4.0 Classic pool without the 4.5
-				// feature.
+				// IIS 7.x adds ASP.NET here and uses the 4.0 Classic pool. Later versions, such as
+				// 8 and 10, get the 4.5 feature and the 4.5 Classic pool.
 				if (iisVer == IIS_SEVEN || iisVer == IIS_SEVEN_5)
 				{
                     WelleTec.Install.Base.Server2K8.AddServerFeature(Install.Base.ServerFeature.ASPDOTNET, traceLog);
 				}
-				if (iisVer == IIS_EIGHT)
+				if (iisVer != IIS_SEVEN && iisVer != IIS_SEVEN_5)
 				{
                     WelleTec.Install.Base.Server2K8.AddServerFeature(Install.Base.ServerFeature.ASPDOTNET45, traceLog);
                     SetIIS8ClassicNet45AppPool(aName, traceLog);
@@ -736,8 +735,8 @@ namespace WelleTec.Install
 
 
 			int iisVer = IISVersion();
-			// Only versions below 7, 7.0, 7.5 and 8 are handled. For any other version, such as
-			// 10, no application is created and only the event source is registered.
+			// Versions below 7 use the metabase, 7.0 and 7.5 use the 4.0 Classic pool, and any
+			// later version, such as 8 or 10, uses the 4.5 Classic pool.
 			if (iisVer < IIS_SEVEN)
 			{
 				WelleTec.Install.Base.IISVirDir certifiedDelivery = new WelleTec.Install.Base.IISVirDir(aName, aPath);
@@ -769,7 +768,7 @@ namespace WelleTec.Install
 				// reported.
 				reboot |=  aspRequired;
 			}
-            else if (iisVer == IIS_EIGHT)
+            else
             {
                 CreateIIS7App(aName, aPath, traceLog);
 
@@ -825,6 +824,8 @@ namespace WelleTec.Install
 				traceLog.Info(string.Format("Configure EDC for a new install"));
 
                 WelleTec.Install.Base.Server2K8.InstallPath = installFolder;
+                int iisVer = IISVersion();
+                bool iis8 = iisVer >= IIS_EIGHT && iisVer != IIS_SEVEN_5;
                 rebootRequired = WelleTec.Install.Base.Server2K8.AddServerFeature(Install.Base.ServerFeature.ASPDOTNET, traceLog);
                 // is2008R2 picks the ASP feature name, because the feature identifier differs
                 // between Server 2008 R2 and Server 2012.
@@ -832,11 +833,11 @@ namespace WelleTec.Install
 
                 WelleTec.Install.Base.IIS.DotNet40OnlyRegIIS(traceLog);
 
-                // Only device applications that already exist are moved. This always uses the IIS
-                // 7 pool method, whatever the IIS version.
-                if (WelleTec.Install.Base.IIS.ExistsVirtualDir("/XeroxDIB/")) { SetIIS7ClassicNet40AppPool("XeroxDIB", traceLog); }
-                if (WelleTec.Install.Base.IIS.ExistsVirtualDir("/RicohDIB/")) { SetIIS7ClassicNet40AppPool("RicohDIB", traceLog); }
-                if (WelleTec.Install.Base.IIS.ExistsVirtualDir("/DIB/")) { SetIIS7ClassicNet40AppPool("DIB", traceLog); }
+                // Only device applications that already exist are moved. IIS 8 and later use the
+                // 4.5 Classic pool; earlier versions use the 4.0 Classic pool.
+                if (WelleTec.Install.Base.IIS.ExistsVirtualDir("/XeroxDIB/")) { if (iis8) { SetIIS8ClassicNet45AppPool("XeroxDIB", traceLog); } else { SetIIS7ClassicNet40AppPool("XeroxDIB", traceLog); } }
+                if (WelleTec.Install.Base.IIS.ExistsVirtualDir("/RicohDIB/")) { if (iis8) { SetIIS8ClassicNet45AppPool("RicohDIB", traceLog); } else { SetIIS7ClassicNet40AppPool("RicohDIB", traceLog); } }
+                if (WelleTec.Install.Base.IIS.ExistsVirtualDir("/DIB/")) { if (iis8) { SetIIS8ClassicNet45AppPool("DIB", traceLog); } else { SetIIS7ClassicNet40AppPool("DIB", traceLog); } }
 			}
 			else
 			{
@@ -1212,9 +1213,11 @@ namespace WelleTec.Install
 
             //delete the old temporary files folder
             cPath = Path.Combine(cPath, @"Temporary Files");
-            // Directory.Delete throws DirectoryNotFoundException if Temporary Files is already
-            // gone, which ends the deconfigure with an exception.
-            Directory.Delete(cPath, true);
+            // The folder is deleted only if it still exists.
+            if (Directory.Exists(cPath))
+            {
+                Directory.Delete(cPath, true);
+            }
 		}
 
 		#endregion
