@@ -30,7 +30,7 @@ namespace WelleTec.Install
             {
                 return UpgradeSituation.TooOld;
             }
-            if (ThisVersion >= existingVersion && existingVersion < nextVersion)
+            if (ThisVersion == existingVersion && existingVersion < nextVersion)
             {
                 return UpgradeSituation.NoNeedToUpgrade;
             }

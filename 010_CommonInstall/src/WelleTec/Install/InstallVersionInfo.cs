@@ -49,13 +49,13 @@ namespace WelleTec.Install
                 return UpgradeSituation.TooOld;
             }
 
-            if ((ThisVersion >= existingVersion) && (existingVersion < nextVersion))
+            if ((ThisVersion == existingVersion) && (existingVersion < nextVersion))
             {
                 return UpgradeSituation.NoNeedToUpgrade;
             }
 
-            // Only reached when the existing version is newer than this build, so this branch
-            // always applies and the final return is never reached.
+            // Reached when the existing version differs from this build; a newer one is too new,
+            // and an older one falls through to the final return.
             if ((existingVersion >= nextVersion) || (existingVersion > ThisVersion))
             {
                 return UpgradeSituation.TooNew;
