@@ -91,6 +91,9 @@ public class PortRange
                 return PortRangeComparison.PartialOverlap;
             }
         }
+        else if (this.first >= other.First  &&  this.last <= other.Last) {
+            return PortRangeComparison.PartialOverlap;
+        }
         else {
             return PortRangeComparison.NoOverlap;
         }

@@ -128,9 +128,9 @@ namespace WelleTec.Install
         [ComVisible(false)]
         public PortRangeComparison Compare(PortRange other)
         {
-            // The result is not symmetric: when other strictly contains this range, neither branch
-            // below matches and the result is PartialOverlap or NoOverlap. For 10-20 against 5-30
-            // the result is NoOverlap.
+            // The result is not symmetric: when other strictly contains this range, the result is
+            // PartialOverlap rather than FullyContained. For 10-20 against 5-30 the result is
+            // PartialOverlap.
             if (this.first == other.First && this.last == other.Last)
             {
                 return PortRangeComparison.Exact;
@@ -156,6 +156,11 @@ namespace WelleTec.Install
                 {
                     return PortRangeComparison.FullyContained;
                 }
+                return PortRangeComparison.PartialOverlap;
+            }
+            
+            if (this.first >= other.First && this.last <= other.Last)
+            {
                 return PortRangeComparison.PartialOverlap;
             }
             
