@@ -280,14 +280,13 @@ namespace WelleTec.Install {
 			try {
 				PortRangeCollection windowsReservedPorts = GetWindowsReservedPorts();
 				int matchingRanges = 0;
-				foreach(PortRange windows in windowsReservedPorts) {
-					foreach(PortRange welletec in welletecRanges) {
+				foreach(PortRange welletec in welletecRanges) {
+					foreach(PortRange windows in windowsReservedPorts) {
 						PortRangeComparison comparison = windows.Compare(welletec);
-						// Counts pairs of ranges. A WelleTec range matched by two Windows entries
-						// counts twice, which could make the total reach the number of WelleTec
-						// ranges while another range is still missing.
+						// Counts each WelleTec range once, however many Windows entries cover it.
 						if(comparison == PortRangeComparison.Exact || comparison == PortRangeComparison.FullyContained) {
 							++matchingRanges;
+							break;
 						}
 					}
 				}

@@ -52,22 +52,22 @@ namespace WelleTec.Install
 		[ComVisible(false)]
 		public static ReservedPortsStatus GetStatus()
 		{
-			// Counts each pair of a Windows entry and a WelleTec range that compares Exact or
+			// Counts each WelleTec range that at least one Windows entry matches Exact or
 			// FullyContained. The result is Reserved only when that total equals the number of
 			// WelleTec ranges. Any exception yields Error instead of throwing.
 			try
 			{
 				PortRangeCollection ports = GetWindowsReservedPorts();
 				int foundMatch = 0;
-				foreach (PortRange pr1 in ports)
+				foreach (PortRange prs in welletecRanges)
 				{
-					foreach (PortRange prs in welletecRanges)
+					foreach (PortRange pr1 in ports)
 					{
 						PortRangeComparison pc = pr1.Compare(prs);
 						if (pc == PortRangeComparison.Exact || pc == PortRangeComparison.FullyContained)
 						{
 							foundMatch++;
-							continue;
+							break;
 						}
 					}
 				}
