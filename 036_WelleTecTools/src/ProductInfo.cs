@@ -719,7 +719,7 @@ namespace WelleTec.Tools
         {
             bool bInstalled = false;
 
-            string strKey = RegistryUtil.MakeRemotePath(strComputer, InstallKey);
+            string strKey = RegistryUtil.MakeRemotePath(strComputer, InstallSettingsKey);
 
             try
             {
@@ -1017,7 +1017,7 @@ namespace WelleTec.Tools
                 }
 
                 {
-                    string file = Path.Combine(GetLogicalFolder(Environment.MachineName, LogicalFolder.RFBoard), @"Voices\010.vox");
+                    string file = Path.Combine(GetLogicalFolder(computer, LogicalFolder.RFBoard), @"Voices\010.vox");
 
                     if (File.Exists(file))
                     {

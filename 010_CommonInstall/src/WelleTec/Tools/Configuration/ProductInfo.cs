@@ -81,7 +81,7 @@ namespace WelleTec.Tools.Configuration
 		public static bool IsExchConnectorInstalled(string strComputer)
 		{
 			bool fExists = false;
-			string installKeyMachine = RegistryUtil.MakeRemotePath(strComputer, InstallKey);
+			string installKeyMachine = RegistryUtil.MakeRemotePath(strComputer, InstallSettingsKey);
 
 			// Check product settings first 
 			try
@@ -774,7 +774,7 @@ namespace WelleTec.Tools.Configuration
 									  "VersionString");
 									vReturn = new Version(strProdVersion);
 								}
-								else if (iPack == 0 || iFix == -1)
+								else if (iPack <= 0 || iFix == -1)
 								{
 									// Service Pack hasn't been installed, keep the version major and
 									// minor the same and use the build number from the file.
@@ -1133,7 +1133,7 @@ namespace WelleTec.Tools.Configuration
 				}
 
 				//Check if Voice File is present
-				string strFile = Path.Combine(GetLogicalFolder(Environment.MachineName, LogicalFolder.RFBoard), "Voices\\010.vox");
+				string strFile = Path.Combine(GetLogicalFolder(computer, LogicalFolder.RFBoard), "Voices\\010.vox");
 				if (File.Exists(strFile))
 				{
 					components |= WelleTecComponents.Hardware;
