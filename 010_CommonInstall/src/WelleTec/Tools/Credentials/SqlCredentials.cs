@@ -155,12 +155,16 @@ namespace WelleTec.Tools.Credentials
         {
             // Under Windows authentication the Integrated Security clause is added and the user id
             // and password are still written but have no effect; with SQL authentication they are
-            // the actual login, for example "user id=sa;data source=SRV;initial
-            // catalog=master;password=pw".
-            string connectionString = string.Format("user id={0};{4}data source={1};initial catalog={2};password={3}",
-                Username,
-                SqlServer, database, Password,
-                (Auth == SqlAuth.Windows) ? "Integrated Security=true;" : "");
+            // the actual login, for example user id sa with password pw on data source SRV and
+            // initial catalog master.
+            SqlConnectionStringBuilder builder = new SqlConnectionStringBuilder();
+            builder.UserID = Username ?? string.Empty;
+            if (Auth == SqlAuth.Windows)
+                builder.IntegratedSecurity = true;
+            builder.DataSource = SqlServer ?? string.Empty;
+            builder.InitialCatalog = database ?? string.Empty;
+            builder.Password = Password ?? string.Empty;
+            string connectionString = builder.ConnectionString;
 
             return connectionString;
         }
