@@ -63,11 +63,12 @@ namespace WelleTec.Tools
 
         /// <summary>
         /// Copies every field through the public constructor, so Display and Publisher are trimmed
-        /// again, and RegKey and ServiceAccountPrefix return to their defaults.
+        /// again; RegKey and ServiceAccountPrefix are copied too.
         /// </summary>
         internal static ProcessDescriptor Clone(ProcessDescriptor desc)
         {
-            return new ProcessDescriptor(desc.Exe, desc.Display, desc.Publisher, desc.Name, desc.StartOrder, desc.StopOrder, desc.service, desc.Type, desc.maxInstances, desc.StartMode, desc.Description, desc.RemoteRegValueName);
+            return new ProcessDescriptor(desc.Exe, desc.Display, desc.Publisher, desc.Name, desc.StartOrder, desc.StopOrder, desc.service, desc.Type, desc.maxInstances, desc.StartMode, desc.Description, desc.RemoteRegValueName)
+                { RegKey = desc.RegKey, ServiceAccountPrefix = desc.ServiceAccountPrefix };
         }
 
         internal static ProcessDescriptor CreateApplication(string exe, string display, string publisher, int startOrder, int stopOrder)

@@ -104,7 +104,8 @@ namespace WelleTec.Tools
 		internal static ProcessDescriptor Clone(ProcessDescriptor desc)
 		{
 			return new ProcessDescriptor(desc.Exe, desc.Display, desc.Publisher, desc.Name, desc.StartOrder,
-				desc.StopOrder, desc.service, desc.Type, desc.maxInstances, desc.StartMode, desc.Description, desc.RemoteRegValueName);
+				desc.StopOrder, desc.service, desc.Type, desc.maxInstances, desc.StartMode, desc.Description, desc.RemoteRegValueName)
+				{ RegKey = desc.RegKey, ServiceAccountPrefix = desc.ServiceAccountPrefix };
 		}
 
 		internal static ProcessDescriptor CreateApplication(string exe, string display, string publisher,

@@ -95,11 +95,12 @@ public class ProcessDescriptor
 
 	/// <summary>
 	/// Makes a copy through the public constructor, which re-trims Exe, Display and Publisher;
-	/// ServiceAccountPrefix and RegKey are not copied and return to empty.
+	/// ServiceAccountPrefix and RegKey are copied too.
 	/// </summary>
 	internal static ProcessDescriptor Clone (ProcessDescriptor desc)
 	{
-		return new ProcessDescriptor (desc.Exe, desc.Display, desc.Publisher, desc.Name, desc.StartOrder, desc.StopOrder, desc.service, desc.Type, desc.maxInstances, desc.StartMode, desc.Description, desc.RemoteRegValueName);
+		return new ProcessDescriptor (desc.Exe, desc.Display, desc.Publisher, desc.Name, desc.StartOrder, desc.StopOrder, desc.service, desc.Type, desc.maxInstances, desc.StartMode, desc.Description, desc.RemoteRegValueName)
+			{ RegKey = desc.RegKey, ServiceAccountPrefix = desc.ServiceAccountPrefix };
 	}
 
 	internal static ProcessDescriptor CreateApplication (string exe, string display, string publisher, int startOrder, int stopOrder)
