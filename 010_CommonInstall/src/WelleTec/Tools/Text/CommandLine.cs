@@ -39,7 +39,7 @@ namespace WelleTec.Tools.Text
             string strDefaultValue = defaultValue.ToString();
 
             // Get the value as a string, then convert it
-            string strValue = GetOptionValue(args, strOption, true, -1, strDefaultValue);
+            string strValue = GetOptionValue(args, strOption, bIgnoreCase, iMinLength, strDefaultValue);
 
             try
             {
