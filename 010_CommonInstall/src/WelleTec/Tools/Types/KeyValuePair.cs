@@ -51,16 +51,20 @@ namespace WelleTec.Tools.Types
 		{
 			// First delimiter separates Key from value
 			int iIndexOfDelimiter = strNameValue.IndexOf(strDelimiter);
-			// With no delimiter, the key becomes empty and the value is taken from position 1.
+			// With no delimiter, the key becomes empty and the whole string becomes the value.
 			if (iIndexOfDelimiter < 0)
 			{
-				iIndexOfDelimiter = 0;
+				Key = string.Empty;
+				Value = strNameValue;
 			}
+			else
+			{
 			// Only the first delimiter splits, so "a=b=c" gives key "a" and value "b=c". This
 			// assumes a one-character delimiter, since the value starts one character past the
 			// match.
 			Key = strNameValue.Substring(0,iIndexOfDelimiter);
 			Value = strNameValue.Substring(iIndexOfDelimiter+1);
+			}
 			if (bUrlEncoded)
 			{
 				// Only the value is decoded, never the key.
