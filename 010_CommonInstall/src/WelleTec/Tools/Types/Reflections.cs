@@ -167,21 +167,20 @@ namespace WelleTec.Tools.Types
                 if (strSubMember != null)
                 {
                     // Intermediate segments may be either a field or a property whatever the
-                    // caller asked for. The caller's filter still decides the binding flags below.
+                    // caller asked for. This filter decides the binding flags below.
                     memberTypes = MemberTypes.Field | MemberTypes.Property;  
                 }
 
                 BindingFlags bfAccessFlags =
                         BindingFlags.Instance
                     |   BindingFlags.Public | BindingFlags.NonPublic;
-                // The binding flags come from the caller's types, not from memberTypes. With
-                // MemberTypes.All both GetField and GetProperty are set, and InvokeMember resolves
-                // whichever member exists.
-                if ((types & MemberTypes.Field) != 0)
+                // The binding flags come from memberTypes. When both GetField and GetProperty are
+                // set, InvokeMember resolves whichever member exists.
+                if ((memberTypes & MemberTypes.Field) != 0)
                 {
                     bfAccessFlags |= BindingFlags.GetField;
                 }
-                if ((types & MemberTypes.Property) != 0)
+                if ((memberTypes & MemberTypes.Property) != 0)
                 {
                     bfAccessFlags |= BindingFlags.GetProperty;
                 }
@@ -446,19 +445,21 @@ namespace WelleTec.Tools.Types
             {
                 // Nested property?
                 Int32 iDelimPos = strName.LastIndexOf('.');
+                string strPath = null;
+                Object oParent = oObj;
                 // Splits at the last dot: the owner object is read by path, and the final segment
                 // is set on it, e.g. "A.B.C" sets C on the value of A.B.
                 if (iDelimPos >= 0)
                 {
-                    string strPath = strName.Substring(0,iDelimPos);
+                    strPath = strName.Substring(0,iDelimPos);
                     strName = strName.Substring(iDelimPos+1);
                     // The owner is read with MemberTypes.All, so it may be a field or a property
                     // whatever types says.
                     oObj = GetMemberValue(strPath,oObj,MemberTypes.All);
                 }
                 
-                // If the owner is a value type, the object read above is a boxed copy. A change
-                // made to it is not seen by the parent.
+                // If the owner is a value type, the object read above is a boxed copy. It is
+                // written back to the parent after the set.
                 if (oObj != null)
                 {
                     if (bChangeType)
@@ -495,7 +496,10 @@ namespace WelleTec.Tools.Types
                             // Convert.ChangeType uses the current culture and throws on failed or
                             // overflowing conversions. A null is allowed only for reference-type
                             // targets.
-                            oValue = Convert.ChangeType(oValue,typeMember);
+                            Type typeTarget = Nullable.GetUnderlyingType(typeMember) ?? typeMember;
+                            oValue = typeTarget.IsEnum
+                                ? Enum.ToObject(typeTarget,oValue)
+                                : Convert.ChangeType(oValue,typeTarget);
                         }
                     }
 
@@ -513,6 +517,10 @@ namespace WelleTec.Tools.Types
                     }
 
                     oObj.GetType().InvokeMember(strName, bfAccessFlags,Type.DefaultBinder,oObj,new Object[] {oValue});
+                    if (strPath != null && oObj.GetType().IsValueType)
+                    {
+                        SetMemberValue(strPath,oParent,oObj,false,MemberTypes.All);
+                    }
                     bRval = true;
                 }
                 else
@@ -609,9 +617,15 @@ namespace WelleTec.Tools.Types
             }
             if ((types & MemberTypes.Property) != 0)
             {
-                // Read-only or write-only properties are included too, and they throw on the read
-                // or write below.
-                lstMembers.AddRange(oSrc.GetType().GetProperties(BindingFlags.Instance|BindingFlags.Public|BindingFlags.NonPublic));
+                // Only properties that can be both read and written, and have no index
+                // parameters, are copied.
+                foreach (PropertyInfo pi in oSrc.GetType().GetProperties(BindingFlags.Instance|BindingFlags.Public|BindingFlags.NonPublic))
+                {
+                    if (pi.CanRead && pi.CanWrite && pi.GetIndexParameters().Length == 0)
+                    {
+                        lstMembers.Add(pi);
+                    }
+                }
             }
             foreach (MemberInfo mi in lstMembers)
             {
@@ -776,9 +790,10 @@ namespace WelleTec.Tools.Types
             DataTable table = new DataTable("Collection");
             foreach (string column in astrColumns)
             {
-                // Each column takes the member's declared type. A Nullable<T> member type makes
-                // DataColumn throw NotSupportedException.
-                table.Columns.Add(new DataColumn(column,Reflections.GetMemberType(column,type,MemberTypes.Field | MemberTypes.Property)));        
+                // Each column takes the member's declared type, with a Nullable<T> member type
+                // reduced to T, which DataColumn supports.
+                Type typeColumn = Reflections.GetMemberType(column,type,MemberTypes.Field | MemberTypes.Property);
+                table.Columns.Add(new DataColumn(column,Nullable.GetUnderlyingType(typeColumn) ?? typeColumn));        
             }
             
             return table;
