@@ -217,9 +217,9 @@ namespace WelleTec.Tools.UI
         ExcludeBuiltinGroups  = 0x80008000,
         TerminalServer      = 0x80010000,
         AllWellknownSids    = 0x80020000,
-        LocalService        = 0x80080000,
-        NetworkService      = 0x80100000,
-        RemoteLogon         = 0x80200000
+        LocalService        = 0x80040000,
+        NetworkService      = 0x80080000,
+        RemoteLogon         = 0x80100000
     }
 
     [CLSCompliant(false)]
