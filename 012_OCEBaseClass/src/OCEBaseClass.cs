@@ -505,9 +505,8 @@ namespace OCEBaseClass
                     else if (DoImageEnhancement(fileList))
                     {
                         trace.Info("DoImageEnhancement Succeeded");
-                        // Success of enhancement alone sets returnStatus. A later OCR failure does
-                        // not reset it, so the method can still return true when only enhancement
-                        // succeeded.
+                        // Success of enhancement sets returnStatus. The OCR step below resets it,
+                        // so the final result depends on the OCR step.
                         returnStatus = true;
                     }
                     else
@@ -518,6 +517,7 @@ namespace OCEBaseClass
 
                 // Do OCR
                 {
+                    returnStatus = false;
                     string projectFilename;
                     if (this.IsBarcodeEnabled)
                         projectFilename = Path.GetFullPath(ProductInfo.GetBaseFolder(String.Empty) + RECOSTAR_PROJECT_FILE_BARCODE);
@@ -835,10 +835,17 @@ namespace OCEBaseClass
                             {
                                 sb.Append(@"\par ");
                             }
+                            else if (mEDstFileType == EFileTypes.OCR_OUTPUTFORMAT_RTF && (ch == '{' || ch == '}' || ch == '\\'))
+                            {
+                                sb.Append('\\').Append(ch);
+                            }
+                            else if (mEDstFileType == EFileTypes.OCR_OUTPUTFORMAT_RTF && ch > 127)
+                            {
+                                sb.Append(@"\u").Append((int)(short)ch).Append('?');
+                            }
                             else
                             {
-                                // Text characters are copied as they are. Braces and backslashes
-                                // in the recognized text are not escaped in the RTF output.
+                                // Other text characters are copied as they are.
                                 sb.Append(ch);
                             }
                         }
@@ -1081,13 +1088,13 @@ namespace OCEBaseClass
                 }
                 else
                 {
-                    // For TIFF input every iteration adds the same file, each with page 1, so a
-                    // range of N gives N identical entries.
+                    // For TIFF input every iteration adds the same file, each with the page
+                    // number of that iteration.
                     filenameFrom = mStrSrcFile;
                 }
 
                 // Add the file to the file list
-                string file = $"{filenameFrom}:{1}";
+                string file = $"{filenameFrom}:{(mEInputFileType == eSupportedInputTypes.OCR_301 ? 1 : i)}";
                 if (!fileList.AddFile(file))
                 {
                     GetError(ref recoStarMsg);
