@@ -110,8 +110,9 @@ namespace AlraVia.Orca.P2PDelivery.Common.ServiceModel
 
 			var args =
 				string.Format(
-					"-r -pe -n \"CN={0}\" -b 01/01/2010 -e 01/01/2012 -sky exchange \"{1}.cer\" -sv \"{1}.pvk\"",
-					clientName.Replace("\"", string.Empty), certPath);
+					"-r -pe -n \"CN={0}\" -b {2} -e {3} -sky exchange \"{1}.cer\" -sv \"{1}.pvk\"",
+					clientName.Replace("\"", string.Empty), certPath,
+					DateTime.Today.ToString("MM'/'dd'/'yyyy", System.Globalization.CultureInfo.InvariantCulture), DateTime.Today.AddYears(2).ToString("MM'/'dd'/'yyyy", System.Globalization.CultureInfo.InvariantCulture));
 
 			var startInfo = new System.Diagnostics.ProcessStartInfo("makecert.exe", args);
 			var process = System.Diagnostics.Process.Start(startInfo);
