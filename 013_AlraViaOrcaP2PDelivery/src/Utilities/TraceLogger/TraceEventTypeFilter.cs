@@ -26,7 +26,7 @@ namespace AlraVia.Orca.P2PDelivery.Utilities.TraceLogger
         {
             // The parameter named source is not used here; Source is the value stored by the
             // constructor.
-            return formatOrMessage.StartsWith(Source, StringComparison.InvariantCultureIgnoreCase);
+            return formatOrMessage != null && formatOrMessage.StartsWith(Source, StringComparison.InvariantCultureIgnoreCase);
         }
     }
 }
