@@ -59,7 +59,7 @@ namespace OutlookAddInControls.Models
 
         void InitRelayCommands()
         {
-            RefreshViewCommand = new RelayCommand(delegate(object a) { LoadFaxList(); },delegate(object a){return true;});
+            RefreshViewCommand = new RelayCommand(delegate(object a) { LoadFaxList(); },delegate(object a){return Connection != null && Connection.IsConnected;});
         }
 
         protected string UserId { get; set; }
@@ -112,16 +112,21 @@ namespace OutlookAddInControls.Models
         }
 
         Queue<FaxModel> TaskStack { get; set; }
+        private bool loadRunning;
         /// <summary>
         /// Starts a worker only when none is running, so one task serves the queue; page count
         /// requests from list binding are collected here.
         /// </summary>
         public void AddLoadTask(FaxModel model)
         {
-            TaskStack.Enqueue(model);
-            if (LoadTask == null || LoadTask.Status != TaskStatus.Running)
+            lock (TaskStack)
             {
-                LoadTask = Task.Factory.StartNew(() => LoadTaskFunction());
+                TaskStack.Enqueue(model);
+                if (!loadRunning)
+                {
+                    loadRunning = true;
+                    LoadTask = Task.Factory.StartNew(() => LoadTaskFunction());
+                }
             }
         }
 
@@ -132,15 +137,41 @@ namespace OutlookAddInControls.Models
         protected void LoadTaskFunction()
         {
             bool done = false;
-            while(!done) 
+            try
             {
-                while (TaskStack.Count > 0)
+                while(!done) 
                 {
-                    TaskStack.Dequeue().GetPageCount();
+                    while (true)
+                    {
+                        FaxModel next;
+                        lock (TaskStack)
+                        {
+                            if (TaskStack.Count == 0)
+                                break;
+                            next = TaskStack.Dequeue();
+                        }
+                        next.GetPageCount();
+                    }
+                    Thread.Sleep(500);
+                    lock (TaskStack)
+                    {
+                        if (TaskStack.Count == 0)
+                        {
+                            done = true;
+                            loadRunning = false;
+                        }
+                    }
                 }
-                Thread.Sleep(500);
-                if (TaskStack.Count == 0)
-                    done = true;
+            }
+            finally
+            {
+                if (!done)
+                {
+                    lock (TaskStack)
+                    {
+                        loadRunning = false;
+                    }
+                }
             }
         }
     }
