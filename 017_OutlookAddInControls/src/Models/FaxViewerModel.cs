@@ -125,14 +125,20 @@ namespace OutlookAddInControls.Models
         private Microsoft.Office.Interop.Outlook.Application currentApplication;
 
         /// <summary>
-        /// Deletes the whole shared temp folder recursively when this model is finalized, including
-        /// files that belong to any other open viewer.
+        /// Deletes this model's page files inside its temp folder when the model is finalized;
+        /// files that cannot be deleted are left in place.
         /// </summary>
         ~FaxViewerModel()
         {
-            string faxFolderPath = Path.Combine(Path.GetTempPath(), "Outlook2010Viewer");
-            if (Directory.Exists(faxFolderPath))
-                Directory.Delete(faxFolderPath, true);
+            if (ImageFiles == null || string.IsNullOrEmpty(tempFolder))
+                return;
+            foreach (string faxFilePath in ImageFiles)
+            {
+                if (faxFilePath == null || !faxFilePath.StartsWith(tempFolder, StringComparison.OrdinalIgnoreCase))
+                    continue;
+                try { File.Delete(faxFilePath); }
+                catch (System.Exception) { }
+            }
         }
 
         public FaxViewerModel(List<string> imagePaths, string tempFolder, MailItem mailItem, Microsoft.Office.Interop.Outlook.Application Application, WelleTec.Api.Client.Document doc = null)
@@ -338,8 +344,8 @@ namespace OutlookAddInControls.Models
             dv.Height = height;
             // Converts from DIPs to pixels: at 200 dpi the scale is 96/200 = 0.48, so one image
             // pixel fills one target pixel.
-            pEscPageView.PageScaleY = 96 / dpiX;
-            pEscPageView.PageScaleX = 96 / dpiY;
+            pEscPageView.PageScaleY = 96 / original.DpiY;
+            pEscPageView.PageScaleX = 96 / original.DpiX;
             // The visual is not in a window, so it must be measured, arranged and laid out here or
             // it renders blank.
             dv.Measure(new System.Windows.Size(width, height));
