@@ -55,8 +55,9 @@ namespace OutlookAddInControls.Models
             catch (Exception)
             {
                 // currConnection may be null here if the connection constructor itself threw.
-                currConnection.AskAndSetConfigPrompt("");
-                if (currConnection.PromptForConfig)
+                if (currConnection != null)
+                    currConnection.AskAndSetConfigPrompt("");
+                if (currConnection == null || currConnection.PromptForConfig)
                 {
                     if (!ConfigureRFConnection())
                     {
