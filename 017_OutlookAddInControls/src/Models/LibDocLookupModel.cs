@@ -201,6 +201,8 @@ namespace OutlookAddInControls.Models
 
         public void AddToAvailableList()
         {
+            if (SelectedDocsSelectedIndex < 0)
+                return;
 
             this.LibraryDocs.BeginLoadData();
             // Only as many values as the available table has columns are copied back, so extra
@@ -257,7 +259,7 @@ namespace OutlookAddInControls.Models
         /// </summary>
         public void MoveSelectedDown()
         {
-            if (SelectedDocsSelectedIndex < SelectedDocs.Rows.Count - 1)
+            if (SelectedDocsSelectedIndex >= 0 && SelectedDocsSelectedIndex < SelectedDocs.Rows.Count - 1)
             {
                 DataTable saveTable = new DataTable();
                 saveTable = SelectedDocs.Copy();
