@@ -11,6 +11,7 @@ namespace OutlookAddInControls.Models
     {
         AnnotationPageModel currentPage;                /// <Summary>Currently selected annotation page</Summary>
         double userScale;                               /// <Summary>User defined scaling factor</Summary>
+        bool ownsPage = true;                           /// <Summary>Whether this instance disposes the page</Summary>
 
         public PageViewModel(AnnotationPageModel page)
         {
@@ -26,6 +27,7 @@ namespace OutlookAddInControls.Models
         public PageViewModel(PageViewModel original)
             : this(original.CurrentPage)
         {
+            this.ownsPage = false;
         }
 
         public AnnotationPageModel CurrentPage
@@ -103,7 +105,8 @@ namespace OutlookAddInControls.Models
         public override void Dispose()
         {
             base.Dispose();
-            currentPage.Dispose();
+            if (this.ownsPage)
+                currentPage.Dispose();
         }
     }
 }
