@@ -51,10 +51,14 @@ namespace OutlookAddInControls.Models
             }
             catch (Exception)
             {
-                this.currConnection.AskAndSetConfigPrompt(string.Empty);
-                // The user is asked to configure the server only when the connection asks for it;
-                // otherwise the panel is left with no connection.
-                if (this.currConnection.PromptForConfig)
+                if (this.currConnection != null)
+                {
+                    this.currConnection.AskAndSetConfigPrompt(string.Empty);
+                }
+
+                // The user is asked to configure the server when no connection could be made or when
+                // the connection asks for it; otherwise the panel is left with no connection.
+                if (this.currConnection == null || this.currConnection.PromptForConfig)
                 {
                 // bring up dialog for config
                 if (!this.ConfigureRFConnection())
@@ -107,7 +111,7 @@ namespace OutlookAddInControls.Models
         /// <value><c>true</c> if this instance is valid; otherwise, <c>false</c>.</value>
         public override bool IsValid
         {
-            get { return this.SmtpAddressing.IsValid; }
+            get { return this.SmtpAddressing != null && this.SmtpAddressing.IsValid; }
         }
     }
 }
