@@ -193,9 +193,9 @@ namespace OutlookAddInControls.Models
 				value => UserOptions.ConfiguredSmtpMailBox = value,
 				new LocalizedString(GetType(), "SMTPMailbox", "The mailbox used by the WelleTec Server's SMTP Gateway"));
 
-			// Only an exact "0" turns the mailbox requirement off at load, so an empty or missing
-			// registry value still starts with the mailbox required.
-			if (EnableSmtp == "0")
+			// Only an exact "1" makes the mailbox required at load, matching the checkbox, so an
+			// empty or missing registry value starts with the mailbox optional.
+			if (EnableSmtp != "1")
 				RFSmtpMailBoxProperty.IsRequired = false;
 			else
 				RFSmtpMailBoxProperty.IsRequired = true;
