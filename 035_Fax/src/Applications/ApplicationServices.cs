@@ -151,18 +151,19 @@ namespace Fax.Applications
 
         internal static void Register(TypeReference typeReference, Func<object> factory, bool isSingleton, bool deferInstantiation, string name)
         {
+            Service service;
             lock (Implementations)
             {
                 var serviceName = GetServiceName(typeReference.TypeName, name);
-                var service = new Service(typeReference, factory, isSingleton);
+                service = new Service(typeReference, factory, isSingleton);
                 // Registering again under the same key replaces the earlier entry, and any
                 // instance it already built is dropped.
                 Implementations[serviceName] = service;
-
-                // Unless deferred, a singleton is built here, inside the registry lock, so a
-                // failing factory throws from Register after the entry is already stored.
-                if (!deferInstantiation) service.GetInstance();
             }
+
+            // Unless deferred, a singleton is built here, after the registry lock is released, so a
+            // failing factory throws from Register after the entry is already stored.
+            if (!deferInstantiation) service.GetInstance();
         }
 
         /// <summary>

@@ -191,19 +191,20 @@ namespace Fax.Applications
 
 		internal static void Register(TypeReference typeReference, Func<object> factory, bool isSingleton, bool deferInstantiation, string name)
 		{
+			Service service;
 			lock (Implementations)
 			{
 				string serviceName = GetServiceName(typeReference.TypeName, name);
-				var service = new Service(typeReference, factory, isSingleton);
+				service = new Service(typeReference, factory, isSingleton);
 				// Replaces any existing entry with the same key, without an error.
 				Implementations[serviceName] = service;
+			}
 
-				if (!deferInstantiation)
-				{
-					// Creating the instance inside the registry lock means a factory that resolves
-					// another service never deadlocks, since the lock is reentrant on this thread.
-					service.GetInstance();
-				}
+			if (!deferInstantiation)
+			{
+				// Creating the instance outside the registry lock means a factory that resolves
+				// another service never waits on the registry lock while holding a singleton lock.
+				service.GetInstance();
 			}
 		}
 		
