@@ -272,8 +272,8 @@ namespace Fax.Collections
             if(!dictionary.TryGetValue(key, out item))
                 return false;
             else if(item.Policy.IsExpired(item)) {
-                // Expired entries leave on lookup, so a read can lower Count.
-                dictionary.Remove(key);
+                // Expired entries leave on lookup (disposed as in RemoveExpired), so a read can lower Count.
+                InternalRemove(item);
                 return false;
             }
             else {
@@ -294,7 +294,11 @@ namespace Fax.Collections
             // Not storing the value if the cache has no capacity - will not throw (may be
             //  easier for the cache client/consumer).
             if(dictionary.Count < this.capacity || this.RemoveLeastImportant(newItem.Policy)) {
-                // The dictionary inserts or overwrites the value if it has that key.
+                // The dictionary inserts or overwrites the value if it has that key; a replaced
+                // value other than the new one is disposed.
+                CacheItem<TKey, TValue> oldItem;
+                if(disposeWhenRemoved && dictionary.TryGetValue(key, out oldItem) && !ReferenceEquals(oldItem.Value, value) && oldItem.Value is IDisposable)
+                    ((IDisposable)oldItem.Value).Dispose();
                 dictionary[key] = newItem;
             }
         }

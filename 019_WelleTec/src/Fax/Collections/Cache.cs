@@ -59,7 +59,16 @@ namespace Fax.Collections
         /// Gets the contents.
         /// </summary>
         /// <value>The contents.</value>
-        public ICollection<KeyValuePair<TKey, CacheItem<TKey, TValue>>> Contents => dictionary;
+        public ICollection<KeyValuePair<TKey, CacheItem<TKey, TValue>>> Contents
+        {
+            get
+            {
+                lock (dictionary)
+                {
+                    return dictionary.ToList();
+                }
+            }
+        }
 
         /// <summary>
         /// Gets the current value for a key or calls the supplied <see cref="Func{TResult}"/> 
@@ -371,9 +380,9 @@ namespace Fax.Collections
 
             if (item.Policy.IsExpired(item))
             {
-                // An expired entry found on lookup is removed without disposal, unlike in
+                // An expired entry found on lookup is removed and disposed, as in
                 // RemoveExpired.
-                dictionary.Remove(key);
+                InternalRemove(item);
                 return false;
             }
 
@@ -395,7 +404,13 @@ namespace Fax.Collections
             // and the old entry stays.
             if (dictionary.Count < capacity || RemoveLeastImportant(item.Policy))
             {
-                // The indexer overwrites an existing key. The value it replaces is not disposed.
+                // The indexer overwrites an existing key. The value it replaces is disposed unless
+                // it is the new value.
+                CacheItem<TKey, TValue> old;
+                if (disposeWhenRemoved && dictionary.TryGetValue(key, out old) && !ReferenceEquals(old.Value, value) && old.Value is IDisposable)
+                {
+                    ((IDisposable)old.Value).Dispose();
+                }
                 dictionary[key] = item;
             }
         }
