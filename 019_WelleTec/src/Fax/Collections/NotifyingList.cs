@@ -158,7 +158,7 @@ namespace Fax.Collections
             }
             while (count-- > 0)
             {
-                RemoveAt( index++ );
+                RemoveAt( index + count );
             }
         }
 
