@@ -109,7 +109,7 @@ namespace Fax.Collections
         public int IndexOf(T item)
         {
             // A default item is found at the first gap and never among the islands. The method
-            // returns -1 when the islands fill the whole prefix up to the last island.
+            // returns -1 when the islands fill every index from 0 to Count - 1.
             if (IsDefault(item)) return IndexOfFirstVirtualItem();
             var node = islands.First;
             while (node != null && !IsSame(node.Value.Item, item))
@@ -137,7 +137,7 @@ namespace Fax.Collections
                 i++;
                 node = node.Next;
             }
-            return node == null ? -1 : i;
+            return node == null && i >= Count ? -1 : i;
         }
 
         public void Insert(int index, T item)
@@ -184,6 +184,12 @@ namespace Fax.Collections
         {
             var node = FindNearestNode(index);
             var currentItem = GetItem(node, index);
+            if (IsDefault(value) && node != null && index == node.Value.Index)
+            {
+                // the old item goes back to the caller, so it is removed without disposal
+                islands.Remove(node);
+                return currentItem;
+            }
             SetItem(node, index, value);
             return currentItem;
         }

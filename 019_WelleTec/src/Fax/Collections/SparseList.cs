@@ -177,9 +177,8 @@ namespace Fax.Collections
             result++;
             node = node.Next;
          }
-         // Returns -1 when the islands cover every index from 0 to the last island without a gap,
-         // even if slots above the last island are still virtual.
-         if (node == null)
+         // Returns -1 when the islands cover every index from 0 to Count - 1 without a gap.
+         if (node == null && result >= Count)
          {
             return -1;
          }
@@ -229,6 +228,12 @@ namespace Fax.Collections
       {
          var node = FindNearestNode(index);
          var old = GetItem(node, index);
+         if (IsDefault(value) && node != null && index == node.Value.Index)
+         {
+            // the old item goes back to the caller, so it is removed without disposal
+            islands.Remove(node);
+            return old;
+         }
          SetItem(node, index, value);
          return old;
       }
