@@ -61,5 +61,17 @@ namespace Fax.Collections
             if (collection != null)
                 collection[index] = convertToOther(item);
         }
+
+        protected override void MoveItem(int oldIndex, int newIndex)
+        {
+            base.MoveItem(oldIndex, newIndex);
+
+            if (collection != null)
+            {
+                var otherItem = collection[oldIndex];
+                collection.RemoveAt(oldIndex);
+                collection.Insert(newIndex, otherItem);
+            }
+        }
     }
 }

@@ -67,5 +67,17 @@ namespace Fax.Collections
             collection[index] = convertToOther(item);
          }
       }
+
+      protected override void MoveItem(int oldIndex, int newIndex)
+      {
+         base.MoveItem(oldIndex, newIndex);
+
+         if (collection != null)
+         {
+            var otherItem = collection[oldIndex];
+            collection.RemoveAt(oldIndex);
+            collection.Insert(newIndex, otherItem);
+         }
+      }
    }
 }
