@@ -56,9 +56,9 @@ namespace Fax.Cryptography
         /// <returns>byte[] the hash generated</returns>
         public static byte[] Generate(MemoryStream stream)
         {
-            // GetBuffer returns the whole internal buffer, including unused capacity beyond
-            // Length, so the hash can cover trailing zero bytes as well as the written data.
-            return Generate(stream.GetBuffer());
+            // ToArray copies only the bytes up to Length, so unused capacity of the internal
+            // buffer is not hashed.
+            return Generate(stream.ToArray());
         }
     }
 }

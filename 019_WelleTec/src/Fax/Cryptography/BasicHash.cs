@@ -43,9 +43,9 @@ namespace Fax.Cryptography
 
         public static byte[] Generate(MemoryStream stream)
         {
-            // GetBuffer returns the whole backing array, which can include unused capacity beyond
-            // Length, so those bytes are hashed too.
-            return Generate(stream.GetBuffer());
+            // ToArray copies only the bytes up to Length, so unused capacity of the backing array
+            // is not hashed.
+            return Generate(stream.ToArray());
         }
     }
 }
