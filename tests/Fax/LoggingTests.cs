@@ -35,6 +35,13 @@ namespace Fax.Suite.Tests.Fax
         }
 
         [Fact]
+        public void TimestampsUseA24HourClock()
+        {
+            var entry = new LogEntry(0, new DateTime(2021, 3, 4, 15, 4, 5, 250), "fax", 1, 2, "Sending", CallerLoggingOptions.None, LogType.Info, LogLevel.Normal, "sent", null);
+            Assert.Equal("15:04:05.250: sent", entry.ToString("time|msg"));
+        }
+
+        [Fact]
         public void DropsEntriesAboveTheListenersLimits()
         {
             var logger = new Logger();

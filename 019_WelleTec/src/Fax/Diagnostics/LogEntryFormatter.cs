@@ -15,8 +15,8 @@ namespace Fax.Diagnostics
       ExceptionDetailsEndOfLine = Environment.NewLine;
       // Example output: "03:14:07.250: 12: Error: Disk full".
       DefaultFormat = "time|tid|type|msg";
-      // The hh pattern is a 12-hour clock without an AM/PM marker.
-      TimeStampFormat = "{0:hh:mm:ss.fff}";
+      // The HH pattern is a 24-hour clock.
+      TimeStampFormat = "{0:HH:mm:ss.fff}";
       MessageFormat = "{0}";
       LevelFormat = "{0}";
       TypeFormat = "{0}";
