@@ -22,9 +22,16 @@ namespace Fax.IO
                 if (chunkSize != buffer.Length)
                     buffer = new byte[chunkSize];
 
-                // The number of bytes read is not checked, so a short read leaves stale bytes in
-                // the chunk.
-                stream.Read(buffer, 0, (int)chunkSize);
+                // Read may return fewer bytes than asked for, so it is repeated until the chunk is
+                // full or the stream ends.
+                var read = 0;
+                while (read < chunkSize)
+                {
+                    var n = stream.Read(buffer, read, (int)chunkSize - read);
+                    if (n == 0)
+                        break;
+                    read += n;
+                }
 
                 yield return buffer;
 

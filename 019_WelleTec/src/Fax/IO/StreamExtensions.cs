@@ -24,7 +24,16 @@ namespace Fax.IO
             {
                buf = new byte[chunkLen];
             }
-            stream.Read(buf, 0, (int)chunkLen);
+            int read = 0;
+            while (read < chunkLen)
+            {
+               int n = stream.Read(buf, read, (int)chunkLen - read);
+               if (n == 0)
+               {
+                  break;
+               }
+               read += n;
+            }
             yield return buf;
             lenToRead -= chunkLen;
          }
