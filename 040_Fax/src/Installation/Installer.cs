@@ -175,24 +175,23 @@ namespace Fax.Installation
         }
 
         /// <summary>
-        /// The installState argument is not copied onto the args, so State is unset for
-        /// UninstallCommitting and UninstallCommitted handlers, unlike the install and update
-        /// commits.
+        /// The installState argument is copied onto the args, so UninstallCommitting and
+        /// UninstallCommitted handlers see it as State, as in the install and update commits.
         /// </summary>
         public void UninstallCommit(object installState, IInstallerContext context)
         {
-            InstallerEventArgs installerEventArg = new InstallerEventArgs(context, false);
+            InstallerEventArgs installerEventArg = new InstallerEventArgs(context, false) { State = installState };
             this.OnUninstallCommitting(installerEventArg);
             this.OnUninstallCommitted(installerEventArg);
         }
 
         /// <summary>
-        /// As with UninstallCommit, installState is not passed on, so rollback handlers see no
+        /// As with UninstallCommit, installState is passed on, so rollback handlers see it as
         /// State.
         /// </summary>
         public void UninstallRollback(object installState, IInstallerContext context)
         {
-            InstallerEventArgs installerEventArg = new InstallerEventArgs(context, false);
+            InstallerEventArgs installerEventArg = new InstallerEventArgs(context, false) { State = installState };
             this.OnUninstallRollingBack(installerEventArg);
             this.OnUninstallRolledBack(installerEventArg);
         }

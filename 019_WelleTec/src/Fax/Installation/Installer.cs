@@ -172,9 +172,9 @@ namespace Fax.Installation
         //
         public void UninstallCommit(object installState, IInstallerContext context)
         {
-            // State is not set on these args, so UninstallCommitting and UninstallCommitted
-            // handlers cannot read installState from them.
-            var e = new InstallerEventArgs(context, false);
+            // State is set on these args, so UninstallCommitting and UninstallCommitted
+            // handlers can read installState from them.
+            var e = new InstallerEventArgs(context, false) { State = installState };
 
             OnUninstallCommitting(e);
             OnUninstallCommitted(e);
@@ -185,9 +185,9 @@ namespace Fax.Installation
         //
         public void UninstallRollback(object installState, IInstallerContext context)
         {
-            // As with commit, installState is not copied into the args, so rollback handlers see
-            // no state from the caller.
-            var e = new InstallerEventArgs(context, false);
+            // As with commit, installState is copied into the args, so rollback handlers see
+            // the state from the caller.
+            var e = new InstallerEventArgs(context, false) { State = installState };
 
             OnUninstallRollingBack(e);
             OnUninstallRolledBack(e);

@@ -1,0 +1,32 @@
+using System.Collections.Generic;
+using Fax.Installation;
+using Xunit;
+
+namespace Fax.Suite.Tests.Fax
+{
+    /// <summary>
+    /// Installer: the state an uninstall returns comes back to its commit and rollback handlers.
+    /// </summary>
+    public class InstallerTests
+    {
+        class Step : Installer
+        {
+            public object Committed, RolledBack;
+            public override string Name { get { return "step"; } }
+            protected override void OnUninstalling(UninstallEventArgs args) { args.State = true; }
+            protected override void OnUninstallCommitted(InstallerEventArgs args) { Committed = args.State; }
+            protected override void OnUninstallRollingBack(InstallerEventArgs args) { RolledBack = args.State; }
+        }
+
+        [Fact]
+        public void UninstallCommitAndRollbackSeeTheUninstallState()
+        {
+            var step = new Step();
+            var context = new InstallerContext(new Dictionary<string, object>(), null);
+            var state = step.Uninstall(false, context);
+            step.UninstallCommit(state, context);
+            step.UninstallRollback(state, context);
+            Assert.Equal(new object[] { true, true }, new[] { step.Committed, step.RolledBack });
+        }
+    }
+}
