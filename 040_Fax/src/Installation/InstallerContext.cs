@@ -185,8 +185,8 @@ namespace Fax.Installation
         /// <summary>
         /// Version and Boolean are parsed from the value's text, so a stored string "1.2.3" becomes
         /// a Version and "True" or "false" becomes a bool. Enums are parsed case-insensitively only
-        /// from strings. Everything else needs a direct cast, so a boxed int cannot be read as
-        /// long.
+        /// from strings. Everything else is cast directly when already of the type, or else goes
+        /// through IConvertible, so numeric text or a boxed int can be read as long.
         /// </summary>
         private static T ChangeType<T>(object value)
         {
@@ -205,7 +205,11 @@ namespace Fax.Installation
                 return (T)(object)Boolean.Parse(value.ToString());
             }
             
-            return (T)value;
+            if (value == null || value is T)
+            {
+                return (T)value;
+            }
+            return (T)Convert.ChangeType(value, typeof(T));
         }
 
         private event EventHandler<ParameterNotFoundEventArgs> parameterNotFound;

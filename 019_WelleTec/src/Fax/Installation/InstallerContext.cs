@@ -276,9 +276,11 @@ namespace Fax.Installation
             if (typeof(T) == typeof(bool))
                 return (T)(object)bool.Parse(value.ToString());
 
-            // This is an unboxing or reference cast only, with no numeric widening, so a boxed int
-            // requested as long throws InvalidCastException.
-            return (T)value;
+            // A value already of the requested type (or null) is cast directly; anything else,
+            // such as numeric text or a boxed int requested as long, goes through IConvertible.
+            if (value == null || value is T)
+                return (T)value;
+            return (T)Convert.ChangeType(value, typeof(T));
         }
 
         /// <summary>
