@@ -20,9 +20,9 @@ namespace Fax.Localization
         public AspLocalizer(LocalizationProvider provider)
             : base(provider)
         {
-            // By default a control's own texts and its child controls are localized. A Wizard
+            // By default a control's own texts, its contents and its child controls are localized. A Wizard
             // instead has its own texts plus its steps, walked through LocalizeContents.
-            DefaultItemMode = TreeLocalizerItemMode.Item | TreeLocalizerItemMode.Children;
+            DefaultItemMode = TreeLocalizerItemMode.Item | TreeLocalizerItemMode.Contents | TreeLocalizerItemMode.Children;
             ItemTypeModes.Add(typeof(Wizard),
                 TreeLocalizerItemMode.Item | TreeLocalizerItemMode.Contents);
         }
@@ -258,7 +258,7 @@ namespace Fax.Localization
 
         protected virtual void LocalizeWizardContents(Wizard control, TreeLocalizerKey<Control> key)
         {
-            foreach (WizardStep step in control.WizardSteps)
+            foreach (WizardStepBase step in control.WizardSteps)
             {
                 // Each step is localized as its own subtree under the wizard's key.
                 LocalizeTree(step, key);

@@ -26,10 +26,10 @@ namespace Fax.Localization
         public AspLocalizer(LocalizationProvider provider)
             : base(provider)
         {
-            // Controls default to localizing themselves and then their child controls. A Wizard
+            // Controls default to localizing themselves, their contents and their child controls. A Wizard
             // instead localizes itself plus its contents, so its steps are reached through
             // LocalizeWizardContents and not through its control children.
-            this.DefaultItemMode = TreeLocalizerItemMode.Item | TreeLocalizerItemMode.Children;
+            this.DefaultItemMode = TreeLocalizerItemMode.Item | TreeLocalizerItemMode.Contents | TreeLocalizerItemMode.Children;
             this.ItemTypeModes.Add(typeof(Wizard), TreeLocalizerItemMode.Item | TreeLocalizerItemMode.Contents);
         }
 
@@ -316,7 +316,7 @@ namespace Fax.Localization
         /// <param name="key">The localization key.</param>
         protected virtual void LocalizeWizardContents(Wizard control, TreeLocalizerKey<Control> key)
         {
-            foreach (WizardStep step in control.WizardSteps)
+            foreach (WizardStepBase step in control.WizardSteps)
             {
                 // Each step is localized as its own subtree, starting from the wizard's key rather
                 // than a key that includes the step.
