@@ -156,6 +156,8 @@ namespace Fax.Localization
 			CultureInfo ci;
 
 			// NOTE: Added caching for better performance.
+			lock (CachedInfos)
+			{
 			if (!CachedInfos.TryGetValue(language, out ci))
 			{
 				// A name the platform rejects is cached as the invariant culture, so later lookups
@@ -170,9 +172,9 @@ namespace Fax.Localization
 					ci = CultureInfo.InvariantCulture;
 				}
 
-				// The cache is a plain Dictionary with no lock, so concurrent first lookups from
-				// several threads are not coordinated.
+				// The cache is a plain Dictionary, guarded by a lock on itself.
 				CachedInfos.Add(language, ci);
+			}
 			}
 
 			return ci;
@@ -278,10 +280,10 @@ namespace Fax.Localization
 		{
 			try
 			{
-				// GetCultureInfo swallows creation failures, so only a null name makes this return
-				// false.
-				GetCultureInfo(language);
-				return true;
+				// GetCultureInfo swallows creation failures and returns the invariant culture, which
+				// counts only when the invariant name was asked for.
+				var ci = GetCultureInfo(language);
+				return !IsInvariant(ci) || IsInvariant(language);
 			}
 			catch (System.Exception)
 			{

@@ -19,8 +19,7 @@ namespace Fax.Localization
         private static CultureInfo defaultUiCulture = Thread.CurrentThread.CurrentUICulture;
 
         /// <summary>
-        /// A plain Dictionary with no locking, so concurrent first lookups of the same name can
-        /// throw on Add.
+        /// A plain Dictionary; every access takes a lock on the dictionary itself.
         /// </summary>
         private static readonly Dictionary<string, CultureInfo> CachedInfos = new Dictionary<string, CultureInfo>();
 
@@ -171,7 +170,9 @@ namespace Fax.Localization
         {
             CultureInfo info;
             // A cache miss calls Add after construction, so each language name is resolved at most
-            // once per process on a single thread.
+            // once per process, under the lock.
+            lock (CachedInfos)
+            {
             if (!CachedInfos.TryGetValue(language, out info))
             {
                 try
@@ -186,6 +187,7 @@ namespace Fax.Localization
                     info = CultureInfo.InvariantCulture;
                 }
                 CachedInfos.Add(language, info);
+            }
             }
 
             return info;
@@ -268,9 +270,9 @@ namespace Fax.Localization
             try
             {
                 // GetCultureInfo replaces unknown names with the invariant culture instead of
-                // throwing, so only a null name reaches the false branch.
-                GetCultureInfo(language);
-                return true;
+                // throwing, so an invariant result counts only when the invariant name was asked for.
+                var info = GetCultureInfo(language);
+                return !IsInvariant(info) || IsInvariant(language);
             }
             catch (Exception)
             {
@@ -303,12 +305,12 @@ namespace Fax.Localization
             if (item == null)
             {
                 // Takes the first two characters as the language prefix, so a desired name shorter
-                // than two characters throws. Every available name is also cut to two characters,
-                // so the empty invariant name there throws too.
+                // than two characters throws. Available names are compared by prefix, so shorter
+                // ones such as the empty invariant name simply do not match.
                 var invariantLanguage = desiredLanguage.Substring(0, 2);
                 // The first available name with the same prefix wins, as in "de-AT" matching
                 // "de-DE" if that comes first.
-                item = availableLanguages.FirstOrDefault(item_ => item_.Substring(0, 2) == invariantLanguage);
+                item = availableLanguages.FirstOrDefault(item_ => item_.StartsWith(invariantLanguage, StringComparison.Ordinal));
                 if (item == null)
                 {
                     // English fallback prefers "en-US" and then "en"; other English variants are
