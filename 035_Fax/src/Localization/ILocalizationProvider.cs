@@ -416,9 +416,14 @@ namespace Fax.Localization {
     public void ClearCache() {
       // Only the cache and stats are cleared; references are kept so that changes are still
       // detected across clears.
-      cache.Clear();
-      // Leave our references so that we can find changed values during the life-time of the application
-      stats.Reset();
+      threadingLock.EnterWriteLock();
+      try {
+        cache.Clear();
+        // Leave our references so that we can find changed values during the life-time of the application
+        stats.Reset();
+      } finally {
+        threadingLock.ExitWriteLock();
+      }
     }
 
     /// <summary>
@@ -437,10 +442,15 @@ namespace Fax.Localization {
     public IList<ILocalizationData> GetMissingData() {
       // Lookup everything that is not the requested language
       List<ILocalizationData> data = new List<ILocalizationData>();
-      // This reads the cache without taking the lock, and only entries that have been looked up
-      // since the last ClearCache are included.
-      foreach (LookupInfo info in from i in cache.Values where i.Match == CultureMatchType.NoMatch select i) {
-        data.Add(info.Data);
+      // This reads the cache under the lock, and only entries that have been looked up since the
+      // last ClearCache are included.
+      threadingLock.EnterReadLock();
+      try {
+        foreach (LookupInfo info in from i in cache.Values where i.Match == CultureMatchType.NoMatch select i) {
+          data.Add(info.Data);
+        }
+      } finally {
+        threadingLock.ExitReadLock();
       }
       return data;
     }

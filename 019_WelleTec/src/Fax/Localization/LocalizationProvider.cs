@@ -24,7 +24,7 @@ namespace Fax.Localization
 	    private readonly LocalizationProviderStats stats = new LocalizationProviderStats();
 	    /// <summary>
 	    /// Localize holds the write lock even for cache reads, because a lookup can add to cache,
-	    /// references and stats. ClearCache, GetMissingData and GetChangedData do not take the
+	    /// references and stats. GetChangedData does not take the
 	    /// lock.
 	    /// </summary>
 	    private readonly ReaderWriterLockSlim threadingLock = new ReaderWriterLockSlim(LockRecursionPolicy.SupportsRecursion);
@@ -232,19 +232,35 @@ namespace Fax.Localization
         /// </summary>
         public void ClearCache()
         {
-            cache.Clear();
-            stats.Reset();
+            threadingLock.EnterWriteLock();
+            try
+            {
+                cache.Clear();
+                stats.Reset();
+            }
+            finally
+            {
+                threadingLock.ExitWriteLock();
+            }
         }
 
         public IMacroExpander MacroExpander { get; set; }
 
         public IList<ILocalizationData> GetMissingData()
         {
-            var items = from info in cache.Values
-                        where info.Match == CultureMatchType.NoMatch
-                        select info.Data;
-            var missingData = items.ToList();
-            return missingData;
+            threadingLock.EnterReadLock();
+            try
+            {
+                var items = from info in cache.Values
+                            where info.Match == CultureMatchType.NoMatch
+                            select info.Data;
+                var missingData = items.ToList();
+                return missingData;
+            }
+            finally
+            {
+                threadingLock.ExitReadLock();
+            }
         }
 
         /// <summary>
