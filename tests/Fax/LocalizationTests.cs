@@ -52,6 +52,24 @@ namespace Fax.Suite.Tests.Fax
         }
 
         [Fact]
+        public void ReadsXliffWithTextAndWithoutWhitespaceBetweenElements()
+        {
+            const string xml = "<xliff version=\"1.0\"><file original=\"Fax\" source-language=\"en\"><header>notes</header>"
+                + "<body>stray<trans-unit id=\"Fax.Sent\"><source>Fax sent</source><target>Fax gesendet</target></trans-unit></body></file></xliff>";
+            var read = System.Threading.Tasks.Task.Run(() => (XliffDocument)new System.Xml.Serialization.XmlSerializer(typeof(XliffDocument)).Deserialize(new StringReader(xml)));
+            Assert.True(read.Wait(TimeSpan.FromSeconds(10)), "reading the XLIFF did not end");
+
+            var unit = read.Result.File.Body.TranslationUnits.Find("Fax.Sent");
+            Assert.Equal("Fax sent|Fax gesendet", unit.Source.Text + "|" + unit.Target.Text);
+        }
+
+        [Fact]
+        public void BestMatchSkipsTheInvariantLanguage()
+        {
+            Assert.Equal("de-DE", LocalizationHelper.TryFindBestMatch(new[] { "", "de-DE" }, "de-AT"));
+        }
+
+        [Fact]
         public void UnlicensedLanguagesFallBackToTheReferenceText()
         {
             // NullLanguageLicensor licenses only the invariant language and English.

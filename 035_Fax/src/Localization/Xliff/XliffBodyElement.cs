@@ -84,6 +84,10 @@ namespace Fax.Localization.Xliff
 
                     reader.ReadEndElement();
                 }
+                else
+                {
+                    reader.Skip();
+                }
             }
         }
 

@@ -58,6 +58,10 @@ namespace Fax.Localization.Xliff
                     }
                     reader.ReadEndElement();
                 }
+                else
+                {
+                    reader.Skip();
+                }
             }
         }
 
