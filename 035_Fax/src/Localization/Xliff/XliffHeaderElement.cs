@@ -20,8 +20,8 @@ namespace Fax.Localization.Xliff {
     }
 
     /// <summary>
-    /// Reading accepts only a header with no attributes and no child elements; comments and
-    /// whitespace inside it are skipped.
+    /// Reading accepts only a header with no attributes and no child elements; comments,
+    /// whitespace and text inside it are skipped.
     /// </summary>
     void IXmlSerializable.ReadXml(XmlReader reader) {
       if (reader.HasAttributes) {
@@ -44,6 +44,8 @@ namespace Fax.Localization.Xliff {
             isEmptyElement = true;
           }
           reader.ReadEndElement();
+        } else {
+          reader.Read();
         }
       }
     }

@@ -33,8 +33,8 @@ namespace Fax.Localization.Xliff
          
          reader.ReadStartElement();
          
-         // Text, comments and whitespace are skipped by MoveToContent; the loop ends only on the
-         // matching </header> end tag.
+         // Comments and whitespace are skipped by MoveToContent and text is read past; the loop ends
+         // only on the matching </header> end tag.
          while (!isEmptyElement)
          {
             reader.MoveToContent();
@@ -52,6 +52,10 @@ namespace Fax.Localization.Xliff
                }
 
                reader.ReadEndElement();
+            }
+            else
+            {
+               reader.Read();
             }
          }
       }
