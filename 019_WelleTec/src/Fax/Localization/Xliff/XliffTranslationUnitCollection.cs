@@ -28,7 +28,7 @@ namespace Fax.Localization.Xliff
         public XliffTranslationUnitElement FindString(string sourceText)
         {
             IList<XliffTranslationUnitElement> x = units.Values;
-            XliffTranslationUnitElement unit = x.First(translationUnit => translationUnit.Source.Text == sourceText);
+            XliffTranslationUnitElement unit = x.FirstOrDefault(translationUnit => translationUnit.Source.Text == sourceText);
             return unit;
         }
 
