@@ -257,9 +257,10 @@ namespace Fax.Localization.Xliff {
       reader.ReadStartElement();  // Read to next element
       bool isEmptyElement = false;
       while (!isEmptyElement) {
-        // Read is called before the node type is checked, so every node in the loop goes through
-        // Read first.
-        reader.Read();
+        // Read moves on only when the reader does not already stand on an element or end tag.
+        if (reader.NodeType != XmlNodeType.Element && reader.NodeType != XmlNodeType.EndElement && !reader.Read()) {
+          throw new XmlException(string.Format("XLIFF <{0}> element is not closed.", ElementName));
+        }
         if (reader.NodeType == XmlNodeType.Element) {
           if (string.Compare(reader.Name, SourceElementName, StringComparison.InvariantCultureIgnoreCase) == 0) {
             Source = new XliffSourceElement();

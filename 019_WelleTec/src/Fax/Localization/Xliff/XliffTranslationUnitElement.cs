@@ -134,8 +134,11 @@ namespace Fax.Localization.Xliff
          bool done = false;
          while (!done)
          {
-            // Move to the next element
-            reader.Read();
+            // Move to the next element unless the reader already stands on an element or end tag
+            if (reader.NodeType != XmlNodeType.Element && reader.NodeType != XmlNodeType.EndElement && !reader.Read())
+            {
+               throw new XmlException(string.Format("XLIFF <{0}> element is not closed.", ElementName));
+            }
             
             if (reader.NodeType == XmlNodeType.Element)
             {
