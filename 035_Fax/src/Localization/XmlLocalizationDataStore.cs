@@ -49,7 +49,13 @@ namespace Fax.Localization {
                 // Each language's chunk is loaded and cached on first use, so a lookup that falls
                 // through several languages leaves all of them in memory until the next commit.
                 XmlLocalizationChunk chunk = GetChunk(pool, lang, true);
-                XmlLocalizationElement element = FindElement(chunk, key);
+                XmlLocalizationElement element;
+                ChunksLock.EnterReadLock();
+                try {
+                    element = FindElement(chunk, key);
+                } finally {
+                    ChunksLock.ExitReadLock();
+                }
                 if (element != null) {
                     ret = new LocalizationData(pool, key, lang, element.Value);
                     break;
@@ -76,8 +82,13 @@ namespace Fax.Localization {
                     var descriptors = chunker.Find(pool, lang);
                     foreach (var descriptor in descriptors) {
                         var chunk = GetChunk(descriptor.Pool, descriptor.Language, true);
-                        foreach (var element in chunk.Elements) {
-                            ret.Add(new LocalizationData(descriptor.Pool, element.Key, descriptor.Language, element.Value));
+                        ChunksLock.EnterReadLock();
+                        try {
+                            foreach (var element in chunk.Elements) {
+                                ret.Add(new LocalizationData(descriptor.Pool, element.Key, descriptor.Language, element.Value));
+                            }
+                        } finally {
+                            ChunksLock.ExitReadLock();
                         }
                     }
                 }
@@ -104,16 +115,21 @@ namespace Fax.Localization {
         /// value.
         /// </summary>
         public void Put(ILocalizationData data) {
-            var chunk = GetChunk(data.Pool, data.Language, true);
-            var element = FindElement(chunk, data.Key);
-            if (element != null) {
-                element.Value = data.Value;
-            } else {
-                chunk.Elements.Add(new XmlLocalizationElement {Key = data.Key, Value = data.Value});
-            }
+            ChunksLock.EnterWriteLock();
+            try {
+                var chunk = GetChunk(data.Pool, data.Language, true);
+                var element = FindElement(chunk, data.Key);
+                if (element != null) {
+                    element.Value = data.Value;
+                } else {
+                    chunk.Elements.Add(new XmlLocalizationElement {Key = data.Key, Value = data.Value});
+                }
 
-            // Marked even when the value is unchanged, so the chunk is written on the next commit.
-            chunk.Modified = true;
+                // Marked even when the value is unchanged, so the chunk is written on the next commit.
+                chunk.Modified = true;
+            } finally {
+                ChunksLock.ExitWriteLock();
+            }
         }
 
         public void Put(IEnumerable<ILocalizationData> collection) {

@@ -59,7 +59,17 @@ namespace Fax.Localization
 				// Loading is enabled, so every language tried is read from storage and stays
 				// cached even when the key is not found.
 				XmlLocalizationChunk chunk = GetChunk(pool, language, true);
-				XmlLocalizationElement element = FindElement(chunk, key);
+				XmlLocalizationElement element;
+
+				ChunksLock.EnterReadLock();
+				try
+				{
+					element = FindElement(chunk, key);
+				}
+				finally
+				{
+					ChunksLock.ExitReadLock();
+				}
 
 				if (element != null)
 				{
@@ -97,11 +107,19 @@ namespace Fax.Localization
 					{
 						XmlLocalizationChunk chunk = GetChunk(descriptor.Pool, descriptor.Language, true);
 
-						foreach (XmlLocalizationElement element in chunk.Elements)
+						ChunksLock.EnterReadLock();
+						try
 						{
-							// Items come out in pool, language, chunk and element order; nothing
-							// removes duplicates across chunks.
-							collection.Add(new LocalizationData(descriptor.Pool, element.Key, descriptor.Language, element.Value));
+							foreach (XmlLocalizationElement element in chunk.Elements)
+							{
+								// Items come out in pool, language, chunk and element order; nothing
+								// removes duplicates across chunks.
+								collection.Add(new LocalizationData(descriptor.Pool, element.Key, descriptor.Language, element.Value));
+							}
+						}
+						finally
+						{
+							ChunksLock.ExitReadLock();
 						}
 					}
 				}
@@ -139,23 +157,31 @@ namespace Fax.Localization
 		/// <param name="data">The data.</param>
 		public void Put(ILocalizationData data)
 		{
-			XmlLocalizationChunk chunk = GetChunk(data.Pool, data.Language, true);
-			// Keys match ignoring case, so a Put with a different case overwrites the stored entry
-			// and keeps its original key spelling.
-			XmlLocalizationElement element = FindElement(chunk, data.Key);
-
-			if (element != null)
+			ChunksLock.EnterWriteLock();
+			try
 			{
-				element.Value = data.Value;
-			}
-			else
-			{
-				chunk.Elements.Add(new XmlLocalizationElement { Key = data.Key, Value = data.Value });
-			}
+				XmlLocalizationChunk chunk = GetChunk(data.Pool, data.Language, true);
+				// Keys match ignoring case, so a Put with a different case overwrites the stored entry
+				// and keeps its original key spelling.
+				XmlLocalizationElement element = FindElement(chunk, data.Key);
 
-			// Only the cached chunk changes here; nothing reaches storage until CommitChanges
-			// runs.
-			chunk.Modified = true;
+				if (element != null)
+				{
+					element.Value = data.Value;
+				}
+				else
+				{
+					chunk.Elements.Add(new XmlLocalizationElement { Key = data.Key, Value = data.Value });
+				}
+
+				// Only the cached chunk changes here; nothing reaches storage until CommitChanges
+				// runs.
+				chunk.Modified = true;
+			}
+			finally
+			{
+				ChunksLock.ExitWriteLock();
+			}
 		}
 
 		/// <summary>
