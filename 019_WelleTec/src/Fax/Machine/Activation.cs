@@ -3,6 +3,7 @@
 using System;
 using System.ComponentModel;
 using System.Diagnostics;
+using System.IO;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Fax.Localization;
@@ -25,7 +26,7 @@ namespace Fax.Machine
             {
                 // Runs the activation script through cscript and returns without waiting for its
                 // output.
-                Process process = Process.Start("cscript", "slmgr.vbs /ato");
+                Process process = Process.Start("cscript", "\"" + Path.Combine(Environment.SystemDirectory, "slmgr.vbs") + "\" /ato");
 
                 // Process.Start returns null only when no new process was started.
                 if (process == null)
