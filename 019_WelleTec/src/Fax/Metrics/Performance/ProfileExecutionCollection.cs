@@ -65,13 +65,21 @@ namespace Fax.Metrics.Performance
 
 			// New entries go to the head of a bounded buffer, so once a thread passes the maximum
 			// its oldest executions drop out.
-			data.Buffer.AddHead(new ProfileExecution()
+			this.mutex.EnterWriteLock();
+			try
 			{
-				NestingLevel = data.Depth,
-				Name = profile.Name,
-				Duration = profile.Duration,
-				Started = profile.Started
-			});
+				data.Buffer.AddHead(new ProfileExecution()
+				{
+					NestingLevel = data.Depth,
+					Name = profile.Name,
+					Duration = profile.Duration,
+					Started = profile.Started
+				});
+			}
+			finally
+			{
+				this.mutex.ExitWriteLock();
+			}
 		}
 
 		private ThreadData GetThreadData()
