@@ -81,12 +81,13 @@ namespace Fax.Processes
                     controllers.Add(new ApplicationController(descriptor, rootFolder, controller));
                 }
             }
-            finally
+            catch
             {
                 foreach (var controller in processes)
                 {
                     controller.Dispose();
                 }
+                throw;
             }
 
             // An empty result is always replaced by one controller with a null process, so callers
@@ -104,13 +105,14 @@ namespace Fax.Processes
         #region Methods
 
         /// <summary>
-        /// Reuses an attached process object if there is one. Otherwise it builds one from
+        /// Reuses an attached process object while it runs. Otherwise it builds one from
         /// ExecutableFullPath with no error dialog and no shell execution.
         /// </summary>
         protected override void OnStart()
         {
-            if (process == null)
+            if (process == null || !ProcessHelper.IsRunning(process))
             {
+                process?.Dispose();
                 process = new Process
                 {
                     StartInfo =

@@ -43,12 +43,13 @@ namespace Fax.Processes
                     controllers.Add( new ApplicationController( descriptor, rootFolder, process ) );
                 }
             }
-            finally
+            catch
             {
                 foreach( Process process in processes )
                 {
                     process.Dispose();
                 }
+                throw;
             }
 
             // Explicitly add an empty placeholder so that the service can be started in case this process is a service started
@@ -83,8 +84,9 @@ namespace Fax.Processes
         {
             // UseShellExecute is false, so FileName must be an executable path, not a document or
             // a URL.
-            if( process == null )
+            if( process == null || !ProcessHelper.IsRunning( process ) )
             {
+                process?.Dispose();
                 process = new Process
                 {
                     StartInfo = { FileName = ExecutableFullPath, ErrorDialog = false, UseShellExecute = false, WindowStyle = ProcessWindowStyle.Normal }
