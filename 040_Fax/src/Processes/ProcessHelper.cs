@@ -322,9 +322,15 @@ namespace Fax.Processes
                     if (process.Id == processEntry.th32ProcessID)
                     {
                         var processId = (int)processEntry.th32ParentProcessID;
-                        // GetProcessById throws if the parent has already exited or its ID has
-                        // been reused. The handle is not closed in that case.
-                        runningProcess = Process.GetProcessById(processId);
+                        // GetProcessById throws if the parent has already exited; null is
+                        // returned then.
+                        try
+                        {
+                            runningProcess = Process.GetProcessById(processId);
+                        }
+                        catch (ArgumentException)
+                        {
+                        }
                         break;
                     }
 
@@ -362,13 +368,13 @@ namespace Fax.Processes
         /// </returns>
         public static bool IsRunningAsService(Process process)
         {
-            // If no parent is found, GetParentProcess returns null, and reading ProcessName then
-            // throws.
+            // If no parent is found, GetParentProcess returns null, and the process does not count
+            // as a service.
             using (var parentProcess = GetParentProcess(process))
             {
                 // Services are started by the Service Control Manager process named "services",
                 // compared here without regard to case.
-                var isRunningAsService = string.Compare(
+                var isRunningAsService = parentProcess != null && string.Compare(
                     parentProcess.ProcessName, "services", StringComparison.InvariantCultureIgnoreCase) == 0;
 
                 return isRunningAsService;

@@ -238,7 +238,13 @@ namespace Fax.Processes
                         int parentPid = (int)pe32.th32ParentProcessID;
                         // Windows keeps the recorded parent id after the parent exits, so this id
                         // may belong to an exited process or a later one reusing the number.
-                        parent = Process.GetProcessById( parentPid );
+                        try
+                        {
+                            parent = Process.GetProcessById( parentPid );
+                        }
+                        catch( ArgumentException ) // parent is no longer running
+                        {
+                        }
                         break;
                     }
                     found = Process32Next( handleToSnapshot, ref pe32 );
