@@ -116,7 +116,12 @@ namespace Fax.Processes
                 throw new InvalidOperationException(string.Format("Service '{0}' does not exist.", this.descriptor.ServiceName));
             }
 
-            // This only waits up to startTimeout for Running. WaitForStatus throws a timeout
+            if (status == ServiceControllerStatus.Stopped)
+            {
+                this.controller.Start();
+            }
+
+            // This waits up to startTimeout for Running. WaitForStatus throws a timeout
             // exception if the service does not get there in time.
             this.controller.WaitForStatus(ServiceControllerStatus.Running, this.startTimeout);
         }
@@ -131,7 +136,12 @@ namespace Fax.Processes
 
             if (this.controller != null)
             {
-                // This only waits up to stopTimeout for Stopped, and throws on timeout.
+                if (status != ServiceControllerStatus.Stopped && status != ServiceControllerStatus.StopPending)
+                {
+                    this.controller.Stop();
+                }
+
+                // This waits up to stopTimeout for Stopped, and throws on timeout.
                 this.controller.WaitForStatus(ServiceControllerStatus.Stopped, this.stopTimeout);
             }
         }

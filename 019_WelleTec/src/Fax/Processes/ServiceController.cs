@@ -92,6 +92,11 @@ namespace Fax.Processes
                 throw new InvalidOperationException( string.Format( "Service '{0}' does not exist.", descriptor.ServiceName ) );
             }
             
+            if( status == ServiceControllerStatus.Stopped )
+            {
+                controller.Start();
+            }
+
             // WaitForStatus throws System.ServiceProcess.TimeoutException if Running is not
             // reached within startTimeout.
             controller.WaitForStatus( ServiceControllerStatus.Running, startTimeout );
@@ -110,6 +115,11 @@ namespace Fax.Processes
 
             if( controller != null )
             {
+                if( status != ServiceControllerStatus.Stopped && status != ServiceControllerStatus.StopPending )
+                {
+                    controller.Stop();
+                }
+
                 // WaitForStatus throws System.ServiceProcess.TimeoutException if Stopped is not
                 // reached within stopTimeout.
                 controller.WaitForStatus( ServiceControllerStatus.Stopped, stopTimeout );
