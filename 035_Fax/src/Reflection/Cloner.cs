@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.ServiceModel;
 
@@ -13,6 +14,22 @@ namespace Fax.Reflection
     /// </summary>
     public static class Cloner
     {
+        [ThreadStatic]
+        private static Dictionary<object, object> clones;
+
+        private sealed class ReferenceComparer : IEqualityComparer<object>
+        {
+            bool IEqualityComparer<object>.Equals(object x, object y)
+            {
+                return ReferenceEquals(x, y);
+            }
+
+            int IEqualityComparer<object>.GetHashCode(object obj)
+            {
+                return RuntimeHelpers.GetHashCode(obj);
+            }
+        }
+
         /// <summary>
         /// Clones an object using binary serialization.
         /// </summary>
@@ -53,6 +70,25 @@ namespace Fax.Reflection
                 throw new ArgumentNullException("original");
             }
 
+            if (clones == null)
+            {
+                clones = new Dictionary<object, object>(new ReferenceComparer());
+                try
+                {
+                    return Clone(original);
+                }
+                finally
+                {
+                    clones = null;
+                }
+            }
+
+            object existing;
+            if (clones.TryGetValue(original, out existing))
+            {
+                return (T)existing;
+            }
+
             Type originalType = original.GetType();
             T result;
 
@@ -60,6 +96,7 @@ namespace Fax.Reflection
             {
                 Array originalArray = (original as Array);
                 Array copy = (Array)originalArray.Clone();
+                clones[originalArray] = copy;
 
                 if (originalType.GetArrayRank() != 1)
                 {
@@ -95,6 +132,8 @@ namespace Fax.Reflection
                 result = (T)Activator.CreateInstance(originalType, true);
                 Copy(original, result);
             }
+
+            clones[original] = result;
             return result;
         }
 
@@ -130,9 +169,23 @@ namespace Fax.Reflection
                 throw new ArgumentException("Both the from and to argument must specify the same class type.");
             }
 
+            if (clones == null)
+            {
+                clones = new Dictionary<object, object>(new ReferenceComparer());
+                try
+                {
+                    Copy(from, to);
+                    return;
+                }
+                finally
+                {
+                    clones = null;
+                }
+            }
 
             // Create new instance of copyObject which will be populated
             // with values of the original instance which is provided.
+            clones[from] = to;
             Type classType = from.GetType();
             CopyByClass(classType, from, to);
         }

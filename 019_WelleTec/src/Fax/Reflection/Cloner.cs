@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.ServiceModel;
@@ -11,6 +12,21 @@ namespace Fax.Reflection
 {
     public static class Cloner
     {
+        [ThreadStatic]
+        private static Dictionary<object, object> clones;
+
+        private sealed class ReferenceComparer : IEqualityComparer<object>
+        {
+            bool IEqualityComparer<object>.Equals(object x, object y)
+            {
+                return ReferenceEquals(x, y);
+            }
+
+            int IEqualityComparer<object>.GetHashCode(object obj)
+            {
+                return RuntimeHelpers.GetHashCode(obj);
+            }
+        }
         public static object BinarySerializationClone(object original)
         {
             IFormatter serializer = new BinaryFormatter();
@@ -31,6 +47,25 @@ namespace Fax.Reflection
                 throw new ArgumentNullException("original");
             }
 
+            if (clones == null)
+            {
+                clones = new Dictionary<object, object>(new ReferenceComparer());
+                try
+                {
+                    return Clone(original);
+                }
+                finally
+                {
+                    clones = null;
+                }
+            }
+
+            object existing;
+            if (clones.TryGetValue(original, out existing))
+            {
+                return (T)existing;
+            }
+
             Type originalType = original.GetType();
             T clone;
 
@@ -38,6 +73,7 @@ namespace Fax.Reflection
             {
                 Array originalArray = ((Array)(object)original);
                 Array cloneArray = (Array)originalArray.Clone();
+                clones[originalArray] = cloneArray;
 
                 if (originalType.GetArrayRank() != 1)
                 {
@@ -78,6 +114,7 @@ namespace Fax.Reflection
                 Copy(original, clone);
             }
 
+            clones[original] = clone;
             return clone;
         }
 
@@ -107,6 +144,21 @@ namespace Fax.Reflection
             {
                 throw new ArgumentException("Both the from and to argument must specify the same class type.");
             }
+            if (clones == null)
+            {
+                clones = new Dictionary<object, object>(new ReferenceComparer());
+                try
+                {
+                    Copy(from, to);
+                    return;
+                }
+                finally
+                {
+                    clones = null;
+                }
+            }
+
+            clones[from] = to;
             Type classType = from.GetType();
             CopyByClass(classType, from, to);
         }

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.IO;
@@ -23,6 +25,17 @@ namespace WelleTec.Tools
 	/// </summary>
 	public static class Cloner
 	{
+		// The clones made so far in the running Clone call, so back-references and shared
+		// references are cloned once.
+		[ThreadStatic]
+		private static Dictionary<object, object> clones;
+
+		private sealed class ReferenceComparer : IEqualityComparer<object>
+		{
+			bool IEqualityComparer<object>.Equals(object x, object y) { return ReferenceEquals(x, y); }
+			int IEqualityComparer<object>.GetHashCode(object obj) { return RuntimeHelpers.GetHashCode(obj); }
+		}
+
 		/// <summary>
 		/// Creates a clone of the object and all of its values by serializing the
 		/// object to a in-memory stream and then deserializing it to a new object.
@@ -65,11 +78,8 @@ namespace WelleTec.Tools
 		/// copy only the top instance, marked as skip will avoid copying 
 		/// or setting at all, and by default deep clones will be created
 		/// by cloning them as you go.
-		/// Warning: This method can create infinite loops. If an object instantiates
-		/// a field of its own type the copy will infinitely recurse.  So you
-		/// should mark all explicit copies that can create these loops as
-		/// shallow or skip to avoid this kind of behavior.  This does not yet
-		/// check for such an instance and contains no pre-built protection.
+		/// An object reached twice, such as through a back-reference to a parent,
+		/// is cloned once and the clone is shared.
 		/// </summary>
 		/// <param name="original">The original object instance to copy from</param>
 		/// <returns>A copy of the original object</returns>
@@ -80,6 +90,23 @@ namespace WelleTec.Tools
 			// parameterless constructor, which may be non-public.
 			if(original == null)
 				throw new ArgumentNullException("original");
+
+			if(clones == null)
+			{
+				clones = new Dictionary<object, object>(new ReferenceComparer());
+				try
+				{
+					return Clone(original);
+				}
+				finally
+				{
+					clones = null;
+				}
+			}
+
+			object existing;
+			if(clones.TryGetValue(original, out existing))
+				return existing;
 
 			//get the type
 			Type type = original.GetType();
@@ -96,6 +123,7 @@ namespace WelleTec.Tools
 				//use the clone function on the array object to create a base 
 				//of our new array
 				Array newArray = (Array)originalArray.Clone();
+				clones[original] = newArray;
 
 				//multidimensional arrays currently unsupported
 				if(type.GetArrayRank() != 1)
@@ -128,6 +156,7 @@ namespace WelleTec.Tools
 			{
 				//create a new instance of the object to return
 				ret = Activator.CreateInstance(type, true);
+				clones[original] = ret;
 
 				//copy the values over
 				Copy(original, ret);
