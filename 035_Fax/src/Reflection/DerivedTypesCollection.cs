@@ -246,6 +246,12 @@ namespace Fax.Reflection
                 }
             }
 
+            // Without one list per generic argument no closed type can be built.
+            if (collectionList.Count != baseType.GetGenericArguments().Length)
+            {
+                return;
+            }
+
             // Every combination of one class per list is tried. Example: lists [A, B] and [C] give
             // [A, C] and [B, C]. An empty list yields no combinations.
             foreach (List<Type> parameterClasses in GetParameterClasses(collectionList, new List<Type>(), 0))

@@ -218,6 +218,9 @@ namespace Fax.Reflection
          }
 
 
+         if ( parameterClasses.Count != baseType.GetGenericArguments().Length )
+            return;
+
          foreach ( List<Type> parameters in GetParameterClasses( parameterClasses, new List<Type>(), 0 ) )
          {
             TryAdd( collection, baseType.MakeGenericType( parameters.ToArray() ), baseType, types, include, exclude, excludeTypes );
