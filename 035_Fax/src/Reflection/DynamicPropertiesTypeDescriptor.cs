@@ -85,8 +85,8 @@ namespace Fax.Reflection
                 bool shouldAdd = true;
 
                 // With a filter, a property is listed if it matches any one of the filter
-                // attributes, or if that attribute is a default attribute. A property without
-                // attributes only passes through defaults.
+                // attributes, or if that attribute is a default attribute it does not carry. A
+                // property without attributes only passes through defaults.
                 if (attributes.Length > 0)
                 {
                     shouldAdd = false;
@@ -110,7 +110,8 @@ namespace Fax.Reflection
                         {
                             // A default attribute, such as Browsable(true), is assumed to hold for
                             // properties that do not declare it.
-                            shouldAdd = attribute.IsDefaultAttribute();
+                            shouldAdd = attribute.IsDefaultAttribute()
+                                && (p.Attributes == null || !p.Attributes.Any(propAttr => propAttr.GetType() == attribute.GetType()));
                         }
 
                         // if property has any of required attribute it's ok to list it.

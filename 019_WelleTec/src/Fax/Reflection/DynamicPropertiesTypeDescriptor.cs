@@ -120,7 +120,8 @@ namespace Fax.Reflection
 						{
 							// A property without the attribute still passes when the filter asks
 							// for that attribute's default value.
-							include = attribute.IsDefaultAttribute();
+							include = attribute.IsDefaultAttribute()
+								&& (prop.Attributes == null || !prop.Attributes.Any(propertyAttribute => propertyAttribute.GetType() == attribute.GetType()));
 						}
 
 						// found match
