@@ -278,7 +278,7 @@ namespace Fax.Reflection
 		public static TypeReference FromTypeName(string typeName)
 		{
             // Relies on the implicit Type conversion to fill in the assembly location.
-            return Type.GetType(typeName);
+            return Type.GetType(typeName, true);
 		}
 
 		/// <summary>

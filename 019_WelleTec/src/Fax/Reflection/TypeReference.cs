@@ -272,7 +272,7 @@ namespace Fax.Reflection
       /// <returns>The type reference.</returns>
       public static TypeReference FromTypeName( string typeName )
       {
-         return (TypeReference)Type.GetType( typeName );
+         return (TypeReference)Type.GetType( typeName, true );
       }
 
       #region IEquatable<TypeReference> Implementation
