@@ -46,6 +46,11 @@ namespace Fax.Statistics
         /// </summary>
         public TSample GetMidrange()
         {
+            if (sampleTracker.GetCount() == 0)
+            {
+                return SampleMath<TSample>.Default();
+            }
+
             // Example: minimum 2 and maximum 10 give a midrange of 6.
             return SampleMath<TSample>.ToSample(
                 (SampleMath<TSample>.ToDouble(sampleTracker.Maximum()) +
@@ -57,6 +62,11 @@ namespace Fax.Statistics
         /// </summary>
         public TSample GetRange()
         {
+            if (sampleTracker.GetCount() == 0)
+            {
+                return SampleMath<TSample>.Default();
+            }
+
             return SampleMath<TSample>.ToSample(SampleMath<TSample>.ToDouble(sampleTracker.Maximum()) -
                                                 SampleMath<TSample>.ToDouble(sampleTracker.Minimum()));
         }

@@ -43,6 +43,9 @@ namespace Fax.Statistics
       /// <returns></returns>
       public TSample GetMidrange()
       {
+         if ( sampleTracker.GetCount() == 0 )
+            return SampleMath<TSample>.Default();
+
          double maximum = SampleMath<TSample>.ToDouble(sampleTracker.Maximum());
          double minimum = SampleMath<TSample>.ToDouble(sampleTracker.Minimum());
          return SampleMath<TSample>.ToSample((maximum + minimum) / 2);
@@ -54,6 +57,9 @@ namespace Fax.Statistics
       /// <returns></returns>
       public TSample GetRange()
       {
+         if ( sampleTracker.GetCount() == 0 )
+            return SampleMath<TSample>.Default();
+
          double maximum = SampleMath<TSample>.ToDouble(sampleTracker.Maximum());
          double minimum = SampleMath<TSample>.ToDouble(sampleTracker.Minimum());
          return SampleMath<TSample>.ToSample(maximum - minimum);
