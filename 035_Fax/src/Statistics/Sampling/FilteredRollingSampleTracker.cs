@@ -52,20 +52,23 @@ namespace Fax.Statistics.Sampling
 
         public TSample Maximum()
         {
-            // Throws on an empty list when the sample type is a value type.
-            return samples.Max();
+            // An empty list gives the default value, as Max throws on it for a value type.
+            return samples.Count == 0 ? default(TSample) : samples.Max();
         }
 
         public TSample Minimum()
         {
-            return samples.Min();
+            return samples.Count == 0 ? default(TSample) : samples.Min();
         }
 
         public object Clone()
         {
-            // Requires the runtime type to have a (maxSamples, selector) constructor. The concrete
-            // subclasses below take only maxSamples, so Clone fails for them.
-            var obj = (FilteredRollingSampleTracker<TSample>)Activator.CreateInstance(GetType(), maxSamples, selector);
+            // Requires the runtime type to have a (maxSamples, selector) or (maxSamples)
+            // constructor; with the former the clone shares the selector.
+            var args = GetType().GetConstructor(new[] { typeof(int), typeof(ISampleSelector<TSample>) }) != null
+                ? new object[] { maxSamples, selector }
+                : new object[] { maxSamples };
+            var obj = (FilteredRollingSampleTracker<TSample>)Activator.CreateInstance(GetType(), args);
             obj.samples.AddRange(samples);
             return obj;
         }

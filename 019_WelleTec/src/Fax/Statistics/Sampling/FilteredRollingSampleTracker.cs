@@ -66,8 +66,8 @@ namespace Fax.Statistics.Sampling
         /// </summary>
         public TSample Maximum()
         {
-            // Throws on an empty list when TSample is a non-nullable value type.
-            return samples.Max();
+            // An empty list gives the default value, as Max throws on it for a non-nullable value type.
+            return samples.Count == 0 ? default(TSample) : samples.Max();
         }
 
         /// <summary>
@@ -75,14 +75,18 @@ namespace Fax.Statistics.Sampling
         /// </summary>
         public TSample Minimum()
         {
-            return samples.Min();
+            return samples.Count == 0 ? default(TSample) : samples.Min();
         }
 
         public object Clone()
         {
-            // The runtime type needs a constructor taking (int, selector), and the clone shares
-            // the same selector instance.
-            var result = (FilteredRollingSampleTracker<TSample>)System.Activator.CreateInstance(this.GetType(), maxSamples, selector);
+            // The runtime type needs a constructor taking (int, selector) or (int); with the former
+            // the clone shares the same selector instance.
+            var type = this.GetType();
+            var args = type.GetConstructor(new[] { typeof(int), typeof(ISampleSelector<TSample>) }) != null
+                ? new object[] { maxSamples, selector }
+                : new object[] { maxSamples };
+            var result = (FilteredRollingSampleTracker<TSample>)System.Activator.CreateInstance(type, args);
             result.samples.AddRange(this.samples);
 
             return result;
