@@ -35,13 +35,13 @@ namespace Fax.Statistics.Sampling
 
         public TSample Maximum()
         {
-            // Linq Max and Min throw on an empty buffer when the sample type is a value type.
-            return buffer.Max();
+            // An empty buffer gives the default value, as Linq Max and Min throw on it for a value type.
+            return buffer.Count == 0 ? default(TSample) : buffer.Max();
         }
 
         public TSample Minimum()
         {
-            return buffer.Min();
+            return buffer.Count == 0 ? default(TSample) : buffer.Min();
         }
 
         public object Clone()

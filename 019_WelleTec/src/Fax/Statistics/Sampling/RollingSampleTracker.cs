@@ -58,9 +58,9 @@ namespace Fax.Statistics.Sampling
         /// </summary>
         public TSample Maximum()
         {
-            // Enumerable.Max and Enumerable.Min throw on an empty buffer when TSample is a
-            // non-nullable value type such as TimeSpan.
-            return buffer.Max();
+            // An empty buffer gives the default value, as Enumerable.Max and Enumerable.Min throw
+            // on it when TSample is a non-nullable value type such as TimeSpan.
+            return buffer.Count == 0 ? default(TSample) : buffer.Max();
         }
 
         /// <summary>
@@ -68,7 +68,7 @@ namespace Fax.Statistics.Sampling
         /// </summary>
         public TSample Minimum()
         {
-            return buffer.Min();
+            return buffer.Count == 0 ? default(TSample) : buffer.Min();
         }
 
         public object Clone()
