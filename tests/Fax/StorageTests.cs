@@ -59,5 +59,17 @@ namespace Fax.Suite.Tests.Fax
             Assert.True(File.Exists(store.Path + ".error"));
             Assert.Null(store.TryLoad());
         }
+
+        [Fact]
+        public void WrappedProviderWorksAfterAFailedLoadOrSave()
+        {
+            var provider = new XmlStorageProvider { WrapperName = "Settings" };
+            Assert.ThrowsAny<Exception>(() => provider.Save(new LineSettings()));
+            provider.Uri = Path.Combine(folder, "wrapped.xml");
+            Assert.ThrowsAny<Exception>(() => provider.Load<LineSettings>());
+
+            provider.Save(new LineSettings { Name = "Line 3", Retries = 7 });
+            Assert.Equal(7, provider.Load<LineSettings>().Retries);
+        }
     }
 }

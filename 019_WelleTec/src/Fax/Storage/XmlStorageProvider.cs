@@ -197,16 +197,21 @@ namespace Fax.Storage
 			}
 			finally
 			{
-				if (!string.IsNullOrEmpty(this.wrapperName) && this.readerDepth == 1)
+				try
 				{
-					// This runs in finally, so after an earlier failure these reads can throw and
-					// replace the original exception.
-					this.reader.Read();
-					this.reader.ReadEndElement();
+					if (!string.IsNullOrEmpty(this.wrapperName) && this.readerDepth == 1 && this.reader != null)
+					{
+						// This runs in finally, so after an earlier failure these reads can throw and
+						// replace the original exception.
+						this.reader.Read();
+						this.reader.ReadEndElement();
+					}
 				}
-
-				this.ReleaseReader();
-				this.readerDepth--;
+				finally
+				{
+					this.ReleaseReader();
+					this.readerDepth--;
+				}
 			}
 
 			return result;
@@ -300,14 +305,19 @@ namespace Fax.Storage
 			{
 				// Closing the wrapper in finally keeps the element balanced even when
 				// serialization throws.
-				if (!string.IsNullOrEmpty(this.wrapperName) && this.writerDepth == 1)
+				try
 				{
-					this.writer.WriteEndElement();
-					this.writer.WriteEndDocument();
+					if (!string.IsNullOrEmpty(this.wrapperName) && this.writerDepth == 1 && this.writer != null)
+					{
+						this.writer.WriteEndElement();
+						this.writer.WriteEndDocument();
+					}
 				}
-
-				this.ReleaseWriter();
-				this.writerDepth--;
+				finally
+				{
+					this.ReleaseWriter();
+					this.writerDepth--;
+				}
 			}
 		}
 
