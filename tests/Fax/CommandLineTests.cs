@@ -50,5 +50,16 @@ namespace Fax.Suite.Tests.Fax
             Assert.Throws<CommandLineException>(() => new ServiceCommandLineBuilder(new[] { "FaxService.exe", "-start", "-instance" }).Validate());
             Assert.Throws<CommandLineException>(() => new ServiceCommandLineBuilder(new[] { "FaxService.exe", "-start=now" }).Validate());
         }
+
+        [Fact]
+        public void BuildsAndReadsPlainArguments()
+        {
+            var builder = new CommandLineBuilder(new[] { "viewer.exe", "page.tif", "-n=2" });
+            builder.Append("-title", "say \"hi\" now");
+            Assert.Equal("viewer.exe page.tif -n=2 -title=\"say \\\"hi\\\" now\"", builder.ToString());
+            Assert.Equal(new[] { "page.tif" }, builder.GetAnonymousArguments("-", true));
+            Assert.Equal(5, builder.GetValue<int?>("-count", 5));
+            Assert.Equal(new System.Version(1, 2), builder.GetValue("-version", new System.Version(1, 2)));
+        }
     }
 }

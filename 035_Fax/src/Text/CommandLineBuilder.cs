@@ -106,7 +106,7 @@ namespace Fax.Text {
 			// The name has no quoting while the value is quoted if it has spaces, e.g. name "-out"
 			// and value "a b" give -out="a b".
 			var argument = MakeArgument(goodName, goodValue);
-			Append(argument);
+			arguments.Add(argument);
 		}
 
 		/// <summary> Appends the specified collection. </summary>
@@ -243,8 +243,7 @@ namespace Fax.Text {
 				throw new CommandLineException(string.Format(MissingValueError, name));
 			}
 			
-			// When the value is null, the default is turned to text and parsed again, so a default
-			// whose ToString cannot be parsed back throws a conversion error.
+			// When the value is null, the default is returned as it is.
 			var ret = ConvertValue(name, value, defaultValue);
 			return ret;
 		}
@@ -377,11 +376,11 @@ namespace Fax.Text {
 		/// <returns>A list of arguments without name.</returns>
 		public IList<string>
 		GetAnonymousArguments(string prefix, bool ignoreFirstArgument = false) {
-			// Arguments whose name lacks the prefix, including the application name;
-			// ignoreFirstArgument has no effect here.
+			// Arguments whose name lacks the prefix; the first argument (the application name) is
+			// skipped when ignoreFirstArgument is set.
 			var ret = 
 				(from argInfo in GetArguments()
-				where !argInfo.Name.StartsWith(prefix)
+				where !argInfo.Name.StartsWith(prefix) && !(ignoreFirstArgument && argInfo.Position == 0)
 				orderby argInfo.Position
 				select argInfo.Name).ToList();
 			return ret;
@@ -660,14 +659,7 @@ namespace Fax.Text {
 		private static T
 		ConvertValue<T>(string name, string value, T defaultValue) {
 			if (null == value) {
-				if (typeof(T).IsValueType) {
-					// For value types the default is round-tripped through its text; for reference
-					// types it is cast to string, which only works when T is string or the default
-					// is null.
-					value = defaultValue.ToString();
-				} else {
-					value = (string)Convert.ChangeType(defaultValue, typeof(T));
-				}
+				return defaultValue;
 			}
 
 			var ret = default(T);

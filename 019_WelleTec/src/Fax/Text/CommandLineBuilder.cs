@@ -172,7 +172,7 @@ namespace Fax.Text
 			string cleanName = PrepareName(name);
 			string cleanValue = PrepareValue(value);
 			string argument = MakeArgument(cleanName, cleanValue);
-			Append(argument);
+			arguments.Add(argument);
 		}
 
 		/// <summary>
@@ -515,9 +515,9 @@ namespace Fax.Text
 		/// <returns>The list of anonymous arguments.</returns>
 		public IList<string> GetAnonymousArguments(string prefix, bool ignoreFirstArgument)
 		{
-			// ignoreFirstArgument has no effect here; any argument whose name lacks the prefix is
-			// returned, including the first one.
-			return GetArguments().Where(arg => !arg.Name.StartsWith(prefix)).OrderBy(arg => arg.Position).Select(arg => arg.Name).ToList();
+			// The first argument is skipped when ignoreFirstArgument is set; any other argument whose
+			// name lacks the prefix is returned.
+			return GetArguments().Where(arg => !arg.Name.StartsWith(prefix) && !(ignoreFirstArgument && arg.Position == 0)).OrderBy(arg => arg.Position).Select(arg => arg.Name).ToList();
 		}
 
 		/// <summary>
@@ -844,16 +844,7 @@ namespace Fax.Text
 		{
 			if (value == null)
 			{
-				if (typeof(T).IsValueType)
-				{
-					value = defaultValue.ToString();
-				}
-				else
-				{
-					// For reference types a non-string default throws InvalidCastException here,
-					// outside the try, so it is not wrapped in CommandLineException.
-					value = (string)Convert.ChangeType(defaultValue, typeof(T));
-				}
+				return defaultValue;
 			}
 
 			T retval = default(T);
