@@ -61,7 +61,11 @@ namespace Fax.Text
 		public static void AppendValue(StringBuilder output, string value, bool addComma = true)
 		{
 			if (!string.IsNullOrEmpty(value))
-				output.Append(value.Contains(",") ? string.Format("\"{0}\"", value) : value);
+			{
+				// a value with an odd number of quotes gets its quotes doubled, so ParseCsv does not stay quoted
+				bool oddQuotes = value.Split('"').Length % 2 == 0;
+				output.Append(value.Contains(",") || oddQuotes ? string.Format("\"{0}\"", oddQuotes ? value.Replace("\"", "\"\"") : value) : value);
+			}
 			if (addComma)
 				output.Append(",");
 		}

@@ -58,9 +58,11 @@ namespace Fax.Text
         {
             if (!string.IsNullOrEmpty(value))
             {
-                // Only values containing a comma are quoted, and inner quotes are not escaped, so
-                // ParseCsv drops them when reading back.
-                output.Append(value.Contains(",") ? string.Format("\"{0}\"", value) : value);
+                // Values containing a comma are quoted; a value with an odd number of quotes is quoted
+                // with its quotes doubled, so ParseCsv does not stay in the quoted state. Quotes are
+                // passed through otherwise, and ParseCsv drops them when reading back.
+                bool oddQuotes = value.Split('"').Length % 2 == 0;
+                output.Append(value.Contains(",") || oddQuotes ? string.Format("\"{0}\"", oddQuotes ? value.Replace("\"", "\"\"") : value) : value);
             }
             // Null or empty values still get the separator, so the column positions stay aligned.
             if (addComma) output.Append(",");
