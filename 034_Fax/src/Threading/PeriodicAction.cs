@@ -144,18 +144,24 @@ namespace Fax.Threading
                 }
 
                 int i;
-                while ((i = WaitHandle.WaitAny(waitHandles, this.Interval)) != 0)
+                while ((i = WaitHandle.WaitAny(waitHandles, this.Interval)) != 0 && i != 3)
                 {
-                    // A timeout, a PerformAsap signal or cancellation of the user token runs the
-                    // action; an interval change only restarts the wait.
+                    // A timeout or a PerformAsap signal runs the action; cancellation of the user
+                    // token (index 3) ends the loop, and an interval change only restarts the wait.
                     if (i == WaitHandle.WaitTimeout || waitHandles[i] != this.intervalChanged)
                     {
                         // While disabled the loop keeps waking but skips the action.
                         if (this.IsEnabled)
                         {
-                            // Once the user token is cancelled its handle stays signalled, so the
-                            // loop spins until the own source is cancelled.
-                            this.action((this.cancellationSource ?? this.ownCancellationSource).Token);
+                            // A failing action is reported and the loop goes on.
+                            try
+                            {
+                                this.action((this.cancellationSource ?? this.ownCancellationSource).Token);
+                            }
+                            catch (Exception exception)
+                            {
+                                System.Diagnostics.Trace.TraceError(exception.ToString());
+                            }
                         }
                     }
                 }

@@ -107,8 +107,7 @@ namespace Fax.Threading
 			try
 			{
 				// Index 0 must be the own-cancel handle, because signalled == 0 stops the loop.
-				// The external token's handle is last. When it is signalled, the action runs and
-				// the loop does not stop.
+				// The external token's handle is last, at index 3. When it is signalled, the loop stops.
 				var wait = new[] { ownCancellationSource.Token.WaitHandle, intervalChanged, updateAsap };
 				if (cancellationSource != null)
 					wait = wait.Concat(new[] { cancellationSource.Token.WaitHandle }).ToArray();
@@ -118,13 +117,22 @@ namespace Fax.Threading
 					// Interval is read again each pass. A change sets intervalChanged, which
 					// restarts the wait with the new value without running the action.
 					var signalled = WaitHandle.WaitAny(wait, Interval);
-					if (signalled == 0)
+					if (signalled == 0 || signalled == 3)
 						return;
 					// The action runs on timeout or on PerformAsap, only while IsEnabled is true.
 					// The external token is passed when one was given.
 					if (signalled == WaitHandle.WaitTimeout || wait[signalled] != intervalChanged)
 						if (IsEnabled)
-							action((cancellationSource ?? ownCancellationSource).Token);
+						{
+							try
+							{
+								action((cancellationSource ?? ownCancellationSource).Token);
+							}
+							catch (Exception exception)
+							{
+								System.Diagnostics.Trace.TraceError(exception.ToString());
+							}
+						}
 				}
 			}
 			catch
