@@ -11,22 +11,38 @@ namespace Fax.Threading.Synchronization
     {
         /// <summary>
         /// All callers that pass equal values share one locker, so their mutexes exclude each
-        /// other. The returned mutex is already held when it is returned.
+        /// other. The returned mutex is already held when it is returned; the wait for it happens
+        /// outside the factory lock.
         /// </summary>
         public ValueMutex GetValueMutex(object value)
         {
-            ValueMutexLocker locker;
-            lock (lockLockers)
+            while (true)
             {
-                if (lockers.ContainsKey(value))
+                ValueMutexLocker locker;
+                lock (lockLockers)
                 {
-                    locker = lockers[value];
+                    if (lockers.ContainsKey(value))
+                    {
+                        locker = lockers[value];
+                    }
+                    else
+                    {
+                        lockers[value] = locker = new ValueMutexLocker(this, value);
+                    }
                 }
-                else
+
+                ValueMutex valueMutex = new ValueMutex(locker);
+
+                lock (lockLockers)
                 {
-                    lockers[value] = locker = new ValueMutexLocker(this, value);
+                    ValueMutexLocker current;
+                    if (lockers.TryGetValue(value, out current) && current == locker)
+                    {
+                        return valueMutex;
+                    }
                 }
-                return new ValueMutex(locker);
+
+                valueMutex.Release();
             }
         }
 
@@ -38,7 +54,8 @@ namespace Fax.Threading.Synchronization
         {
             lock (lockLockers)
             {
-                if (locker.ReferenceCount == 0)
+                ValueMutexLocker current;
+                if (locker.ReferenceCount == 0 && lockers.TryGetValue(locker.Value, out current) && current == locker)
                 {
                     lockers.Remove(locker.Value);
                 }

@@ -20,20 +20,34 @@ namespace Fax.Threading.Synchronization
         /// </summary>
         public ValueMutex GetValueMutex(object value)
         {
-            lock (lockLockers)
+            while (true)
             {
                 ValueMutexLocker locker;
 
-                if (lockers.ContainsKey(value))
+                lock (lockLockers)
                 {
-                    locker = lockers[value];
-                }
-                else
-                {
-                    lockers[value] = locker = new ValueMutexLocker(this, value);
+                    if (lockers.ContainsKey(value))
+                    {
+                        locker = lockers[value];
+                    }
+                    else
+                    {
+                        lockers[value] = locker = new ValueMutexLocker(this, value);
+                    }
                 }
 
-                return new ValueMutex(locker);
+                ValueMutex valueMutex = new ValueMutex(locker);
+
+                lock (lockLockers)
+                {
+                    ValueMutexLocker current;
+                    if (lockers.TryGetValue(value, out current) && current == locker)
+                    {
+                        return valueMutex;
+                    }
+                }
+
+                valueMutex.Release();
             }
         }
 
@@ -46,7 +60,8 @@ namespace Fax.Threading.Synchronization
         {
             lock (lockLockers)
             {
-                if (locker.ReferenceCount == 0)
+                ValueMutexLocker current;
+                if (locker.ReferenceCount == 0 && lockers.TryGetValue(locker.Value, out current) && current == locker)
                 {
                     lockers.Remove(locker.Value);
                 }
