@@ -56,6 +56,11 @@ namespace Fax.Threading
             // slipping in between the probe and the release.
             lock (myLock)
             {
+                if (hasLock)
+                {
+                    return true;
+                }
+
                 // Availability is probed by really taking the mutex and giving it back, so the
                 // answer can be stale as soon as this returns.
                 if (TryAcquire())
@@ -96,6 +101,11 @@ namespace Fax.Threading
         {
             lock (myLock)
             {
+                if (hasLock)
+                {
+                    return this;
+                }
+
                 try
                 {
                     // The out flag is createdNew, so the lock counts as taken only when this call

@@ -50,6 +50,9 @@ namespace Fax.Threading
       {
          lock ( myLock )
          {
+            if ( hasLock )
+               return true;
+
             if ( !TryAcquire() )
                return false;
 
@@ -88,6 +91,9 @@ namespace Fax.Threading
       {
          lock ( myLock )
          {
+            if ( hasLock )
+               return this;
+
             try
             {
                mutex = new Mutex( true, Name, out hasLock );
