@@ -83,11 +83,10 @@ namespace Fax.WindowsInstaller
 		{
 			IntPtr handlerAsIntPtr = Marshal.GetFunctionPointerForDelegate(puiHandler);
 			IntPtr previousUiHandlerAsIntPtr = MsiSetExternalUI_Raw(handlerAsIntPtr, dwMessageFilter, context);
+			// The delegate last installed is kept alive until MsiRestoreExternalUI.
+			keepReferenceToUIHandlerDelegate = puiHandler;
 			if (!gotOriginalUiHandler)
 			{
-				// Only the first delegate is kept alive; a later delegate passed here must be kept
-				// alive by the caller.
-				keepReferenceToUIHandlerDelegate = puiHandler;
 				originalUiHandler = previousUiHandlerAsIntPtr;
 				gotOriginalUiHandler = true;
 			}

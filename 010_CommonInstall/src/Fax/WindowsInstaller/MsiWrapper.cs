@@ -301,10 +301,10 @@ namespace Fax.WindowsInstaller {
         {
             IntPtr ptr = Marshal.GetFunctionPointerForDelegate((Delegate)puiHandler);
             IntPtr original = MsiSetExternalUI_Raw(ptr, dwMessageFilter, context);
+            keepReferenceToUIHandlerDelegate = puiHandler;
             if (!gotOriginalUiHandler)
             {
                 // Only care about the first time this is called, because originalUiHandler is stored off.
-                keepReferenceToUIHandlerDelegate = puiHandler;
                 originalUiHandler = original;
                 gotOriginalUiHandler = true;
             }

@@ -93,13 +93,14 @@ namespace Fax.WindowsInstaller
 
 			// Only the handler returned by the first call is kept, so a restore always goes back
 			// to the handler in place before this class first changed it.
+			// Ensure our delegates don't get garbage collected before it gets called again.
+			keepReferenceToUIHandlerDelegate = puiHandler;
+
 			if (!gotOriginalUiHandler)
 			{
 				// This needs to be retrieved so we can restore it later.  
 				// But MsiSetExternalUI can only be called once, so don't get it twice.
                 
-				// Also ensure our delegates don't get garbage collected before it gets called again.
-				keepReferenceToUIHandlerDelegate = puiHandler;
 				originalUiHandler = ptrRet;
 
 				gotOriginalUiHandler = true;
@@ -191,7 +192,8 @@ namespace Fax.WindowsInstaller
 			// buffer is grown by one and the call is made once more.
 			if (result == ERROR_MORE_DATA)
 			{
-				productData.Capacity = size + 1; // + 1 for null termination.
+				size++; // + 1 for null termination.
+				productData.Capacity = size;
 				result = MsiGetProductInfo(productCode, propertyName, productData, ref size);
 			}
 			propertyValue = (result == 0) ? productData.ToString() : null;
@@ -207,7 +209,8 @@ namespace Fax.WindowsInstaller
 			int result = MsiGetProperty(handle, propertyName, productData, ref size);
 			if (result == ERROR_MORE_DATA)
 			{
-				productData.Capacity = size + 1; // + 1 for null termination.
+				size++; // + 1 for null termination.
+				productData.Capacity = size;
 				result = MsiGetProperty(handle, propertyName, productData, ref size);
 			}
 			propertyValue = (result == 0) ? productData.ToString() : null;

@@ -144,12 +144,13 @@ namespace WelleTec.Tools.WindowsInstaller
             // The call returns the handler that was installed before this one.
             IntPtr origHandler = MsiSetExternalUI_Raw(handlerFunction, dwMessageFilter, context);
 
+            keepReferenceToUIHandlerDelegate = puiHandler;
+
             // Keep the original handler in our back pocket. Restore if needed.
             if (!gotOriginalUiHandler)
             {
                 // Only the first call saves the previous handler, so a restore always goes back to
                 // the handler that was active before any call here.
-                keepReferenceToUIHandlerDelegate = puiHandler;
                 originalUiHandler = origHandler;
                 gotOriginalUiHandler = true;
             }
