@@ -12,7 +12,7 @@ namespace WelleTec.Tools
     {
         //-------------------------------------------------
         #region DllImport
-        [DllImport("clusapi.dll", SetLastError = true)]
+        [DllImport("clusapi.dll", SetLastError = true, CharSet = CharSet.Unicode)]
         private static extern int GetNodeClusterState(
             string lpszNodeName, ref ClusterState pdwClusterState);
         
