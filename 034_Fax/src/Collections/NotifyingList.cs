@@ -68,9 +68,10 @@ namespace Fax.Collections
         /// </summary>
         new public void Clear()
         {
-            // Removes from the front one item at a time, so each item gets Removing and Removed.
-            while(base.Count > 0)
-                this.Remove(base[0]);
+            // Removes one item at a time, so each item gets Removing and Removed; an item whose
+            // removal a handler cancels stays in the list.
+            foreach(var item in new List<T>(this))
+                this.Remove(item);
         }
 
         new public void Insert(int index, T item)

@@ -47,11 +47,10 @@ namespace Fax.Collections
 
         public void Clear()
         {
-            while (Count > 0)
+            // An item whose removal a Removing handler cancels stays in the list.
+            foreach (var item in new List<T>( this ))
             {
-                // A Removing handler must not cancel during Clear. The first element would stay
-                // and the loop would repeat on it.
-                Remove( this[0] );
+                Remove( item );
             }
         }
 

@@ -105,13 +105,13 @@ namespace WelleTec.Tools.Collections
         }
 
         /// <summary>
-        /// Removes from the front one at a time so each removal is notified; a Removing handler
-        /// that cancels for an item at index 0 keeps Count above zero and this loop never ends.
+        /// Removes one at a time so each removal is notified; an item whose Removing handler
+        /// cancels stays in the list.
         /// </summary>
         public void Clear()
         {
-            while (this.Count > 0)
-                Remove(this[0]);
+            foreach (T item in new List<T>(this))
+                Remove(item);
         }
 
         /// <summary>
