@@ -72,7 +72,7 @@ namespace WelleTec.Tools.Collections {
         public override bool Contains(TreeNode node, bool searchChildren) {
             // Throws NullReferenceException until Root is set, which means setting Active throws
             // as well.
-            return root.Contains(node, searchChildren);
+            return root.Contains(node, searchChildren) || node == root;
         }
 
         public override TreeNode Find(Predicate<TreeNode> match, bool searchChildren) {
