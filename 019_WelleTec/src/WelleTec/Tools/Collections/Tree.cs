@@ -65,7 +65,11 @@ namespace WelleTec.Tools.Collections {
                 return root;
             }
             set {
+                if(root != null)
+                    root.SetContainerRecursive(null);
                 root = value;
+                if(root != null)
+                    root.SetContainerRecursive(this);
             }
         }
 
@@ -82,6 +86,12 @@ namespace WelleTec.Tools.Collections {
 
     public class MultiRootTree : TreeContainer {
         private TreeNodeList roots = new TreeNodeList();
+
+        public MultiRootTree() {
+            // A root added to the list takes this tree as its container.
+            roots.Added += (sender, e) => e.Item.SetContainerRecursive(this);
+        }
+
         public TreeNodeList Roots {
             get {
                 return roots;

@@ -163,9 +163,15 @@ namespace WelleTec.Tools.Collections
         protected internal void InternalSetParent(TreeNode newParent)
         {
             parent = newParent;
-            // The node takes its new parent's container; descendants keep their existing
-            // container.
-            container = newParent != null ? newParent.Container : null;
+            // The node and its descendants take the new parent's container.
+            SetContainerRecursive(newParent != null ? newParent.Container : null);
+        }
+
+        internal void SetContainerRecursive(TreeContainer value)
+        {
+            container = value;
+            foreach (TreeNode child in children)
+                child.SetContainerRecursive(value);
         }
         #endregion
     }
