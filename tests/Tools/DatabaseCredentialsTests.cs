@@ -45,6 +45,23 @@ namespace Fax.Suite.Tests.Tools
 		}
 
 		[Fact]
+		public void OdbcIntegratedSecurityReadsBackAsSet()
+		{
+			var odbc = CommonConnectionStringBuilder.FromDbConnectionString("Driver={SQL Server};Server=srv;Database=WelleTec");
+			odbc.IntegratedSecurity = true;
+			Assert.True(odbc.IntegratedSecurity);
+		}
+
+		[Fact]
+		public void ProductionPasswordIsStoredAndReadBack()
+		{
+			var builder = CommonConnectionStringBuilder.FromDbConnectionString(Plain);
+			builder.EncryptPassword(ProductInfo.Service.Production, new Version(10, 0));
+			builder.DecryptPassword(ProductInfo.Service.Production, new Version(10, 0));
+			Assert.Equal("s3cret", builder.Password);
+		}
+
+		[Fact]
 		public void CredentialsRoundTripThroughTheRegistryAsEncryptedCookies()
 		{
 			string key = @"\HKCU\Software\WelleTecToolsTests\" + Guid.NewGuid().ToString("N");

@@ -275,10 +275,8 @@ namespace WelleTec.Tools.Database
             }
             set
             {
-                // On the Odbc form this stores the text of a bool, "True" or "False", but the
-                // getter only accepts "Yes" as true. A value set here therefore reads back as
-                // false on Odbc.
-                builder[keyIntegratedSecurity] = value;
+                // On the Odbc form this stores "Yes" or "No", the text the getter reads.
+                builder[keyIntegratedSecurity] = (builder is OdbcConnectionStringBuilder) ? (object)(value ? "Yes" : "No") : value;
             }
         }
 

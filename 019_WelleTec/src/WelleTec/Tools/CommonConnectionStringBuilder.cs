@@ -173,7 +173,7 @@ namespace WelleTec.Tools
 
         throw GetUnsupportedBuilderException();
       }
-      set { builder[keyIntegratedSecurity] = value; }
+      set { builder[keyIntegratedSecurity] = (builder is OdbcConnectionStringBuilder) ? (object)(value ? "Yes" : "No") : value; }
     }
 
     public bool HasIntegratedSecurity
