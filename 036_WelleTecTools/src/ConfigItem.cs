@@ -177,11 +177,10 @@ namespace WelleTec.Tools
 			Serialize(Registry.SerializeAttribute.Mode.Save, null);
 
 			//if we saved with a different key that our old name, delete the old key
-			if(!String.IsNullOrEmpty(m_strOldName) && (0 != string.Compare(m_strOldName, m_strName)))
+			if(!String.IsNullOrEmpty(m_strOldName) && (0 != string.Compare(m_strOldName, m_strName, true)))
 			{
 				// After a rename, the item is first written under the new key and only then is the
-				// key for the old name removed. This comparison is case-sensitive, unlike the one
-				// in Load.
+				// key for the old name removed. Like the one in Load, this comparison ignores case.
 				RegistryUtil.Delete(LastRegistryKey);
 				m_strOldName = null;
 			}

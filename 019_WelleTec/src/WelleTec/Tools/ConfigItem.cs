@@ -97,7 +97,7 @@ namespace WelleTec.Tools
       Serialize(Registry.SerializeAttribute.Mode.Save, null);
       // After a rename, the data is written under the new subkey before the old subkey is deleted.
       // If the write throws, the old subkey is still there.
-      if ((m_strOldName != null) && (m_strOldName != "") && (string.Compare(m_strOldName, m_strName) !=0))
+      if ((m_strOldName != null) && (m_strOldName != "") && (string.Compare(m_strOldName, m_strName, true) !=0))
       {
         Registry.RegistryUtil.Delete(LastRegistryKey);
         m_strOldName = null;

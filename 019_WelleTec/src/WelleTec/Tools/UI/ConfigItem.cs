@@ -104,7 +104,7 @@ namespace WelleTec.Tools.UI
             Serialize(SerializeAttribute.Mode.Save, null);
 
             // Blow away old key if renamed
-            if (m_strOldName != null  &&  m_strOldName != ""  &&  (String.Compare(m_strOldName, m_strName) != 0))
+            if (m_strOldName != null  &&  m_strOldName != ""  &&  (String.Compare(m_strOldName, m_strName, true) != 0))
             {
                 RegistryUtil.Delete(LastRegistryKey);
 
