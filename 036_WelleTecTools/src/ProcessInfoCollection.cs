@@ -99,7 +99,7 @@ namespace WelleTec.Tools
 
     /// <summary>
     /// Remove each service which does not exist as per the operating system.
-    /// Applications which not running are automatically removed.
+    /// Applications which are not running are removed too, unless keepApps is set.
     /// </summary>
     public void RemoveNonExistantServices(bool keepApps)
     {
@@ -113,7 +113,7 @@ namespace WelleTec.Tools
         {
           // An application entry that is not an ApplicationInfo counts as not running and is
           // removed; likewise a service entry that is not a ServiceInfo.
-          if ((pi.Type == ProcessInfoType.Application) && !IsAppRunning(pi))
+          if (!keepApps && (pi.Type == ProcessInfoType.Application) && !IsAppRunning(pi))
             odd.Add(pi);
           if ((pi.Type == ProcessInfoType.Service) && !DoesServiceExist(pi))
             odd.Add(pi);

@@ -76,8 +76,8 @@ namespace WelleTec.Tools.Configuration {
 				ProcessInfoCollection victims = new ProcessInfoCollection();		
 				foreach (ProcessInfo info in list) {
 					// An application entry counts as existing only while it is running, so stopped
-					// applications are dropped too.
-					if (info.Type == ProcessInfoType.Application && !IsAppRunning(info)) {
+					// applications are dropped too unless keepApps is set.
+					if (!keepApps && info.Type == ProcessInfoType.Application && !IsAppRunning(info)) {
 						victims.Add(info);
 					}
 
