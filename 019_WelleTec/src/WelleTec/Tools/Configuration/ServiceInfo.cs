@@ -468,7 +468,7 @@ namespace WelleTec.Tools.Configuration
                         flag = true;
                         // Non-LocalSystem accounts are granted the service logon right. A failure
                         // to grant it does not change the result.
-                        if ((creds.Auth != ServiceAccount.LocalSystem) && (LSA.SetRight(creds.Username, "SeServiceLogonRight") != 0))
+                        if ((creds.Auth != ServiceAccount.LocalSystem) && (LSA.SetRight(creds.UsernameResolved, "SeServiceLogonRight") != 0))
                         {
                         }
                     }
@@ -581,9 +581,8 @@ namespace WelleTec.Tools.Configuration
                 if (hService != IntPtr.Zero)
                 {
                     bool flag;
-                    // This existence check uses the local machine even when strMachineName names
-                    // another computer.
-                    if (DoesServiceExist(null, strServiceName))
+                    // This existence check uses the machine named by strMachineName.
+                    if (DoesServiceExist(strMachineName, strServiceName))
                     {
                         if (!DeleteService(hService))
                         {
