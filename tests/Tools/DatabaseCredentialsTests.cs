@@ -1,4 +1,5 @@
 using System;
+using System.Data.SqlClient;
 using System.ServiceProcess;
 using WelleTec.Tools.Configuration;
 using WelleTec.Tools.Credentials;
@@ -50,6 +51,13 @@ namespace Fax.Suite.Tests.Tools
 			var odbc = CommonConnectionStringBuilder.FromDbConnectionString("Driver={SQL Server};Server=srv;Database=WelleTec");
 			odbc.IntegratedSecurity = true;
 			Assert.True(odbc.IntegratedSecurity);
+		}
+
+		[Fact]
+		public void SqlPasswordWithASemicolonIsKeptWholeInTheConnectionString()
+		{
+			var creds = new SqlCredentials("faxuser", "a;b", SqlCredentials.SqlAuth.SqlServer, "srv", "WelleTec");
+			Assert.Equal("a;b", new SqlConnectionStringBuilder(creds.ConnectionString).Password);
 		}
 
 		[Fact]

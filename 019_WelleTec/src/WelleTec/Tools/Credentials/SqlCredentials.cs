@@ -165,17 +165,19 @@ namespace WelleTec.Tools.Credentials
         }
 
         /// <summary>
-        /// With Windows authentication, "Integrated Security=true;" is added. For example: "user
-        /// id=u;Integrated Security=true;data source=srv;initial catalog=WelleTec;password=p".
+        /// With Windows authentication, Integrated Security is set to true. For example: "Data
+        /// Source=srv;Initial Catalog=WelleTec;Integrated Security=True;User ID=u;Password=p".
         /// </summary>
         protected string CreateConnectionString(string database)
         {
-            string conn = String.Format("user id={0};{4}data source={1};initial catalog={2};password={3}",
-                new object[] { Username,
-                                SqlServer,
-                                database,
-                                Password,
-                                Auth == SqlAuth.Windows ? "Integrated Security=true;" : String.Empty });
+            SqlConnectionStringBuilder builder = new SqlConnectionStringBuilder();
+            builder.UserID = Username ?? String.Empty;
+            if (Auth == SqlAuth.Windows)
+                builder.IntegratedSecurity = true;
+            builder.DataSource = SqlServer ?? String.Empty;
+            builder.InitialCatalog = database ?? String.Empty;
+            builder.Password = Password ?? String.Empty;
+            string conn = builder.ConnectionString;
 
             return conn;
         }
