@@ -143,7 +143,7 @@ namespace WelleTec.Tools.Crypto
 				}
 
 				string encrypted;
-				if (string.IsNullOrEmpty(password))
+				if (string.IsNullOrEmpty(password) || string.IsNullOrEmpty(key))
 				{
 					encrypted = password;
 				}
