@@ -17,7 +17,7 @@ namespace WelleTec.Tools.Database
         public static bool TestConnection(string connectionString)
         {
             Version dbVersion = DbHelper.GetDatabaseVersion(connectionString);
-            return (dbVersion != null);
+            return (dbVersion != null && !dbVersion.Equals(new Version(0, 0, 0, 0)));
         }
 
         public static Version GetDatabaseVersion(string connectionString)
@@ -444,9 +444,11 @@ namespace WelleTec.Tools.Database
                     // "GO 5" or GO inside a comment stays part of the batch.
                     if (string.Compare(curLine.ToUpper(CultureInfo.InvariantCulture), "GO") == 0)
                     {
-                        // Consecutive GO lines add empty statements, because only the trailing
-                        // remainder is checked for whitespace.
-                        list.Add(nextStatement);
+                        // Blank batches, such as those between consecutive GO lines, are skipped.
+                        if (!string.IsNullOrWhiteSpace(nextStatement))
+                        {
+                            list.Add(nextStatement);
+                        }
                         nextStatement = string.Empty;
                     }
                     else
@@ -533,7 +535,7 @@ namespace WelleTec.Tools.Database
             }
             catch (System.Data.SqlClient.SqlException exp)
             {
-                if (exp.Number == 207)//Invalid column
+                if (exp.Number == 207 || exp.Number == 208)//Invalid column/object
                 {
                     return false;
                 }
