@@ -111,15 +111,16 @@ namespace WelleTec.Tools.Database
             catch (SqlException se)
             {
                 // On error 195 the per-permission check falls back to the whole PERMISSIONS()
-                // mask, and success stays true whether or not the mask holds every flag in
-                // permissions.
+                // mask, and success is true only if the mask holds every flag in permissions.
+                // Any other error counts as the permission not being held.
+                success = false;
                 if (se.Number == 195)
                 {
                     //We couldn't even get the permissions, so lets return them from a used defined function
                     SqlStatementPermissions p = GetStatementPermissions(connection);
                     // The test is against the full permissions set passed in, not the single
-                    // permission named in the string, so one missing flag does not change the
-                    // outcome here.
+                    // permission named in the string, so one missing flag makes this false for
+                    // every permission checked.
                     if ((p & permissions) == permissions)
                     {
                         // The client is DBOWNER, so we must have permissions.
