@@ -28,7 +28,7 @@ namespace WelleTec.Tools {
 		public static bool TestConnection(string connectionString) {
 			// A rough test of the database would be to see if we can get it's version
 			Version dbversion = GetDatabaseVersion(connectionString);
-			return dbversion != null;
+			return dbversion != null && dbversion != new Version("0.0.0.0");
 		}
 
 		public static Version GetDatabaseVersion(string connectionString) {
@@ -399,10 +399,11 @@ namespace WelleTec.Tools {
 					line = line.Trim();
 
 					// A "GO" line ends a batch no matter what case or whitespace it has. Text
-					// after the last GO is never added, so a script without a final GO loses its
-					// tail.
+					// after the last GO is added as a final batch once the script is read.
 					if(string.Compare(line.ToUpper(CultureInfo.InvariantCulture), "GO") == 0) {
-						coll.Add(str);
+						// A GO with no text since the last one adds no empty batch.
+						if(str != string.Empty)
+							coll.Add(str);
 						str = string.Empty;
 					} else {
 						// Lines are trimmed, so indentation is lost but line breaks are kept.
@@ -410,6 +411,8 @@ namespace WelleTec.Tools {
 						str += line;
 					}
 				}
+				if(str != string.Empty)
+					coll.Add(str);
 			}
 
 			string[] arr = new string[coll.Count];
@@ -483,9 +486,8 @@ namespace WelleTec.Tools {
 			try {
 				adapter.Fill(dt);
 			} catch(SqlException ex) {
-				// Only a missing column returns false here. A missing table (208) is swallowed and
-				// leads to an empty table, which also returns false.
-				if(ex.Number == 207) {	// Configuration Table does not exist
+				// A missing column (207) or a missing table (208) returns false here.
+				if(ex.Number == 207 || ex.Number == 208) {	// Configuration Table does not exist
 					return false;
 				}
 			}
