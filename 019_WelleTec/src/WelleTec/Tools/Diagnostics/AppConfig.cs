@@ -47,6 +47,9 @@ namespace WelleTec.Tools.Diagnostics
 			catch (XmlException)
 			{//bad file / XML syntax
 			}
+			catch (UnauthorizedAccessException)
+			{//no read permission on the file
+			}
 
 			if (!bSuccess)
 			{
@@ -196,9 +199,9 @@ namespace WelleTec.Tools.Diagnostics
 		public string GetAppSettingsKeyValue(string strKey, string strDefault)
 		{
 			// GetNode with auto-create off returns null when there is no appSettings element, and
-			// the next line then throws.
+			// the default is then returned.
 			XmlNode nodeAppSettings = GetNode("/configuration/appSettings", false);
-			XmlNode nodeKeyInAppSettings = nodeAppSettings.SelectSingleNode(string.Format("add[@key='{0}']", strKey));
+			XmlNode nodeKeyInAppSettings = nodeAppSettings == null ? null : nodeAppSettings.SelectSingleNode(string.Format("add[@key='{0}']", strKey));
 
 			if (nodeKeyInAppSettings == null)
 			{
@@ -212,7 +215,7 @@ namespace WelleTec.Tools.Diagnostics
 		public string GetAppSettingsKeyValue(string strKey)
 		{
 			XmlNode nodeAppSettings = GetNode("/configuration/appSettings", false);
-			XmlNode nodeKeyInAppSettings = nodeAppSettings.SelectSingleNode(string.Format("add[@key='{0}']", strKey));
+			XmlNode nodeKeyInAppSettings = nodeAppSettings == null ? null : nodeAppSettings.SelectSingleNode(string.Format("add[@key='{0}']", strKey));
 			if (nodeKeyInAppSettings == null)
 			{
 				return string.Empty;
