@@ -515,11 +515,16 @@ namespace WelleTec.Tools.Diagnostics {
 
 			foreach( System.Xml.XmlNode node in switches.SelectNodes( "add" ) ) {
 				string					name = node.Attributes["name"].Value;
-				// Enum.Parse accepts both names like "Warning" and numbers like "2"; any other
-				// text throws.
+				// Enum.Parse accepts both names like "Warning" and numbers like "2"; an entry
+				// with any other text is another kind of switch and is skipped.
 				string					sLevel = node.Attributes["value"].Value;
 				// A number outside the enum's range is still accepted by Enum.Parse.
-				TraceLevel level = (TraceLevel) Enum.Parse( typeof(TraceLevel), sLevel );
+				TraceLevel level;
+				try {
+					level = (TraceLevel) Enum.Parse( typeof(TraceLevel), sLevel );
+				} catch( ArgumentException ) {
+					continue;
+				}
 
 				System.Xml.XmlNode		appNode = appSettings.SelectSingleNode("add[@key='" + name + ".Description']");
 				// A missing description becomes an empty string.
