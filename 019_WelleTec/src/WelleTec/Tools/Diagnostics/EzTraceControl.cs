@@ -263,10 +263,10 @@ namespace WelleTec.Tools.Diagnostics
 		}
 
         /// <summary>
-        /// The field starts true, so this DefaultValue(false) makes the designer always serialize
-        /// the setting.
+        /// The field starts true, so this DefaultValue(true) makes the designer serialize the
+        /// setting only when it is false.
         /// </summary>
-        [Browsable(true), Category("Appearance"), Description("Indicates whether columns will maintain their relative sizes as the control is resized."), DefaultValue(false)]
+        [Browsable(true), Category("Appearance"), Description("Indicates whether columns will maintain their relative sizes as the control is resized."), DefaultValue(true)]
         public bool AutoResizeColumns
         {
             get { return bAutoResizeColumns; }
