@@ -42,14 +42,21 @@ namespace WelleTec.Tools.Diagnostics
         public override void    WriteLine(object o, string category){ this.WriteLine(o != null ? o.ToString() : "(null object reference)", category); }
         public override void	WriteLine(string message, string category)
 	    {
-            // Pending partial text becomes its own line before this message, so Write then
-            // WriteLine gives two lines, not one joined line.
+            // Pending partial text is joined with this message, so Write then
+            // WriteLine gives one joined line.
             if (lineWrite != null)
             {
+                if (category != null)
+                {
+                    builder.Append(category);
+                    builder.Append(" : ");
+                }
+                builder.Append(message);
                 lineWrite.Message = builder.ToString();
                 Output(lineWrite);
                 builder.Length = 0;
                 this.lineWrite = null;
+                return;
             }
             Output(new EzTraceLine(message, category, this.IndentLevel));
 		}
