@@ -827,8 +827,11 @@ namespace WelleTec.Tools.Diagnostics
 
         public void JumpToEnd()
         {
-            // This expects at least one row; ShowNextItem checks Items.Count before calling.
-            listView.EnsureVisible(listView.Items.Count - 1);
+            // With no rows there is nothing to scroll to, so only the selection and flag change.
+            if (listView.Items.Count > 0)
+            {
+                listView.EnsureVisible(listView.Items.Count - 1);
+            }
             listView.SelectedIndices.Clear();
             // This is set last, after the selection is cleared, so auto-scroll is left on.
             wantsScrollToEnd = true;
