@@ -92,7 +92,10 @@ namespace WelleTec.Tools
 			p.StartInfo.UseShellExecute = false;
 
 			p.Start();
-			p.WaitForExit((int)maxTime.TotalMilliseconds);
+			if (!p.WaitForExit((int)maxTime.TotalMilliseconds))
+			{
+				return false;
+			}
 			return p.ExitCode == 0;
 		}
 	}

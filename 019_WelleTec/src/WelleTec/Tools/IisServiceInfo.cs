@@ -101,7 +101,10 @@ namespace WelleTec.Tools
       p.StartInfo.UseShellExecute = false;
 
       p.Start();
-      p.WaitForExit((int)maxTime.TotalMilliseconds);
+      if (!p.WaitForExit((int)maxTime.TotalMilliseconds))
+      {
+        return false;
+      }
 
       // Success means iisreset exited with code 0.
       return p.ExitCode == 0;

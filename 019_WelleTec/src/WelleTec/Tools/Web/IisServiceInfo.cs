@@ -96,10 +96,12 @@ namespace WelleTec.Tools.Web
             iisrProcess.StartInfo.UseShellExecute = false;
 
             iisrProcess.Start();
-            // If the timeout passes first, reading ExitCode throws InvalidOperationException
-            // because the process has not exited. TotalMilliseconds above int range overflows when
-            // cast.
-            iisrProcess.WaitForExit((int)maxTime.TotalMilliseconds);
+            // If the timeout passes first, the reset counts as failed. TotalMilliseconds above int
+            // range overflows when cast.
+            if (!iisrProcess.WaitForExit((int)maxTime.TotalMilliseconds))
+            {
+                return false;
+            }
 
 
             return iisrProcess.ExitCode == 0;
