@@ -341,13 +341,21 @@ namespace WelleTec.Tools.Localization
         String m_fileName;
 
         //XPath to Culture Element by key name and culture name
-        private const string CultureQuery = "/Globalization/Module/Key[@Name='{0}']/Culture[@Name='{1}']";
+        private const string CultureQuery = "/Globalization/Module/Key[@Name={0}]/Culture[@Name='{1}']";
 
         /// <summary>
         /// Default empty constructor for Unit Testing
         /// </summary>
         private XmlLocalizationProvider()
         { 
+        }
+
+        private static string XPathLiteral(string value)
+        {
+            // XPath 1.0 literals cannot escape quotes, so mixed quotes are joined with concat().
+            if (value == null || value.IndexOf('\'') < 0) return "'" + value + "'";
+            if (value.IndexOf('"') < 0) return "\"" + value + "\"";
+            return "concat('" + value.Replace("'", "',\"'\",'") + "')";
         }
 
         /// <summary>
@@ -394,7 +402,7 @@ namespace WelleTec.Tools.Localization
             string retVal = referenceValue;
 
             //Use XPath to find the first match
-            string sQuery = String.Format(CultureQuery, key, culture.Name.ToLower());
+            string sQuery = String.Format(CultureQuery, XPathLiteral(key), culture.Name.ToLower());
             // The culture name is lowered ("fr-FR" becomes "fr-fr") because XPath comparison is
             // case-sensitive, so Culture names in the file must be lowercase. moduleKey is not
             // part of the query: the first Key with that name in any Module wins.
@@ -406,7 +414,7 @@ namespace WelleTec.Tools.Localization
                 if (!String.IsNullOrEmpty(culture.Parent.Name))
                 {
                     //Neutral culture path
-                    sQuery = String.Format(CultureQuery, key, culture.Parent.Name.ToLower());
+                    sQuery = String.Format(CultureQuery, XPathLiteral(key), culture.Parent.Name.ToLower());
                     navigator = m_pathDocument.CreateNavigator().SelectSingleNode(sQuery);
                 }
             }
@@ -416,7 +424,7 @@ namespace WelleTec.Tools.Localization
             {
                 // DefaultCultureName is used without lowering here, so it must match the file's
                 // case exactly.
-                sQuery = String.Format(CultureQuery, key, DefaultCultureName);
+                sQuery = String.Format(CultureQuery, XPathLiteral(key), DefaultCultureName);
                 navigator = m_pathDocument.CreateNavigator().SelectSingleNode(sQuery);
             }
 

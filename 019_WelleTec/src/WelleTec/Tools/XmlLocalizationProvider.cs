@@ -10,11 +10,11 @@ namespace WelleTec.Tools
     public class XmlLocalizationProvider : LocalizationProvider
     {
         /// <summary>
-        /// The key and culture are placed directly into XPath string literals. The Module element's
+        /// The key is quoted as an XPath literal and the culture placed directly into a string literal. The Module element's
         /// name is not part of the path, so moduleKey plays no part in the lookup; the first
         /// matching Key under any Module wins.
         /// </summary>
-        private const string CultureQuery = "/Globalization/Module/Key[@Name='{0}']/Culture[@Name='{1}']";
+        private const string CultureQuery = "/Globalization/Module/Key[@Name={0}]/Culture[@Name='{1}']";
         private XPathDocument m_pathDocument;
         private string m_fileName;
 
@@ -23,6 +23,14 @@ namespace WelleTec.Tools
         /// </summary>
         private XmlLocalizationProvider()
         {
+        }
+
+        private static string XPathLiteral(string value)
+        {
+            // XPath 1.0 literals cannot escape quotes, so mixed quotes are joined with concat().
+            if (value == null || value.IndexOf('\'') < 0) return "'" + value + "'";
+            if (value.IndexOf('"') < 0) return "\"" + value + "\"";
+            return "concat('" + value.Replace("'", "',\"'\",'") + "')";
         }
 
         /// <summary>
@@ -62,7 +70,7 @@ namespace WelleTec.Tools
 
             string returnValue = referenceValue;
             //Find the Foreign Language/Region (CultureInfo Name)
-            string queryString = string.Format(CultureQuery, key, culture.Name.ToLower());
+            string queryString = string.Format(CultureQuery, XPathLiteral(key), culture.Name.ToLower());
             // Culture names are lowercased before the query, and XPath attribute matching is
             // case-sensitive, so Culture Name attributes in the file must be lower case, such as
             // "fr-ca".
@@ -72,14 +80,14 @@ namespace WelleTec.Tools
             if (nav == null && !string.IsNullOrEmpty(culture.Parent.Name))
             {
                 //Find the Foreign Language (Parent Culture)
-                queryString = string.Format(CultureQuery, key, culture.Parent.Name.ToLower());
+                queryString = string.Format(CultureQuery, XPathLiteral(key), culture.Parent.Name.ToLower());
                 nav = m_pathDocument.CreateNavigator().SelectSingleNode(queryString);
             }
 
             if (nav == null)
             {
                 //Find the Default Language/Region (this.DefaultCultureName)
-                queryString = string.Format(CultureQuery, key, DefaultCultureName);
+                queryString = string.Format(CultureQuery, XPathLiteral(key), DefaultCultureName);
                 // The last fallback is the default "en" entry for the same key.
                 nav = m_pathDocument.CreateNavigator().SelectSingleNode(queryString);
             }

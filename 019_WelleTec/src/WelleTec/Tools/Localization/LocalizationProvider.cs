@@ -303,9 +303,17 @@ namespace WelleTec.Tools.Localization
     {
         private XPathDocument m_pathDocument;
         private string m_fileName;
-        private const string CultureQuery = "/Globalization/Module/Key[@Name='{0}']/Culture[@Name='{1}']";
+        private const string CultureQuery = "/Globalization/Module/Key[@Name={0}]/Culture[@Name='{1}']";
 
         private XmlLocalizationProvider() { }
+
+        private static string XPathLiteral(string value)
+        {
+            // XPath 1.0 literals cannot escape quotes, so mixed quotes are joined with concat().
+            if (value == null || value.IndexOf('\'') < 0) return "'" + value + "'";
+            if (value.IndexOf('"') < 0) return "\"" + value + "\"";
+            return "concat('" + value.Replace("'", "',\"'\",'") + "')";
+        }
 
         public XmlLocalizationProvider(string fileName)
         {
@@ -343,18 +351,18 @@ namespace WelleTec.Tools.Localization
             // attributes in the file must be lower case. Every Module element is searched,
             // moduleKey does not narrow the search, and the first match in document order wins.
             // Fallback runs from culture to parent to DefaultCultureName.
-            string query = string.Format(CultureQuery, key, culture.Name.ToLower());
+            string query = string.Format(CultureQuery, XPathLiteral(key), culture.Name.ToLower());
             XPathNavigator nextValue = m_pathDocument.CreateNavigator().SelectSingleNode(query);
 
             if (nextValue == null && !string.IsNullOrEmpty(culture.Parent.Name))
             {
-                query = string.Format(CultureQuery, key, culture.Parent.Name.ToLower());
+                query = string.Format(CultureQuery, XPathLiteral(key), culture.Parent.Name.ToLower());
                 nextValue = m_pathDocument.CreateNavigator().SelectSingleNode(query);
             }
 
             if (nextValue == null)
             {
-                query = string.Format(CultureQuery, key, DefaultCultureName);
+                query = string.Format(CultureQuery, XPathLiteral(key), DefaultCultureName);
                 nextValue = m_pathDocument.CreateNavigator().SelectSingleNode(query);
             }
 
