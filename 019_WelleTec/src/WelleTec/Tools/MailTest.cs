@@ -133,6 +133,7 @@ namespace WelleTec.Tools
 
 			int bytes = 0;
 			bool read = false;
+			DateTime start = DateTime.UtcNow;
 			while (!read)
 			{
                 if (stream.DataAvailable) 
@@ -144,6 +145,7 @@ namespace WelleTec.Tools
 				{
 					// Pumps the message loop while waiting, so a form that calls this stays
 					// responsive.
+					if (timeout > 0 && (DateTime.UtcNow - start).TotalMilliseconds >= timeout) ThrowError (String.Format ("Timed out waiting for data from mail server '{0}'.", server));
 					if (doEvents) Application.DoEvents ();
 					if (sleeps != -1) System.Threading.Thread.Sleep (sleeps);
 				}
