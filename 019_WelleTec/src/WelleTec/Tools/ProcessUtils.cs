@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Threading.Tasks;
 
 namespace WelleTec.Tools
 {
@@ -122,22 +123,27 @@ namespace WelleTec.Tools
                 } 
                 
                 // Dump out the output
+                Task<string> outputTask = null;
+                Task<string> errorTask = null;
+                output = string.Empty;
+                error = string.Empty;
                 if (waitTime != 1)
                 {
-                    // Reads stdout fully before stderr. A child that fills the stderr pipe first
-                    // can block, and the wait time does not apply to these reads.
-                    output = p.StandardOutput.ReadToEnd();
-                    error = p.StandardError.ReadToEnd();
-                }
-                else
-                {
-                    output = string.Empty;
-                    error = string.Empty;
+                    // Reads stdout and stderr concurrently while the wait time applies to the exit.
+                    outputTask = Task.Factory.StartNew(() => p.StandardOutput.ReadToEnd());
+                    errorTask = Task.Factory.StartNew(() => p.StandardError.ReadToEnd());
                 }
 
-                p.WaitForExit(waitTime);
+                bool exited = p.WaitForExit(waitTime);
                 if (waitTime != 1)
+                {
+                    if (exited)
+                    {
+                        output = outputTask.Result;
+                        error = errorTask.Result;
+                    }
                     return p.ExitCode;
+                }
                 return -1;
             }
             catch (Exception ex)
