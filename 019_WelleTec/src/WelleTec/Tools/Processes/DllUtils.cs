@@ -36,8 +36,8 @@ namespace WelleTec.Tools.Processes
         public static extern IntPtr LoadLibraryEx([In, MarshalAs(UnmanagedType.LPStr)] string lpLibFileName, [In] uint hFile, [In] uint dwFlags);
 
         /// <summary>
-        /// Does nothing if a handle is already set. Otherwise tries the application base, then the
-        /// current directory, then each registry Path value; hLib stays zero if every attempt
+        /// Does nothing if a handle is already set. Otherwise tries the application base, then
+        /// each registry Path value; hLib stays zero if every attempt
         /// fails.
         /// </summary>
         public static void FindLibrary(string strLibName, ref IntPtr hLib)
@@ -51,7 +51,6 @@ namespace WelleTec.Tools.Processes
 
             if (hLib == IntPtr.Zero)
             {
-                LoadLibrary(Environment.CurrentDirectory, strLibName, ref hLib);
                 if (hLib == IntPtr.Zero)
                 {
                     foreach (string strPath in asPaths)
@@ -95,9 +94,9 @@ namespace WelleTec.Tools.Processes
 
             Assembly asm = null;
 
-            // Assembly.LoadFrom throws when the file is missing, so the registry fallback is not
-            // reached through a null return here.
-            asm = LoadAssemblyLib(Path.GetDirectoryName(AppDomain.CurrentDomain.SetupInformation.ApplicationBase), strLibName);
+            // Assembly.LoadFrom throws when the file is missing, so missing files are skipped to
+            // let the registry fallback be reached through a null return here.
+            asm = TryLoadAssemblyLib(Path.GetDirectoryName(AppDomain.CurrentDomain.SetupInformation.ApplicationBase), strLibName);
             if (asm == null)
             {
                 foreach (string strPath in asPaths)
@@ -108,7 +107,7 @@ namespace WelleTec.Tools.Processes
                         string strVal = rk.GetValue("Path") as string;
                         if (strVal != null)
                         {
-                            asm = LoadAssemblyLib(strVal, strLibName);
+                            asm = TryLoadAssemblyLib(strVal, strLibName);
                             if (asm != null)
                             {
                                 break;
@@ -119,6 +118,15 @@ namespace WelleTec.Tools.Processes
             }
 
             return asm;
+        }
+
+        private static Assembly TryLoadAssemblyLib(string strPath, string strLibName)
+        {
+            if (!File.Exists(System.IO.Path.Combine(strPath, strLibName)))
+            {
+                return null;
+            }
+            return LoadAssemblyLib(strPath, strLibName);
         }
 
         public static Assembly LoadAssembly(string strPath, string strAssemblyName)
