@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Runtime.Serialization;
+using System.Threading;
 
 namespace WelleTec.Tools.Processes
 {
@@ -153,25 +154,33 @@ namespace WelleTec.Tools.Processes
                     streamWriter.Close();
                 }
 
+                output = String.Empty;
+                error = String.Empty;
+                string outputText = null, errorText = null;
+                Thread outputReader = null, errorReader = null;
                 if (waitTime != 1)
                 {
-                    // Stdout is read to the end before stderr; a child that fills the stderr pipe
-                    // first can block both sides.
-                    output = proc.StandardOutput.ReadToEnd();
-                    error = proc.StandardError.ReadToEnd();
-                }
-                else
-                {
-                    output = String.Empty;
-                    error = String.Empty;
+                    // Stdout and stderr are drained on separate threads, so neither pipe can fill
+                    // and block the child, and the wait time applies to the exit.
+                    outputReader = new Thread(delegate() { outputText = proc.StandardOutput.ReadToEnd(); });
+                    errorReader = new Thread(delegate() { errorText = proc.StandardError.ReadToEnd(); });
+                    outputReader.IsBackground = errorReader.IsBackground = true;
+                    outputReader.Start();
+                    errorReader.Start();
                 }
 
-                // Once both streams hit EOF the process has usually exited, so the timeout has
-                // little left to limit here.
-                proc.WaitForExit(waitTime);
+                bool exited = proc.WaitForExit(waitTime);
 
                 if (waitTime != 1)
                 {
+                    if (exited)
+                    {
+                        outputReader.Join();
+                        errorReader.Join();
+                        output = outputText;
+                        error = errorText;
+                    }
+                    // A child still running after the wait time makes ExitCode throw.
                     return proc.ExitCode;
                 }
 
