@@ -495,7 +495,7 @@ namespace WelleTec.Tools
 		public static Boolean IsExchConnectorInstalled( string strComputer )
 		{
             bool bInstalled = false;
-            string strRegName = RegistryUtil.MakeRemotePath(strComputer, ProductInfo.InstallKey);
+            string strRegName = RegistryUtil.MakeRemotePath(strComputer, ProductInfo.InstallSettingsKey);
 			try
 			{
                 string installDir = RegistryUtil.GetValue<string>( strRegName, "InstallFolder", @"c:\program files\welletec" );
@@ -733,7 +733,7 @@ namespace WelleTec.Tools
 				}
 
 				{
-					String strTestPath = Path.Combine( ProductInfo.GetLogicalFolder( System.Environment.MachineName, LogicalFolder.RFBoard ), @"Voices\010.vox" );
+					String strTestPath = Path.Combine( ProductInfo.GetLogicalFolder( computer, LogicalFolder.RFBoard ), @"Voices\010.vox" );
 					if( File.Exists( strTestPath ) )
 					{
 						components |= WelleTecComponents.Hardware;
