@@ -275,7 +275,8 @@ namespace WelleTec.Tools.UI
                     else if (defaultDuration != TimeSpan.Zero)
                     {
                         int timeVal = val;
-                        val = Interpolate(timeVal, interpolateTo, CalculatePercentage(DateTime.Now, defaultDuration));
+                        double weight = Math.Max(0.0, Math.Min((DateTime.Now - startingTime).TotalSeconds / defaultDuration.TotalSeconds, 1.0));
+                        val = Interpolate(timeVal, interpolateTo, (int)Math.Round(weight * 100));
                     }
                 }
 
