@@ -147,7 +147,8 @@ namespace WelleTec.Tools.Registry
                 }
                 else
                 {
-                    key.DeleteSubKeyTree(relativePath);
+                    if (ExistsInternal(key, relativePath, null))
+                        key.DeleteSubKeyTree(relativePath);
                 }
             }
         }
