@@ -356,6 +356,10 @@ namespace WelleTec.Tools.Registry
 			{
 				// leverage the serialization of 'SelectedItem' using an object wrapper
 				object oz = ctrl.SelectedItem;
+				if ( ( oz == null) && ( mode != Mode.Save))
+				{
+					oz = string.Empty;
+				}
 				bFound = SerializeVar((( mode == Mode.Compare) ? Mode.Load : mode), strRegPath, strName, attribute, ref oz);
 				// SelectedItem may be null, so equality is tested through the non-null side; two
 				// nulls compare equal.
