@@ -447,15 +447,18 @@ namespace WelleTec.Tools.Service
 		{
 			try
 			{
-				// Opening the EventLog is used as the existence check: an ArgumentException means
-				// the source is not usable under this log.
-				using (EventLog = new EventLog("WelleTec", ".", EventLogSourceName))
-				{
-				};
-				return true;
+				// The source is looked up among the registered event log sources; an
+				// ArgumentException means the source name is not usable.
+				return EventLog.SourceExists(EventLogSourceName);
 			}
 			catch (ArgumentException)
 			{
+			}
+			catch (System.Security.SecurityException)
+			{
+				// Without admin rights some logs (Security) cannot be searched; the source is then
+				// taken as registered, as creating it would need those rights too.
+				return true;
 			}
 			return false;
 		}
@@ -542,8 +545,13 @@ namespace WelleTec.Tools.Service
 					RunForm(new TextWindow(ServiceDisplayName, strLogFilePath));
 				}
 			}
-			catch (Exception)
+			catch (Exception x)
 			{
+				EzTrace.ServiceTrace.Error(String.Format("Error starting {0}.", ServiceDisplayName), x);
+				if (Environment.UserInteractive && ((State == null) || !State.Quiet))
+				{
+					MessageBoxPlus.ShowDetails(Strings.FormatException(x), EzTrace.FormatException(x, true), false, ServiceDisplayName, MessageBoxButtons.OK, MessageBoxIcon.Hand);
+				}
 				iRet = -1;
 			}
 
