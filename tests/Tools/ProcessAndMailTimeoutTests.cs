@@ -4,6 +4,7 @@ using System.Net.Sockets;
 using System.Threading.Tasks;
 using WelleTec.Tools;
 using WelleTec.Tools.Processes;
+using WelleTec.Tools.Service.Processes;
 using Xunit;
 
 namespace Fax.Suite.Tests.Tools
@@ -29,6 +30,19 @@ namespace Fax.Suite.Tests.Tools
 			Assert.Equal(200000, error.Length);
 
 			Within(5, () => Assert.Throws<ProcessException>(() => ProcessUtils.SpawnProcess("/bin/sleep", "10", null, 300, null, out output, out error)));
+		}
+
+		[Fact]
+		public void LegacySpawnDrainsStderrAndKeepsItsWaitTime()
+		{
+			string output = null, error = null;
+			int rc = 0;
+			Within(20, () => LegacyProcess.SpawnProcess("/bin/sh", "-c \"head -c 200000 /dev/zero | tr '\\0' x >&2; echo done\"", -1, ref output, ref error, null, true));
+			Assert.Equal("done", output.Trim());
+			Assert.Equal(200000, error.Length);
+
+			Within(5, () => rc = LegacyProcess.SpawnProcess("/bin/sleep", "10", 300, ref output, ref error, null, true));
+			Assert.Equal(-2, rc);
 		}
 
 		[Fact]

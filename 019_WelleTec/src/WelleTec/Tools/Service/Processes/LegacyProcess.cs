@@ -201,13 +201,15 @@ namespace WelleTec.Tools.Service.Processes
                     p.StandardInput.Close();
                 }
 
-                // Stdout is read to the end before stderr. A child that fills the stderr pipe
-                // first can block both processes.
-                strOutput = p.StandardOutput.ReadToEnd();
-                strError = p.StandardError.ReadToEnd();
+                // Stdout and stderr are read on separate threads, so neither pipe can fill and
+                // block both processes, and the wait time applies to the exit.
+                string strOutRead = "", strErrRead = "";
+                Thread threadOut = new Thread(delegate() { strOutRead = p.StandardOutput.ReadToEnd(); });
+                Thread threadErr = new Thread(delegate() { strErrRead = p.StandardError.ReadToEnd(); });
+                threadOut.IsBackground = threadErr.IsBackground = true;
+                threadOut.Start();
+                threadErr.Start();
 
-                // By the time this runs, both streams have been read to end-of-file, so the wait
-                // mostly covers the final exit.
                 if (iWaitTime != -2)
                 {
                     if (iWaitTime == -1)
@@ -215,6 +217,15 @@ namespace WelleTec.Tools.Service.Processes
                     else
                         if (!p.WaitForExit(iWaitTime))
                             iRetVal = -2;
+                }
+
+                // After a timeout the child's output is not collected.
+                if (iRetVal == 0)
+                {
+                    threadOut.Join();
+                    threadErr.Join();
+                    strOutput = strOutRead;
+                    strError = strErrRead;
                 }
 
             }
@@ -286,12 +297,13 @@ namespace WelleTec.Tools.Service.Processes
             try
             {
                 // Yes, this almost certainly leaves things in a bad state.
-                if (m_threadWorker != null)
+                Thread threadWorker = m_threadWorker;
+                if (threadWorker != null)
                 {
                     // Join waits until the aborted thread's finally block has cleared m_desc and
                     // m_threadWorker.
-                    m_threadWorker.Abort();
-                    m_threadWorker.Join();
+                    threadWorker.Abort();
+                    threadWorker.Join();
                 }
             }
             catch (Exception ex)
