@@ -367,11 +367,11 @@ namespace WelleTec.Tools.Service
 
 		protected bool CanStart()
 		{
-			// The results are OR-ed, so one page returning true is enough. The page default is
-			// true.
+			// The results are AND-ed, so one page returning false prevents a start. The page
+			// default is true.
 			bool b = OnCanStart();
 			foreach (ServiceControlPanelPage page in pages)
-				b |= page.OnCanStart();
+				b &= page.OnCanStart();
 			return b;
 		}
 

@@ -53,8 +53,8 @@ namespace WelleTec.Tools.Service
 
 		public virtual bool OnCanStart()
 		{
-			// By default a page allows a restart. Because the panel ORs these results, returning
-			// true is enough to allow a start.
+			// By default a page allows a restart. Because the panel ANDs these results, returning
+			// false is enough to prevent a start.
 			return true;
 		}
 
