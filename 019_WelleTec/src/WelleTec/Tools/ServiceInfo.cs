@@ -434,7 +434,7 @@ namespace WelleTec.Tools
                         // the SCM refuses to start a service under an account without it.
                         if (creds.Auth != ServiceAccount.LocalSystem)
                         {
-                            LSA.SetRight(creds.Username, "SeServiceLogonRight");
+                            LSA.SetRight(creds.UsernameResolved, "SeServiceLogonRight");
                         }
                     }
                     else
