@@ -172,7 +172,7 @@ namespace WelleTec.Tools.Settings
 			SettingsValueCollection ownValues = GetSettings(null);
 			foreach (SettingsValue settingsValue in values)
 			{
-				if ((object)settingsValue != (object)ownValues[settingsValue.Name])
+				if (!object.Equals(settingsValue.GetGeneralValue(), ownValues[settingsValue.Name].GetGeneralValue()))
 				{
 					return true;
 				}
