@@ -49,6 +49,28 @@ namespace Fax.Suite.Tests.Tools
 		}
 
 		[Fact]
+		public void RefreshAfterARemoteChangeKeepsTheCommandLineOverride()
+		{
+			string key = @"\HKCU\Software\WelleTecToolsTests\" + Guid.NewGuid().ToString("N");
+			try
+			{
+				new SampleSettings().Save(key);
+				var loaded = SettingsBase.Create<SampleSettings>(new[] { "/settings.Port=9200" }, key);
+				var other = SettingsBase.Create<SampleSettings>(new string[0], key);
+				other.Server = "elsewhere";
+				other.Save(key);
+
+				Assert.True(loaded.Refresh());
+				Assert.Equal("elsewhere", loaded.Server);
+				Assert.Equal(9200, loaded.Port);
+			}
+			finally
+			{
+				RegistryUtil.Delete(key);
+			}
+		}
+
+		[Fact]
 		public void RegistryPathsNamingThisMachineOpenTheLocalRegistry()
 		{
 			string key = @"\HKCU\Software\WelleTecToolsTests\" + Guid.NewGuid().ToString("N");

@@ -37,7 +37,7 @@ namespace WelleTec.Tools.Settings
         public const string NonRefreshableGroup = "NonRefreshable";
 
         string lastLoadedRegKey = null;
-        string lastOptionPrefix;
+        string lastOptionPrefix = OptionPrefix;
 
         [Category("Diagnostics")]
         [DefaultValue(DefTweakable)]
@@ -160,6 +160,7 @@ namespace WelleTec.Tools.Settings
             }
 
             lastArgs = args;
+            lastOptionPrefix = optionPrefix;
         }
 
         public void Load(string regKeyPath)
