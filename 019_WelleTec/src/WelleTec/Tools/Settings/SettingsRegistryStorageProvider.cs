@@ -35,7 +35,7 @@ namespace WelleTec.Tools.Settings
             {
                 if (!string.IsNullOrEmpty(Computer))
                 {
-                    return Computer + attr.RegistryKeyPath;
+                    return @"\\" + Computer + attr.RegistryKeyPath;
                 }
                 return attr.RegistryKeyPath;
             }
