@@ -42,7 +42,7 @@ namespace WelleTec.Tools
 			if (extendedMode == SmtpExtendedMode.IfAvailable ||
 				extendedMode == SmtpExtendedMode.Required)
 			{
-				Send("EHLO\r\n");
+				Send(String.Format("EHLO {0}\r\n", Environment.MachineName));
 				string response = Receive ();
 				// If IfAvailable gets a rejected EHLO, doHelo stays true and the test falls back
 				// to HELO.
@@ -61,7 +61,7 @@ namespace WelleTec.Tools
 
 			if (doHelo) 
 			{
-				Send("HELO\r\n");
+				Send(String.Format("HELO {0}\r\n", Environment.MachineName));
 				VerifyResponseOK(String.Format(@"SMTP server '{0}' error in response to HELO: ", Server));
 				if (DoEvents) Application.DoEvents ();
 			}
