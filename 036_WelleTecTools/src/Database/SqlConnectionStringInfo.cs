@@ -171,9 +171,9 @@ namespace WelleTec.Tools.Database
 				builder.UserID = users[role].UserID;
 				builder.Password = users[role].Password;
 
-				// This switch matches options exactly, so a password option combined with
-				// NoInitialCatalog matches no case and the password stays in plain form.
-				switch(options)
+				// This switch matches options with NoInitialCatalog masked out, so a password option
+				// combined with NoInitialCatalog still applies.
+				switch(options & ~SqlConnectionStringOptions.NoInitialCatalog)
 				{
 					case SqlConnectionStringOptions.EncryptPassword:
 						builder.EncryptPassword( ProductInfo.Service.Server, null );

@@ -130,13 +130,11 @@ namespace WelleTec.Tools
             {
                 builder.UserID = users[role].UserID;
                 builder.Password = users[role].Password;
-                // This switch matches exact values. NoInitialCatalog combined with EncryptPassword
-                // leaves the password in plain text, and any other combination also falls to the
+                // This switch matches exact values after the NoInitialCatalog flag is masked out,
+                // since that flag is handled separately below; any other combination falls to the
                 // default case without encrypting.
-                switch(options)
+                switch(options & ~SqlConnectionStringOptions.NoInitialCatalog)
                 {
-                    case SqlConnectionStringOptions.NoInitialCatalog | SqlConnectionStringOptions.EncryptPassword: break;
-
                     case SqlConnectionStringOptions.EncryptPassword:
                         builder.EncryptPassword(ProductInfo.Service.Server, null);
                         break;
