@@ -219,7 +219,7 @@ namespace WelleTec.Tools {
 			// argument checking
 			if(collection == null)
 				throw new ArgumentNullException("collection", "Collection cannot be null.");
-			else if(iStart < 0 || iStart >= collection.Count)
+			else if(iStart < 0 || (iStart >= collection.Count && iStart != 0))
 				throw new ArgumentOutOfRangeException("iStart", iStart, "Starting index must be between 0 and the collection size minus 1.");
 
 			// start query
