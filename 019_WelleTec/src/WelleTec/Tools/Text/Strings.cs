@@ -141,7 +141,7 @@ namespace WelleTec.Tools.Text
 			// Only a lower-case "0x" prefix selects hex; "0X" falls to the decimal branch.
 			if (strSrc.StartsWith("0x")) {
 				retVal = 
-					Int32.Parse(strSrc, System.Globalization.NumberStyles.HexNumber);
+					Int32.Parse(strSrc.Substring(2), System.Globalization.NumberStyles.HexNumber);
 			}
 			else {
 				retVal = 
@@ -317,8 +317,8 @@ namespace WelleTec.Tools.Text
 			{
 				throw new ArgumentNullException("collection", "Collection cannot be null.");
 			}
-			// An empty collection always throws here, since no start index is valid.
-			if (iStart < 0 || iStart >= collection.Count)
+			// An empty collection accepts only a start index of 0, which finds nothing.
+			if (iStart < 0 || (iStart >= collection.Count && iStart > 0))
 			{
 				throw new ArgumentOutOfRangeException("iStart", iStart, "Starting index must be between 0 and the collection size minus 1.");
 			}
