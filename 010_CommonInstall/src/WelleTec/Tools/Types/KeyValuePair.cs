@@ -59,11 +59,10 @@ namespace WelleTec.Tools.Types
 			}
 			else
 			{
-			// Only the first delimiter splits, so "a=b=c" gives key "a" and value "b=c". This
-			// assumes a one-character delimiter, since the value starts one character past the
-			// match.
+			// Only the first delimiter splits, so "a=b=c" gives key "a" and value "b=c". The
+			// value starts past the whole delimiter.
 			Key = strNameValue.Substring(0,iIndexOfDelimiter);
-			Value = strNameValue.Substring(iIndexOfDelimiter+1);
+			Value = strNameValue.Substring(iIndexOfDelimiter+strDelimiter.Length);
 			}
 			if (bUrlEncoded)
 			{

@@ -58,17 +58,19 @@ namespace WelleTec.Tools.Types
 		{
 			// IndexOf takes the first match, so "a=b=c" gives Key "a" and Value "b=c".
 			int iDelimOffset = strNameValue.IndexOf(strDelimiter);
+			int iValueOffset = iDelimOffset + strDelimiter.Length;
 			if (iDelimOffset < 0)
 			{
 				iDelimOffset = 0;
+				iValueOffset = 0;
 			}
 
 			// Key is the text before the delimiter, without it, so a parsed Key is always a
 			// string.
 			Key = strNameValue.Substring(0, iDelimOffset);
-			// Skips exactly one character past the offset, e.g. "name=fax" with offset 4 gives
+			// Skips the whole delimiter past the offset, e.g. "name=fax" with offset 4 gives
 			// Value "fax".
-			Value = strNameValue.Substring(iDelimOffset + 1);
+			Value = strNameValue.Substring(iValueOffset);
 
 			if (bUrlEncoded)
 			{
