@@ -135,8 +135,8 @@ namespace WelleTec.Tools.UI
             this.startingTime = DateTime.Now;
             // The bar starts at 0 before any timer can tick.
             this.SetProgress(this.progressBar1.Minimum);
-            // Every mode except MessagesOnly runs the elapsed-time timer, and it keeps running
-            // until the worker completes.
+            // Every mode except MessagesOnly runs the elapsed-time timer. In ProgressChangedEvents
+            // mode it stops at the first progress report, otherwise when the worker completes.
             this.progressTimer.Enabled = (this.mode != BackgroundWorkerProgressMode.MessagesOnly);
             // The tracker timer is only turned on once a report brings a time-based tracker.
             this.progressTrackerTimer.Enabled = false;
@@ -160,6 +160,10 @@ namespace WelleTec.Tools.UI
         {
             lock (this.progressLock)
             {
+                // Reported progress replaces the elapsed-time estimate from here on
+                if (this.mode == BackgroundWorkerProgressMode.ProgressChangedEvents)
+                    this.progressTimer.Enabled = false;
+
                 // Handle progress tracker by disabling its timer and using its updates
                 this.tracker = e.UserState as ProgressTracker;
                 if (this.tracker != null)
@@ -247,12 +251,12 @@ namespace WelleTec.Tools.UI
         }
 
         /// <summary>
-        /// Fires once: Completed is raised on the first tick and the timer is then stopped.
+        /// Fires once: the timer is stopped on the first tick and Completed is then raised.
         /// </summary>
         private void completionTimer_Tick(object sender, EventArgs e)
         {
-            this.OnCompleted();
             this.completionTimer.Stop();
+            this.OnCompleted();
         }
 
         #endregion
