@@ -326,6 +326,8 @@ namespace WelleTec.Tools.UI
 				Help.ShowPopup(childControl, helpText, hevent.MousePos);
 				hevent.Handled = true;
 			}
+
+			base.OnHelpRequested(hevent);
 		}
 	}
 }
