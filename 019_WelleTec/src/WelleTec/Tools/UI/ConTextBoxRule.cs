@@ -138,7 +138,7 @@ namespace WelleTec.Tools.UI
 		/// <summary>
 		/// Navigation is off; the five styles pair with the five groups in order.
 		/// </summary>
-		public static ConTextBoxRule SimpleXmlRule = new ConTextBoxRule(@"(\<\/?)([A-z0-9_]*)(?:([A-z0-9_]+)\=\""?([^\""]*)\""?)*(\/?\>)", false,
+		public static ConTextBoxRule SimpleXmlRule = new ConTextBoxRule(@"(\<\/?)([A-z0-9_]*)(?:\s+([A-z0-9_]+)\=\""?([^\""]*)\""?)*(\/?\>)", false,
 			new ConTextBoxStyle(Color.Blue),
 			new ConTextBoxStyle(Color.Red),
 			new ConTextBoxStyle(Color.OrangeRed),
