@@ -1,4 +1,5 @@
 using System;
+using System.Data.SqlClient;
 using System.ServiceProcess;
 using WelleTec.Tools.Configuration;
 using WelleTec.Tools.Credentials;
@@ -42,6 +43,30 @@ namespace Fax.Suite.Tests.Tools
 			var builder = CommonConnectionStringBuilder.FromDbConnectionString(Plain);
 			Assert.Throws<ArgumentOutOfRangeException>(() => builder.EncryptPassword(ProductInfo.Service.Work, new Version(10, 0)));
 			Assert.Throws<ArgumentException>(() => CommonConnectionStringBuilder.FromDbConnectionString("Foo=bar"));
+		}
+
+		[Fact]
+		public void OdbcIntegratedSecurityReadsBackAsSet()
+		{
+			var odbc = CommonConnectionStringBuilder.FromDbConnectionString("Driver={SQL Server};Server=srv;Database=WelleTec");
+			odbc.IntegratedSecurity = true;
+			Assert.True(odbc.IntegratedSecurity);
+		}
+
+		[Fact]
+		public void SqlPasswordWithASemicolonIsKeptWholeInTheConnectionString()
+		{
+			var creds = new SqlCredentials("faxuser", "a;b", SqlCredentials.SqlAuth.SqlServer, "srv", "WelleTec");
+			Assert.Equal("a;b", new SqlConnectionStringBuilder(creds.ConnectionString).Password);
+		}
+
+		[Fact]
+		public void ProductionPasswordIsStoredAndReadBack()
+		{
+			var builder = CommonConnectionStringBuilder.FromDbConnectionString(Plain);
+			builder.EncryptPassword(ProductInfo.Service.Production, new Version(10, 0));
+			builder.DecryptPassword(ProductInfo.Service.Production, new Version(10, 0));
+			Assert.Equal("s3cret", builder.Password);
 		}
 
 		[Fact]

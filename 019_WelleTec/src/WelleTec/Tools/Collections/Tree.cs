@@ -65,14 +65,18 @@ namespace WelleTec.Tools.Collections {
                 return root;
             }
             set {
+                if(root != null)
+                    root.SetContainerRecursive(null);
                 root = value;
+                if(root != null)
+                    root.SetContainerRecursive(this);
             }
         }
 
         public override bool Contains(TreeNode node, bool searchChildren) {
             // Throws NullReferenceException until Root is set, which means setting Active throws
             // as well.
-            return root.Contains(node, searchChildren);
+            return root.Contains(node, searchChildren) || node == root;
         }
 
         public override TreeNode Find(Predicate<TreeNode> match, bool searchChildren) {
@@ -82,6 +86,12 @@ namespace WelleTec.Tools.Collections {
 
     public class MultiRootTree : TreeContainer {
         private TreeNodeList roots = new TreeNodeList();
+
+        public MultiRootTree() {
+            // A root added to the list takes this tree as its container.
+            roots.Added += (sender, e) => e.Item.SetContainerRecursive(this);
+        }
+
         public TreeNodeList Roots {
             get {
                 return roots;
