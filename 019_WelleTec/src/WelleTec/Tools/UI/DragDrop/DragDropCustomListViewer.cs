@@ -252,6 +252,9 @@ namespace WelleTec.Tools.UI.DragDrop
 			// LeftEdge.RightEdge look
 			g.DrawLine(p, new Point(dlc.RightEdge-1, dlc.LineVPosition - 2), 
 				new Point(dlc.RightEdge-1 , dlc.LineVPosition + 1));
+
+			g.Dispose();
+			p.Dispose();
 		}
 		#endregion
 	} // class
