@@ -567,12 +567,12 @@ namespace WelleTec.Tools.UI
                 //Compute a new max that is only for the selected Y groupings
                 foreach (TreeNode tn in tvKey.Nodes)
                 {
-                    // The Tag is the grouping key. For an empty-string grouping it is the
-                    // sentinel, which does not match the key stored in m_lsExtents, so that
-                    // grouping's extent is skipped here.
-                    if (tn.Checked && m_lsExtents.ContainsKey(tn.Tag as string))
+                    // Root nodes are added in the order of m_alYGroups, so a node's index gives
+                    // its grouping value, which is the key stored in m_lsExtents.
+                    object oKey = (m_alYGroups != null && tn.Index < m_alYGroups.Count) ? m_alYGroups[tn.Index] : null;
+                    if (tn.Checked && oKey != null && m_lsExtents.ContainsKey(oKey))
                     {
-                        Extent extentThisGrouping = m_lsExtents[tn.Tag] as Extent;
+                        Extent extentThisGrouping = m_lsExtents[oKey] as Extent;
                         if (extentThisGrouping.dMax > ExtentMobilised.dMax) 
                         { 
                             ExtentMobilised.dMax = extentThisGrouping.dMax;
@@ -860,9 +860,9 @@ namespace WelleTec.Tools.UI
                 if (fScaleY != 0)
                 {
                     Extent mm = MinMax;
-                    // Here dMin is added before dividing by the scale rather than after, so for a
-                    // non-zero minimum the result differs from the plotted value.
-                    fYResult = (float)((fOffsetY - iY + mm.dMin) / fScaleY);
+                    // The pixel height is divided by the scale and dMin is added afterwards, which
+                    // matches the plotted value.
+                    fYResult = (float)((fOffsetY - iY) / fScaleY + mm.dMin);
                     if (fYResult >= 0)
                     {
                         strY = fYResult.ToString();
@@ -1003,11 +1003,20 @@ namespace WelleTec.Tools.UI
         /// <returns></returns>
         private object ConvertFromDouble(double dVal)
         {
-            // For a DateTime column the double is treated as ticks. Other types go through
-            // Convert.ChangeType, which does not accept TimeSpan.
-            if (Table.Columns[m_strXAxisDataColumn].DataType == typeof(System.DateTime))
+            // With no X column the double is returned as is. For a DateTime column the double is
+            // treated as ticks, and for a TimeSpan column as milliseconds. Other types go through
+            // Convert.ChangeType.
+            if (m_strXAxisDataColumn == null)
+            {
+                return dVal;
+            }
+            else if (Table.Columns[m_strXAxisDataColumn].DataType == typeof(System.DateTime))
             {
                 return new DateTime((long)dVal);
+            }
+            else if (Table.Columns[m_strXAxisDataColumn].DataType == typeof(System.TimeSpan))
+            {
+                return new TimeSpan((long)(dVal * 10000.0));
             }
             else
             {
