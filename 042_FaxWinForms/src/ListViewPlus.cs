@@ -18,7 +18,7 @@ namespace Fax.WinForms {
 		/// </summary>
 		private struct NMHDR {
 			public IntPtr hwndFrom;
-			public int idFrom;
+			public IntPtr idFrom;
 			public int code;
 		}
 

@@ -32,7 +32,7 @@ namespace Fax.WinForms
 		private struct Nmhdr
 		{
 			public IntPtr hwndFrom;
-			public int    idFrom;
+			public IntPtr idFrom;
 			public int    code;
 		}
 

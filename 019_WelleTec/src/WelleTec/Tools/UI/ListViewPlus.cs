@@ -24,7 +24,7 @@ namespace WelleTec.Tools.UI
         private struct NMHDR
         {
             public IntPtr hwndFrom;
-            public Int32 idFrom;
+            public IntPtr idFrom;
             public Int32 code;
         }
 
