@@ -59,7 +59,7 @@ namespace WelleTec.Tools.UI
                             iCompareTo = (Convert.ToInt32(strItemX) - Convert.ToInt32(strItemY));
                             break;
                         case TypeCode.Double:
-                            iCompareTo = (int)(Convert.ToDouble(strItemX) - Convert.ToDouble(strItemY));
+                            iCompareTo = Convert.ToDouble(strItemX).CompareTo(Convert.ToDouble(strItemY));
                             break;
                         case TypeCode.DateTime:
                             iCompareTo = DateTime.Compare(Convert.ToDateTime(strItemX), Convert.ToDateTime(strItemY));
@@ -139,14 +139,14 @@ namespace WelleTec.Tools.UI
         }
 
         /// <summary>
-        /// Returns the main text of each selected item, in selection order.
+        /// Returns the text of subitem iSubItem of each selected item, in selection order.
         /// </summary>
         public static string[] RememberSelection(ListView lv, int iSubItem)
         {
             string[] astrSels = new string[lv.SelectedItems.Count];
             int i = 0;
             foreach (ListViewItem itm in lv.SelectedItems)
-                astrSels[i++] = itm.Text;
+                astrSels[i++] = itm.SubItems[iSubItem].Text;
 
             return astrSels;
         }
