@@ -532,9 +532,9 @@ namespace WelleTec.Tools.UI.Toast
 
 		void ToastFrame_Closing(object sender, System.Windows.Forms.FormClosingEventArgs e)
 		{
-			// Cancels only closes by the user, so the frame stays while the toast leaves by its
-			// method; other close reasons proceed.
-			e.Cancel |= e.CloseReason == CloseReason.UserClosing;
+			// Cancels only closes by the user before the toast is done or aborted, so the frame
+			// stays while the toast leaves by its method; other closes proceed.
+			e.Cancel |= e.CloseReason == CloseReason.UserClosing && Status != Status.Done && Status != Status.Aborted;
 			End();
 			if(Status == Status.Leaving)
 			{
