@@ -70,13 +70,21 @@ namespace WelleTec.Tools.UI.Wizard
 		}
 
 		/// <summary>
-		/// Only asks the worker to stop; setting e.Cancel keeps the wizard open until the progress
+		/// While the worker runs, only asks it to stop; setting e.Cancel keeps the wizard open until the progress
 		/// bar reports completion.
 		/// </summary>
 		protected override void OnCancel(WizardCancelableEventArgs e)
 		{
-			this.Worker.CancelAsync();
-			e.Cancel = true;
+			if (this.Worker != null && this.Worker.IsBusy)
+			{
+				if (this.Worker.WorkerSupportsCancellation)
+					this.Worker.CancelAsync();
+				e.Cancel = true;
+			}
+			else
+			{
+				base.OnCancel(e);
+			}
 		}
 
 		private void progressBar_Completed(object sender, EventArgs e)
