@@ -176,7 +176,7 @@ namespace WelleTec.Tools.Validation
                     {
                         string message = loc.Get( "RegistryWriteFailed", "No write access to WelleTec registry on server '{0}' from machine {1} as user {2}\\{3}: {4}" );
                         message = string.Format( message, serverName, Environment.MachineName, Environment.UserDomainName, Environment.UserName, e.Message );
-                        throw new Exception( message, e );
+                        messages.Add( new ServerAccessMessage( message, true ) );
                     }
                 }
                 else
