@@ -29,9 +29,10 @@ namespace WelleTec.Tools.Web
 		/// </summary>
 		protected T             sessionInfo;
         /// <summary>
-        /// Static, so shared by all requests at once; each OnInit replaces it with a Localizer for
-        /// that request's culture.
+        /// Static per thread, so each request thread keeps its own; each OnInit replaces it with a
+        /// Localizer for that request's culture.
         /// </summary>
+        [ThreadStatic]
         public static Localizer loc;
 
         /// <summary>
@@ -135,9 +136,16 @@ namespace WelleTec.Tools.Web
                         // Drops the quality weight, so "de-DE;q=0.8" becomes "de-DE"; order of the
                         // header decides preference, not the weights.
                         string lan = language.Split(';')[0];
-                        // Throws for a language tag the framework does not know, which aborts the
-                        // page.
-                        CultureInfo culture = CultureInfo.CreateSpecificCulture(lan);
+                        // Skips a language tag the framework does not know.
+                        CultureInfo culture;
+                        try
+                        {
+                            culture = CultureInfo.CreateSpecificCulture(lan);
+                        }
+                        catch (ArgumentException)
+                        {
+                            continue;
+                        }
 
                         // Check if we can work with this localization
 
