@@ -35,10 +35,11 @@ namespace WelleTec.Tools.Web
 
         /// <summary>
         /// Static and shared across concurrent requests; each OnInit overwrites it with the current
-        /// request's culture.
+        /// request's culture and also keeps it in Context.Items, where GetText reads it.
         /// </summary>
         public static Localizer loc;
 
+        private const string    LocalizerItem = "BasePage.Localizer";
         public const string     SessionIndex = "SessionInfo";
         public const string     SessionMessage = "SessionMessage";
         public const string     UICultures = "SupportedUICultures";
@@ -133,6 +134,7 @@ namespace WelleTec.Tools.Web
 
             // Register controls
             loc = new Localizer(this.GetType().BaseType, SessionInfo.UICulture);
+            Context.Items[LocalizerItem] = loc;
             // Localizes control text only on first load; postbacks keep the text already in view
             // state.
             if (this.Page.IsPostBack == false)
@@ -202,8 +204,16 @@ namespace WelleTec.Tools.Web
                         // Drops the quality weight, so "de-DE;q=0.8" becomes "de-DE"; header order
                         // decides preference.
                         string lan = language.Split(';')[0];
-                        // Throws for a language tag the framework does not know.
-                        CultureInfo culture = CultureInfo.CreateSpecificCulture(lan);
+                        // Skips a language tag the framework does not know.
+                        CultureInfo culture;
+                        try
+                        {
+                            culture = CultureInfo.CreateSpecificCulture(lan);
+                        }
+                        catch (ArgumentException)
+                        {
+                            continue;
+                        }
 
                         // Check if we can work with this localization
 
@@ -248,7 +258,10 @@ namespace WelleTec.Tools.Web
             string value = defaultValue;
 
             if (!String.IsNullOrEmpty(key))
-                value = loc.Get(key + ".Custom", defaultValue);
+            {
+                Localizer current = (HttpContext.Current != null ? HttpContext.Current.Items[LocalizerItem] as Localizer : null) ?? loc;
+                value = current.Get(key + ".Custom", defaultValue);
+            }
 
             return value;
         }
