@@ -20,10 +20,11 @@ namespace WelleTec.Tools.Web
 		/// </summary>
 		protected T         sessionInfo;
         /// <summary>
-        /// Separate from the page's loc and built on first use; created once, it keeps the first
-        /// caller's culture and type for all later requests.
+        /// Separate from the page's loc; GetText uses a localizer held by each control instance
+        /// so that every request gets its own culture and control type.
         /// </summary>
         public static Localizer loc;
+        private Localizer instanceLoc;
         public const string SessionIndex = "SessionInfo";
 
         // Constructor
@@ -60,11 +61,11 @@ namespace WelleTec.Tools.Web
             {
                 // Created lazily because OnInit does not build it; needs sessionInfo from OnInit
                 // to be set first.
-                if (loc == null)
+                if (instanceLoc == null)
                 {
-                    loc = new Localizer(GetType().BaseType, sessionInfo.UICulture);
+                    instanceLoc = new Localizer(GetType().BaseType, sessionInfo.UICulture);
                 }
-                value = loc.Get(key + ".Custom", defaultValue);
+                value = instanceLoc.Get(key + ".Custom", defaultValue);
             }
             return value;
         }
