@@ -105,6 +105,8 @@ namespace WelleTec.Tools.Web
             {
                 htmlID.Attributes["dir"] = "rtl";
             }
+
+            base.OnInit(e);
         }
 
         protected override void OnUnload(EventArgs e)
@@ -142,7 +144,15 @@ namespace WelleTec.Tools.Web
                 string strLang = lang.Split(';')[0]; // This removes the "quality level" in an entry like this: "en-US;q=0.7"
                 // CreateSpecificCulture throws on an unknown tag, and "*" from Accept-Language is
                 // not a valid name.
-                CultureInfo language = CultureInfo.CreateSpecificCulture(strLang);
+                CultureInfo language;
+                try
+                {
+                    language = CultureInfo.CreateSpecificCulture(strLang);
+                }
+                catch (ArgumentException)
+                {
+                    continue;
+                }
                 // An exact match wins, e.g. "fr-FR"; otherwise "fr-CA" with only "fr" supported
                 // uses fr-CA formatting and fr text.
                 if (SupportedUICultures.ContainsKey(language.Name))
@@ -237,14 +247,10 @@ namespace WelleTec.Tools.Web
 
             if (!string.IsNullOrEmpty(key))
             {
-                // loc is static, so the first page to call this fixes the type and culture for all
-                // later requests and users.
-                if (loc == null)
-                {
-                    loc = new Localizer(this.GetType().BaseType, SI.UICulture);
-                }
+                // A localizer is created per call for this page's type and the session's culture.
+                Localizer pageLoc = new Localizer(this.GetType().BaseType, SI.UICulture);
 
-                text = loc.Get(key + ".Custom", defaultValue);
+                text = pageLoc.Get(key + ".Custom", defaultValue);
             }
             return text;
         }
