@@ -32,7 +32,7 @@ namespace WelleTec.Tools
         {
             get {
                 if (_descriptors == null) {
-                    _descriptors = new Dictionary<ProductInfo.Service, ProcessDescriptor>();
+                    var descriptors = new Dictionary<ProductInfo.Service, ProcessDescriptor>();
 
                     var dataSet = new WelleTecServiceData();
                     dataSet.ReadXml(new StringReader(Resource.WelleTecProcessInfoXML));
@@ -43,8 +43,9 @@ namespace WelleTec.Tools
                         // Each row's Key must match a ProductInfo.Service name or Enum.Parse
                         // throws; a duplicate key keeps the last row.
                         var svc = (ProductInfo.Service)Enum.Parse(typeof (ProductInfo.Service), row.Key);
-                        _descriptors[svc] = d;
+                        descriptors[svc] = d;
                     }
+                    _descriptors = descriptors;
                 }
                 return _descriptors;
             }

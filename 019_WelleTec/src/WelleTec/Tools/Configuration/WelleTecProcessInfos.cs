@@ -41,10 +41,11 @@ namespace WelleTec.Tools.Configuration
             get
             {
                 // The check and fill are not locked, so two threads arriving first could both
-                // build the table; the one assigned last wins.
+                // build the table; the one assigned last wins. The table is published only once
+                // filled.
                 if (_descriptors == null)
                 {
-                    _descriptors = new Dictionary<ProductInfo.Service, ProcessDescriptor>();
+                    Dictionary<ProductInfo.Service, ProcessDescriptor> descriptors = new Dictionary<ProductInfo.Service, ProcessDescriptor>();
                     WelleTecServiceData d = new WelleTecServiceData();
                     // The descriptor table comes from an embedded XML resource, not from the
                     // registry of the target machine.
@@ -57,11 +58,12 @@ namespace WelleTec.Tools.Configuration
                         // reflection, so renaming a column or a member silently drops that value.
                         Reflections.FillObjFromRow(desc, row, MemberTypes.All);
                         // Each row Key must be an exact name of ProductInfo.Service, or Enum.Parse
-                        // throws and the table stays half filled for later callers.
+                        // throws and no table is kept.
                         ProductInfo.Service s = (ProductInfo.Service)Enum.Parse(typeof(ProductInfo.Service), row.Key);
                         // The indexer overwrites, so a duplicate Key keeps the last row.
-                        _descriptors[s] = desc;
+                        descriptors[s] = desc;
                     }
+                    _descriptors = descriptors;
                 }
                 return _descriptors;
             }
