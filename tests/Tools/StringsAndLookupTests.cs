@@ -40,6 +40,18 @@ namespace Fax.Suite.Tests.Tools
 		}
 
 		[Fact]
+		public void ValidatedDocumentAppliesItsSchema()
+		{
+			const string xsd = "<xs:schema xmlns:xs=\"http://www.w3.org/2001/XMLSchema\" targetNamespace=\"urn:fax\" elementFormDefault=\"qualified\">"
+				+ "<xs:element name=\"pages\" type=\"xs:int\"/></xs:schema>";
+			var errors = new System.Collections.ArrayList();
+			var doc = new WelleTec.Tools.Xml.XmlValidatedDocument(System.Xml.XmlReader.Create(new StringReader("<pages xmlns=\"urn:fax\">three</pages>")),
+				System.Xml.XmlReader.Create(new StringReader(xsd)), "urn:fax", errors);
+			Assert.False(doc.Valid);
+			Assert.NotEmpty(errors);
+		}
+
+		[Fact]
 		public void HiddenPasswordStaysHiddenWithoutAnInitialCatalog()
 		{
 			var info = new SqlConnectionStringInfo("Data Source=srv;Initial Catalog=WelleTec", "User ID=faxuser;Password=s3cret", "User ID=sa;Password=s3cret");

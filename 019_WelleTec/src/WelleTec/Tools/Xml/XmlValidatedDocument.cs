@@ -45,11 +45,11 @@ namespace WelleTec.Tools.Xml
 				settings.ValidationType = ValidationType.Schema;
 				settings.ValidationEventHandler += new ValidationEventHandler(ValidationCallBack);
 				
+				// Add the schema to the reader settings.
+				settings.Schemas.Add(schemas);
+				
 				// Create the reader.
 				XmlReader reader = XmlReader.Create(readerSource, settings);
-				
-				// Add the schema to the reader.
-				reader.Settings.Schemas.Add(schemas);
 		        
 				try
 				{
