@@ -32,7 +32,7 @@ namespace WelleTec.Tools.Xml
 			string result = "";
 
 			// Encoding.Default is the system ANSI code page, so characters outside it are lost in
-			// both directions.
+			// the input and the stylesheet.
 			using (MemoryStream streamInput = new MemoryStream(Encoding.Default.GetBytes(input)))
 			{
 				// Reset the stream position.
@@ -52,7 +52,7 @@ namespace WelleTec.Tools.Xml
 						streamOutput.Flush();
 
 						// Copy the data from the buffer to the result.
-						result = Encoding.Default.GetString(streamOutput.ToArray());
+						result = Encoding.UTF8.GetString(streamOutput.ToArray());
 
 						streamOutput.Close();
 					}
