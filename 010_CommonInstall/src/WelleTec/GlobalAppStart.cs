@@ -62,6 +62,10 @@ namespace WelleTec {
 			// Hooks must be installed before any type from another assembly is touched, so that
 			// resolution failures while finding the entry point are captured.
 			string strMessage = SetupAssemblyHooks(false);
+			if (strMessage != null) {
+				bError = true;
+				returnValue = -1;
+			}
 
 			if (strMessage == null) {			
                 // if hooking worked...

@@ -93,6 +93,11 @@ namespace WelleTec
             int iResult = 0;
             // Explicitly hook up for assembly load and resolution.
             string strMessage = SetupAssemblyHooks(false);
+            if (strMessage != null)
+            {
+                bShowProblemWithMessageBox = true;
+                iResult = -1;
+            }
 
             // Hooks must be in place before any type from a shared assembly is touched, or
             // resolution falls back to the default probe and fails.

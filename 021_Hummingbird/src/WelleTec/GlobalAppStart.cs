@@ -40,6 +40,11 @@ namespace WelleTec
             // A non-null message means the hooks failed, so the application is not started and
             // only the message is shown.
             string strMessage = SetupAssemblyHooks(/*bShowMessage*/false);
+            if (null != strMessage)
+            {
+                bError = true;
+                rslt = -1;
+            }
 
             if (null == strMessage)
             {
@@ -113,7 +118,7 @@ namespace WelleTec
             if (null != strMessage)
                 ShowMessage(strMessage, bError);
 
-            // Returns 0 when the hooks failed; otherwise returns the application's result or a
+            // Returns -1 when the hooks failed; otherwise returns the application's result or a
             // negative error code.
             return rslt;
         }
