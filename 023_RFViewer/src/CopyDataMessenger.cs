@@ -57,9 +57,10 @@ namespace RFViewer
                 {
                     case (int) WM_COPYDATA:
                         // The handler's integer becomes the SendMessage result seen by the sender;
-                        // handled is left false, so the message still continues to the window
+                        // handled is set, so the message does not continue to the window
                         // procedure.
                         var ret = handler(ConstituteMessage<T>(lParam));
+                        handled = true;
                         return (IntPtr) ret;
                     default: return IntPtr.Zero;
                 }
