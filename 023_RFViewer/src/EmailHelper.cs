@@ -28,10 +28,11 @@ namespace RFViewer
             using (var tempTiff = FileHelper.GetTempFile())
             {
                 TiffHelper.Combine(fileNames, (FileHelper.TempPath) tempTiff);
-                // The temp file is removed when the using block ends, possibly before the mail
-                // client has read the attachment.
-                using (Process.Start(string.Format("mailto:?subject={0}&attachment={1}", Uri.EscapeDataString(subject ?? string.Empty), tempTiff)))
+                // The temp file is removed when the using block ends, after the started mail
+                // client process, if any, has exited.
+                using (var process = Process.Start(string.Format("mailto:?subject={0}&attachment={1}", Uri.EscapeDataString(subject ?? string.Empty), tempTiff)))
                 {
+                    process?.WaitForExit();
                 }
             }
         }
