@@ -80,7 +80,12 @@ namespace RFViewer
             var corner = pixels[0];
             for (var i = 0; i < pixels.Length; ++i)
             {
-                var delta = BitConverter.GetBytes(Math.Abs(corner - pixels[i]));
+                var delta = new[]
+                {
+                    Math.Abs((int)(corner & 0xFF) - (int)(pixels[i] & 0xFF)),
+                    Math.Abs((int)((corner >> 8) & 0xFF) - (int)((pixels[i] >> 8) & 0xFF)),
+                    Math.Abs((int)((corner >> 16) & 0xFF) - (int)((pixels[i] >> 16) & 0xFF)),
+                };
                 // Alpha scaled to 0..1. A pixel counts as dark only above 0.25 alpha and when a
                 // difference byte times alpha exceeds 63. At alpha 1, a byte of 64 passes; at
                 // alpha 0.5 it needs 127.
