@@ -74,8 +74,9 @@ namespace RFViewer.Models
 
       if (height > 0.50 * document.PixelHeight)
       {
-        height = 0.50 * document.PixelHeight;
-        width = width * (height / absoluteHeight);
+        var cappedHeight = 0.50 * document.PixelHeight;
+        width = width * (cappedHeight / height);
+        height = cappedHeight;
       }
     }
 
