@@ -166,6 +166,7 @@ namespace RFViewer.Models
       }
       else
       {
+        X = resizeOrigin.X;
         Width = horizontalChange;
       }
 
@@ -176,6 +177,7 @@ namespace RFViewer.Models
       }
       else
       {
+        Y = resizeOrigin.Y;
         Height = verticalChange;
       }
     }
