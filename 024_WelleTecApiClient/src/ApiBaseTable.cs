@@ -1173,7 +1173,7 @@ namespace WelleTec.Api.Client
                     StringBuilder pagingQuery = new StringBuilder();
 
                     // Build the SELECT TOP (MAX RECORDS) statements
-                    pagingQuery.Append(string.Format("Select TOP {0} {1} WHERE ", maxRecords, strSelectInEmbedded));
+                    pagingQuery.Append(string.Format("Select {0}{1} WHERE ", maxRecords > 0 ? "TOP " + maxRecords + " " : string.Empty, strSelectInEmbedded));
 
                     // Add any where we need that are not built around the handle
                     if (!string.IsNullOrEmpty(strWhere))
