@@ -28,7 +28,7 @@ namespace WelleTec.Api.Client
         {
             DocumentHandle = iDocumentHandle;
             // Selects the attachment rows whose NewDocs handle equals this document.
-            ExecSelect(SqlTable.NewDocAttachments, FormatParamEqual(Api.Common.Column.NewDocs.handle, DocumentHandle));
+            ExecSelect(SqlTable.NewDocAttachments, FormatParamEqual(Api.Common.Column.NewDocAttachments.NewDocHandle, DocumentHandle));
         }
 
         public int DocumentHandle
