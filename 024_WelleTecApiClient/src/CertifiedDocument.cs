@@ -229,8 +229,8 @@ namespace WelleTec.Api.Client
                     {
                         if (doc.Status != RFApi32.FAXSTAT.SDELETED)
                         {
-                            if (doc.Status != RFApi32.FAXSTAT.PRELAYED ||
-                                doc.Status != RFApi32.FAXSTAT.SRELAYED)
+                            if (doc.Status == RFApi32.FAXSTAT.PRELAYED ||
+                                doc.Status == RFApi32.FAXSTAT.SRELAYED)
                             {
                                 if (!doc.Deleted && !doc.HideFromCertifiedDelivery && doc.Certified)
                                 {
