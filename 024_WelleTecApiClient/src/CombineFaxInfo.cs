@@ -100,7 +100,7 @@ namespace WelleTec.Api.Client
         {
             for (int i = 0; i < List.Count; i++)
             {
-                if (this[i].ToString () == combineFaxInfo.ToString ())
+                if (ReferenceEquals (this[i], combineFaxInfo))
                 {
                     List.RemoveAt (i);
                     break;
