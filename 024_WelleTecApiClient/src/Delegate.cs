@@ -67,10 +67,10 @@ namespace WelleTec.Api.Client
         /// Use <see cref="m_server.GetUserName(int)"/> to get the user name.</remarks>
         public int Delegator
         {
-            // The delegator's handle is stored as an int. Unlike the permission fields, this
-            // setter runs no permission check.
+            // The delegator's handle is stored as an int. Like the permission fields, this
+            // setter runs the permission check first.
             get { return this.get_intProp(SqlColumn.Delegator); }
-            set { set_Prop(SqlColumn.Delegator, value); }
+            set { DemandModifyDelegates(); set_Prop(SqlColumn.Delegator, value); }
         }
         /// <summary>
         /// Gets the handle of the delegatee.
@@ -79,10 +79,10 @@ namespace WelleTec.Api.Client
         /// Use <see cref="m_server.GetUserName(int)"/> to get the user name.</remarks>
         public int Delegatee
         {
-            // The delegatee's handle works the same way. Changing it runs no DemandModifyDelegates
-            // check either.
+            // The delegatee's handle works the same way. Changing it runs the DemandModifyDelegates
+            // check as well.
             get { return this.get_intProp(SqlColumn.Delegatee); }
-            set { set_Prop(SqlColumn.Delegatee, value); }
+            set { DemandModifyDelegates(); set_Prop(SqlColumn.Delegatee, value); }
         }
 
         /// <summary>
@@ -92,7 +92,7 @@ namespace WelleTec.Api.Client
         public Nullable<int> GroupDelegatee
         {
             get { return this.get_intProp(SqlColumn.GroupDelegatee); }
-            set { set_Prop(SqlColumn.GroupDelegatee, value); }
+            set { DemandModifyDelegates(); set_Prop(SqlColumn.GroupDelegatee, value); }
         }
         /// <summary>
         /// Gest a DLGFLAGS constant detailing the delegation type and status.
