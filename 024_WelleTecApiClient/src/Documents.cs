@@ -176,8 +176,8 @@ namespace WelleTec.Api.Client
             string strFagFlagParams = GetFlagParams((ulong)filter.OrFlags, "AND", (ulong)filter.OrNotFlags);
             string strFagFlagParamsAnd = GetFlagParams((ulong)filter.AndFlags, "AND", (ulong)filter.AndNotFlags);
 
-            string strFagFlagParams2 = GetFlagParams((ulong)filter.OrFlags2, "AND", (ulong)filter.OrNotFlags2);
-            string strFagFlagParamsAnd2 = GetFlagParams((ulong)filter.AndFlags2, "AND", (ulong)filter.AndNotFlags2);
+            string strFagFlagParams2 = GetFlagParams2((ulong)filter.OrFlags2, "AND", (ulong)filter.OrNotFlags2);
+            string strFagFlagParamsAnd2 = GetFlagParams2((ulong)filter.AndFlags2, "AND", (ulong)filter.AndNotFlags2);
 
             string strStatusParams = GetStatusParams(filter.aStatuses, filter.aNotStatuses);
 
@@ -232,7 +232,7 @@ namespace WelleTec.Api.Client
             {
                 alWhere.Add(string.Format("({0} >= {1})"
                                          , Column.Documents.CreationTime
-                                         , filter.DBDate((DateTime)filter.StartTime)
+                                         , DBDate((DateTime)filter.StartTime)
                                          )
                            );
             }
@@ -241,7 +241,7 @@ namespace WelleTec.Api.Client
             {
                 alWhere.Add(string.Format("({0} < {1})"
                                          , Column.Documents.CreationTime
-                                         , filter.DBDate((DateTime)filter.EndTime)
+                                         , DBDate((DateTime)filter.EndTime)
                                          )
                            );
             }
@@ -423,6 +423,23 @@ namespace WelleTec.Api.Client
             if (ulNotFlags != 0)
             {
                 strNotParams = string.Format("(Documents.{0} & 0x{1:x}) = 0", Column.Documents.Flags, ulNotFlags);
+            }
+            return CombineSelectConditions(strFlagParams, strConj, strNotParams);
+        }
+
+        /// <summary>Same as GetFlagParams, but tests the second flags column.</summary>
+        private static string GetFlagParams2(ulong ulFlags, string strConj, ulong ulNotFlags)
+        {
+            string strFlagParams = "";
+            string strNotParams = "";
+
+            if (ulFlags != 0)
+            {
+                strFlagParams = string.Format("(Documents.{0} & 0x{1:x}) = 0x{1:x}", Column.Documents.FRFlags2, ulFlags);
+            }
+            if (ulNotFlags != 0)
+            {
+                strNotParams = string.Format("(Documents.{0} & 0x{1:x}) = 0", Column.Documents.FRFlags2, ulNotFlags);
             }
             return CombineSelectConditions(strFlagParams, strConj, strNotParams);
         }
