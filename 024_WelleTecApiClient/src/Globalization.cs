@@ -46,6 +46,7 @@ namespace WelleTec.Api.Client
 			// Find the string in question.
 			string strFilter = GetElementKey(LocKey, IsoLanguageName);
 			DataRow[] rows = Table.Select(strFilter);
+			found = rows.Length != 0;
 			if(rows.Length != 0)
 			{
 				geRet = new GlobalizationElement(m_server, this, rows[0]);
