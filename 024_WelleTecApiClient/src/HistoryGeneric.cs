@@ -238,11 +238,16 @@ namespace WelleTec.Api.Client
 						s.Append("\\");
 						i += 2;
 					}
+					else
+					{
+						s.Append("\\");
+						i++;
+					}
 				}
 				else if (detailMsg[i] == '~')
 				{
 					// Each recognised code advances i past itself. An unrecognised backslash or
-					// tilde sequence leaves i unchanged, and the loop then doesn't end.
+					// tilde sequence is copied through one character at a time.
 					if (detailMsg[i + 1] == 'e' && detailMsg[i + 2] == 'c')
 					{
 						s.Append(ErrCode.ToString());
@@ -281,6 +286,16 @@ namespace WelleTec.Api.Client
 							s.Append(Strings[index].ToString());
 							i += 3;
 						}
+						else
+						{
+							s.Append("~");
+							i++;
+						}
+					}
+					else
+					{
+						s.Append("~");
+						i++;
 					}
 				}
 				else

@@ -131,5 +131,34 @@ namespace Fax.Suite.Tests.Api
                     Assert.Equal(name.ToLowerInvariant(), Enum.Parse(t, name).ToString().ToLowerInvariant());
             }
         }
+
+        /// <summary>
+        /// A history template's backslash or tilde that starts no known code is copied as it is
+        /// (the expansion runs on a pool thread, so a loop that never ends fails the wait).
+        /// </summary>
+        [Fact]
+        public void HistoryDetailCopiesUnknownCodes()
+        {
+            foreach (string template in new[] { "Saved to C:\\Faxes", "Pages 1 ~ 3" })
+            {
+                var history = (HistoryGeneric)FormatterServices.GetUninitializedObject(typeof(HistoryGeneric));
+                typeof(HistoryGeneric).GetField("m_detailMsg", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(history, template);
+                var details = System.Threading.Tasks.Task.Run(() => history.DetailMessage);
+                Assert.True(details.Wait(5000), template);
+                Assert.Equal(template, details.Result);
+            }
+        }
+
+        [Fact]
+        public void CombineFaxInfoListRemovesTheGivenEntry()
+        {
+            var list = new CombineFaxInfoList();
+            CombineFaxInfo first = new CombineFaxInfo(3) { DocumentHandle = 1 }, second = new CombineFaxInfo(3) { DocumentHandle = 2 };
+            list.Add(first);
+            list.Add(second);
+            list.Remove(second);
+            Assert.Equal(1, list.Count);
+            Assert.Same(first, list[0]);
+        }
     }
 }
