@@ -597,9 +597,9 @@ namespace WelleTec.Api.Client
 				{
 					foreach (WelleTec.Api.Client.File file in filesLocal)
 					{
-						// The attachment is matched on NativeFileName against the remote name.
+						// The attachment is matched on FileName against the remote name.
 						// When nothing matches, its FileName stays changed.
-						Attachment attach = (Attachment)this.Attachments.Find(Column.NewDocAttachments.NativeFileName, file.RemoteNameExtension);
+						Attachment attach = (Attachment)this.Attachments.Find(Column.NewDocAttachments.FileName, file.RemoteNameExtension);
 						if (attach != null)
 							attach.FileName = file.FullPath;
 					}
