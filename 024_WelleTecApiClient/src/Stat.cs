@@ -91,7 +91,9 @@ namespace WelleTec.Api.Client
                 if (AssemblyInfo != null)
                 {
                     Type[] ExportedTypes = AssemblyInfo.GetExportedTypes ();
-                    return ExportedTypes[0].Namespace;
+                    if (ExportedTypes.Length > 0)
+                        return ExportedTypes[0].Namespace;
+                    return AssemblyInfo.GetName ().Name;
                 }
                 else
                 {
@@ -124,8 +126,8 @@ namespace WelleTec.Api.Client
 
         private void GetStatisticComponents (string strStatisticID, out string strModuleName, out string strStatisticName, out string strIndexers)
         {
-            string filter = string.Format("({0})\\.({1})\\[([^\\]])\\]|(?<1>{0})\\.(?<2>{1})",
-                "[A-z0-9.]+", "[A-z0-9]+");
+            string filter = string.Format("({0})\\.({1})\\[([^\\]]+)\\]|(?<1>{0})\\.(?<2>{1})",
+                "[A-Za-z0-9_.]+", "[A-Za-z0-9_]+");
             strModuleName = null;
             strStatisticName = null;
             strIndexers = null;
