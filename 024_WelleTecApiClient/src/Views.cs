@@ -209,7 +209,7 @@ namespace WelleTec.Api.Client
 		private static string StatusArrayToString(IEnumerable<FAXSTAT> statusArray)
 		{
 			StringBuilder statusString = new StringBuilder();
-			foreach(FAXSTAT status in statusArray)
+			foreach(FAXSTAT status in statusArray ?? new FAXSTAT[0])
 			{
 				if (statusString.ToString() != string.Empty)
 					statusString.Append(c_delimiter);
