@@ -373,8 +373,8 @@ namespace WelleTec.Api.Remoting
 				{
 					StatValueInfo vinfo	= new StatValueInfo();
 					vinfo.StatDescsID	= info.ID;
-					vinfo.Indexer		= null;
-					SqlDelete(Database.Table.StatRangeValues, GetStatRangeKey(info));
+					vinfo.Indexer		= string.Empty;
+					SqlDelete(Database.Table.StatRangeValues, GetStatRangeKey(vinfo));
 				} //end if
 			}
 			catch (Exception ex)
@@ -1187,7 +1187,9 @@ namespace WelleTec.Api.Remoting
 						if (osrt >= 0 && oend > osrt)
 						{
 							//+1 gets past the format delim
-							int j = osrt++;
+							osrt++;
+							int j;
+							bool bNumeric = int.TryParse(pair.Value as string, out j);
 							string range = strOptions.Substring(osrt, oend - osrt);
 
 							//Check if the value is within the range
@@ -1198,7 +1200,7 @@ namespace WelleTec.Api.Remoting
 							//simpler front end sampling code
 							foreach (int val in vals)
 							{
-								if (j == val)
+								if (bNumeric && j == val)
 								{
 									bMatches = true;
 									break;
@@ -1207,7 +1209,7 @@ namespace WelleTec.Api.Remoting
 							if (!bMatches)
 							{
 								throw new ArgumentOutOfRangeException(
-									"Value", j, string.Format(
+									"Value", pair.Value, string.Format(
 									"The value for {0} was expected to be in the range {1}",
 									fmt.Key, range));
 							} //end if
@@ -1233,7 +1235,7 @@ namespace WelleTec.Api.Remoting
 		///   the statistic range</exception>
 		private void VerifyRange(StatDescInfo info, object oVal)
 		{
-			if (info.MaxValue < int.MaxValue || info.MinValue > int.MaxValue)
+			if (info.MaxValue < int.MaxValue || info.MinValue > int.MinValue)
 			{
 				int iVal = Convert.ToInt32(oVal);
 				if (iVal < info.MinValue || iVal > info.MaxValue)
@@ -1247,7 +1249,7 @@ namespace WelleTec.Api.Remoting
 
 			string strSql		 = string.Format(
 				"SELECT COUNT(*) FROM {0} " +
-				"WHERE {1} = {2} AND {3} is null",
+				"WHERE {1} = {2} AND ({3} is null OR {3} = '')",
 				Database.Table.StatRangeValues, Database.StatRangeValues.StatDescsID, 
 				info.ID, Database.StatRangeValues.Indexer);
 		
@@ -1342,6 +1344,7 @@ namespace WelleTec.Api.Remoting
 
 		private DataTable SqlFill(string SqlStatement, Database.Table table)
 		{
+			SqlConnection conn	= Server.NewSqlConnection;
 			try
 			{
 				//macros aren't necessary right now, but if it's here it is set...
@@ -1349,7 +1352,7 @@ namespace WelleTec.Api.Remoting
 
 				//make data adapter object
 				SqlDataAdapter dataAdapter = new SqlDataAdapter(SqlStatement, 
-					Server.NewSqlConnection);
+					conn);
 				//load data into table
 				DataTable table2		= new DataTable(table.ToString());
 				dataAdapter.Fill(table2);
@@ -1360,6 +1363,10 @@ namespace WelleTec.Api.Remoting
 				Trace.Error(e.ToString());
 				throw e;
 			} //end of exception handling
+			finally
+			{
+				conn.Close();
+			} //end of cleanup resources
 		} //end method
 
         private int SqlDelete(Database.Table table, string Where)
