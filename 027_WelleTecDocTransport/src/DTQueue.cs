@@ -62,7 +62,7 @@ namespace WelleTec.DocTransport {
                 mq = MessageQueue.Create(szMsmqQueuePath);
                 var ace = new MessageQueueAccessControlEntry(new Trustee(GetNameFromSid("S-1-1-0", false), null,
                         TrusteeType.Group),
-                    MessageQueueAccessRights.FullControl);
+                    MessageQueueAccessRights.GenericRead | MessageQueueAccessRights.GenericWrite);
                 mq.SetPermissions(ace);
                 mq.DefaultPropertiesToSend.Recoverable = true;
             }
