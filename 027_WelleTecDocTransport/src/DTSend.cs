@@ -715,10 +715,10 @@ namespace WelleTec.DocTransport
 				{
 					// Failed!
 					var qinfo = new DTQueue.QueueBase() { QueueName = queueName, QueueServerName = machine };
-					// The fallback always targets the send-fax queue template, whatever queueName
-					// says, except for the send-status queue, which is checked just below. The
+					// The fallback uses the send-fax queue template with queueName as the queue
+					// part, except for the send-status queue, which is checked just below. The
 					// comparison there ignores case.
-					var uid = GetSendFaxQueueFormat(qinfo);
+					var uid = GetSendFaxQueueFormat(qinfo).Replace("Faxserver_SendFax", queueName);
 
 					if (string.Compare(queueName, "Faxserver_SendStatus", StringComparison.InvariantCultureIgnoreCase) == 0)
 					{
