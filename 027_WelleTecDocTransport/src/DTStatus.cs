@@ -92,9 +92,9 @@ namespace WelleTec.DocTransport
         public void EnqueueStatus(ref DTQueue.QueueBase queueInfo, ref DTStatus.ChkXmitResult checkXmit, int progress)
         {
             string messageHeader = "Queuing Status for " + checkXmit.Ale.FaxGUID + " @ " + DateTime.Now;
-            // CurrentProgress is set only once, the first time it is still zero, so later calls do
-            // not overwrite it.
-            if( checkXmit.CurrentProgress == 0 ) { checkXmit.CurrentProgress = progress; }
+            // CurrentProgress is set on every call, so the queued status carries the current
+            // progress.
+            checkXmit.CurrentProgress = progress;
             // Progress 2 gets priority 1, progress 4 gets 2, progress 0, 1 and 3 get 3; any other
             // value keeps 1.
             short priority = 1;
@@ -325,8 +325,8 @@ namespace WelleTec.DocTransport
         #endregion //Queue Remote Sends
 
         /// <summary>
-        /// Progress of a send as ChkXmitResult.CurrentProgress carries it; 0 means not started (the value
-        /// EnqueueStatus treats as not yet set). Only the value callers use is named.
+        /// Progress of a send as ChkXmitResult.CurrentProgress carries it; 0 means not started. Only
+        /// the value callers use is named.
         /// </summary>
         public enum ChkXmitStatus
         {
