@@ -105,7 +105,7 @@ namespace WelleTec.DocTransport
                     //Now scan the directories
                     DumpDebug(fOut, 0, maintLogLevel, "{0} : Querying filesystem for a list of filenames.", new[] { DateTime.Now.ToString(CultureInfo.InvariantCulture) });
                     var rootDir = new DirectoryInfo(imagedir);
-                    var subDirs = rootDir.EnumerateDirectories("*", SearchOption.AllDirectories);
+                    var subDirs = rootDir.EnumerateDirectories("*", SearchOption.AllDirectories).ToList();
                     // The trimmed root length is cut off each subdirectory path, and removing the
                     // backslashes joins nested levels, so a path like root\1234\5678 yields the
                     // name 12345678.
@@ -139,9 +139,8 @@ namespace WelleTec.DocTransport
                             {
                                 case 0:
                                     DumpDebug(fOut, 0, maintLogLevel, "{0} : Deleting {1}({2}), {3} files processed.", new object[] { DateTime.Now.ToString(CultureInfo.InvariantCulture), thisSubDir, subDirCount, totalFiles });
-                                    // Deletion is recursive; a deleted directory can still come up
-                                    // in the enumeration, which will then throw and end the run in
-                                    // the catch below.
+                                    // Deletion is recursive; the directory list was taken in full
+                                    // beforehand, and deleted children are skipped by the length check.
                                     subDir.Delete(true);
                                     break;
                                 case 2:
