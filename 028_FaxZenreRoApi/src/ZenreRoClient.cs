@@ -399,6 +399,7 @@ namespace Fax.ZenreRoApi
                             // Downloads may take up to an hour and carry up to 102400000
                             // characters and bytes, about 97.7 MiB.
                             binding.ReceiveTimeout = TimeSpan.FromMinutes(60);
+                            binding.SendTimeout = TimeSpan.FromMinutes(60);
                             ((BasicHttpBinding)binding).ReaderQuotas.MaxStringContentLength = 102400000;
                             ((BasicHttpBinding)binding).MaxReceivedMessageSize = 102400000;
                         });
