@@ -574,7 +574,7 @@ namespace Fax.Configuration
 			
 			List<object> newItems = new List<object>();
 			foreach (var item in curIpList) {
-				if (item.ToString().StartsWith(ipAddress)) {
+				if (item.ToString() == ipAddress || item.ToString().StartsWith(ipAddress + ",")) {
 					needsUpdate = true;
 					continue;
 				}
@@ -594,15 +594,14 @@ namespace Fax.Configuration
 		}
 		
 		/// <summary>
-		/// Uses the same prefix match, so the address is skipped when any existing entry starts
-		/// with it.
+		/// Uses the same match as removal, so the address is skipped when an entry for it exists.
 		/// </summary>
 		protected override void OnAddToSmtpRelayIpList(string ipAddress)
 		{
 			var curIpList = GetRelayIpList();
 			bool exists = false;
 			foreach(var item in curIpList) {
-				if (item.ToString().StartsWith(ipAddress)) {
+				if (item.ToString() == ipAddress || item.ToString().StartsWith(ipAddress + ",")) {
 					exists = true;
 				}
 			}
