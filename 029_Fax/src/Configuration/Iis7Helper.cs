@@ -101,8 +101,8 @@ namespace Fax.Configuration
 
 		protected override void OnSetParentPaths(string siteName, string directoryName, bool enable)
 		{
-			// The path is built from DefaultSite and siteName; directoryName is not used here.
-			var args = string.Format("set config \"{0}/{1}\" -section:system.webServer/asp /enableParentPaths:\"{2}\" /commit:apphost", DefaultSite, siteName, enable);
+			// The path is built from siteName and directoryName.
+			var args = string.Format("set config \"{0}/{1}\" -section:system.webServer/asp /enableParentPaths:\"{2}\" /commit:apphost", siteName, directoryName, enable);
 			RunAppCmd(args, null);
 		}
 
@@ -175,9 +175,9 @@ namespace Fax.Configuration
 		{
 			foreach (var map in mappings)
 			{
-				// No site path is given, so the handler goes to the server level. Verbs and Flags
-				// are formatted straight into the string.
-				var args = string.Format("set config /section:handlers /+[name='{0}',path='{1}',verb='{2}',scriptProcessor='{3}',preCondition='{4}']", map.Extension, map.Extension, map.Path, map.Verbs, map.Flags);
+				// No site path is given, so the handler goes to the server level. The verbs are
+				// joined into a comma list; Flags is formatted straight into the string.
+				var args = string.Format("set config /section:handlers /+[name='{0}',path='{1}',verb='{2}',scriptProcessor='{3}',preCondition='{4}']", map.Extension, map.Extension, string.Join(",", map.Verbs), map.Path, map.Flags);
 				RunAppCmd(args, null);
 			}
 		}
@@ -250,9 +250,9 @@ namespace Fax.Configuration
 
 		protected override void OnSetDefaultApplication(string directoryName)
 		{
-			// The trailing backslash addresses the site root vdir. directoryName is used as its
+			// The trailing slash addresses the site root vdir. directoryName is used as its
 			// physical path.
-			var args = string.Format("set vdir \"{0}\\\" -physicalPath:\"{1}\"", DefaultSite, directoryName);
+			var args = string.Format("set vdir \"{0}/\" -physicalPath:\"{1}\"", DefaultSite, directoryName);
 			RunAppCmd(args, null);
 		}
 
