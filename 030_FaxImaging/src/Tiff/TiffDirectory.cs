@@ -274,7 +274,16 @@ namespace Fax.Imaging.Tiff
             Type type;
             //  got specialized type?
             if (types.TryGetValue(tag, out type))
+            {
+                var fileArgs = new object[] { tag, valueType, count, valueOffset, offset };
+                var fileArgTypes = new[] { typeof(ushort), typeof(ushort?), typeof(uint?), typeof(uint?), typeof(long?) };
+                var ctor = type.GetConstructors().FirstOrDefault(c => c.GetParameters().Length >= fileArgs.Length
+                    && c.GetParameters().Take(fileArgs.Length).Select(p => p.ParameterType).SequenceEqual(fileArgTypes)
+                    && c.GetParameters().Skip(fileArgs.Length).All(p => p.IsOptional));
+                if (ctor != null)
+                    return (TiffDirectoryEntry) ctor.Invoke(fileArgs.Concat(ctor.GetParameters().Skip(fileArgs.Length).Select(p => p.DefaultValue)).ToArray());
                 return (TiffDirectoryEntry) Activator.CreateInstance(type);
+            }
 
             switch (tag)
             {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Fax.Localization;
 
 namespace Fax.Imaging.Tiff
@@ -44,8 +45,16 @@ namespace Fax.Imaging.Tiff
       {
          Type registeredType;
          if (this.types.TryGetValue(tag, out registeredType)) {
-            // Registered types are built with their parameterless constructor, so the read tag,
-            // type, count and offsets are not passed on.
+            // Registered types get the read tag, type, count and offsets through a constructor
+            // that takes them; a type without one is built with its parameterless constructor.
+            var fileArgs = new object[] { tag, valueType, count, valueOffset, offset };
+            var fileArgTypes = new[] { typeof(ushort), typeof(ushort?), typeof(uint?), typeof(uint?), typeof(long?) };
+            var ctor = registeredType.GetConstructors().FirstOrDefault(c => c.GetParameters().Length >= fileArgs.Length
+               && c.GetParameters().Take(fileArgs.Length).Select(p => p.ParameterType).SequenceEqual(fileArgTypes)
+               && c.GetParameters().Skip(fileArgs.Length).All(p => p.IsOptional));
+            if (ctor != null) {
+               return (TiffDirectoryEntry)ctor.Invoke(fileArgs.Concat(ctor.GetParameters().Skip(fileArgs.Length).Select(p => p.DefaultValue)).ToArray());
+            }
             return (TiffDirectoryEntry)Activator.CreateInstance(registeredType);
          }
 
