@@ -208,9 +208,9 @@ namespace WelleTec.Install.Base
 					newVDir.Properties["Path"].Insert(0, Path);
 				}
 
-				newVDir.Properties["AspEnableParentPaths"].Insert(0, EnableParentPaths);
-				newVDir.Properties["DefaultDoc"].Insert(0, DefaultDoc);
-				newVDir.Properties["AccessFlags"].Insert(0, Convert.ToInt32(Access));
+				newVDir.Properties["AspEnableParentPaths"].Value = EnableParentPaths;
+				newVDir.Properties["DefaultDoc"].Value = DefaultDoc;
+				newVDir.Properties["AccessFlags"].Value = Convert.ToInt32(Access);
 
 				// Checking for the header first keeps repeated runs from adding it twice.
 				if (EmulateIE7 && !newVDir.Properties["HttpCustomHeaders"].Contains("X-UA-Compatible: IE=EmulateIE7"))
