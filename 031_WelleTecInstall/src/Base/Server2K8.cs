@@ -184,6 +184,7 @@ namespace WelleTec.Install.Base
                         break;
                     case ServerFeature.FTPSERVERIIS70: //Not a real feature in 2012
                         searchText = "[X] FTP Publishing Service  [Web-Ftp-Publishing]";
+                        searchText2 = searchText;
                         break;
                     case ServerFeature.FTPSERVERIIS75:
                         searchText = "[X] FTP Server  [Web-Ftp-Server]"; //Does not exist in version 08
