@@ -87,12 +87,12 @@ namespace WelleTec.Install {
 				{
 					try
 					{
-						// The null machine name refers to the local computer. A service that is
+						// The check and the deletion run against the named server. A service that is
 						// listed but no longer registered is logged and skipped.
-						if( ServiceInfo.DoesServiceExist(null, svl.ServiceName) == true)
+						if( ServiceInfo.DoesServiceExist(welleTecServerName, svl.ServiceName) == true)
 						{
 							traceLog.Verbose(string.Format("Remove Service {0} '{1}' ", svl.ServiceName, svl.DisplayName));
-							bool bRet = ServiceInfo.DeleteService(null, svl.ServiceName);
+							bool bRet = ServiceInfo.DeleteService(welleTecServerName, svl.ServiceName);
 							traceLog.Verbose(string.Format(
 								"Service {0} status = {1}",
 								svl.DisplayName,

@@ -100,10 +100,10 @@ namespace WelleTec.Install
 					{
 						// A service that is already gone is logged and skipped, not treated as an
 						// error.
-						if (ServiceInfo.DoesServiceExist(null, process.ServiceName))
+						if (ServiceInfo.DoesServiceExist(welleTecServerName, process.ServiceName))
 						{
 							traceLog.Verbose(string.Format("Remove Service {0} '{1}' ", process.ServiceName, process.DisplayName));
-							bool status = ServiceInfo.DeleteService(null, process.ServiceName);
+							bool status = ServiceInfo.DeleteService(welleTecServerName, process.ServiceName);
 							traceLog.Verbose(string.Format("Service {0} status = {1}", process.DisplayName, status ? "Removed" : "Not removed"));
 						}
 						else
