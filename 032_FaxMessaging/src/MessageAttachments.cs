@@ -35,6 +35,7 @@ namespace Fax.Messaging
             if (Directory.Exists(sourcePath))
             {
                 string destinationFolder = GetFolder(message);
+                Directory.CreateDirectory(destinationFolder);
                 TransferFiles(sourcePath, destinationFolder);
             }
             else if (File.Exists(sourcePath))
