@@ -37,5 +37,22 @@ namespace Fax.Suite.Tests.Fax
             Assert.False(cache.TryGetValue("line", out value));
             Assert.True(second.Disposed);
         }
+
+        [Fact]
+        public void RemoveDisposesAndRemoveByValueTakesEveryEqualValue()
+        {
+            var cache = new Cache<string, Resource>(new Policy(), 10, StringComparer.Ordinal, true);
+            Resource single = new Resource(), shared = new Resource();
+            cache.AddOrReplace("single", single);
+            cache.AddOrReplace("a", shared);
+            cache.AddOrReplace("b", shared);
+
+            Assert.True(cache.Remove("single"));
+            Assert.True(single.Disposed);
+
+            Assert.True(cache.RemoveByValue(shared));
+            Assert.True(shared.Disposed);
+            Assert.Equal(0, cache.Count);
+        }
     }
 }

@@ -115,7 +115,11 @@ namespace Fax.Collections
         public bool Remove(TKey key)
         {
             lock(dictionary) {
-                return dictionary.Remove(key);
+                CacheItem<TKey, TValue> item;
+                if(!dictionary.TryGetValue(key, out item))
+                    return false;
+                InternalRemove(item);
+                return true;
             }
         }
 
@@ -128,14 +132,12 @@ namespace Fax.Collections
         public bool RemoveByValue(TValue value)
         {
             lock(dictionary) {
-                // SingleOrDefault throws InvalidOperationException if more than one stored value
-                // equals the argument. Equals is called on the stored value, so a null stored
-                // value throws. Expired items are matched too.
-                var itemToRemove = dictionary.Values.SingleOrDefault(item => item.Value.Equals(value));
-                if(itemToRemove != null)
-                    return dictionary.Remove(itemToRemove.Key);
-                else
-                    return false;
+                // Every stored value that equals the argument is removed. A null stored value
+                // is matched only by a null argument. Expired items are matched too.
+                var itemsToRemove = dictionary.Values.Where(item => object.Equals(item.Value, value)).ToArray();
+                foreach(var itemToRemove in itemsToRemove)
+                    InternalRemove(itemToRemove);
+                return itemsToRemove.Length > 0;
             }
         }
 
@@ -288,12 +290,14 @@ namespace Fax.Collections
         {
             // A per-call policy wins over the default one.
             policy = policy ?? defaultPolicy;
+            if(policy == null)
+                return;
             // The item's InitialAdd is read from its policy's clock, even if the item ends up not
             // stored.
             CacheItem<TKey, TValue> newItem = new CacheItem<TKey, TValue>(key, value, policy);
             // Not storing the value if the cache has no capacity - will not throw (may be
             //  easier for the cache client/consumer).
-            if(dictionary.Count < this.capacity || this.RemoveLeastImportant(newItem.Policy)) {
+            if(dictionary.ContainsKey(key) || dictionary.Count < this.capacity || this.RemoveLeastImportant(newItem.Policy)) {
                 // The dictionary inserts or overwrites the value if it has that key; a replaced
                 // value other than the new one is disposed.
                 CacheItem<TKey, TValue> oldItem;

@@ -15,7 +15,7 @@ namespace Fax.Collections
     {
         /// <summary>
         /// Used when a call passes no policy. If this is null and no per-call policy is given,
-        /// creating the CacheItem throws.
+        /// the value is not stored.
         /// </summary>
         private readonly ICachePolicy defaultPolicy;
         private readonly int capacity;
@@ -144,8 +144,14 @@ namespace Fax.Collections
             try
             {
                 Monitor.Enter(lockDictionary = dictionary, ref lockTaken);
-                // Removes without disposing the value, even when disposeWhenRemoved is set.
-                return dictionary.Remove(key);
+                CacheItem<TKey, TValue> item;
+                if (!dictionary.TryGetValue(key, out item))
+                {
+                    return false;
+                }
+
+                InternalRemove(item);
+                return true;
             }
             finally
             {
@@ -168,16 +174,14 @@ namespace Fax.Collections
             try
             {
                 Monitor.Enter(lockDictionary = dictionary, ref lockTaken);
-                // Expired entries are compared too. SingleOrDefault throws if more than one entry
-                // holds an equal value, and Equals throws on an entry whose value is null.
-                var item = dictionary.Values.SingleOrDefault(i => i.Value.Equals(value));
-                if (item != null)
+                // Expired entries are compared too. Every entry that holds an equal value is removed.
+                var items = dictionary.Values.Where(i => Equals(i.Value, value)).ToArray();
+                foreach (var item in items)
                 {
-                    // Removes without disposing the value.
-                    return dictionary.Remove(item.Key);
+                    InternalRemove(item);
                 }
 
-                return false;
+                return items.Length > 0;
             }
             finally
             {
@@ -397,12 +401,15 @@ namespace Fax.Collections
 
         private void InternalAdd(TKey key, TValue value, ICachePolicy policy)
         {
+            if ((policy ?? defaultPolicy) == null)
+            {
+                return;
+            }
+
             var item = new CacheItem<TKey, TValue>(key, value, policy ?? defaultPolicy);
-            // Exactly one entry is evicted when the cache is at capacity, even when the key
-            // already exists. For example, with capacity 2 and 2 entries, replacing an existing
-            // key still evicts one entry. If nothing can be evicted, the new value is not stored
-            // and the old entry stays.
-            if (dictionary.Count < capacity || RemoveLeastImportant(item.Policy))
+            // Replacing an existing key evicts nothing. Otherwise one entry is evicted when the
+            // cache is at capacity; if nothing can be evicted, the new value is not stored.
+            if (dictionary.ContainsKey(key) || dictionary.Count < capacity || RemoveLeastImportant(item.Policy))
             {
                 // The indexer overwrites an existing key. The value it replaces is disposed unless
                 // it is the new value.
