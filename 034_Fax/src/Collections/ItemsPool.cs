@@ -187,7 +187,17 @@ namespace Fax.Collections
                     this.callers.Enqueue(caller);
 
                 // wait with timeout - in case some client does not return his instance back to the pool
-                caller.WaitOne(100);
+                if(!caller.WaitOne(100)) {
+                    lock(lockCallers) {
+                        var count = this.callers.Count;
+                        while(count-- > 0) {
+                            var queued = this.callers.Dequeue();
+                            if(queued != caller)
+                                this.callers.Enqueue(queued);
+                        }
+                    }
+                }
+                caller.Close();
             }
         }
 

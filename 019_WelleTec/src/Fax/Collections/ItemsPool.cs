@@ -130,9 +130,24 @@ namespace Fax.Collections
                 {
                     callers.Enqueue(b);
                 }
-                // The timeout bounds the wait when a Release signals an event whose caller already
-                // moved on, or comes between the empty check and the Enqueue.
-                b.WaitOne(100);
+                // The timeout bounds the wait when a Release comes between the empty check and the
+                // Enqueue; a timed-out event leaves the queue, so no Release signals it.
+                if (!b.WaitOne(100))
+                {
+                    lock (lockCallers)
+                    {
+                        var count = callers.Count;
+                        while (count-- > 0)
+                        {
+                            var queued = callers.Dequeue();
+                            if (queued != b)
+                            {
+                                callers.Enqueue(queued);
+                            }
+                        }
+                    }
+                }
+                b.Close();
             }
         }
 
