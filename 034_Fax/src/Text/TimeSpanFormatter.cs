@@ -24,12 +24,12 @@ namespace Fax.Text
             // Fractional microseconds within the current millisecond, e.g. 1.2345 ms gives 234.5
             // before truncation.
             var totalUs = time.TotalMilliseconds * 1000 % 1000;
-            if (totalUs != 0)
+            if (totalUs != 0 || result.Length == 0)
             {
                 // The delimiter is "." only when milliseconds are the sole other component still
                 // shown, so "1.234" reads as milliseconds; otherwise the digits are appended
-                // directly after the millisecond digits.
-                FormatComponent(result, (int)totalUs, totalUs + 0.5, ref components, TimeComponents.Microseconds, 3, (components & ~TimeComponents.Microseconds) == TimeComponents.Milliseconds ? "." : string.Empty);
+                // directly after the millisecond digits, or after ".000" when milliseconds are not shown.
+                FormatComponent(result, (int)totalUs, time.TotalMilliseconds * 1000 + 0.5, ref components, TimeComponents.Microseconds, 3, (components & ~TimeComponents.Microseconds) == TimeComponents.Milliseconds ? "." : (components & TimeComponents.Milliseconds) == 0 ? ".000" : string.Empty);
             }
 
             // The unit suffix is picked from the components left after FormatComponent has cleared

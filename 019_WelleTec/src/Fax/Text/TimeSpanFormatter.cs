@@ -36,8 +36,8 @@ namespace Fax.Text
 			// The fractional milliseconds scaled to microseconds, 0 to below 1000. It is a double,
 			// so it may not be an exact whole number.
 			var microseconds = ((time.TotalMilliseconds * 1000) % 1000);
-			if (microseconds != 0)
-				FormatComponent(builder, (int)microseconds, microseconds + .5, ref components, TimeComponents.Microseconds, 3, (components & ~(TimeComponents.Microseconds)) == TimeComponents.Milliseconds ? "." : "");
+			if (microseconds != 0 || builder.Length == 0)
+				FormatComponent(builder, (int)microseconds, time.TotalMilliseconds * 1000 + .5, ref components, TimeComponents.Microseconds, 3, (components & ~(TimeComponents.Microseconds)) == TimeComponents.Milliseconds ? "." : (components & TimeComponents.Milliseconds) == TimeComponents.None ? ".000" : "");
 
 			// The unit suffix depends on which components remain after leading zero ones have been
 			// dropped.
