@@ -381,9 +381,9 @@ namespace Fax.Validation
 
             try
             {
-                // Convert.ToInt32 throws OverflowException past Int32, even when the range given
-                // allows larger longs.
-                return ValidateInteger(Convert.ToInt32(doubleValue), minimum, maximum, description);
+                // Convert.ToInt64 throws OverflowException past Int64, the widest range a caller
+                // can give.
+                return ValidateInteger(Convert.ToInt64(doubleValue), minimum, maximum, description);
             }
             catch (OverflowException)
             {

@@ -401,15 +401,13 @@ namespace Fax.Validation
 
             try
             {
-                // Convert.ToInt32 throws OverflowException outside the Int32 range even when
-                // minimum and maximum are longs. The catch turns that into a range error. For
-                // example, "3000000000" with a maximum of 65535 is reported as above the maximum,
-                // because maximum + 1 is passed on.
-                return FieldHelper.ValidateInteger((long)Convert.ToInt32(d), minimum, maximum, description);
+                // Convert.ToInt64 throws OverflowException outside the Int64 range, the widest
+                // range a caller can give. The catch turns that into a range error.
+                return FieldHelper.ValidateInteger(Convert.ToInt64(d), minimum, maximum, description);
             }
             catch (OverflowException)
             {
-                // Only the sign of d matters here: a value past Int32 is either above the maximum
+                // Only the sign of d matters here: a value past Int64 is either above the maximum
                 // or below the minimum. The message then shows the configured bound, not the typed
                 // number.
                 if (d > maximum) return FieldHelper.ValidateInteger(maximum + 1, minimum, maximum, description);
