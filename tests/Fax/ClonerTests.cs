@@ -27,5 +27,20 @@ namespace Fax.Suite.Tests.Fax
             var toolsClone = (Node)global::WelleTec.Tools.Cloner.Clone(root);
             Assert.Same(toolsClone, toolsClone.Child.Parent);
         }
+
+        public class Linked
+        {
+            public int Value;
+            public Linked() { }
+            public Linked(Linked previous, int value) { Value = value; }
+        }
+
+        [Fact]
+        public void CloneOfTypeWithoutCopyConstructorCopiesFields()
+        {
+            // a constructor taking the own type plus more parameters is no copy constructor
+            var clone = Cloner.Clone(new Linked { Value = 4 });
+            Assert.Equal(4, clone.Value);
+        }
     }
 }

@@ -115,7 +115,7 @@ namespace Fax.Reflection
 
                 result = (T)(object)copy;
             }
-            else if (original != null && originalType.GetConstructors().Any((cons => cons.GetParameters().Count(parm => parm.ParameterType == originalType) == 1))) // special copy constructor
+            else if (original != null && originalType.GetConstructors().Any((cons => cons.GetParameters().Length == 1 && cons.GetParameters()[0].ParameterType == originalType))) // special copy constructor
             {
                 result = (T)Activator.CreateInstance(originalType, original);
             }

@@ -92,7 +92,7 @@ namespace Fax.Reflection
 
                 clone = (T)(object)cloneArray;
             }
-            else if (original != null && originalType.GetConstructors().Any(cons => cons.GetParameters().Count(parm => parm.ParameterType == originalType) == 1))
+            else if (original != null && originalType.GetConstructors().Any(cons => cons.GetParameters().Length == 1 && cons.GetParameters()[0].ParameterType == originalType))
             {
                 // Anything with a copy constructor is given the chance to do copying itself through that constructor.
                 // This way, private state does not have to be known here to be cloned.
