@@ -228,6 +228,7 @@ namespace Fax.Reflection
             }
 
             List<List<Type>> collectionList = new List<List<Type>>();
+            int argumentCount = 0;
             foreach (Type genericArgument in baseType.GetGenericArguments())
             {
                 foreach (Type constraint in genericArgument.GetGenericParameterConstraints())
@@ -243,6 +244,12 @@ namespace Fax.Reflection
                     // The open generic is added to the exclusions of the nested search so it is
                     // not expanded inside its own constraint search again.
                     collectionList.Add(new DerivedTypesCollection(constraint, IncludeDerived.All, IncludeDerived.None, types, new List<Type>(excludeTypes) { baseType }));
+                }
+
+                // The definition can only be closed when every argument has exactly one class list.
+                if (collectionList.Count != ++argumentCount)
+                {
+                    return;
                 }
             }
 

@@ -202,6 +202,7 @@ namespace Fax.Reflection
             return;
 
          var parameterClasses = new List<List<Type>>();
+         int argumentCount = 0;
          foreach ( var argument in baseType.GetGenericArguments() )
          {
             foreach ( var constraint in argument.GetGenericParameterConstraints() )
@@ -215,6 +216,10 @@ namespace Fax.Reflection
                                                                  types,
                                                                  new List<Type>( excludeTypes ) { baseType } ) );
             }
+
+            //each argument needs exactly one list of classes, else the lists do not line up with the arguments...
+            if ( parameterClasses.Count != ++argumentCount )
+               return;
          }
 
 
