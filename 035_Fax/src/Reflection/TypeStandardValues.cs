@@ -86,7 +86,19 @@ namespace Fax.Reflection
 		/// <returns></returns>
 		public override bool IsValid(ITypeDescriptorContext context, object value)
 		{
-			return value.GetType().IsSubclassOf(GetBaseType());
+			Type type = value as Type;
+			if (value is string)
+			{
+				foreach (Assembly assembly in GetAssemblies())
+				{
+					type = assembly.GetType((string) value, false);
+					if (type != null)
+					{
+						break;
+					}
+				}
+			}
+			return type != null && type.IsSubclassOf(GetBaseType());
 		}
 
 		/// <summary>

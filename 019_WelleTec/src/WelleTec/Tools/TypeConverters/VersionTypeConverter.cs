@@ -522,8 +522,21 @@ namespace WelleTec.Tools.TypeConverters
 
         public override bool IsValid( ITypeDescriptorContext context, object value )
         {
-            // Is the sub-class of our base type?
-            return value.GetType().IsSubclassOf( GetBaseType() );
+            // Does the value name a sub-class of our base type?
+            Type type = value as Type;
+            if ( value is string )
+            {
+                foreach ( Assembly ass in GetAssemblies() )
+                {
+                    type = ass.GetType( (string)value, false );
+                    if ( type != null )
+                    {
+                        break;
+                    }
+                }
+            }
+
+            return type != null && type.IsSubclassOf( GetBaseType() );
         }
 
         public override bool CanConvertFrom( ITypeDescriptorContext context, Type sourceType )
