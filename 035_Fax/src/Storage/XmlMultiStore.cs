@@ -234,8 +234,16 @@ namespace Fax.Storage
 				finally
 				{
 					// This runs on every pass, including retries, so a half-written temp file
-					// never outlives an attempt.
-					File.Delete(tempPath);
+					// never outlives an attempt unless another save currently holds it.
+					try
+					{
+						File.Delete(tempPath);
+					}
+					catch (IOException ex)
+					{
+						if (ex.HResult != SharingViolation && ex.HResult != AccessDeniedViolation)
+							throw;
+					}
 				}
 			}
 		}

@@ -272,8 +272,16 @@ namespace Fax.Storage
 				}
 				finally
 				{
-					// Clean up temp file.
-					File.Delete(tempPath);
+					// Clean up temp file, unless another save currently holds it.
+					try
+					{
+						File.Delete(tempPath);
+					}
+					catch (IOException x)
+					{
+						if (x.HResult != SharingViolation && x.HResult != AccessDeniedViolation)
+							throw;
+					}
 				}
 			}
 		}
