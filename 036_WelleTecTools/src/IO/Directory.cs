@@ -56,10 +56,10 @@ namespace WelleTec.Tools.IO
 
             // Enumerate each file and copy it to the new destination.
             var files = System.IO.Directory.GetFiles(source);
-            // GetFiles already returns full paths, so Path.Combine returns fileSource unchanged.
+            // GetFiles already returns paths that include the source prefix, so each is used as-is.
             foreach (var fileSourceRelative in files)
             {
-                var fileSource = Path.Combine(source, fileSourceRelative);
+                var fileSource = fileSourceRelative;
                 string fileDestination = Path.Combine(destination, Path.GetFileName(fileSourceRelative));
                 WelleTec.Tools.IO.File.Copy(fileSource, fileDestination, overwriteReadOnly, readonlyMode);
             }
@@ -262,7 +262,7 @@ namespace WelleTec.Tools.IO
                 // leaves the trimmed system temp path in place.
                 path = appTempPath;
             }
-            catch (AccessViolationException)
+            catch (UnauthorizedAccessException)
             {
                 // Presumably there are no rights to access;
                 // keep the default temp folder.

@@ -44,9 +44,8 @@ namespace WelleTec.Tools.IO
             var files = System.IO.Directory.GetFiles(source);
             foreach (var file in files)
             {
-                // GetFiles returns full paths, and Path.Combine with a rooted second argument
-                // returns it unchanged, so sourcePath equals file.
-                var sourcePath = Path.Combine(source, file);
+                // GetFiles returns paths that already include the source prefix, so each is used as-is.
+                var sourcePath = file;
                 var destinationPath = Path.Combine(destination, Path.GetFileName(file));
                 File.Copy(sourcePath, destinationPath, overwriteReadOnly, readonlyMode);
             }
@@ -182,7 +181,7 @@ namespace WelleTec.Tools.IO
                 System.IO.Directory.CreateDirectory(temp);
                 path = temp;
             }
-            catch (AccessViolationException)
+            catch (UnauthorizedAccessException)
             {
             }
             catch (IOException)
