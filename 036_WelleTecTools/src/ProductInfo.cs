@@ -538,12 +538,14 @@ namespace WelleTec.Tools
                     string localInstallDir = "";
                     string remoteKey = RegistryUtil.MakeRemotePath(computer, InstallSettingsKey);
                     localInstallDir = RegistryUtil.GetValue(remoteKey, "InstallFolder", @"c:\program files\welletec");
-                    version = new Version(System.Diagnostics.FileVersionInfo.GetVersionInfo(System.IO.Path.Combine(localInstallDir, @"RFaxGate\RFaxGate.exe")).ProductVersion);
+                    version = new Version(System.Diagnostics.FileVersionInfo.GetVersionInfo(System.IO.Path.Combine(ToComputerPath(computer, localInstallDir), @"RFaxGate\RFaxGate.exe")).ProductVersion);
                 }
                 else if (IsExch2007ConnectorInstalled(computer))
                 {
                     // New version stuff to read.
-                    string localInstallDir = RegUtilx64.GetValue_x64(@"SOFTWARE\WelleTec\Install", InstallTestValue, @"c:\program files\welletec");
+                    string localInstallDir = IsLocalComputer(computer)
+                        ? RegUtilx64.GetValue_x64(@"SOFTWARE\WelleTec\Install", InstallTestValue, @"c:\program files\welletec")
+                        : ToComputerPath(computer, RegistryUtil.GetValue<string>(RegistryUtil.MakeRemotePath(computer, InstallKey), InstallTestValue, @"c:\program files\welletec"));
                     version = new Version(System.Diagnostics.FileVersionInfo.GetVersionInfo(Path.Combine(localInstallDir, @"Exchange2007\RFExchConn.exe")).ProductVersion);
 
                     // 9.4.1 didn't supply a connector version. It
@@ -709,6 +711,28 @@ namespace WelleTec.Tools
             return bValid;
         }
 
+        private static bool IsLocalComputer(string strComputer)
+        {
+            return string.IsNullOrEmpty(strComputer) ||
+                string.Compare(strComputer, "localhost", true) == 0 ||
+                string.Compare(strComputer, Environment.MachineName, true) == 0;
+        }
+
+        private static string ToComputerPath(string strComputer, string strPath)
+        {
+            if (IsLocalComputer(strComputer))
+            {
+                return strPath;
+            }
+
+            string strRoot = Path.GetPathRoot(strPath);
+            if (strRoot.Length > 1 && strRoot[1] == ':')
+            {
+                strPath = @"\\" + strComputer + @"\" + strRoot[0] + @"$" + strPath.Substring(2);
+            }
+            return strPath;
+        }
+
         /// <summary>
         /// This is used to check to see if the component WelleTec and Exchange Connector has been installed
         /// on the specified server machine.
@@ -724,7 +748,7 @@ namespace WelleTec.Tools
             try
             {
                 string strInstallFolder = RegistryUtil.GetValue<string>(strKey, "InstallFolder", @"c:\program files\welletec");
-                bInstalled = File.Exists(Path.Combine(strInstallFolder, @"RFaxGate\RFaxGate.exe"));
+                bInstalled = File.Exists(Path.Combine(ToComputerPath(strComputer, strInstallFolder), @"RFaxGate\RFaxGate.exe"));
             }
             catch (Exception e)
             {
@@ -736,7 +760,7 @@ namespace WelleTec.Tools
 
         /// <summary>
         /// This is used to check to see if the WelleTec Exchange 2007 Connector has been installed
-        /// on the local machine.
+        /// on the specified machine.
         /// </summary>
         /// <param name="strComputer">DNS name of the server in question or all blank for the current machine.</param>
         /// <returns>True if installed, false if not.</returns>
@@ -748,7 +772,9 @@ namespace WelleTec.Tools
 
             try
             {
-                string strInstallFolder = RegUtilx64.GetValue_x64(@"SOFTWARE\WelleTec\Install", InstallTestValue, @"c:\program files\welletec");
+                string strInstallFolder = IsLocalComputer(strComputer)
+                    ? RegUtilx64.GetValue_x64(@"SOFTWARE\WelleTec\Install", InstallTestValue, @"c:\program files\welletec")
+                    : ToComputerPath(strComputer, RegistryUtil.GetValue<string>(strKey, InstallTestValue, @"c:\program files\welletec"));
                 bInstalled = File.Exists(Path.Combine(strInstallFolder, @"Exchange2007\RFExchConn.exe"));
             }
             catch (Exception e)

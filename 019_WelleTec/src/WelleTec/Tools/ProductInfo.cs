@@ -354,12 +354,14 @@ namespace WelleTec.Tools
 					string installDir = "";
 					string settingsKey = RegistryUtil.MakeRemotePath( computer, InstallSettingsKey );
 					installDir = RegistryUtil.GetValue<string>( settingsKey, "InstallFolder", @"c:\program files\welletec" );
-					version = new Version( FileVersionInfo.GetVersionInfo( Path.Combine( installDir, @"RFaxGate\RFaxGate.exe" ) ).ProductVersion );
+					version = new Version( FileVersionInfo.GetVersionInfo( Path.Combine( ToComputerPath( computer, installDir ), @"RFaxGate\RFaxGate.exe" ) ).ProductVersion );
 
 				}
                 else if( IsExch2007ConnectorInstalled( computer ) )
                 {
-                    string installDir = RegUtilx64.GetValue_x64( @"SOFTWARE\WelleTec\Install", InstallTestValue, @"c:\program files\welletec" );
+                    string installDir = IsLocalComputer( computer )
+                        ? RegUtilx64.GetValue_x64( @"SOFTWARE\WelleTec\Install", InstallTestValue, @"c:\program files\welletec" )
+                        : ToComputerPath( computer, RegistryUtil.GetValue<string>( RegistryUtil.MakeRemotePath( computer, InstallKey ), InstallTestValue, @"c:\program files\welletec" ) );
                     version = new Version(FileVersionInfo.GetVersionInfo(Path.Combine(installDir, @"Exchange2007\RFExchConn.exe")).ProductVersion);
 
                     Version tempVersion = new Version("9.4.1.219");
@@ -492,6 +494,28 @@ namespace WelleTec.Tools
 			return ok;
 		}
 
+		private static bool IsLocalComputer( string strComputer )
+		{
+			return string.IsNullOrEmpty( strComputer ) ||
+				string.Compare( strComputer, "localhost", true ) == 0 ||
+				string.Compare( strComputer, Environment.MachineName, true ) == 0;
+		}
+
+		private static string ToComputerPath( string strComputer, string strPath )
+		{
+			if( IsLocalComputer( strComputer ) )
+			{
+				return strPath;
+			}
+
+			string strRoot = Path.GetPathRoot( strPath );
+			if( strRoot.Length > 1 && strRoot[1] == ':' )
+			{
+				strPath = @"\\" + strComputer + @"\" + strRoot[0] + @"$" + strPath.Substring( 2 );
+			}
+			return strPath;
+		}
+
 		public static Boolean IsExchConnectorInstalled( string strComputer )
 		{
             bool bInstalled = false;
@@ -499,7 +523,7 @@ namespace WelleTec.Tools
 			try
 			{
                 string installDir = RegistryUtil.GetValue<string>( strRegName, "InstallFolder", @"c:\program files\welletec" );
-                bInstalled = File.Exists( Path.Combine( installDir, @"RFaxGate\RFaxGate.exe" ) );
+                bInstalled = File.Exists( Path.Combine( ToComputerPath( strComputer, installDir ), @"RFaxGate\RFaxGate.exe" ) );
             }
             catch (Exception e)
             {
@@ -515,7 +539,9 @@ namespace WelleTec.Tools
 
             try
             {
-                string installDir = RegUtilx64.GetValue_x64( @"SOFTWARE\WelleTec\Install", InstallTestValue, @"c:\program files\welletec" );
+                string installDir = IsLocalComputer( strComputer )
+                    ? RegUtilx64.GetValue_x64( @"SOFTWARE\WelleTec\Install", InstallTestValue, @"c:\program files\welletec" )
+                    : ToComputerPath( strComputer, RegistryUtil.GetValue<string>( strRegName, InstallTestValue, @"c:\program files\welletec" ) );
                 bInstalled = File.Exists( Path.Combine( installDir, @"Exchange2007\RFExchConn.exe" ) );
             }
             catch( Exception e )

@@ -88,7 +88,7 @@ namespace WelleTec.Tools.Configuration
 			{
 				string strInstallFolder = RegistryUtil.GetValue<string>(installKeyMachine, "InstallFolder", @"c:\program files\welletec");
 
-				fExists = File.Exists(Path.Combine(strInstallFolder, @"RFaxGate\RFaxGate.exe"));
+				fExists = File.Exists(Path.Combine(ToComputerPath(strComputer, strInstallFolder), @"RFaxGate\RFaxGate.exe"));
 
 			}
 			catch (Exception e)
@@ -96,6 +96,26 @@ namespace WelleTec.Tools.Configuration
 				GeneralTrace.Info(string.Format("ProductInfo.IsExchConnectorInstalled: Could not access registry key {0}.  Details: {1}", installKeyMachine, e.Message));
 			}
 			return fExists;
+		}
+
+		/// <summary>
+		/// Turns a folder of the given computer into the admin share path (\\computer\C$\...) that
+		/// reaches it from this machine; a folder of this machine is returned unchanged.
+		/// </summary>
+		private static string ToComputerPath(string strComputer, string strPath)
+		{
+			if (string.IsNullOrEmpty(strComputer) || 0 == string.Compare(strComputer, "localhost", true) ||
+				0 == string.Compare(strComputer, System.Environment.MachineName, true))
+			{
+				return strPath;
+			}
+
+			string strRoot = Path.GetPathRoot(strPath);
+			if (strRoot.Length > 1 && strRoot[1] == ':')
+			{
+				strPath = "\\\\" + strComputer + "\\" + strRoot[0] + "$" + strPath.Substring(2);
+			}
+			return strPath;
 		}
 
 		/// <summary>
@@ -732,7 +752,7 @@ namespace WelleTec.Tools.Configuration
 					string strInstallFolder = "";
 					string installKeyMachine = RegistryUtil.MakeRemotePath(computer, InstallSettingsKey);
 					strInstallFolder = RegistryUtil.GetValue<string>(installKeyMachine, "InstallFolder", @"c:\program files\welletec");
-					vReturn = new Version(FileVersionInfo.GetVersionInfo(Path.Combine(strInstallFolder, @"RFaxGate\RFaxGate.exe")).ProductVersion);
+					vReturn = new Version(FileVersionInfo.GetVersionInfo(Path.Combine(ToComputerPath(computer, strInstallFolder), @"RFaxGate\RFaxGate.exe")).ProductVersion);
 				}
 				// Check Exchange 2007 connector
 				else if (IsExch2007ConnectorInstalled(computer))
