@@ -532,7 +532,7 @@ namespace WelleTec.Tools.UI
             {
                 Extent extent = MinMax;
                 int iGraphY = iDataHeight - iY;
-                float fScopeY = (float)((iGraphY + extent.dMin) / fYScale);
+                float fScopeY = (float)(iGraphY / fYScale + extent.dMin);
                 if (fScopeY >= 0)
                     strYDesc = fScopeY.ToString();
             }
@@ -874,7 +874,7 @@ namespace WelleTec.Tools.UI
             {
                 Pen curPen = curGridPen;
                 fXPos = fLabelAreaWidth + fGraphX * fXScale;
-                if (m_alXValues != null)
+                if (m_alXValues != null && m_alXValues.Count > 0)
                 {
                     string strLabel = Convert.ToString(ConvertFromDouble(dXScopeStart + fGraphX));
                     float fLabelWidth = graphics.MeasureString(strLabel, this.Font, new SizeF(fLabelAreaWidth, LabelsAreaHeight)).Width + LabelsOffsetFromGrid;
