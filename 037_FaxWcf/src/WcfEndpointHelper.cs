@@ -50,6 +50,7 @@ namespace Fax.Wcf
                                {
                                    Security = new BasicHttpSecurity { Mode = scheme == Uri.UriSchemeHttps ? BasicHttpSecurityMode.Transport : BasicHttpSecurityMode.None },
                                    MaxReceivedMessageSize = maxMessageSize.Value,
+                                   MaxBufferSize = maxMessageSize.Value,
                                    MaxBufferPoolSize = maxMessageSize.Value,
                                    ReaderQuotas =
                                        {
