@@ -140,14 +140,14 @@ namespace Fax.WebApi.Connector
         }
 
         /// <summary>
-        /// Null and empty both become an empty quoted field. Only a value with a comma after its
-        /// first character is left unquoted, e.g. "Smith, J" stays bare while "Smith" becomes
+        /// Null and empty both become an empty quoted field. A value with a comma is left bare,
+        /// since CsvHelper.AppendValue quotes it, e.g. "Smith, J" stays bare while "Smith" becomes
         /// "\"Smith\"".
         /// </summary>
         private static string WrapInQuotes(string columnItem)
         {
             var columnItemValue = string.IsNullOrEmpty(columnItem) ? string.Empty : columnItem;
-            return (columnItemValue.IndexOf(',') > 0) ? columnItemValue : "\"" + columnItemValue + "\"";
+            return (columnItemValue.IndexOf(',') >= 0) ? columnItemValue : "\"" + columnItemValue + "\"";
         }
 
         private struct ContactExportRecord
