@@ -281,9 +281,9 @@ namespace Fax.WebApi.Connector
                     continue;
 
                 var actual = (member.IsGroup)
-                                 ? groups.First(g => g.Name == member.Name).Id
-                                 : contacts.First(c => c.FaxNumber == member.FaxNumber &&
-                                                          c.Name == member.Name).Id;
+                                 ? groups.Where(g => g.Name == member.Name).Select(g => g.Id).FirstOrDefault()
+                                 : contacts.Where(c => c.FaxNumber == member.FaxNumber &&
+                                                          c.Name == member.Name).Select(c => c.Id).FirstOrDefault();
                 if (!string.IsNullOrEmpty(actual))
                 {
                     memberIds.Add(actual);

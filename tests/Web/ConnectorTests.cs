@@ -35,6 +35,18 @@ namespace Fax.Suite.Tests.Web
         }
 
         [Fact]
+        public void RelationshipToAGroupThatIsNotImportedSkipsOnlyThatMember()
+        {
+            var contacts = new MemoryContacts();
+            var csv = Encoding.UTF8.GetBytes("Ann Smith,+1 555 0100,Sales\r\n" + ContactsExporter.GroupRelationsDelimiter + "\r\nSales,Managers\r\n");
+            var import = Finish(new ContactsImporter(contacts).Import("7", false, csv, "text/csv", null,
+                new[] { ContactsImportColumn.Name, ContactsImportColumn.FaxNumber, ContactsImportColumn.Group }));
+            Assert.Equal(1, import.ContactsAdded);
+            Assert.Equal(1, import.GroupsAdded);
+            Assert.Equal(new[] { "Ann Smith", "Sales" }, contacts.Items.Select(c => c.Name));
+        }
+
+        [Fact]
         public void BackgroundWorkRunsAndCanBeCancelled()
         {
             var service = new WorkService();
