@@ -1128,7 +1128,7 @@ namespace WelleTec.Api.Remoting
 					using( System.IO.MemoryStream mem = new MemoryStream() )
 					{
 						img.Save( mem, System.Drawing.Imaging.ImageFormat.Gif );
-						return mem.GetBuffer();
+						return mem.ToArray();
 					}
 				}
 			}

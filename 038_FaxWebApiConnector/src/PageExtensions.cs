@@ -200,9 +200,9 @@ namespace Fax.WebApi.Connector
                 using (var memoryStream = new MemoryStream())
                 {
                     dst.Save(memoryStream, ImageFormat.Png);
-                    // GetBuffer returns the stream's internal array, which can be longer than the
-                    // written PNG, with zero bytes padded at the end.
-                    return memoryStream.GetBuffer();  // Avoid any further copying at this stage
+                    // ToArray copies only the written PNG bytes, not the stream's larger internal
+                    // array.
+                    return memoryStream.ToArray();
                 }
             }
         }
