@@ -5,12 +5,13 @@ namespace Fax.WebApi
     public class PreferencesNotificationSmtpSettings : IEnablableSetting
     {
         /// <summary>
-        /// Equals and GetHashCode both use IsEnabled and UseHtmlEmail. A field added to one must be
+        /// Equals and GetHashCode both use IsEnabled, UseHtmlEmail, AttachImage and AttachImageAsPdf. A field added to one must be
         /// added to the other.
         /// </summary>
         private bool Equals(PreferencesNotificationSmtpSettings other)
         {
-            return IsEnabled.Equals(other.IsEnabled) && UseHtmlEmail.Equals(other.UseHtmlEmail);
+            return IsEnabled.Equals(other.IsEnabled) && UseHtmlEmail.Equals(other.UseHtmlEmail)
+                && AttachImage.Equals(other.AttachImage) && AttachImageAsPdf.Equals(other.AttachImageAsPdf);
         }
 
         public override bool Equals(object obj)
@@ -25,6 +26,8 @@ namespace Fax.WebApi
         {
             int hash = IsEnabled.GetHashCode();
             hash = (hash*397) ^ UseHtmlEmail.GetHashCode();
+            hash = (hash*397) ^ AttachImage.GetHashCode();
+            hash = (hash*397) ^ AttachImageAsPdf.GetHashCode();
             return hash;
         }
 
