@@ -3,12 +3,12 @@ namespace Fax.WebApi
     public class PreferencesReceiveOptionsSettings
     {
         /// <summary>
-        /// Equality and the hash use Print, Smtp and SaveFile, in that order. object.Equals treats
+        /// Equality and the hash use Print, Smtp, SaveFile and ForwardFax, in that order. object.Equals treats
         /// two nulls as equal.
         /// </summary>
         private bool Equals(PreferencesReceiveOptionsSettings other)
         {
-            return Equals(Print, other.Print) && Equals(Smtp, other.Smtp) && Equals(SaveFile, other.SaveFile);
+            return Equals(Print, other.Print) && Equals(Smtp, other.Smtp) && Equals(SaveFile, other.SaveFile) && Equals(ForwardFax, other.ForwardFax);
         }
 
         public override bool Equals(object obj)
@@ -24,6 +24,7 @@ namespace Fax.WebApi
             int hash = Print != null ? Print.GetHashCode() : 0;
             hash = (hash*397) ^ (Smtp != null ? Smtp.GetHashCode() : 0);
             hash = (hash*397) ^ (SaveFile != null ? SaveFile.GetHashCode() : 0);
+            hash = (hash*397) ^ (ForwardFax != null ? ForwardFax.GetHashCode() : 0);
             return hash;
         }
 
