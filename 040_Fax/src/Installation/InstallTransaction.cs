@@ -231,10 +231,10 @@ namespace Fax.Installation
 		/// </summary>
 		private void Apply(Mode mode, MyLocalizedStrings localizedStrings, IList<Item> completedItems)
 		{
-			// Only Install uses InstallOrder; Uninstall, Update, Restore and Scan all sort by
+			// Install, Update and Restore use InstallOrder; Uninstall and Scan sort by
 			// UninstallOrder. OrderBy is stable, so installers with equal order keep their
 			// enumeration order.
-			var installers = Installers.OrderBy(installer => mode == Mode.Install ? installer.InstallOrder : installer.UninstallOrder);
+			var installers = Installers.OrderBy(installer => mode == Mode.Install || mode == Mode.Update || mode == Mode.Restore ? installer.InstallOrder : installer.UninstallOrder);
 			// Run Apply operation on each installer
 			foreach (IInstaller installer in installers)
 			{

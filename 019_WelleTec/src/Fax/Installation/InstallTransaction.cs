@@ -328,14 +328,14 @@ namespace Fax.Installation
         }
 
         /// <summary>
-        /// Installers run in InstallOrder for Install and in UninstallOrder for every other mode,
-        /// including Restore, Update and Scan. OrderBy is stable, so installers with equal order
+        /// Installers run in InstallOrder for Install, Update and Restore and in UninstallOrder for
+        /// Uninstall and Scan. OrderBy is stable, so installers with equal order
         /// keep their collection order.
         /// </summary>
         private void Apply(Mode mode, MyLocalizedStrings localizedStrings, IList<Item> completedItems)
         {
-            // sort the items by install order (or uninstall order for the other modes)
-            var items = Installers.OrderBy(installer => mode == Mode.Install
+            // sort the items by install order (or uninstall order for Uninstall and Scan)
+            var items = Installers.OrderBy(installer => mode == Mode.Install || mode == Mode.Update || mode == Mode.Restore
                                                             ? installer.InstallOrder
                                                             : installer.UninstallOrder);
 
