@@ -139,10 +139,13 @@ namespace Fax.Processes
             // The command line is passed as a StringBuilder because CreateProcess may write into
             // the command-line buffer, so it must not be an immutable string.
             StringBuilder commandLine = new StringBuilder();
-            // The application is appended without quotes. With a null application name,
-            // CreateProcess takes the first space-delimited token as the module, so a path
-            // containing spaces can be split in the wrong place.
+            // The application is quoted unless it already is. With a null application name,
+            // CreateProcess takes the first token as the module, so quoting keeps a path
+            // containing spaces whole.
+            bool quote = !application.StartsWith("\"", StringComparison.Ordinal);
+            if (quote) commandLine.Append('"');
             commandLine.Append(application);
+            if (quote) commandLine.Append('"');
             commandLine.Append(' ');
             commandLine.Append(args);
 

@@ -30,11 +30,14 @@ namespace Fax.Processes
             }
 
 
-            // Application and args are joined with one space and no quoting, so callers must quote
-            // a path containing spaces themselves. A null args appends nothing. CreateProcessW may
-            // write into the command-line buffer, hence a mutable StringBuilder.
+            // Application and args are joined with one space; the application is quoted unless it
+            // already is, so a path containing spaces stays whole. A null args appends nothing.
+            // CreateProcessW may write into the command-line buffer, hence a mutable StringBuilder.
+            bool quote = !application.StartsWith( "\"", StringComparison.Ordinal );
             StringBuilder cmdLine = new StringBuilder();
+            if( quote ) cmdLine.Append( '"' );
             cmdLine.Append( application );
+            if( quote ) cmdLine.Append( '"' );
             cmdLine.Append( ' ' );
             cmdLine.Append( args );
 
