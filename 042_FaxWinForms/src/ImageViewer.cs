@@ -377,6 +377,7 @@ namespace Fax.WinForms {
 			text = text.Trim();
 			int zoom;
 			if (int.TryParse(text, out zoom)) {
+				zoomToWindow = false;
 				this.zoomFactor = zoom / 100.0;
 			}
 
@@ -385,7 +386,7 @@ namespace Fax.WinForms {
 
 		private void SaveAsToolClick(object sender, EventArgs e) {
 			if (saveDialog.ShowDialog(this) == DialogResult.OK) {
-				SaveAs(saveDialog.FileName);
+				ProtectOperation(() => SaveAs(saveDialog.FileName));
 			}
 		}
 
