@@ -1273,11 +1273,18 @@ namespace Fax.WinForms
                 // field is wrapped in grouper and followed by delimiter, for example
                 // "t","Log","Error","text" for CSV.
                 textBuilder.Append(grouper + entry.Timestamp + grouper + delimiter);
-                textBuilder.Append(grouper + entry.LogName + grouper + delimiter);
+                textBuilder.Append(GroupField(entry.LogName, grouper) + delimiter);
                 textBuilder.Append(grouper + entry.Type + grouper + delimiter);
-                textBuilder.AppendLine(grouper + entry.MessageText + grouper);
+                textBuilder.AppendLine(GroupField(entry.MessageText, grouper));
             }
             return textBuilder.ToString();
+        }
+
+        private static string GroupField(string text, string grouper)
+        {
+            if (string.IsNullOrEmpty(grouper) || text == null)
+                return grouper + text + grouper;
+            return grouper + text.Replace(grouper, grouper + grouper) + grouper;
         }
 
         private static void SaveTxtEntries(IEnumerable<LogEntry> entries, string fileName)
@@ -1414,7 +1421,16 @@ namespace Fax.WinForms
         private bool MessageContainsText(LogEntry entry)
         {
             if (regularExpressionToolStripMenuItem.Checked)
-                return GetFilterExpression().Match(entry.MessageText).Success;
+            {
+                try
+                {
+                    return GetFilterExpression().Match(entry.MessageText).Success;
+                }
+                catch (ArgumentException)
+                {
+                    return false;
+                }
+            }
 
             return entry.MessageText.Contains(searchText.Text, true);
         }
@@ -1599,6 +1615,8 @@ namespace Fax.WinForms
         /// addition to the unmanaged resources.</param>
         protected override void Dispose(bool disposing)
         {
+            if (disposing)
+                ApplicationServices.Get<Logger>().Listeners.Remove(listener);
             if (disposing && (components != null))
                 components.Dispose();
             base.Dispose(disposing);

@@ -113,6 +113,28 @@ namespace Fax.Suite.Tests.UI
         }
 
         [Fact]
+        public void LogViewFilterWithAnUnfinishedRegularExpressionShowsNoRows()
+        {
+            Sta.Run(() =>
+            {
+                using (var form = new Form { Size = new Size(900, 400) })
+                {
+                    ListView list; Log alpha, beta;
+                    var view = ShowLogView(form, out list, out alpha, out beta);
+                    alpha.Info(LogLevel.Normal, "hello (world");
+                    Assert.Equal("hello (world", Messages(Rows(list, alpha)));
+
+                    // "(wor" is not a whole pattern yet, as while the user is still typing it.
+                    var find = (ToolStripSplitButton)view.Tools.Items["findButton"];
+                    ((ToolStripTextBox)view.Tools.Items["searchText"]).Text = "(wor";
+                    ((ToolStripMenuItem)find.DropDownItems["regularExpressionToolStripMenuItem"]).Checked = true;
+                    ((ToolStripMenuItem)find.DropDownItems["filterToolStripMenuItem"]).PerformClick();
+                    Assert.Empty(Rows(list, alpha));
+                }
+            });
+        }
+
+        [Fact]
         public void LogViewRowsShowEntryFieldsStylesAndRelativeTimes()
         {
             Sta.Run(() =>
