@@ -101,7 +101,15 @@ namespace Fax.WinForms
         {
             // Rebuilds from scratch. This also removes the designer's sample controls, which stay
             // only as style templates for AddView and AddText.
+            var oldControls = layout.Controls.Cast<Control>().ToList();
             layout.Controls.Clear();
+            foreach (var oldControl in oldControls)
+            {
+                if (oldControl != sampleLabel && oldControl != sampleExecutionsView)
+                {
+                    oldControl.Dispose();
+                }
+            }
             layout.RowStyles.Clear();
             layout.AutoScroll = false;
             layout.AutoScroll = true;
