@@ -191,6 +191,11 @@ namespace Fax.WinForms {
             // This throws InvalidOperationException for invalid inputs. Painting uses only the
             // values cached here.
             CacheValues();
+            PerformLayout();
+            if( Parent != null ) {
+                Parent.PerformLayout( this, "PreferredSize" );
+            }
+            Invalidate();
         }
 
         /// <summary>

@@ -107,6 +107,11 @@ namespace Fax.WinForms
 
         public void RefreshView() {
             this.CacheValues();
+            this.PerformLayout();
+            if(this.Parent != null) {
+                this.Parent.PerformLayout(this, "PreferredSize");
+            }
+            this.Invalidate();
         }
 
         /// <summary>
