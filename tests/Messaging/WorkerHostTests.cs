@@ -4,6 +4,7 @@ using System.ComponentModel.Composition.Hosting;
 using System.ComponentModel.Composition.Primitives;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using Fax.Applications;
 using Fax.Messaging;
@@ -72,6 +73,31 @@ namespace Fax.Suite.Tests.Messaging
         }
     }
 
+    public class CountingWeeklyService : IWeeklyFedService
+    {
+        public int Runs;
+
+        public void Execute(CancellationToken cancellation)
+        {
+            Runs++;
+        }
+    }
+
+    public class FixedWeeklyCriteriaFactory : IWeeklyFedServiceCriteriaFactory
+    {
+        private readonly IWeeklyFedServiceCriteria criteria;
+
+        public FixedWeeklyCriteriaFactory(IWeeklyFedServiceCriteria criteria)
+        {
+            this.criteria = criteria;
+        }
+
+        public IWeeklyFedServiceCriteria GetCriteria()
+        {
+            return criteria;
+        }
+    }
+
     [Collection("Messaging")]
     public class WorkerHostTests
     {
@@ -116,6 +142,25 @@ namespace Fax.Suite.Tests.Messaging
             }
             Assert.Equal(WorkerHostStatus.Stopped, host.Status);
             Assert.Empty(WorkService.Processed);
+        }
+
+        [Fact]
+        public void WeeklyFeedRunsInTheWindowAWeekAfterItsLastRun()
+        {
+            var now = DateTime.UtcNow;
+            var weeklyTime = TimeSpan.FromDays((int)now.DayOfWeek) + now.TimeOfDay - TimeSpan.FromMinutes(1);
+            var service = new CountingWeeklyService();
+            var feed = new WeeklyFeed(service, new FixedWeeklyCriteriaFactory(
+                new WeeklyFedServiceCriteria(TimeSpan.FromMinutes(30), new[] { weeklyTime })), "Weekly test");
+            // The last run was in the same window one week ago.
+            typeof(WeeklyFeed).GetField("lastActivityTime", BindingFlags.NonPublic | BindingFlags.Instance)
+                .SetValue(feed, (DateTime?)now.AddDays(-7));
+
+            feed.Feed(CancellationToken.None);
+            Assert.Equal(1, service.Runs);
+            // A second tick in the same window does not run it again.
+            feed.Feed(CancellationToken.None);
+            Assert.Equal(1, service.Runs);
         }
     }
 }

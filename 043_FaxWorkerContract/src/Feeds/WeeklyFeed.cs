@@ -45,7 +45,7 @@ namespace Fax.WorkerContract.Feeds
             {
                 if (IsInRange(now, weeklyTime))
                 {
-                    if (!lastActivityTime.HasValue || !IsInRange(lastActivityTime.Value, weeklyTime))
+                    if (!lastActivityTime.HasValue || !IsInRange(lastActivityTime.Value, weeklyTime) || now - lastActivityTime.Value > criteria.MaximumLateness)
                     {
                         lastActivityTime = now;
                         return true;
