@@ -91,12 +91,12 @@ namespace Fax.WorkerHost
             {
                 cancellation.Cancel();
 
-                using (new BatchDisposer(dispatcherTasks))
-                {
-                    // The timeout bounds the wait: tasks still running when it expires are not
-                    // awaited further before the scheduler is disposed.
-                    Task.WaitAll(dispatcherTasks.ToArray(), timeout);
-                }
+                // The timeout bounds the wait: tasks still running when it expires are not
+                // awaited further before the scheduler is disposed.
+                Task.WaitAll(dispatcherTasks.ToArray(), timeout);
+
+                // Only finished tasks can be disposed; disposing one still running throws.
+                new BatchDisposer(dispatcherTasks.Where(task => task.IsCompleted).ToList()).Dispose();
 
                 taskScheduler.Dispose();
 
