@@ -44,15 +44,11 @@ namespace WelleTec.WorksrvNet
         private MessageQueue GetQueue(string queueName)
         {
             MessageQueue queue;
-            if (queueCache.TryGetValue(queueName, out queue))
-            {
-                return queue;
-            }
-
             lock (queueCache)
             {
-                // Checked again under the lock so that two callers racing on the same new name do
-                // not both create a queue, which would make Add throw on the duplicate key.
+                // Checked under the lock so that no read overlaps an Add, and two callers racing on
+                // the same new name do not both create a queue, which would make Add throw on the
+                // duplicate key.
                 if (queueCache.TryGetValue(queueName, out queue))
                 {
                     return queue;
