@@ -150,7 +150,10 @@ namespace Fax.XamlTools
             // which also releases the old value.
             var content = ClientArea;
             ClientArea = null;
-            ReleaseContent(content);
+            if (content != null)
+            {
+                ReleaseContent(content);
+            }
             // ClearValue removes the local null entry so the property reverts to its default
             // rather than keeping an explicit local null.
             if (ReadLocalValue(ClientAreaProperty) != DependencyProperty.UnsetValue)
@@ -160,8 +163,7 @@ namespace Fax.XamlTools
         }
 
         /// <summary>
-        /// Content must not be null; callers check this except ReleaseContent(), which passes
-        /// ClientArea as is.
+        /// Content must not be null; callers check this before calling.
         /// </summary>
         private static void ReleaseContent(FrameworkElement content)
         {
