@@ -40,6 +40,7 @@ namespace Fax.XamlTools
             // Replaces the English default list, so English stays available only if the given
             // languages include it.
             SetLanguages(availableLanguages);
+            selectedItem = AvailableItems.FirstOrDefault(descriptor => descriptor.CultureName == "en-US") ?? AvailableItems.FirstOrDefault();
         }
 
         private void InvokeSelectedItemChanged()
