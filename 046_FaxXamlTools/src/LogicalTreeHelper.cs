@@ -191,7 +191,7 @@ namespace Fax.XamlTools
                 yield break;
             }
 
-            var enumerable = something as IEnumerable;
+            var enumerable = something is string ? null : something as IEnumerable;
             if (enumerable != null)
             {
                 // Non-DependencyObject elements of a plain collection are silently skipped.
