@@ -34,8 +34,8 @@ namespace Fax.XamlTools
         {
             this.model = model;
             this.PropertyName = propertyName;
-            this.backingPropertyGet = backingPropertyGet;
-            this.backingPropertySet = backingPropertySet;
+            this.backingPropertyGet = backingPropertyGet ?? (() => this.DefaultProperty);
+            this.backingPropertySet = backingPropertySet ?? (v => this.DefaultProperty = v);
             this.description = description;
             // IsEnabled's setter calls model.DoValidityChanged, so model must be assigned before
             // this line.
@@ -643,8 +643,8 @@ namespace Fax.XamlTools
         /// <returns>An exception containing the failed validation request. If no failures are found, returns null.</returns>
         protected override Exception Validate(bool value)
         {
-            // This Validate ignores IsEnabled and IsRequired; only ValidValue decides the result.
-            if (ValidValue.HasValue)
+            // This Validate ignores IsRequired; with validation on, only ValidValue decides the result.
+            if (IsEnabled && ValidValue.HasValue)
             {
                 if (value != ValidValue.GetValueOrDefault() || !ValidValue.HasValue)
                 {
