@@ -46,12 +46,13 @@ namespace Fax.XamlTools
         {
             get
             {
-                if (IsValid)
+                DateTime time;
+                if (IsValid && DateTime.TryParse(Value, DateTimeFormatInfo.CurrentInfo, DateTimeStyles.None, out time))
                 {
-                    // Parsing stays safe only while IsValid implies Value parses under the current
-                    // culture; if validation were relaxed, Parse would throw here rather than
-                    // return null.
-                    return DateTime.Parse(Value, DateTimeFormatInfo.CurrentInfo);
+                    // A valid field may still hold a value that does not parse under the current
+                    // culture, such as an empty optional entry or a disabled field; null is
+                    // returned for those.
+                    return time;
                 }
                 
                 return null;
