@@ -125,10 +125,14 @@ namespace Fax.XamlTools
 
     private void HideStoryCompleted(object sender, EventArgs e)
     {
-      // This toast is removed first so it is not moved. Every remaining toast then drops by its
-      // own height plus 20.
+      // This toast is removed first so it is not moved. Every toast stacked above it then drops by
+      // this toast's height plus 20.
+      int index = ToastWindows.IndexOf(this);
       ToastWindows.Remove(this);
-      ToastWindows.ForEach(t => t.LowerToast((int)t.Height));
+      for (int i = index; i < ToastWindows.Count; i++)
+      {
+        ToastWindows[i].LowerToast((int)this.FinalHeight);
+      }
       this.Close();
     }
 
