@@ -292,7 +292,7 @@ namespace Fax.XamlTools
 		private void PageCheckTimerTick () {
 			RequestInfo? request = latestRequestInfo;
 
-			if (request == null) {
+			if (request == null || dataSource == null) {
 				return;
 			}
 
