@@ -182,8 +182,8 @@ namespace WelleTec.Tools
 				// After a rename, the item is first written under the new key and only then is the
 				// key for the old name removed. Like the one in Load, this comparison ignores case.
 				RegistryUtil.Delete(LastRegistryKey);
-				m_strOldName = null;
 			}
+			m_strOldName = null;
 		}
 
 		/// <summary>
@@ -308,15 +308,17 @@ namespace WelleTec.Tools
 					throw new ArgumentException(string.Format("Items cannot be named \"{0}\".", value), "Name");
 				}
 				
-				// The previous name is kept until the next Load or a Save under the new name, so
-				// LastRegistryKey still points at the old subkey.
-				m_strOldName = m_strName;
+				// The name last loaded or saved is kept until the next Load or Save, so
+				// LastRegistryKey still points at the old subkey after several renames.
+				string strPrevName = m_strName;
+				if (String.IsNullOrEmpty(m_strOldName))
+					m_strOldName = m_strName;
 				m_strName = value;
 
 				// Handlers run after the name has changed but before the change index rises.
 				FireOnRename();
 
-				OnPropertySet(m_strOldName, m_strName);
+				OnPropertySet(strPrevName, m_strName);
 			}
 		}
 		

@@ -70,6 +70,39 @@ namespace Fax.Suite.Tests.Tools
 			}
 		}
 
+		public class NamedItem : WelleTec.Tools.UI.ConfigItem
+		{
+			string root;
+
+			public NamedItem(string root, string name) : base(name, false, false, false) { this.root = root; }
+
+			public override string RootRegistryKey { get { return root; } }
+		}
+
+		[Fact]
+		public void AnItemRenamedTwiceBeforeSavingLeavesNoKeyUnderItsFirstName()
+		{
+			string key = @"\HKCU\Software\WelleTecToolsTests\" + Guid.NewGuid().ToString("N");
+			try
+			{
+				var item = new NamedItem(key, "First");
+				item.Save();
+				string firstKey = item.RegistryKey;
+				Assert.True(RegistryUtil.Exists(firstKey, "Name"));
+
+				item.Name = "Second";
+				item.Name = "Third";
+				item.Save();
+
+				Assert.Equal("Third", RegistryUtil.GetValue(item.RegistryKey, "Name", ""));
+				Assert.False(RegistryUtil.Exists(firstKey, "Name"));
+			}
+			finally
+			{
+				RegistryUtil.Delete(key);
+			}
+		}
+
 		[Fact]
 		public void RegistryPathsNamingThisMachineOpenTheLocalRegistry()
 		{

@@ -100,8 +100,8 @@ namespace WelleTec.Tools
       if ((m_strOldName != null) && (m_strOldName != "") && (string.Compare(m_strOldName, m_strName, true) !=0))
       {
         Registry.RegistryUtil.Delete(LastRegistryKey);
-        m_strOldName = null;
       }
+      m_strOldName = null;
     }
 
     public bool Compare()
@@ -176,13 +176,16 @@ namespace WelleTec.Tools
         if (value == string.Empty)
           throw new ArgumentException(string.Format("Items cannot be named \"{0}\".", value), "Name");
 
-        m_strOldName = m_strName;
+        // The old name stays the one last loaded or saved until the next Save.
+        string strPrevName = m_strName;
+        if ((m_strOldName == null) || (m_strOldName == ""))
+          m_strOldName = m_strName;
         m_strName = value;
 
         // OnRename fires before the revision is raised, so handlers see the new Name with the old
         // ChangeIndex.
         FireOnRename();
-        OnPropertySet(m_strOldName, m_strName);
+        OnPropertySet(strPrevName, m_strName);
       }
     }
     

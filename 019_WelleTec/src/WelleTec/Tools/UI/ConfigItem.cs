@@ -107,10 +107,10 @@ namespace WelleTec.Tools.UI
             if (m_strOldName != null  &&  m_strOldName != ""  &&  (String.Compare(m_strOldName, m_strName, true) != 0))
             {
                 RegistryUtil.Delete(LastRegistryKey);
-
-                // Reset name
-                m_strOldName = null;
             }
+
+            // Reset name
+            m_strOldName = null;
         }
 
         public bool Compare()
@@ -230,8 +230,11 @@ namespace WelleTec.Tools.UI
                 if (value == string.Empty)
                     throw new ArgumentException(string.Format("Items cannot be named \"{0}\".", value), "Name");
 
-                // Save old name
-                m_strOldName = m_strName;
+                string strPrevName = m_strName;
+
+                // Save old name, the one last loaded or saved, until the next Save
+                if (m_strOldName == null || m_strOldName == "")
+                    m_strOldName = m_strName;
 
                 // Save new name
                 m_strName = value;
@@ -240,7 +243,7 @@ namespace WelleTec.Tools.UI
                 FireOnRename();
 
                 // Notify property changed
-                OnPropertySet(m_strOldName, m_strName);
+                OnPropertySet(strPrevName, m_strName);
             }
         }
         [Browsable(false), 
