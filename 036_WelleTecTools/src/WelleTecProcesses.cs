@@ -105,9 +105,9 @@ namespace WelleTec.Tools
 		}
 
 		/// <summary>
-		/// Leaves no wrapped builder, so members that read or write fields throw.
+		/// Wraps an empty SqlConnectionStringBuilder.
 		/// </summary>
-		public CommonConnectionStringBuilder()
+		public CommonConnectionStringBuilder() : this(new SqlConnectionStringBuilder())
 		{
 
 		}

@@ -54,6 +54,13 @@ namespace Fax.Suite.Tests.Tools
 		}
 
 		[Fact]
+		public void EmptyBuilderTakesAServerAndDatabase()
+		{
+			var builder = new CommonConnectionStringBuilder { DataSource = "srv", InitialCatalog = "WelleTec" };
+			Assert.Equal("Data Source=srv;Initial Catalog=WelleTec", builder.ToSqlConnectionString());
+		}
+
+		[Fact]
 		public void SqlPasswordWithASemicolonIsKeptWholeInTheConnectionString()
 		{
 			var creds = new SqlCredentials("faxuser", "a;b", SqlCredentials.SqlAuth.SqlServer, "srv", "WelleTec");

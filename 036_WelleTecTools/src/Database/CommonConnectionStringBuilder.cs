@@ -98,6 +98,7 @@ namespace WelleTec.Tools.Database
 
         /// <summary>Creates an empty CommonConnectionStringBuilder.</summary>
         public CommonConnectionStringBuilder()
+            : this(new SqlConnectionStringBuilder())
         {
         }
 

@@ -63,6 +63,7 @@ namespace WelleTec.Tools
     }
 
     public CommonConnectionStringBuilder()
+      : this(new SqlConnectionStringBuilder())
     {
     }
 
