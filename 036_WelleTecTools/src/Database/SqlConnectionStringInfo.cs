@@ -296,7 +296,7 @@ namespace WelleTec.Tools.Database
 			if(DoesUseGlobalConnectionString(computer))
 				return string.Empty;
 
-			ProductInfo.WelleTecComponents installed = ProductInfo.QueryInstalledComponents("");
+			ProductInfo.WelleTecComponents installed = ProductInfo.QueryInstalledComponents(computer);
 			// Server takes precedence, so a machine with both components installed reads the
 			// FaxServer subkey.
 			if((installed & ProductInfo.WelleTecComponents.Server) != 0)

@@ -36,7 +36,7 @@ namespace WelleTec.Tools
                 return string.Empty;
             }
 
-            WelleTec.Tools.ProductInfo.WelleTecComponents installed = WelleTec.Tools.ProductInfo.QueryInstalledComponents("");
+            WelleTec.Tools.ProductInfo.WelleTecComponents installed = WelleTec.Tools.ProductInfo.QueryInstalledComponents(computer);
             // Server takes precedence when both Server and DocTransport are installed.
             if ((installed & WelleTec.Tools.ProductInfo.WelleTecComponents.Server) != 0)
             {
