@@ -295,7 +295,7 @@ namespace WelleTec.Install {
           EnableParentPaths = false,
         }.Create(traceLog);
 
-        var restApp = new IISVirDir("ig_common", Path.Combine(installFolder, @"WebApps\RFREST")) {
+        var restApp = new IISVirDir("RFREST", Path.Combine(installFolder, @"WebApps\RFREST")) {
           EnableParentPaths = false,
         };
         restApp.Create(traceLog);
@@ -321,15 +321,15 @@ namespace WelleTec.Install {
         Server2K8.InstallPath = installFolder;
 
         needsReboot = Server2K8.AddServerFeature(ServerFeature.HTTPREDIRECTION, traceLog);
-        needsReboot = Server2K8.AddServerFeature(ServerFeature.WEBWINDOWSAUTH, traceLog);
+        needsReboot |= Server2K8.AddServerFeature(ServerFeature.WEBWINDOWSAUTH, traceLog);
         if (iisVersion == IIS_SEVEN || iisVersion == IIS_SEVEN_5) {
-          needsReboot = Server2K8.AddServerFeature(ServerFeature.ASPDOTNET, traceLog);
+          needsReboot |= Server2K8.AddServerFeature(ServerFeature.ASPDOTNET, traceLog);
           IIS.DotNet40OnlyRegIIS(traceLog);
           SetIIS7Net40AppPool("Dashboard", traceLog);
           SetIIS7Net40AppPool("RFREST", traceLog);
         }
         else {
-          needsReboot = Server2K8.AddServerFeature(ServerFeature.ASPDOTNET45, traceLog);
+          needsReboot |= Server2K8.AddServerFeature(ServerFeature.ASPDOTNET45, traceLog);
           IIS.DotNet40OnlyRegIIS(traceLog);
           SetIIS8Net45AppPool("Dashboard", traceLog);
           SetIIS8Net45AppPool("RFREST", traceLog);
@@ -1184,12 +1184,12 @@ namespace WelleTec.Install {
 
         needsReboot = Server2K8.AddServerFeature(ServerFeature.HTTPREDIRECTION, traceLog);
         if (iisVersion == IIS_SEVEN || iisVersion == IIS_SEVEN_5) {
-          needsReboot = Server2K8.AddServerFeature(ServerFeature.ASPDOTNET, traceLog);
+          needsReboot |= Server2K8.AddServerFeature(ServerFeature.ASPDOTNET, traceLog);
           IIS.DotNet40OnlyRegIIS(traceLog);
           SetIIS7Net40AppPool("RFMailApp", traceLog);
         }
         else {
-          needsReboot = Server2K8.AddServerFeature(ServerFeature.ASPDOTNET45, traceLog);
+          needsReboot |= Server2K8.AddServerFeature(ServerFeature.ASPDOTNET45, traceLog);
           IIS.DotNet40OnlyRegIIS(traceLog);
           SetIIS8Net45AppPool("RFMailApp", traceLog);
         }
@@ -1294,9 +1294,9 @@ namespace WelleTec.Install {
         return remoteURL;
       }
 
-      var bindingKeys = (from s in XDocument.Parse(bindingsXML).Root.Elements("SITE") select s.Attribute("bindings")).ToList();
+      var bindingKeys = (from s in XDocument.Parse(bindingsXML).Root.Elements("SITE") select ((string)s.Attribute("bindings") ?? string.Empty)).ToList();
       if (bindingKeys.Count > 0) {
-        foreach (string binding in bindingKeys[0].ToString().Split(',')) {
+        foreach (string binding in bindingKeys[0].Split(',')) {
           if (binding.StartsWith("https")) {
             int startDomain = binding.IndexOf(':');
             int startPort = binding.LastIndexOf(':');

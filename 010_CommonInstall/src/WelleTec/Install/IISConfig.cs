@@ -428,7 +428,7 @@ namespace WelleTec.Install
 				RWCCommon.Create(traceLog);
 
                 // Create REST Distribution's virtual directory to access 
-                WelleTec.Install.Base.IISVirDir RESTCommon = new WelleTec.Install.Base.IISVirDir("ig_common", Path.Combine(installFolder, @"WebApps\RFREST"));
+                WelleTec.Install.Base.IISVirDir RESTCommon = new WelleTec.Install.Base.IISVirDir("RFREST", Path.Combine(installFolder, @"WebApps\RFREST"));
                 //Remove the parent paths.
                 RESTCommon.EnableParentPaths = false;
                 RESTCommon.Create(traceLog);
@@ -455,22 +455,19 @@ namespace WelleTec.Install
 				
 				
 				WelleTec.Install.Base.Server2K8.InstallPath = installFolder;
-				// Each assignment replaces the previous result, so reboot reflects only the last
-				// AddServerFeature call in whichever branch runs. A reboot requested by HTTP
-				// redirection or Windows authentication alone is not reported.
 				reboot = WelleTec.Install.Base.Server2K8.AddServerFeature(Install.Base.ServerFeature.HTTPREDIRECTION, traceLog);
-				reboot = WelleTec.Install.Base.Server2K8.AddServerFeature(Install.Base.ServerFeature.WEBWINDOWSAUTH, traceLog);
+				reboot |= WelleTec.Install.Base.Server2K8.AddServerFeature(Install.Base.ServerFeature.WEBWINDOWSAUTH, traceLog);
 
 				if(iisVer == IIS_SEVEN || iisVer == IIS_SEVEN_5)
 				{
-					reboot = WelleTec.Install.Base.Server2K8.AddServerFeature(Install.Base.ServerFeature.ASPDOTNET, traceLog);
+					reboot |= WelleTec.Install.Base.Server2K8.AddServerFeature(Install.Base.ServerFeature.ASPDOTNET, traceLog);
 					WelleTec.Install.Base.IIS.DotNet40OnlyRegIIS(traceLog);
 					SetIIS7Net40AppPool("Dashboard", traceLog);
 					SetIIS7Net40AppPool("RFREST", traceLog);
 				}
 				else
 				{
-                    reboot = WelleTec.Install.Base.Server2K8.AddServerFeature(Install.Base.ServerFeature.ASPDOTNET45, traceLog);
+                    reboot |= WelleTec.Install.Base.Server2K8.AddServerFeature(Install.Base.ServerFeature.ASPDOTNET45, traceLog);
                     WelleTec.Install.Base.IIS.DotNet40OnlyRegIIS(traceLog);
 					SetIIS8Net45AppPool("Dashboard", traceLog);
 					SetIIS8Net45AppPool("RFREST", traceLog);
@@ -1457,19 +1454,17 @@ namespace WelleTec.Install
                 CreateIIS7App(dName, dPath, traceLog);
 
                 WelleTec.Install.Base.Server2K8.InstallPath = installFolder;
-                // As in ConfigureDashboard, the version branch below overwrites this result, so
-                // only the ASP.NET feature decides the returned reboot flag.
                 reboot = WelleTec.Install.Base.Server2K8.AddServerFeature(Install.Base.ServerFeature.HTTPREDIRECTION, traceLog);
 
                 if (iisVer == IIS_SEVEN || iisVer == IIS_SEVEN_5)
                 {
-                    reboot = WelleTec.Install.Base.Server2K8.AddServerFeature(Install.Base.ServerFeature.ASPDOTNET, traceLog);
+                    reboot |= WelleTec.Install.Base.Server2K8.AddServerFeature(Install.Base.ServerFeature.ASPDOTNET, traceLog);
                     WelleTec.Install.Base.IIS.DotNet40OnlyRegIIS(traceLog);
                     SetIIS7Net40AppPool("RFMailApp", traceLog);
                 }
                 else
                 {
-                    reboot = WelleTec.Install.Base.Server2K8.AddServerFeature(Install.Base.ServerFeature.ASPDOTNET45, traceLog);
+                    reboot |= WelleTec.Install.Base.Server2K8.AddServerFeature(Install.Base.ServerFeature.ASPDOTNET45, traceLog);
                     WelleTec.Install.Base.IIS.DotNet40OnlyRegIIS(traceLog);
                     SetIIS8Net45AppPool("RFMailApp", traceLog);
                 }
@@ -1599,12 +1594,10 @@ namespace WelleTec.Install
             if (string.IsNullOrEmpty(iisElements))
                 return ipAddress;
             var xDoc = XDocument.Parse(iisElements);
-            var attributes = xDoc.Root.Elements("SITE").Select(p => p.Attribute("bindings")).ToList();
+            var attributes = xDoc.Root.Elements("SITE").Select(p => (string)p.Attribute("bindings") ?? string.Empty).ToList();
             if (attributes.Count > 0)
             {
-                // ToString on an XAttribute yields name="value", so the first piece starts with
-                // bindings=". Only later entries can begin with "https" exactly.
-                var bindings = attributes[0].ToString().Split(',');
+                var bindings = attributes[0].Split(',');
                 foreach (string b in bindings)
                 {
                     if (b.StartsWith("https"))
