@@ -128,9 +128,8 @@ namespace Fax.Collections
         private int IndexOfFirstVirtualItem()
         {
             var node = islands.First;
-            // With no islands, index 0 is virtual. If Count is 0, that index is still out of
-            // range.
-            if (node == null) return 0;
+            // With no islands, index 0 is virtual unless Count is 0.
+            if (node == null) return Count > 0 ? 0 : -1;
             var i = 0;
             while (node != null && node.Value.Index == i)
             {

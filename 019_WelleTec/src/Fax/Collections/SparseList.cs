@@ -169,7 +169,7 @@ namespace Fax.Collections
          var node = islands.First;
          if (node == null)
          {
-            return 0;
+            return Count > 0 ? 0 : -1;
          }
          int result = 0;
          while (node != null && node.Value.Index == result)
