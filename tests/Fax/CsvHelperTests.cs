@@ -17,5 +17,14 @@ namespace Fax.Suite.Tests.Fax
             CsvHelper.AppendValue(line, "Acme", false);
             Assert.Equal(new[] { "12 monitor", "Acme" }, CsvHelper.ParseCsv(line.ToString()));
         }
+
+        [Fact]
+        public void QuotedValueWithCommaKeepsTheColumns()
+        {
+            var line = new StringBuilder();
+            CsvHelper.AppendValue(line, "\"Acme, Inc\"");
+            CsvHelper.AppendValue(line, "Bob", false);
+            Assert.Equal(new[] { "Acme, Inc", "Bob" }, CsvHelper.ParseCsv(line.ToString()));
+        }
     }
 }

@@ -62,9 +62,9 @@ namespace Fax.Text
 		{
 			if (!string.IsNullOrEmpty(value))
 			{
-				// a value with an odd number of quotes gets its quotes doubled, so ParseCsv does not stay quoted
+				// a quoted value gets its quotes doubled, so ParseCsv keeps its commas and does not stay quoted
 				bool oddQuotes = value.Split('"').Length % 2 == 0;
-				output.Append(value.Contains(",") || oddQuotes ? string.Format("\"{0}\"", oddQuotes ? value.Replace("\"", "\"\"") : value) : value);
+				output.Append(value.Contains(",") || oddQuotes ? string.Format("\"{0}\"", value.Replace("\"", "\"\"")) : value);
 			}
 			if (addComma)
 				output.Append(",");

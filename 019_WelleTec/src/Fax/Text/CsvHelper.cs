@@ -58,11 +58,12 @@ namespace Fax.Text
         {
             if (!string.IsNullOrEmpty(value))
             {
-                // Values containing a comma are quoted; a value with an odd number of quotes is quoted
-                // with its quotes doubled, so ParseCsv does not stay in the quoted state. Quotes are
-                // passed through otherwise, and ParseCsv drops them when reading back.
+                // Values containing a comma or an odd number of quotes are quoted with their quotes
+                // doubled, so ParseCsv keeps the comma inside the field and does not stay in the
+                // quoted state. Quotes are passed through otherwise, and ParseCsv drops them when
+                // reading back.
                 bool oddQuotes = value.Split('"').Length % 2 == 0;
-                output.Append(value.Contains(",") || oddQuotes ? string.Format("\"{0}\"", oddQuotes ? value.Replace("\"", "\"\"") : value) : value);
+                output.Append(value.Contains(",") || oddQuotes ? string.Format("\"{0}\"", value.Replace("\"", "\"\"")) : value);
             }
             // Null or empty values still get the separator, so the column positions stay aligned.
             if (addComma) output.Append(",");
