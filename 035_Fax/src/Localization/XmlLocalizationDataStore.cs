@@ -30,8 +30,8 @@ namespace Fax.Localization {
             // Cache of chunks loaded since the last commit, keyed by pool concatenated with
             // language; CommitChanges writes every modified entry and then empties it.
             Chunks = new Dictionary<string, XmlLocalizationChunk>();
-            // Recursion is allowed because Remove and Clear hold the read lock while GetChunk may
-            // take the read lock again.
+            // Recursion is allowed because Put, Remove and Clear hold the write lock while GetChunk
+            // may take the read or write lock again.
             ChunksLock = new ReaderWriterLockSlim(LockRecursionPolicy.SupportsRecursion);
         }
 
@@ -139,7 +139,7 @@ namespace Fax.Localization {
         }
 
         public void Remove(string pool, string key) {
-            ChunksLock.EnterReadLock();
+            ChunksLock.EnterWriteLock();
             try {
                 // Every language of the pool is loaded first so that the loop below, which walks
                 // only cached chunks, also covers languages not yet read.
@@ -161,12 +161,12 @@ namespace Fax.Localization {
                     }
                 }
             } finally {
-                ChunksLock.ExitReadLock();
+                ChunksLock.ExitWriteLock();
             }
         }
 
         public void Clear() {
-            ChunksLock.EnterReadLock();
+            ChunksLock.EnterWriteLock();
             try {
                 // Every known chunk is loaded so that it can be emptied and marked; on commit each
                 // empty chunk is then deleted from storage.
@@ -180,7 +180,7 @@ namespace Fax.Localization {
                     chunk.Modified = true;
                 }
             } finally {
-                ChunksLock.ExitReadLock();
+                ChunksLock.ExitWriteLock();
             }
         }
 
