@@ -304,7 +304,7 @@ namespace Fax.Reflection
 			if (ReferenceEquals(this, obj)) return true;
 			// TypeName is compared ordinally. Paths are compared ignoring case after GetFullPath,
 			// so "a.dll" and ".\A.dll" match.
-			return Equals(obj.TypeName, TypeName) && string.Compare(Path.GetFullPath(obj.AssemblyPath), Path.GetFullPath(AssemblyPath), StringComparison.InvariantCultureIgnoreCase) == 0;
+			return Equals(obj.TypeName, TypeName) && string.Compare(NormalizePath(obj.AssemblyPath), NormalizePath(AssemblyPath), StringComparison.InvariantCultureIgnoreCase) == 0;
 		}
 
 		/// <summary>
@@ -314,8 +314,9 @@ namespace Fax.Reflection
 		{
 			unchecked
 			{
-				// Lowercases the path to match the case-insensitive path comparison in Equals.
-				return ((TypeName != null ? TypeName.GetHashCode() : 0) * 397) ^ (AssemblyPath != null ? AssemblyPath.ToLower(CultureInfo.InvariantCulture).GetHashCode() : 0);
+				// Lowercases the full path to match the case-insensitive path comparison in Equals.
+				string path = NormalizePath(AssemblyPath);
+				return ((TypeName != null ? TypeName.GetHashCode() : 0) * 397) ^ (path != null ? path.ToLower(CultureInfo.InvariantCulture).GetHashCode() : 0);
 			}
 		}
 
@@ -334,6 +335,11 @@ namespace Fax.Reflection
 		public static bool operator !=(TypeReference left, TypeReference right)
 		{
 			return !Equals(left, right);
+		}
+
+		private static string NormalizePath(string path)
+		{
+			return string.IsNullOrEmpty(path) ? path : Path.GetFullPath(path);
 		}
 	}
 }

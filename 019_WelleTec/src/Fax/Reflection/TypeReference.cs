@@ -308,8 +308,8 @@ namespace Fax.Reflection
 
          //are the assemblies the same?
          return String.Compare( 
-            Path.GetFullPath( obj.AssemblyPath ), 
-            Path.GetFullPath( AssemblyPath ), 
+            NormalizePath( obj.AssemblyPath ), 
+            NormalizePath( AssemblyPath ), 
             StringComparison.InvariantCultureIgnoreCase ) == 0;
       }
 
@@ -324,9 +324,16 @@ namespace Fax.Reflection
       {
          unchecked
          {
+            //hashed on the full path, as Equals compares it...
+            string path = NormalizePath( AssemblyPath );
             return ( ( TypeName != null ? TypeName.GetHashCode() : 0 ) * 397 ) ^
-                   ( AssemblyPath != null ? AssemblyPath.ToLower( CultureInfo.InvariantCulture ).GetHashCode() : 0 );
+                   ( path != null ? path.ToLower( CultureInfo.InvariantCulture ).GetHashCode() : 0 );
          }
+      }
+
+      private static string NormalizePath( string path )
+      {
+         return string.IsNullOrEmpty( path ) ? path : Path.GetFullPath( path );
       }
 
       /// <summary>
@@ -420,7 +427,18 @@ namespace Fax.Reflection
 
       public override bool IsValid( ITypeDescriptorContext context, object value )
       {
-         return value.GetType().IsSubclassOf( GetBaseType() );
+         Type type = value as Type;
+         if ( value is string )
+         {
+            foreach ( var assembly in GetAssemblies() )
+            {
+               type = assembly.GetType( (string)value, false );
+               if ( type != null )
+                  break;
+            }
+         }
+
+         return type != null && type.IsSubclassOf( GetBaseType() );
       }
       #endregion
 
