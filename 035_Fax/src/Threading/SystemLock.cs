@@ -120,7 +120,9 @@ namespace Fax.Threading
 
                 if (!hasLock)
                 {
-                    // Cleared so a later Release stays a no-op.
+                    // Closed so the name can die once its owner releases it, and cleared so a
+                    // later Release stays a no-op.
+                    mutex.Close();
                     mutex = null;
                     throw new ApplicationException(string.Format("Unable to acquire system lock '{0}'.", Name));
                 }

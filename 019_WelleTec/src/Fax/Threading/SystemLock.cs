@@ -106,6 +106,7 @@ namespace Fax.Threading
 
             if ( !hasLock )
             {
+               mutex.Close();
                mutex = null;
                throw new ApplicationException( string.Format( "Unable to acquire system lock '{0}'.", Name ) );
             }
