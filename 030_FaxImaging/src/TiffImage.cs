@@ -153,7 +153,7 @@ namespace Fax.Imaging
         /// <returns>The number of pages saved.</returns>
         public static int Save(Image image, string outputFilename, EncoderValue compression)
         {
-            return CreateMultipageTiff(outputFilename, compression, new PropertyItem[0], new[] {image});
+            return CreateMultipageTiff(outputFilename, compression, new PropertyItem[0], new[] {image}, false);
         }
 
         /// <summary>
@@ -366,9 +366,30 @@ namespace Fax.Imaging
 
             int pos = Array.IndexOf(ids, TiffConstants.TAG_COMPRESSION);
 
+            if (pos < 0)
+            {
+                return EncoderValue.CompressionNone;
+            }
+
             PropertyItem[] propertyItem = bitmap.PropertyItems;
 
-            return (EncoderValue) propertyItem[pos].Value[0];
+            // TIFF compression codes differ from the EncoderValue numbering.
+            ushort compressionTag = BitConverter.ToUInt16(propertyItem[pos].Value, 0);
+            switch (compressionTag)
+            {
+                case 1:
+                    return EncoderValue.CompressionNone;
+                case 2:
+                    return EncoderValue.CompressionRle;
+                case 3:
+                    return EncoderValue.CompressionCCITT3;
+                case 4:
+                    return EncoderValue.CompressionCCITT4;
+                case 5:
+                    return EncoderValue.CompressionLZW;
+                default:
+                    return (EncoderValue) compressionTag;
+            }
         }
 
         /// <summary>

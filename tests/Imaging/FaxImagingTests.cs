@@ -148,6 +148,35 @@ namespace Fax.Suite.Tests.Imaging
             TiffHelper.DemandFaxability(bare, FaxResolution.Fine);
         }
 
+        [Fact]
+        public void TellsTiffCompression()
+        {
+            using (var page = new Bitmap(200, 100))
+            {
+                var file = PathOf("plain.tif");
+                page.Save(file, TiffImage.GetTiffCodec("image/tiff"), new System.Drawing.Imaging.EncoderParameters(1) { Param = { [0] =
+                    new System.Drawing.Imaging.EncoderParameter(System.Drawing.Imaging.Encoder.Compression, (long)System.Drawing.Imaging.EncoderValue.CompressionNone) } });
+                using (var image = Image.FromFile(file))
+                    Assert.Equal(System.Drawing.Imaging.EncoderValue.CompressionNone, TiffImage.GetCompression(image));
+                // a page without a compression tag is uncompressed
+                Assert.Equal(System.Drawing.Imaging.EncoderValue.CompressionNone, TiffImage.GetCompression(page));
+            }
+        }
+
+        [Fact]
+        public void ReadsEntriesOfRegisteredType()
+        {
+            var fax = WriteFax(PathOf("fax.tif"), 2);
+            using (var tiff = new TiffFile(fax))
+            {
+                tiff.EntryFactory.Register(TiffTag.PageNumber2, typeof(TiffShortEntry));
+                var page = tiff.Directories().ElementAt(1);
+                page.ReadValues(tiff);
+                Assert.Equal(1, page.Info.PageNumber);
+                Assert.Equal(2, page.Info.PageCount);
+            }
+        }
+
         /// <summary>Checks that page i of the file holds the G4 data of source page pages[i] (libgdiplus decodes no bilevel TIFF).</summary>
         static void AssertPages(string file, params int[] pages)
         {

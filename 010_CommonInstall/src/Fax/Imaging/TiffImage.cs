@@ -111,8 +111,26 @@ namespace Fax.Imaging
         {
             int[] bitmapPropertiesIds = bitmap.PropertyIdList;
             int index = Array.IndexOf(bitmapPropertiesIds, 0x103);
+            if (index < 0)
+                return EncoderValue.CompressionNone;
             PropertyItem[] bitmapProperties = bitmap.PropertyItems;
-            return (EncoderValue)bitmapProperties[index].Value[0];
+            // TIFF compression codes differ from the EncoderValue numbering.
+            ushort compressionTag = BitConverter.ToUInt16(bitmapProperties[index].Value, 0);
+            switch (compressionTag)
+            {
+                case 1:
+                    return EncoderValue.CompressionNone;
+                case 2:
+                    return EncoderValue.CompressionRle;
+                case 3:
+                    return EncoderValue.CompressionCCITT3;
+                case 4:
+                    return EncoderValue.CompressionCCITT4;
+                case 5:
+                    return EncoderValue.CompressionLZW;
+                default:
+                    return (EncoderValue)compressionTag;
+            }
         }
 
         #endregion
@@ -233,7 +251,7 @@ namespace Fax.Imaging
         /// <returns>The number of pages saved</returns>
         public static int Save(Image image, string outputFilename, EncoderValue compression)
         {
-            return CreateMultipageTiff(outputFilename, compression, new PropertyItem[] { }, new Image[] { image });
+            return CreateMultipageTiff(outputFilename, compression, new PropertyItem[] { }, new Image[] { image }, false);
         }
 
         /// <summary>
