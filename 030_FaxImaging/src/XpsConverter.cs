@@ -195,7 +195,7 @@ namespace Fax.Imaging {
 			xmlWriter.WriteAttributeString("StartPoint", "0,0");
 			xmlWriter.WriteAttributeString("IsClosed", "true");
 			xmlWriter.WriteStartElement("PolyLineSegment");
-			xmlWriter.WriteAttributeString("Points", string.Format("{0},0 {0},{1} 0,{1}", targetSize.Width, targetSize.Height));
+			xmlWriter.WriteAttributeString("Points", string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0},0 {0},{1} 0,{1}", targetSize.Width, targetSize.Height));
 			xmlWriter.WriteEndElement();
 			xmlWriter.WriteEndElement();
 			xmlWriter.WriteEndElement();
@@ -312,9 +312,12 @@ namespace Fax.Imaging {
 			BitmapEncoder encoder = GetRasterEncoder(work.First().FileFormat);
 
 			foreach (BitmapSource image in ToRasterPages(xpsFile, pageStart, pageCount, work)) {
-				var metadata = new BitmapMetadata("tiff");
-				metadata.Comment = "Jackalope";
-				metadata.SetQuery("/app1/ifd/{long=292}", 0);
+				BitmapMetadata metadata = null;
+				if (encoder is TiffBitmapEncoder) {
+					metadata = new BitmapMetadata("tiff");
+					metadata.Comment = "Jackalope";
+					metadata.SetQuery("/ifd/{ushort=292}", 0);
+				}
 				BitmapFrame frame = BitmapFrame.Create(image, null, metadata, null);
 				encoder.Frames.Add(frame);
 			}

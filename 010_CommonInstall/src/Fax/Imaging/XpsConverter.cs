@@ -261,7 +261,7 @@ namespace Fax.Imaging
             // The path covers the whole page, so the image brush is only visible where its
             // viewport falls inside the page.
             xmlWriter.WriteAttributeString("Points",
-                                           string.Format("{0},0 {0},{1} 0,{1}", targetPageBounds.Width,
+                                           string.Format(CultureInfo.InvariantCulture, "{0},0 {0},{1} 0,{1}", targetPageBounds.Width,
                                                          targetPageBounds.Height));
             xmlWriter.WriteEndElement();
             xmlWriter.WriteEndElement();
@@ -401,10 +401,14 @@ namespace Fax.Imaging
             var bitmapEncoder = GetRasterEncoder(work.First().FileFormat);
             foreach (var bitmap in ToRasterPages(xpsFile, pageStart, pageCount, work))
             {
-                    var metadata = new BitmapMetadata("tiff");
-                    metadata.Comment = "Jackalope";
-                    // Tag 292 is the TIFF T4Options field, written as zero on every frame.
-                    metadata.SetQuery("/app1/ifd/{long=292}", 0);
+                    BitmapMetadata metadata = null;
+                    if (bitmapEncoder is TiffBitmapEncoder)
+                    {
+                        metadata = new BitmapMetadata("tiff");
+                        metadata.Comment = "Jackalope";
+                        // Tag 292 is the TIFF T4Options field, written as zero on every frame.
+                        metadata.SetQuery("/ifd/{ushort=292}", 0);
+                    }
 
                     BitmapFrame frame = BitmapFrame.Create(bitmap, null, metadata, null);
                     bitmapEncoder.Frames.Add(frame);
