@@ -24,7 +24,7 @@ namespace CommonInstall.Features
     private string name;
     private FeatureChange requestedChange;
     private FeatureState state;
-    private string fr;
+    private string description;
     private bool visible = true;
 
     protected Feature(Guid guid, Feature parent, FeatureCollection siblings)
@@ -45,9 +45,9 @@ namespace CommonInstall.Features
     public string Description
     {
       [DebuggerStepThrough]
-      get { return fr; }
+      get { return description; }
       [DebuggerStepThrough]
-      protected set { fr = value; }
+      protected set { description = value; }
     }
 
     public string CommandLineName
