@@ -591,14 +591,14 @@ namespace WelleTec.Install
 			string user;
 			if (iisVer < IIS_SEVEN)
 			{
-				WelleTec.Install.Base.IISVirDir rwaWtf = new WelleTec.Install.Base.IISVirDir(aName, aPath);
-				rwaWtf.EnableParentPaths = false;
-				rwaWtf.Access = WelleTec.Install.Base.IISVirDir.AccessFlags.Read
+				WelleTec.Install.Base.IISVirDir iisVirDir = new WelleTec.Install.Base.IISVirDir(aName, aPath);
+				iisVirDir.EnableParentPaths = false;
+				iisVirDir.Access = WelleTec.Install.Base.IISVirDir.AccessFlags.Read
 					| WelleTec.Install.Base.IISVirDir.AccessFlags.Execute
 					| WelleTec.Install.Base.IISVirDir.AccessFlags.Script;
-				rwaWtf.Create(traceLog);
+				iisVirDir.Create(traceLog);
 
-				WelleTec.Install.Base.IIS iis = new WelleTec.Install.Base.IIS(rwaWtf.Name);
+				WelleTec.Install.Base.IIS iis = new WelleTec.Install.Base.IIS(iisVirDir.Name);
 				iis.EnableWebServiceExtensions(WelleTec.Install.Base.IISWebServiceExtension.ISAPI, traceLog);
 
 				user = GetAnonymousUserName(aName, traceLog);
@@ -1339,24 +1339,24 @@ namespace WelleTec.Install
 			if (iisVer < IIS_SEVEN)
 			{
 				// create the virtual directory
-				WelleTec.Install.Base.IISVirDir rwaWtf = new WelleTec.Install.Base.IISVirDir(cName, cPath);
-				rwaWtf.EnableParentPaths = false;
-				rwaWtf.Access = WelleTec.Install.Base.IISVirDir.AccessFlags.Read
+				WelleTec.Install.Base.IISVirDir iisVirDir = new WelleTec.Install.Base.IISVirDir(cName, cPath);
+				iisVirDir.EnableParentPaths = false;
+				iisVirDir.Access = WelleTec.Install.Base.IISVirDir.AccessFlags.Read
 					| WelleTec.Install.Base.IISVirDir.AccessFlags.Execute
 						| WelleTec.Install.Base.IISVirDir.AccessFlags.Script;
 
-				rwaWtf.DefaultDoc = "Default.asp";
+				iisVirDir.DefaultDoc = "Default.asp";
 
 				List<WelleTec.Install.Base.IISVirDir.AppMapping> mappings = new List<WelleTec.Install.Base.IISVirDir.AppMapping>();
 				// .dll and .srf requests in this directory are routed to the SOAP ISAPI DLL for
 				// GET, HEAD, POST and DEBUG. The IIS 7+ branches set no equivalent mapping here.
 				mappings.Add(new WelleTec.Install.Base.IISVirDir.AppMapping(".dll", dllPath, "GET,HEAD,POST,DEBUG".Split(',')));
 				mappings.Add(new WelleTec.Install.Base.IISVirDir.AppMapping(".srf", dllPath, "GET,HEAD,POST,DEBUG".Split(',')));
-				rwaWtf.ScriptMaps = mappings.ToArray();
+				iisVirDir.ScriptMaps = mappings.ToArray();
 
-				rwaWtf.Create(traceLog);
+				iisVirDir.Create(traceLog);
 
-				WelleTec.Install.Base.IIS iis = new WelleTec.Install.Base.IIS(rwaWtf.Name);
+				WelleTec.Install.Base.IIS iis = new WelleTec.Install.Base.IIS(iisVirDir.Name);
 				iis.EnableWebServiceExtensions(WelleTec.Install.Base.IISWebServiceExtension.ISAPI, traceLog);
 
 				user = GetAnonymousUserName("RfIpcSoapServer", traceLog);
