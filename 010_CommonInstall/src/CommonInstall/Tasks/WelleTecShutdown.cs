@@ -305,7 +305,7 @@ namespace CommonInstall.Tasks
         {
             // The value returned here is the preflight result. It is true when there is something
             // to shut down, or when the web-app choice must be made first.
-            bool sayMeIgnoreGreenForNoRfServices = false;
+            bool result = false;
 
             if (enabled)
             {
@@ -317,16 +317,16 @@ namespace CommonInstall.Tasks
                 if (includeIis == WelleTecShutdownIISInclusion.IncludedIfConfiguring)
                 {
                     this.PreTasks.Add(SharedTasks.Get<ChooseWebAppConfig>());
-                    sayMeIgnoreGreenForNoRfServices = true;
+                    result = true;
                 }
                 else
                 {
                     this.CacheProcesses();
-                    sayMeIgnoreGreenForNoRfServices = this.IsAnythingToShutdown();
+                    result = this.IsAnythingToShutdown();
                 }
             }
 
-            return sayMeIgnoreGreenForNoRfServices;
+            return result;
         }
 
         #endregion // OnPreflight Method
