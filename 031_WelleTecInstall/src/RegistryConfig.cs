@@ -208,10 +208,10 @@ namespace WelleTec.Install
 			Utility.WriteRegistryValue(ControlPanelKeyPath, "RFProd", Path.Combine(installFolder, @"Shared Files\RFProdLauncher.cpl"), trace);
 			Utility.WriteRegistryValue(ControlPanelKeyPath, "RFSAP", Path.Combine(installFolder, @"Shared Files\SAPLauncher.cpl"), trace);
 
-			// RFRIN-1670 Registry hacking for OK to simulate the LPD pass through feature turned on
+			// Registry hacking for OK to simulate the LPD pass through feature turned on
 			Utility.WriteRegistryValue(@"\HKLM\SYSTEM\CurrentControlSet\Services\LPDSvc\Parameters\", "SimulatePassThrough", 1, trace);
 
-			// RFRIN-7713 Reconfigure logging to not overwrite the faxserv.log file at shutdown
+			// Reconfigure logging to not overwrite the faxserv.log file at shutdown
 			Utility.WriteRegistryValue(@"\HKLM\SYSTEM\CurrentControlSet\Services\EventLog\WelleTec\", "AutoBackupLogFiles", 0, trace);
 			Utility.WriteRegistryValue(@"\HKLM\SYSTEM\CurrentControlSet\Services\EventLog\WelleTec\", "Retention", 0, trace);
 			// 8388608 bytes is 8 * 1024 * 1024.
@@ -221,7 +221,7 @@ namespace WelleTec.Install
 			Utility.WriteRegistryValue(@"\HKLM\SYSTEM\ControlSet001\services\LanmanWorkstation\Parameters\", "DirectoryCacheLifetime", 0, trace);
 			Utility.WriteRegistryValue(@"\HKLM\SYSTEM\ControlSet001\services\LanmanWorkstation\Parameters\", "FileNotFoundCacheLifetime", 0, trace);
 
-			#region RFRIN-930 add recovery password settings
+			#region add recovery password settings
 			// Service credentials are set only on a fresh install, so an upgrade keeps the
 			// accounts the services already run under.
 			if (!isUpgrade)
@@ -269,7 +269,7 @@ namespace WelleTec.Install
 			// This removes the whole Extended Properties subkey, not a single value.
 			RegistryUtil.Delete(@"\HKLM\Software\Microsoft\Windows\CurrentVersion\Control Panel\Extended Properties\{305CA226-D286-468e-B848-2B2E8E697B74} 2");
 
-			// RFRIN-1670 Registry hacking for OK to simulate the LPD pass through feature turned on
+			// Registry hacking for OK to simulate the LPD pass through feature turned on
 			Utility.DeleteRegistryValue(@"\HKLM\SYSTEM\CurrentControlSet\Services\LPDSvc\Parameters\", "SimulatePassThrough", trace);
 
 			// Only the extension-agent entry is removed here; the SNMPAgent settings under BaseKey
@@ -387,7 +387,7 @@ namespace WelleTec.Install
 				ProductInfo.SetServiceCredentials(string.Empty, ProductInfo.Service.Production, serviceAccount);
 				// The remoting authenticator account is set only when there was no earlier install
 				// or the earlier one is before 9.3.
-				Version Rf93 = new Version("9.3.0.0");	// RFRIN-5693
+				Version Rf93 = new Version("9.3.0.0");
 				// A null existingVer counts as a new install.
 				if (existingVer == null || existingVer < Rf93)
 				{
@@ -436,7 +436,7 @@ namespace WelleTec.Install
 			}
 			else
 			{
-				// RFRIN-4506 remove remote board from DocTransport
+				// remove remote board from DocTransport
 				if (is64Bit && is2008R2)
 				{
 					// The board server list is read from the 32-bit (Wow6432Node) view of the
@@ -729,7 +729,7 @@ namespace WelleTec.Install
 					// HKCU\SOFTWARE\Microsoft\Office\Outlook\FormRegions\IPM.Note.WelleTec.Smtp
 					//	Outlook2010AddIn.SmtpAddressingRegion (REG_SZ) = =Outlook2010AddIn
 
-					// RFRIN-6980 Outlook 2010 Add-in BITNESS=32
+					// Outlook 2010 Add-in BITNESS=32
 
 					RegistryKey hkcu32 = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry64);
 
@@ -828,7 +828,7 @@ namespace WelleTec.Install
 				}
 				else
 				{
-					// RFRIN-6980 Outlook 2010 Add-in BITNESS=32
+					// Outlook 2010 Add-in BITNESS=32
 					// Same values as above, written to the 64-bit view of HKLM.
 
 					UIntPtr hkcu32 = RegUtilx64.CreateKeyLocalMachineX64(@"Software\Microsoft\Office\Outlook\AddIns\Outlook2010AddIn");
@@ -901,7 +901,7 @@ namespace WelleTec.Install
 				else
 				{
 					// 64bit Windows || 32bit Office
-					// RFRIN-6980 Outlook 2010 Add-in BITNESS=32
+					// Outlook 2010 Add-in BITNESS=32
 
 					RegistryKey hkcu32 = RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.CurrentUser, Microsoft.Win32.RegistryView.Registry64);
 					hkcu32.CreateSubKey(@"SOFTWARE\Microsoft\Office\Outlook\AddIns");
