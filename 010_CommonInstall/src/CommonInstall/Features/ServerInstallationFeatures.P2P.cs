@@ -102,7 +102,6 @@ namespace CommonInstall.Features
             protected override void OnRunMsi(MsiHelper msi, string properties, ITaskFeedback feedback)
             {
                 feedback.Message = loc.Get("ProgressMessageRemoving", "Removing RIC HTTP Receiver");
-                // Workaround EDTRELXIII-2909 & EDTRELXIII-3699
                 WelleTec.Tools.Registry.RegistryUtil.Delete(@"\HKLM\Software\AlraVia\ORCA");
                 // The same key is deleted from the 32-bit registry view and from the 64-bit one.
                 WelleTec.Tools.Registry.RegUtilx64.Delete64bitRegKey(@"Software\AlraVia\ORCA");
