@@ -185,8 +185,7 @@ namespace CommonInstall.Tasks
             msmqStatus = GetMsmqStatus();
             // Preflight only passes when an automatic install is possible; AlreadyInstalled and
             // UserMustInstall both return false here.
-            bool result = msmqStatus == MsmqStatus.WeCanInstall;
-            return result;
+            return msmqStatus == MsmqStatus.WeCanInstall;
         }
 
         /// <summary>

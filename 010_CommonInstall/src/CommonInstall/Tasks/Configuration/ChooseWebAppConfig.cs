@@ -26,9 +26,7 @@ namespace CommonInstall.Tasks.Configuration
         /// </summary>
         protected override bool OnPreflight()
         {
-            bool retVal = !Manager.Settings.IsUpgrade;
-
-            return retVal;
+            return !Manager.Settings.IsUpgrade;
         }
 
         protected override TaskVerdict OnEvaluate()
