@@ -94,9 +94,7 @@ namespace WelleTec.Install
 				DirectoryEntry w3SRoot = new DirectoryEntry("IIS://localhost/W3SVC/1/Root");
 
 
-				var anonymousUserName = w3SRoot.Children.Find(name, "IIsWebVirtualDir").Properties["AnonymousUserName"].Value.ToString();
-
-				return anonymousUserName;
+				return w3SRoot.Children.Find(name, "IIsWebVirtualDir").Properties["AnonymousUserName"].Value.ToString();
 			}
 			catch (Exception e)
 			{

@@ -282,8 +282,7 @@ namespace WelleTec.Install.Base
                 return false;
             }
             
-            bool rebootRequired = ExecutePowerShellInstall(feature, traceLog);
-            return rebootRequired;
+            return ExecutePowerShellInstall(feature, traceLog);
         }
 
         [System.Runtime.InteropServices.ComVisible(false)]
