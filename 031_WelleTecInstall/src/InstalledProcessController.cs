@@ -18,9 +18,7 @@ namespace WelleTec.Install
 			//collection down to what actually exists on the system
 			WelleTecServiceInfos serviceInfos = new WelleTecServiceInfos(welleTecServerName);
 			ProcessInfoCollection allServices = serviceInfos.GetAllInstalledServices();
-			ProcessInfoCollection existingServices = allServices.GetExistingServices();
-
-			return existingServices;
+			return allServices.GetExistingServices();
 		}
 
 		public static void Start(ProcessInfoCollection processes, TimeSpan timeout, bool restore)
