@@ -282,7 +282,7 @@ namespace WelleTec.Install {
       int iisVersion = IISVersion();
 
       //Dashboard for IIS6
-      if (iisVersion < 7) {
+      if (iisVersion < IIS_SEVEN) {
         // create the web application
         IISVirDir iisApp = new IISVirDir(name, folderDashboard);
         iisApp.EnableParentPaths = false;
@@ -369,7 +369,7 @@ namespace WelleTec.Install {
       SecurityUtils.SetDirectoryPermissions(Path.Combine(installFolder, @"WebApps\RFREST"), "NETWORK SERVICE", FileSystemRights.FullControl, AccessControlType.Allow, traceLog);
       SecurityUtils.SetFilePermissions(Path.Combine(installFolder, @"WebApps\RFREST\web.config"), "NETWORK SERVICE", FileSystemRights.FullControl, AccessControlType.Allow, traceLog);
 
-      if (IISVersion() > 7) {
+      if (IISVersion() > IIS_SEVEN) {
         SecurityUtils.SetDirectoryPermissions(Path.Combine(installFolder, @"WebApps"), IIS_7_5_AnonymousUser, FileSystemRights.FullControl, AccessControlType.Allow, traceLog);
         SecurityUtils.SetDirectoryPermissions(Path.Combine(installFolder, @"WebApps\Dashboard"), IIS_7_5_AnonymousUser, FileSystemRights.FullControl, AccessControlType.Allow, traceLog);
         SecurityUtils.SetDirectoryPermissions(Path.Combine(installFolder, @"WebApps\RFREST"), IIS_7_5_AnonymousUser, FileSystemRights.FullControl, AccessControlType.Allow, traceLog);
@@ -382,7 +382,7 @@ namespace WelleTec.Install {
     public static void UpdateDashboardConfigPermissions(string installFolder, EzTrace traceLog) {
       SecurityUtils.SetFilePermissions(Path.Combine(installFolder, @"WebApps\RFREST\web.config"), "NETWORK SERVICE", FileSystemRights.FullControl, AccessControlType.Allow, traceLog);
 
-      if (IISVersion() > 7) {
+      if (IISVersion() > IIS_SEVEN) {
         SecurityUtils.SetFilePermissions(Path.Combine(installFolder, @"WebApps\RFREST\web.config"), IIS_7_5_AnonymousUser, FileSystemRights.FullControl, AccessControlType.Allow, traceLog);
       }
     }
@@ -428,7 +428,7 @@ namespace WelleTec.Install {
 
       //IIS 6
       //
-      if (iisVersion < 7) {
+      if (iisVersion < IIS_SEVEN) {
         IISVirDir iisVirDir = new IISVirDir(name, folderXML);
         iisVirDir.EnableParentPaths = false;
         iisVirDir.Access = IISVirDir.AccessFlags.Read | IISVirDir.AccessFlags.Execute | IISVirDir.AccessFlags.Script;
@@ -537,7 +537,7 @@ namespace WelleTec.Install {
 
       // Create the web site
       //IIS 6
-      if (iisVersion < 7) {
+      if (iisVersion < IIS_SEVEN) {
         IISVirDir iisVirDirSecure = new IISVirDir(name, folderSecureDocs);
         iisVirDirSecure.DefaultDoc = "Default.aspx";
         iisVirDirSecure.Access = IISVirDir.AccessFlags.Read | IISVirDir.AccessFlags.Execute | IISVirDir.AccessFlags.Script;
@@ -869,7 +869,7 @@ namespace WelleTec.Install {
 
       // create the web application
       //IIS 6
-      if (iisVersion < 7) {
+      if (iisVersion < IIS_SEVEN) {
         IISVirDir iisVirDirWebUtil = new IISVirDir(name, folderWebUtil);
         iisVirDirWebUtil.EnableParentPaths = false;
         iisVirDirWebUtil.DefaultDoc = "Default.aspx";
@@ -976,7 +976,7 @@ namespace WelleTec.Install {
       String userName;
 
       // IIS 6
-      if (iisVersion < 7) {
+      if (iisVersion < IIS_SEVEN) {
         IISVirDir iisVirDirWebEFM = new IISVirDir(name, folderWebEFM);
         iisVirDirWebEFM.EnableParentPaths = false;
         iisVirDirWebEFM.DefaultDoc = "Default.aspx";
@@ -1065,7 +1065,7 @@ namespace WelleTec.Install {
 
       String userName;
       //IIS 6
-      if (iisVersion < 7) {
+      if (iisVersion < IIS_SEVEN) {
         IISVirDir iisVirDir = new IISVirDir(name, folderSOAP);
         iisVirDir.EnableParentPaths = false;
         iisVirDir.Access = IISVirDir.AccessFlags.Read | IISVirDir.AccessFlags.Execute | IISVirDir.AccessFlags.Script;
@@ -1151,7 +1151,7 @@ namespace WelleTec.Install {
       int iisVersion = IISVersion();
 
       //Outlook MailApp for IIS6
-      if (iisVersion < 7) {
+      if (iisVersion < IIS_SEVEN) {
         // create the web application
         IISVirDir iisApp = new IISVirDir(name, folderOutlookASP);
         iisApp.EnableParentPaths = false;
@@ -1229,7 +1229,7 @@ namespace WelleTec.Install {
 
       SecurityUtils.SetDirectoryPermissions(Path.Combine(installFolder, @"WebApps\OutlookMailApp\Logs"), userName, FileSystemRights.FullControl, AccessControlType.Allow, traceLog);
 
-      if (IISVersion() > 7) {
+      if (IISVersion() > IIS_SEVEN) {
         SecurityUtils.SetDirectoryPermissions(Path.Combine(installFolder, @"WebApps"), IIS_7_5_AnonymousUser, FileSystemRights.FullControl, AccessControlType.Allow, traceLog);
         SecurityUtils.SetDirectoryPermissions(Path.Combine(installFolder, @"WebApps\OutlookMailApp"), IIS_7_5_AnonymousUser, FileSystemRights.FullControl, AccessControlType.Allow, traceLog);
         SecurityUtils.SetFilePermissions(Path.Combine(installFolder, @"WebApps\OutlookMailApp\Config\UsersConfig.xml"), IIS_7_5_AnonymousUser, FileSystemRights.FullControl, AccessControlType.Allow, traceLog);
