@@ -89,7 +89,7 @@ namespace TaskWizard
 		{
 			// Stays -1 whenever an exception escapes the run, because the outer catch swallows it
 			// and this value is returned.
-			int exitcode = -1;
+			int exitcode = (int)TaskWizardExitCode.Error;
 			// Set before settings exist so that a failure during loading still gets an error
 			// title; RunInSandbox replaces it once OnInitialize has run.
 			this.exceptionTitleText = TaskWizardManager.defaultTitleErrorText;
@@ -118,16 +118,16 @@ namespace TaskWizard
 						}
 						if (rebootstatus == TaskWizardRebootStatus.NotRequired)
 						{
-							exitcode = 0;
+							exitcode = (int)TaskWizardExitCode.Success;
 						}
 						else
 						{
-							exitcode = 1;
+							exitcode = (int)TaskWizardExitCode.RequiresReboot;
 						}
 					}
 					catch (Exception ex)
 					{
-						exitcode = -1;
+						exitcode = (int)TaskWizardExitCode.Error;
 						this.Log.Error("Unexpected problem", ex);
 						// Rethrown so the outer handler can show the error box after the finally
 						// block has logged the final status.
