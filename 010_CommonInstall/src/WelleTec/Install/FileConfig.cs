@@ -241,9 +241,9 @@ namespace WelleTec.Install
                 if (iProcesses == 0)
                 {
                     ServiceController RfDocTransportSvc = new ServiceController("RFDOCTRANSOEM");
-                    TimeSpan RfDocTransportSvcimeout = TimeSpan.FromMilliseconds(10000);
+                    TimeSpan timeout = TimeSpan.FromMilliseconds(10000);
                     RfDocTransportSvc.Start();
-                    RfDocTransportSvc.WaitForStatus(ServiceControllerStatus.Running, RfDocTransportSvcimeout);
+                    RfDocTransportSvc.WaitForStatus(ServiceControllerStatus.Running, timeout);
                 }
             }
             catch (Exception ex)
