@@ -166,7 +166,6 @@ namespace WelleTec.Tools.UI
         Automatic
     }
 
-    //RSCD00077444
     [CLSCompliant(false)]
     [Flags()]
     public enum WindowsObjectPickerCheckbox : uint
@@ -190,7 +189,6 @@ namespace WelleTec.Tools.UI
                         WindowsObjectPickerCheckbox.Contacts,
     }
 
-    //RSCD00077444
     [CLSCompliant(false)]
     public enum WindowsObjectPickerDownlevelFilter : uint
     {
