@@ -563,7 +563,7 @@ namespace WelleTec.Tools.UI
                 // This starts at 0/0 and takes only the extents of checked roots, so the result
                 // always includes zero. With nothing checked it is 0..0, and GetScaleY then falls
                 // back to a scale of 1.
-                Extent ExtentMobilised = new Extent();
+                Extent extent = new Extent();
                 //Compute a new max that is only for the selected Y groupings
                 foreach (TreeNode tn in tvKey.Nodes)
                 {
@@ -573,17 +573,17 @@ namespace WelleTec.Tools.UI
                     if (tn.Checked && oKey != null && m_lsExtents.ContainsKey(oKey))
                     {
                         Extent extentThisGrouping = m_lsExtents[oKey] as Extent;
-                        if (extentThisGrouping.dMax > ExtentMobilised.dMax) 
+                        if (extentThisGrouping.dMax > extent.dMax) 
                         { 
-                            ExtentMobilised.dMax = extentThisGrouping.dMax;
+                            extent.dMax = extentThisGrouping.dMax;
                         }
-                        if (extentThisGrouping.dMin < ExtentMobilised.dMin)
+                        if (extentThisGrouping.dMin < extent.dMin)
                         {
-                            ExtentMobilised.dMin = extentThisGrouping.dMin; 
+                            extent.dMin = extentThisGrouping.dMin; 
                         }
                     }
                 }
-                return ExtentMobilised;
+                return extent;
             }
         }
         /// <summary>
