@@ -173,7 +173,7 @@ namespace WelleTec.Tools.UI
         /// Default top of the y range before any data is scanned, so an empty or all-zero plot
         /// still has a non-zero height to scale against.
         /// </summary>
-        private double m_dSmallestScopeHeight = (double)20;
+        private double m_dSmallestScopeHeight = 20;
         private Extent m_extent = new Extent();
         /// <summary>
         /// Per-group y extents, keyed by the grouping column's value and rebuilt by every

@@ -1724,7 +1724,7 @@ namespace WelleTec.Tools.UI
                                     // The bar runs from the value down to the bottom of the plot
                                     // area, so a negative value gives a negative height, which
                                     // FillRectangle does not draw.
-                                    bar.rect.Height = (int)((int)height - bar.rect.Y);
+                                    bar.rect.Height = (int)height - bar.rect.Y;
 
                                     bar.clr = m_lsDataColors.Contains(strDataCol) ?
                                         (Color)m_lsDataColors[strDataCol] : Color.Yellow;

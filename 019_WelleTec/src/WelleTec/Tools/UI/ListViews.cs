@@ -110,7 +110,7 @@ namespace WelleTec.Tools.UI
                     if (ListSmp.Contains(type))
                         ListSmp[type] = (int)ListSmp[type] + 1;
                     else
-                        ListSmp.Add(type, (int)1);
+                        ListSmp.Add(type, 1);
                 }
                 // SortedList keeps its keys in TypeCode order, so the smallest TypeCode seen wins.
                 // The counts are not used. With no rows the type stays String.
