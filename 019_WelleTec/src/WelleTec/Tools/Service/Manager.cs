@@ -354,7 +354,7 @@ namespace WelleTec.Tools.Service
 		{
 			// The loaded object replaces State and is handed back through tweakee, so the dialog
 			// edits the new instance.
-			State = (StateBase)StateBase.XmlDeserialize(typeState, strFilename);
+			State = StateBase.XmlDeserialize(typeState, strFilename);
 			tweakee = State;
 		}
 
