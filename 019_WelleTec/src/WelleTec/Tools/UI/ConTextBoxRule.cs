@@ -96,8 +96,7 @@ namespace WelleTec.Tools.UI
 		{
 			// For index 3, bold, and "foo", the result is {\cf3\b foo}. The space ends the control
 			// word so the text is not read as part of it.
-			string result = String.Format(@"{{\cf{0}{1} {2}}}", partStyle.colorTableIndex, partStyle.Bold ? @"\b" : string.Empty, matchPart);
-			return result;
+			return String.Format(@"{{\cf{0}{1} {2}}}", partStyle.colorTableIndex, partStyle.Bold ? @"\b" : string.Empty, matchPart);
 		}
 
 		#endregion Methods
