@@ -2112,8 +2112,7 @@ namespace WelleTec.Tools.Service
 				// When the Start value is missing, -1 is parsed. That only succeeds if
 				// ServiceStartModeEx defines -1.
 				int ival = RegistryUtil.GetValue<int>(GetServiceStartModeRegPath(), "Start", -1);
-				ServiceStartModeEx ssmex = (ServiceStartModeEx)Enum.Parse(typeof(ServiceStartModeEx), ival.ToString());
-				return ssmex;
+				return (ServiceStartModeEx)Enum.Parse(typeof(ServiceStartModeEx), ival.ToString());
 			}
 			set
 			{

@@ -105,9 +105,7 @@ namespace WelleTec.Tools.Service.Processes
         {
             // first macro %WelleTec% replaces with the path to the WelleTec installation
             string strExpanded = strExpand.Replace("%WelleTec%", this.Manager.ServiceFolder + @"\..\");
-            string strExpanded2 = Environment.ExpandEnvironmentVariables(strExpanded);
-
-            return strExpanded2;
+            return Environment.ExpandEnvironmentVariables(strExpanded);
         }
 
         private void Worker()
