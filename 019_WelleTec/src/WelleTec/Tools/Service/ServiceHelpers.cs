@@ -438,7 +438,7 @@ namespace WelleTec.Tools.Service
                 // int.Parse throws on empty, non-numeric or overflowing text; the catch below
                 // reports those cases like an out-of-range value.
                 iCommand = int.Parse(textCommand.Text);
-                if (iCommand < 128 || iCommand > 255)
+                if (iCommand < (int)ManagerCommand.FirstCustom || iCommand > (int)ManagerCommand.LastCustom)
                 {
                     // Only 128 to 255 is accepted, matching the range given in the prompt label.
                     throw new ApplicationException("Command must be between 128 and 255");

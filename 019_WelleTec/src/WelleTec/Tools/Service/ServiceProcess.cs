@@ -222,7 +222,7 @@ namespace WelleTec.Tools.Service
                 {
                     // Codes of 128 and above are custom commands and are printed as numbers. Lower
                     // codes are shown by their ManagerCommand name.
-                    string strCommand = iCommand < 128 ? ((ManagerCommand)iCommand).ToString() : iCommand.ToString();
+                    string strCommand = iCommand < (int)ManagerCommand.FirstCustom ? ((ManagerCommand)iCommand).ToString() : iCommand.ToString();
                     string strMessage = String.Format("Problem executing command '{0}'", strCommand);
                     ServiceTrace.Error(strMessage, e);
                     // Exceptions are logged and turned into false, never rethrown. The state keeps
