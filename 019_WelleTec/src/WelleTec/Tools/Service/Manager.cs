@@ -1467,8 +1467,8 @@ namespace WelleTec.Tools.Service
 				else
 				{
 					args = (string[])argsOriginal.Clone();
-					args = CommandLine.RemoveAll(args, "install", true, 2, false);
-					args = CommandLine.RemoveAll(args, "uninstall", true, 2, false);
+					args = CommandLine.RemoveAll(args, "install", true, StateBase.OptionInstallMin, false);
+					args = CommandLine.RemoveAll(args, "uninstall", true, StateBase.OptionUninstallMin, false);
 				}
 				// /assemblypath tells the installer which executable the service runs.
 				args = CommandLine.Insert(args, 0,
