@@ -420,10 +420,10 @@ namespace WelleTec.Tools.Configuration
         public static bool ChangeDisplayName(string strMachineName, string strServiceName, string strNewDisplayName, ref string strErrorMessage)
         {
             bool flag = false;
-            nint hSCManager = OpenSCManager(strMachineName, null, 0xf003f);
+            nint hSCManager = OpenSCManager(strMachineName, null, SC_MANAGER_ALL_ACCESS);
             if (hSCManager != IntPtr.Zero)
             {
-                nint hService = OpenService(hSCManager, strServiceName, 0xf003f);
+                nint hService = OpenService(hSCManager, strServiceName, SC_MANAGER_ALL_ACCESS);
                 if (hService != IntPtr.Zero)
                 {
                     // uint.MaxValue is SERVICE_NO_CHANGE and the null strings leave those fields
@@ -455,10 +455,10 @@ namespace WelleTec.Tools.Configuration
         public static bool ChangeAccount(string strMachineName, string strServiceName, ServiceCredentials creds, ref string strErrorMessage)
         {
             bool flag = false;
-            nint hSCManager = OpenSCManager(strMachineName, null, 0xf003f);
+            nint hSCManager = OpenSCManager(strMachineName, null, SC_MANAGER_ALL_ACCESS);
             if (hSCManager != IntPtr.Zero)
             {
-                nint hService = OpenService(hSCManager, strServiceName, 0xf003f);
+                nint hService = OpenService(hSCManager, strServiceName, SC_MANAGER_ALL_ACCESS);
                 if (hService != IntPtr.Zero)
                 {
                     // Only the account and password are changed; every other setting is left as
@@ -512,7 +512,7 @@ namespace WelleTec.Tools.Configuration
 
             lpBinaryPathName = Path.Combine(str5, serviceInfo.ExeName);
             lpDescription = serviceInfo.Description;
-            hSCManager = OpenSCManager(strMachineName, null, 0xf003f);
+            hSCManager = OpenSCManager(strMachineName, null, SC_MANAGER_ALL_ACCESS);
             if (hSCManager != IntPtr.Zero)
             {
                 // The database is locked while the service is checked and created; this handle is
@@ -521,7 +521,7 @@ namespace WelleTec.Tools.Configuration
                 nint hService = OpenService(hSCManager, strServiceName, 0x16);
                 if (hService == IntPtr.Zero)
                 {
-                    hService = CreateService(hSCManager, strServiceName, strDisplayname, (ServiceRights.ChangeConfig | ServiceRights.QueryStatus) | ServiceRights.Start, 0x10, ServiceBootFlag.DemandStart, ServiceError.Normal, lpBinaryPathName, null, IntPtr.Zero, null, null, null);
+                    hService = CreateService(hSCManager, strServiceName, strDisplayname, (ServiceRights.ChangeConfig | ServiceRights.QueryStatus) | ServiceRights.Start, SERVICE_WIN32_OWN_PROCESS, ServiceBootFlag.DemandStart, ServiceError.Normal, lpBinaryPathName, null, IntPtr.Zero, null, null, null);
                     if (hService == IntPtr.Zero)
                     {
                         flag = false;
@@ -574,10 +574,10 @@ namespace WelleTec.Tools.Configuration
         /// </summary>
         public static bool DeleteService(string strMachineName, string strServiceName)
         {
-            nint hSCObject = OpenSCManager(strMachineName, null, 0xf003f);
+            nint hSCObject = OpenSCManager(strMachineName, null, SC_MANAGER_ALL_ACCESS);
             if (hSCObject != IntPtr.Zero)
             {
-                nint hService = OpenService(hSCObject, strServiceName, 0xf003f);
+                nint hService = OpenService(hSCObject, strServiceName, SC_MANAGER_ALL_ACCESS);
                 if (hService != IntPtr.Zero)
                 {
                     bool flag;
@@ -614,10 +614,10 @@ namespace WelleTec.Tools.Configuration
             bool result;
             try
             {
-                intPtr = OpenSCManager(strMachineName, null, 0xf003f);
+                intPtr = OpenSCManager(strMachineName, null, SC_MANAGER_ALL_ACCESS);
                 if (intPtr != IntPtr.Zero)
                 {
-                    hService = OpenService(intPtr, strServiceName, 0xf003f);
+                    hService = OpenService(intPtr, strServiceName, SC_MANAGER_ALL_ACCESS);
                     if (hService != IntPtr.Zero)
                     {
                         result = true;
@@ -625,7 +625,7 @@ namespace WelleTec.Tools.Configuration
                     else
                     {
                         int lastWin32Error = Marshal.GetLastWin32Error();
-                        if (lastWin32Error == 1060)
+                        if (lastWin32Error == (int)ServiceErrors.ServiceDoesNotExist)
                         {
                             result = false;
                         }
