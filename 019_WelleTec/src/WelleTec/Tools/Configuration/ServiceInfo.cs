@@ -163,12 +163,12 @@ namespace WelleTec.Tools.Configuration
             {
                 try
                 {
-                    EzTrace.ProcessTrace.Verbose(string.Format("Stopping {0}", (object)this.DisplayName));
+                    EzTrace.ProcessTrace.Verbose(string.Format("Stopping {0}", this.DisplayName));
                     DateTime time = DateTime.Now + maxTime;
                     ServiceController sc = this.GetServiceAndUpdateStatus();
                     this.StatusBeforeStop = this.Status;
                     this.DoOperation(sc, ServiceControllerStatus.Stopped, ServiceControllerStatus.StopPending, time);
-                    EzTrace.ProcessTrace.Verbose(string.Format("Stopped {0}", (object)this.DisplayName));
+                    EzTrace.ProcessTrace.Verbose(string.Format("Stopped {0}", this.DisplayName));
                 }
                 catch (Exception exception)
                 {
@@ -179,14 +179,14 @@ namespace WelleTec.Tools.Configuration
                     {
                         Process[] processes = Process.GetProcessesByName("DocTransport");
                         int count = processes.Length;
-                        EzTrace.ProcessTrace.Verbose(string.Format("Cantata found {0} Processes", (object)count));
+                        EzTrace.ProcessTrace.Verbose(string.Format("Cantata found {0} Processes", count));
                         try
                         {
                             if (count > 0)
                             {
                                 for (int i = 0; i < count; i++)
                                 {
-                                    EzTrace.ProcessTrace.Verbose(string.Format("Cantata killing {0}", (object)processes[i].ProcessName));
+                                    EzTrace.ProcessTrace.Verbose(string.Format("Cantata killing {0}", processes[i].ProcessName));
                                     processes[i].Kill();
                                     Thread.Sleep(0x7d0);
                                 }
@@ -194,13 +194,13 @@ namespace WelleTec.Tools.Configuration
                         }
                         catch (Exception exception2)
                         {
-                            EzTrace.ProcessTrace.Verbose(string.Format("Cantata error killing DocTransport {0}", (object)exception2.Message));
+                            EzTrace.ProcessTrace.Verbose(string.Format("Cantata error killing DocTransport {0}", exception2.Message));
                         }
                     }
                     else
                     {
-                        EzTrace.ProcessTrace.Verbose(string.Format("Failed to stop {0}", (object)this.DisplayName));
-                        throw new ProcessException(string.Format("Unable to stop {0} ({1}): {2}", (object)base.Descriptor.Display, (object)Path.GetFileNameWithoutExtension(base.Descriptor.Exe), (object)exception.Message), base.Descriptor.Exe);
+                        EzTrace.ProcessTrace.Verbose(string.Format("Failed to stop {0}", this.DisplayName));
+                        throw new ProcessException(string.Format("Unable to stop {0} ({1}): {2}", base.Descriptor.Display, Path.GetFileNameWithoutExtension(base.Descriptor.Exe), exception.Message), base.Descriptor.Exe);
                     }
                 }
             }
@@ -218,7 +218,7 @@ namespace WelleTec.Tools.Configuration
             {
                 try
                 {
-                    EzTrace.ProcessTrace.Verbose(string.Format("Starting {0}", (object)this.DisplayName));
+                    EzTrace.ProcessTrace.Verbose(string.Format("Starting {0}", this.DisplayName));
                     DateTime time = DateTime.Now + maxTime;
                     ServiceController sc = this.GetServiceAndUpdateStatus();
                     // Starts unless this is a restore of a service that was not running before it
@@ -227,17 +227,17 @@ namespace WelleTec.Tools.Configuration
                     {
                         flag = this.DoOperation(sc, ServiceControllerStatus.Running, ServiceControllerStatus.StartPending, time);
                     }
-                    EzTrace.ProcessTrace.Verbose(string.Format("Started {0}", (object)this.DisplayName));
+                    EzTrace.ProcessTrace.Verbose(string.Format("Started {0}", this.DisplayName));
                 }
                 catch (Exception exception)
                 {
-                    EzTrace.ProcessTrace.Verbose(string.Format("Failed to start {0}", (object)this.DisplayName));
+                    EzTrace.ProcessTrace.Verbose(string.Format("Failed to start {0}", this.DisplayName));
                     string message = exception.Message;
                     if (exception.InnerException != null)
                     {
                         message = message + "\n" + exception.InnerException.Message;
                     }
-                    throw new ProcessException(string.Format("Unable to start {0} ({1}): {2}", (object)base.Descriptor.Display, (object)Path.GetFileNameWithoutExtension(base.Descriptor.Exe), (object)message), base.Descriptor.Exe);
+                    throw new ProcessException(string.Format("Unable to start {0} ({1}): {2}", base.Descriptor.Display, Path.GetFileNameWithoutExtension(base.Descriptor.Exe), message), base.Descriptor.Exe);
                 }
             }
             return flag;
@@ -261,7 +261,7 @@ namespace WelleTec.Tools.Configuration
             }
             catch (Exception exception)
             {
-                throw new ProcessException(string.Format("Unable to determine status of {0} ({1}): {2}", (object)base.Descriptor.Display, (object)Path.GetFileNameWithoutExtension(base.Descriptor.Exe), (object)exception.Message), base.Descriptor.Exe);
+                throw new ProcessException(string.Format("Unable to determine status of {0} ({1}): {2}", base.Descriptor.Display, Path.GetFileNameWithoutExtension(base.Descriptor.Exe), exception.Message), base.Descriptor.Exe);
             }
             return serviceController;
         }
@@ -274,7 +274,7 @@ namespace WelleTec.Tools.Configuration
             }
             catch (Exception exception)
             {
-                throw new ProcessException(string.Format("Unable to check status of {0} ({1}): {2}", (object)base.Descriptor.Display, (object)Path.GetFileNameWithoutExtension(base.Descriptor.Exe), (object)exception.Message), base.Descriptor.Exe);
+                throw new ProcessException(string.Format("Unable to check status of {0} ({1}): {2}", base.Descriptor.Display, Path.GetFileNameWithoutExtension(base.Descriptor.Exe), exception.Message), base.Descriptor.Exe);
             }
         }
 
@@ -435,13 +435,13 @@ namespace WelleTec.Tools.Configuration
                     else
                     {
                         Win32Exception exception = new Win32Exception(Marshal.GetLastWin32Error());
-                        strErrorMessage = string.Format("Unable to change service displayname: {0}", (object)exception.Message);
+                        strErrorMessage = string.Format("Unable to change service displayname: {0}", exception.Message);
                     }
                     CloseServiceHandle(hService);
                 }
                 else
                 {
-                    strErrorMessage = string.Format("Unable to change service displayname because the service '{0}' could not be opened.", (object)strServiceName);
+                    strErrorMessage = string.Format("Unable to change service displayname because the service '{0}' could not be opened.", strServiceName);
                 }
                 CloseServiceHandle(hSCManager);
             }
@@ -475,13 +475,13 @@ namespace WelleTec.Tools.Configuration
                     else
                     {
                         Win32Exception exception = new Win32Exception(Marshal.GetLastWin32Error());
-                        strErrorMessage = string.Format("Unable to change service account: {0}", (object)exception.Message);
+                        strErrorMessage = string.Format("Unable to change service account: {0}", exception.Message);
                     }
                     CloseServiceHandle(hService);
                 }
                 else
                 {
-                    strErrorMessage = string.Format("Unable to change service account because the service '{0}' could not be opened.", (object)strServiceName);
+                    strErrorMessage = string.Format("Unable to change service account because the service '{0}' could not be opened.", strServiceName);
                 }
                 CloseServiceHandle(hSCManager);
             }
