@@ -121,12 +121,12 @@ namespace WelleTec.Tools.Configuration
                     // The first wait for the goal is capped at 10 seconds, or less if the deadline
                     // is sooner. For example, with 4 seconds left the cap becomes those 4 seconds.
                     DateTime now = DateTime.Now;
-                    DateTime time2 = now.AddSeconds(10.0);
-                    if (time2 > dtEndTime)
+                    DateTime dtFirstWaitEnd = now.AddSeconds(10.0);
+                    if (dtFirstWaitEnd > dtEndTime)
                     {
-                        time2 = dtEndTime;
+                        dtFirstWaitEnd = dtEndTime;
                     }
-                    while ((sc.Status != goalStatus) && (DateTime.Now < time2))
+                    while ((sc.Status != goalStatus) && (DateTime.Now < dtFirstWaitEnd))
                     {
                         Thread.Sleep(250);
                         sc.Refresh();
@@ -296,27 +296,27 @@ namespace WelleTec.Tools.Configuration
                 installer.Account = serviceCredentials.Auth;
                 installer.Username = serviceCredentials.UsernameResolved;
                 installer.Password = serviceCredentials.PasswordResolved;
-                ServiceInstallerEx installer2 = new ServiceInstallerEx();
-                installer2.ServiceName = base.Descriptor.Name;
-                installer2.StartType = base.Descriptor.StartMode;
-                installer2.DisplayName = base.Descriptor.Display;
-                installer2.ServicesDependedOn = this.depends;
-                installer2.Description = base.Descriptor.Description;
+                ServiceInstallerEx serviceInstaller = new ServiceInstallerEx();
+                serviceInstaller.ServiceName = base.Descriptor.Name;
+                serviceInstaller.StartType = base.Descriptor.StartMode;
+                serviceInstaller.DisplayName = base.Descriptor.Display;
+                serviceInstaller.ServicesDependedOn = this.depends;
+                serviceInstaller.Description = base.Descriptor.Description;
                 // Add failure actions to all services.
-                installer2.FailureActions.Add(new FailureAction(RecoverAction.Restart, 60000));
-                Installer installer3 = new Installer();
-                installer3.Installers.Add(installer2);
-                installer3.Installers.Add(installer);
-                TransactedInstaller installer4 = new TransactedInstaller();
-                installer4.Installers.Add(installer3);
-                installer4.Context = new InstallContext(null, args);
+                serviceInstaller.FailureActions.Add(new FailureAction(RecoverAction.Restart, 60000));
+                Installer parentInstaller = new Installer();
+                parentInstaller.Installers.Add(serviceInstaller);
+                parentInstaller.Installers.Add(installer);
+                TransactedInstaller transactedInstaller = new TransactedInstaller();
+                transactedInstaller.Installers.Add(parentInstaller);
+                transactedInstaller.Context = new InstallContext(null, args);
                 if (install)
                 {
-                    installer4.Install(new Hashtable());
+                    transactedInstaller.Install(new Hashtable());
                 }
                 else
                 {
-                    installer4.Uninstall(null);
+                    transactedInstaller.Uninstall(null);
                 }
             }
             catch (Exception exception)
@@ -503,14 +503,14 @@ namespace WelleTec.Tools.Configuration
             nint lpdwTagId = IntPtr.Zero;
             nint hSCManager = IntPtr.Zero;
             string pathKey = $"\\\\{strMachineName}\\HKLM\\Software\\WelleTec\\Install";
-            string str5=RegistryUtil.GetValue<string>(pathKey, "InstallDir", "");
+            string installDir=RegistryUtil.GetValue<string>(pathKey, "InstallDir", "");
             string lpBinaryPathName = "";
             string lpDescription = "";
             // Only SAPConnector gives an executable name and description; other types leave them
             // null.
             var serviceInfo = new RfServiceInfo(serviceType);
 
-            lpBinaryPathName = Path.Combine(str5, serviceInfo.ExeName);
+            lpBinaryPathName = Path.Combine(installDir, serviceInfo.ExeName);
             lpDescription = serviceInfo.Description;
             hSCManager = OpenSCManager(strMachineName, null, SC_MANAGER_ALL_ACCESS);
             if (hSCManager != IntPtr.Zero)
@@ -610,14 +610,14 @@ namespace WelleTec.Tools.Configuration
         /// </summary>
         public static bool DoesServiceExist(string strMachineName, string strServiceName)
         {
-            nint intPtr = IntPtr.Zero; nint hService = IntPtr.Zero;
+            nint hSCManager = IntPtr.Zero; nint hService = IntPtr.Zero;
             bool result;
             try
             {
-                intPtr = OpenSCManager(strMachineName, null, SC_MANAGER_ALL_ACCESS);
-                if (intPtr != IntPtr.Zero)
+                hSCManager = OpenSCManager(strMachineName, null, SC_MANAGER_ALL_ACCESS);
+                if (hSCManager != IntPtr.Zero)
                 {
-                    hService = OpenService(intPtr, strServiceName, SC_MANAGER_ALL_ACCESS);
+                    hService = OpenService(hSCManager, strServiceName, SC_MANAGER_ALL_ACCESS);
                     if (hService != IntPtr.Zero)
                     {
                         result = true;
@@ -642,9 +642,9 @@ namespace WelleTec.Tools.Configuration
             }
             finally
             {
-                if (intPtr != IntPtr.Zero)
+                if (hSCManager != IntPtr.Zero)
                 {
-                    CloseServiceHandle(intPtr);
+                    CloseServiceHandle(hSCManager);
                 }
                 if (hService != IntPtr.Zero)
                 {
