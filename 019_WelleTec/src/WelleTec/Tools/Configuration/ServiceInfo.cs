@@ -500,7 +500,7 @@ namespace WelleTec.Tools.Configuration
         public static bool InstallService(ProductInfo.Service serviceType, string strMachineName, string strServiceName, string strDisplayname)
         {
             bool flag = true;
-            nint lpdwTagId = IntPtr.Zero;
+            nint scLock = IntPtr.Zero;
             nint hSCManager = IntPtr.Zero;
             string pathKey = $"\\\\{strMachineName}\\HKLM\\Software\\WelleTec\\Install";
             string installDir=RegistryUtil.GetValue<string>(pathKey, "InstallDir", "");
@@ -517,7 +517,7 @@ namespace WelleTec.Tools.Configuration
             {
                 // The database is locked while the service is checked and created; this handle is
                 // what gets passed to UnlockServiceDatabase.
-                lpdwTagId = LockServiceDatabase(hSCManager);
+                scLock = LockServiceDatabase(hSCManager);
                 nint hService = OpenService(hSCManager, strServiceName, 0x16);
                 if (hService == IntPtr.Zero)
                 {
@@ -527,10 +527,10 @@ namespace WelleTec.Tools.Configuration
                         flag = false;
                     }
                 }
-                if (lpdwTagId != IntPtr.Zero)
+                if (scLock != IntPtr.Zero)
                 {
-                    UnlockServiceDatabase(lpdwTagId);
-                    lpdwTagId = IntPtr.Zero;
+                    UnlockServiceDatabase(scLock);
+                    scLock = IntPtr.Zero;
                 }
                 CloseServiceHandle(hSCManager);
                 hSCManager = IntPtr.Zero;
