@@ -232,8 +232,7 @@ namespace WelleTec.Tools.Registry
         [CLSCompliant(false)]
         public static int SetValue_String_X64(UIntPtr hKey, string name, string value)
         {
-            int ret = RegSetValueEx(hKey, name, 0, RegistryValueKind.String, value, value.Length);
-            return ret;
+            return RegSetValueEx(hKey, name, 0, RegistryValueKind.String, value, value.Length);
         }
 
         [CLSCompliant(false)]
