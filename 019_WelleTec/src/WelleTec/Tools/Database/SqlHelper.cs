@@ -403,8 +403,7 @@ namespace WelleTec.Tools.Database
             int pos = serverName.IndexOf('\\');
             // The value is returned unchanged when there is no backslash, or when the backslash is
             // the first character.
-            string ret = pos <= 0 ? serverName : serverName.Substring(0, pos);
-            return ret;
+            return pos <= 0 ? serverName : serverName.Substring(0, pos);
         }
 
         public static int StartLocalServers(IEnumerable<string> servers, TimeSpan timeout)
