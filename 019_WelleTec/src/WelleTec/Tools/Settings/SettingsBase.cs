@@ -99,8 +99,7 @@ namespace WelleTec.Tools.Settings
         /// <returns></returns>
         public virtual bool Compare(string regKeyPath)
         {
-            bool retVal = RegSerialize(regKeyPath, SerializeAttribute.Mode.Compare);
-            return retVal;
+            return RegSerialize(regKeyPath, SerializeAttribute.Mode.Compare);
         }
 
         public virtual bool Refresh()
