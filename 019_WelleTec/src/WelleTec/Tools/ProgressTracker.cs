@@ -313,8 +313,7 @@ namespace WelleTec.Tools.UI
                 percentage = minPercentage;
             }
 
-            int final = (int)Math.Round(percentage);
-            return final;
+            return (int)Math.Round(percentage);
         }
 
         int CalculatePercentage(int ticks)
@@ -341,8 +340,7 @@ namespace WelleTec.Tools.UI
                 percentage = minPercentage;
             }
 
-            int final = (int)Math.Round(percentage);
-            return final;
+            return (int)Math.Round(percentage);
         }
 
         /// <summary>
@@ -351,8 +349,7 @@ namespace WelleTec.Tools.UI
         static int Interpolate(int val1, int val2, int percent)
         {
             float diff = val2 - val1;
-            int final = (int)Math.Round(val1 + diff * (percent / 100F));
-            return final;
+            return (int)Math.Round(val1 + diff * (percent / 100F));
         }
 
         public float StartingPercentage
