@@ -271,13 +271,13 @@ namespace WelleTec.Tools.Diagnostics {
         public IEnumerator<T> GetEnumerator() {
             // Counts down from Count, so an empty buffer yields nothing even though head and tail
             // both point at a slot.
-            int informationallyValuableItems = this.count;
+            int remaining = this.count;
             // First pass runs from tail to the array end; the second wraps to slot 0 for any items
             // still left.
-            for(int i = this.tail; i < this.buffer.Length && informationallyValuableItems > 0; i++, informationallyValuableItems--) { 
+            for(int i = this.tail; i < this.buffer.Length && remaining > 0; i++, remaining--) { 
                 yield return this.buffer[i];
             }            
-            for(int i = 0; informationallyValuableItems > 0; i++, informationallyValuableItems--) {
+            for(int i = 0; remaining > 0; i++, remaining--) {
                 yield return this.buffer[i];
             }
         }
