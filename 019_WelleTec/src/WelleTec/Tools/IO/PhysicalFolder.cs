@@ -104,14 +104,14 @@ namespace WelleTec.Tools.IO {
             // hashed folder the base folder is returned, so callers cannot tell a miss from a file
             // stored flat.
             var folder = GetHashedFolder(filename, specialLocation);
-            string bitiPath = System.IO.Path.GetFileName(filename);
+            string justFilename = System.IO.Path.GetFileName(filename);
  
-            if (string.CompareOrdinal(bitiPath, Path.GetFileNameWithoutExtension(filename)) == 0)
+            if (string.CompareOrdinal(justFilename, Path.GetFileNameWithoutExtension(filename)) == 0)
             {
-                bitiPath += ".301";
+                justFilename += ".301";
             }
 
-            string fullfilename = !string.IsNullOrEmpty(bitiPath) ? (Path.Combine(folder, bitiPath)) : "";
+            string fullfilename = !string.IsNullOrEmpty(justFilename) ? (Path.Combine(folder, justFilename)) : "";
             if (!System.IO.File.Exists(fullfilename))
                 return this.physicalFolder;
 
