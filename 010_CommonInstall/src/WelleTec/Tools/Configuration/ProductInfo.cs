@@ -822,16 +822,16 @@ namespace WelleTec.Tools.Configuration
 						//HKEY_LOCAL_MACHINE\SOFTWARE\WelleTec\Version == 0x720000
 						//Note: 7.20 is 7.32 if it's read as a number not a string
 
-						int majority = RegistryUtil.GetValue<int>(strInstallKey, "Version", 0);
-						string majorityHex = majority.ToString("X");
+						int major = RegistryUtil.GetValue<int>(strInstallKey, "Version", 0);
+						string majorHex = major.ToString("X");
 
 						// Force base 10
-						majority = int.Parse(majorityHex);
+						major = int.Parse(majorHex);
 
-						int minority = RegistryUtil.GetValue<int>(strInstallKey, "MinorVersion", 0);
-						if (minority > 40)
+						int minor = RegistryUtil.GetValue<int>(strInstallKey, "MinorVersion", 0);
+						if (minor > 40)
 						{
-							minority = minority / 16; //Gets us from 96 to 6
+							minor = minor / 16; //Gets us from 96 to 6
 						}
 
 						// Get Fix Pack and Hot Fix numbers
@@ -870,7 +870,7 @@ namespace WelleTec.Tools.Configuration
 							else
 							{
 								// Build from those major/minor numbers and use them
-								vReturn = new Version(majority, minority, iPack, iFix);
+								vReturn = new Version(major, minor, iPack, iFix);
 							}
 						}
 					}
