@@ -226,7 +226,7 @@ namespace WelleTec.Tools
                         try
                         {
                             SqlCommand command = new SqlCommand("INSERT INTO Globalization (Namespace, LocKey, IsoLanguageName, Data) Values(@ModuleKey, @LocKey, @CultureName, @Data)", connection);
-                            //case 6571 - need to insert in default... ok since defaults are enforced on fetch
+                            //need to insert in default... ok since defaults are enforced on fetch
                             command.Parameters.AddWithValue("@ModuleKey", moduleKey);
                             command.Parameters.AddWithValue("@LocKey", key);
                             // The row is stored under DefaultCultureName, not under culture.Name.
