@@ -36,7 +36,7 @@ namespace WelleTec.Tools.Validation
       if (PropertyToValidate.Type == typeof(Int32))
       {
         int val = Convert.ToInt32(PropertyToValidate.Value);
-        int initVal = (this.initValue == null) ? (int)0 : Convert.ToInt32(this.initValue);
+        int initVal = (this.initValue == null) ? 0 : Convert.ToInt32(this.initValue);
         return Validation.IsRequiredValid(val, initVal);
       }
       else if (PropertyToValidate.Type == typeof(Byte))
@@ -54,32 +54,32 @@ namespace WelleTec.Tools.Validation
       else if (PropertyToValidate.Type == typeof(DateTime))
       {
         DateTime val = Convert.ToDateTime(PropertyToValidate.Value);
-        DateTime initVal = (this.initValue == null) ? (DateTime)new DateTime() : Convert.ToDateTime(this.initValue);
+        DateTime initVal = (this.initValue == null) ? new DateTime() : Convert.ToDateTime(this.initValue);
         return Validation.IsRequiredValid(val, initVal);
       }
       else if (PropertyToValidate.Type == typeof(decimal))
       {
         decimal val = Convert.ToDecimal(PropertyToValidate.Value);
-        decimal initVal = (this.initValue == null) ? (decimal)0 : Convert.ToDecimal(this.initValue);
+        decimal initVal = (this.initValue == null) ? 0 : Convert.ToDecimal(this.initValue);
         return Validation.IsRequiredValid(val, initVal);
       }
       else if (PropertyToValidate.Type == typeof(float))
       {
         float val = Convert.ToSingle(PropertyToValidate.Value);
-        float initVal = (this.initValue == null) ? (float)0 : Convert.ToSingle(this.initValue);
+        float initVal = (this.initValue == null) ? 0 : Convert.ToSingle(this.initValue);
         return Validation.IsRequiredValid(val, initVal);
       }
       else if (PropertyToValidate.Type == typeof(double))
       {
         double val = Convert.ToDouble(PropertyToValidate.Value);
-        double initVal = (this.initValue == null) ? (double)0 : Convert.ToDouble(this.initValue);
+        double initVal = (this.initValue == null) ? 0 : Convert.ToDouble(this.initValue);
         return Validation.IsRequiredValid(val, initVal);
       }
       else if (PropertyToValidate.Type == typeof(Guid))
       {
         // The value goes through its string form, so a Guid or a Guid-formatted string both work.
         Guid val = new Guid(PropertyToValidate.Value.ToString());
-        Guid initVal = (this.initValue == null) ? (Guid)new Guid() : new Guid(this.initValue);
+        Guid initVal = (this.initValue == null) ? new Guid() : new Guid(this.initValue);
         return Validation.IsRequiredValid(val, initVal);
       }
       else if (PropertyToValidate.Type == typeof(string))
