@@ -601,7 +601,7 @@ namespace WelleTec.Tools.Diagnostics
 
                 // Associated the line to the listview this way we can report data accurately in the list box if there's a filter
                 //  applied
-                item.Tag = (EzTraceLine)line;
+                item.Tag = line;
             }
             else
             {
