@@ -27,7 +27,7 @@ namespace WelleTec.Tools.Web
                 null
             );
 
-        public IisServiceInfo() : this((string)null) { }
+        public IisServiceInfo() : this(null) { }
         public IisServiceInfo(string computer)
             : base(
             MyDescriptor,
