@@ -240,9 +240,8 @@ namespace WelleTec.Tools.Registry
         {
             // The DWORD is written from a 4-byte unmanaged buffer, which is freed right after the
             // call.
-            int val = (int)value;
             System.IntPtr ptrData = System.Runtime.InteropServices.Marshal.AllocHGlobal(4);
-            System.Runtime.InteropServices.Marshal.WriteInt32(ptrData, 0, val);
+            System.Runtime.InteropServices.Marshal.WriteInt32(ptrData, 0, value);
 
             int ret = RegSetValueEx(hKey, name, 0, RegistryValueKind.DWord, ptrData, 4);
 
