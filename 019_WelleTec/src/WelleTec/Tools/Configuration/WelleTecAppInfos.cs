@@ -19,7 +19,7 @@ namespace WelleTec.Tools.Configuration
         {
             get
             {
-                return new ApplicationInfo(@"%welletec%\Client\fuw32.exe", "WelleTec FaxUtil", "AlraVia", null, 0x1388, 0x3e8);
+                return new ApplicationInfo(@"%welletec%\Client\fuw32.exe", "WelleTec FaxUtil", "AlraVia", null, 5000, 1000);
             }
         }
 
@@ -27,7 +27,7 @@ namespace WelleTec.Tools.Configuration
         {
             get
             {
-                return new ApplicationInfo(@"%welletec%\Client\RFViewer.exe", "WelleTec FaxViewer", "AlraVia", null, 0x1388, 0x3e8);
+                return new ApplicationInfo(@"%welletec%\Client\RFViewer.exe", "WelleTec FaxViewer", "AlraVia", null, 5000, 1000);
             }
         }
 
@@ -35,7 +35,7 @@ namespace WelleTec.Tools.Configuration
         {
             get
             {
-                return new ApplicationInfo(@"%welletec%\Client\efm.exe", "WelleTec Enterprise Fax Manager", "AlraVia", null, 0x13ec, 0x44c);
+                return new ApplicationInfo(@"%welletec%\Client\efm.exe", "WelleTec Enterprise Fax Manager", "AlraVia", null, 5100, 1100);
             }
         }
 
@@ -43,7 +43,7 @@ namespace WelleTec.Tools.Configuration
         {
             get
             {
-                return new ApplicationInfo(@"%welletec%\Client\faxctrl.exe", "WelleTec Print Driver (Fax Control)", "AlraVia", null, 0x1450, 0x4b0);
+                return new ApplicationInfo(@"%welletec%\Client\faxctrl.exe", "WelleTec Print Driver (Fax Control)", "AlraVia", null, 5200, 1200);
             }
         }
 
@@ -51,7 +51,7 @@ namespace WelleTec.Tools.Configuration
         {
             get
             {
-                return new ApplicationInfo(@"%welletec%\EDC\edcmon.exe", "WelleTec EDC Monitor", "AlraVia", "EDCMON", 0x14b4, 0x514);
+                return new ApplicationInfo(@"%welletec%\EDC\edcmon.exe", "WelleTec EDC Monitor", "AlraVia", "EDCMON", 5300, 1300);
             }
         }
     }
