@@ -188,7 +188,7 @@ namespace WelleTec.Tools.Configuration
                                 {
                                     EzTrace.ProcessTrace.Verbose(string.Format("Cantata killing {0}", processes[i].ProcessName));
                                     processes[i].Kill();
-                                    Thread.Sleep(0x7d0);
+                                    Thread.Sleep(2000);
                                 }
                             }
                         }
