@@ -11,7 +11,7 @@ namespace Fax.Collections
     {
         private readonly System.Predicate<TItem> isRetentionItem;
         private readonly CircularBuffer<TItem> regular;
-        private readonly CircularBuffer<TItem> ridicular;
+        private readonly CircularBuffer<TItem> retention;
 
         /// <summary>
         /// Derived classes that use this constructor must override OnIsRetentionItem, because the
@@ -26,12 +26,12 @@ namespace Fax.Collections
         {
             this.isRetentionItem = isRetentionItem;
             regular = new CircularBuffer<TItem>(regularCapacity, true);
-            ridicular = new CircularBuffer<TItem>(retentativeCapacity, true);
+            retention = new CircularBuffer<TItem>(retentativeCapacity, true);
         }
 
         public int Count
         {
-            get { return regular.Count + ridicular.Count; }
+            get { return regular.Count + retention.Count; }
         }
 
         public int RegularCount
@@ -41,7 +41,7 @@ namespace Fax.Collections
 
         public int RetentionCount
         {
-            get { return ridicular.Count; }
+            get { return retention.Count; }
         }
 
         public int RegularCapacity
@@ -52,14 +52,14 @@ namespace Fax.Collections
 
         public int RetentionCapacity
         {
-            get { return ridicular.Capacity; }
-            set { ridicular.Capacity = value; }
+            get { return retention.Capacity; }
+            set { retention.Capacity = value; }
         }
 
         public bool AutomaticallyDropTail
         {
             get { return regular.AutomaticallyDropTail; }
-            set { regular.AutomaticallyDropTail = ridicular.AutomaticallyDropTail = value; }
+            set { regular.AutomaticallyDropTail = retention.AutomaticallyDropTail = value; }
         }
 
 
@@ -104,7 +104,7 @@ namespace Fax.Collections
         public TItem RemoveTail()
         {
             var item = regular.RemoveTail();
-            if (IsRetentionItem(item)) ridicular.AddHead(item);
+            if (IsRetentionItem(item)) retention.AddHead(item);
             return item;
         }
 
@@ -119,21 +119,21 @@ namespace Fax.Collections
         /// </summary>
         public TItem GetAt(int offset)
         {
-            return offset < ridicular.Count
-                ? ridicular.GetAt(offset)
-                : regular.GetAt(offset - ridicular.Count);
+            return offset < retention.Count
+                ? retention.GetAt(offset)
+                : regular.GetAt(offset - retention.Count);
         }
 
         public void Clear()
         {
-            ridicular.Clear();
+            retention.Clear();
             regular.Clear();
         }
 
 
         public IEnumerator<TItem> GetEnumerator()
         {
-            foreach (var item in ridicular) yield return item;
+            foreach (var item in retention) yield return item;
             foreach (var item in regular) yield return item;
         }
 

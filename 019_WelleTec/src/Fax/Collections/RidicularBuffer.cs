@@ -12,7 +12,7 @@ namespace Fax.Collections
    {
       private readonly Predicate<TItem> isRetentionItem;
       private readonly CircularBuffer<TItem> regular;
-      private readonly CircularBuffer<TItem> ridicular;
+      private readonly CircularBuffer<TItem> retention;
 
       /// <summary>
       /// Passes a null predicate, so a derived class must override OnIsRetentionItem or RemoveTail
@@ -26,14 +26,14 @@ namespace Fax.Collections
       {
          this.isRetentionItem = isRetentionItem;
          regular = new CircularBuffer<TItem>(regularCapacity, true);
-         ridicular = new CircularBuffer<TItem>(retentativeCapacity, true);
+         retention = new CircularBuffer<TItem>(retentativeCapacity, true);
       }
 
-      public int Count => regular.Count + ridicular.Count;
+      public int Count => regular.Count + retention.Count;
 
       public int RegularCount => regular.Count;
 
-      public int RetentionCount => ridicular.Count;
+      public int RetentionCount => retention.Count;
 
       public int RegularCapacity
       {
@@ -43,15 +43,15 @@ namespace Fax.Collections
 
       public int RetentionCapacity
       {
-         get => ridicular.Capacity;
-         set => ridicular.Capacity = value;
+         get => retention.Capacity;
+         set => retention.Capacity = value;
       }
 
       public bool AutomaticallyDropTail
       {
          get => regular.AutomaticallyDropTail;
          // Setting this updates both tiers, but the getter reads only the regular tier.
-         set => regular.AutomaticallyDropTail = ridicular.AutomaticallyDropTail = value;
+         set => regular.AutomaticallyDropTail = retention.AutomaticallyDropTail = value;
       }
 
       public void AddHead(TItem item)
@@ -92,7 +92,7 @@ namespace Fax.Collections
          var item = regular.RemoveTail();
          if (IsRetentionItem(item))
          {
-            ridicular.AddHead(item);
+            retention.AddHead(item);
          }
          return item;
       }
@@ -106,25 +106,25 @@ namespace Fax.Collections
       {
          // Offsets 0 to RetentionCount-1 address retained items and later offsets map into the
          // regular tier. With 2 retained items, offset 5 reads regular[3].
-         if (offset < ridicular.Count)
+         if (offset < retention.Count)
          {
-            return ridicular.GetAt(offset);
+            return retention.GetAt(offset);
          }
          else
          {
-            return regular.GetAt(offset - ridicular.Count);
+            return regular.GetAt(offset - retention.Count);
          }
       }
 
       public void Clear()
       {
-         ridicular.Clear();
+         retention.Clear();
          regular.Clear();
       }
 
       public IEnumerator<TItem> GetEnumerator()
       {
-         foreach (var item in ridicular)
+         foreach (var item in retention)
          {
             yield return item;
          }
