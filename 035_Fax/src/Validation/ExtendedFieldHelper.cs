@@ -39,7 +39,7 @@ namespace Fax.Validation
                     && testBytes[2] == stateIPBytes[2] &&
                     testBytes[3] == stateIPBytes[3])
                 {
-                    return new Exception((string)(LocalizedResource<string>)new LocalizedString(typeof(FieldHelper), "AddressOverlap", "The {0} entered conflicts with the restricted network range.", new object[] { description }));
+                    return new Exception((string)new LocalizedString(typeof(FieldHelper), "AddressOverlap", "The {0} entered conflicts with the restricted network range.", new object[] { description }));
                 }
             }
             catch (NullReferenceException)
@@ -55,7 +55,7 @@ namespace Fax.Validation
         {
             if (Path.IsPathRooted(value))
             {
-                return new Exception((string)(LocalizedResource<string>)new LocalizedString(typeof(FieldHelper), "RootedPath", "{0} must be relative.  It cannot have a root.", new object[] { description }));
+                return new Exception((string)new LocalizedString(typeof(FieldHelper), "RootedPath", "{0} must be relative.  It cannot have a root.", new object[] { description }));
             }
             return null;
         }
@@ -65,7 +65,7 @@ namespace Fax.Validation
         {
             if (!Path.IsPathRooted(value))
             {
-                return new Exception((string)(LocalizedResource<string>)new LocalizedString(typeof(FieldHelper), "UnrootedPath", "{0} must have a root.  It cannot be relative.", new object[] { description }));
+                return new Exception((string)new LocalizedString(typeof(FieldHelper), "UnrootedPath", "{0} must have a root.  It cannot be relative.", new object[] { description }));
             }
             return null;
         }
@@ -76,7 +76,7 @@ namespace Fax.Validation
             // Any volume separator counts, wherever it appears in the string.
             if (value.IndexOf(Path.VolumeSeparatorChar) != -1)
             {
-                return new Exception((string)(LocalizedResource<string>)new LocalizedString(typeof(FieldHelper), "PathWithDriveLetter", "{0} must not contain a drive letter specification and cannot contain the character {1}", new object[] { description, Path.VolumeSeparatorChar }));
+                return new Exception((string)new LocalizedString(typeof(FieldHelper), "PathWithDriveLetter", "{0} must not contain a drive letter specification and cannot contain the character {1}", new object[] { description, Path.VolumeSeparatorChar }));
             }
             return null;
         }
@@ -86,7 +86,7 @@ namespace Fax.Validation
         {
             if (!File.Exists(value))
             {
-                return new Exception((string)(LocalizedResource<string>)new LocalizedString(typeof(FieldHelper), "FilePathDoesNotExist", "{0} must refer to an existing file.", new object[] { description }));
+                return new Exception((string)new LocalizedString(typeof(FieldHelper), "FilePathDoesNotExist", "{0} must refer to an existing file.", new object[] { description }));
             }
             return null;
         }
@@ -96,7 +96,7 @@ namespace Fax.Validation
         {
             if (!Directory.Exists(value))
             {
-                return new Exception((string)(LocalizedResource<string>)new LocalizedString(typeof(FieldHelper), "FolderPathDoesNotExist", "{0} must refer to an existing folder.", new object[] { description }));
+                return new Exception((string)new LocalizedString(typeof(FieldHelper), "FolderPathDoesNotExist", "{0} must refer to an existing folder.", new object[] { description }));
             }
             return null;
         }

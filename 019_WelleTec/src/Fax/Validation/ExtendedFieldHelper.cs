@@ -43,7 +43,7 @@ namespace Fax.Validation
                     ipBytes[2] == restrictedBytes[2] &&
                     ipBytes[3] == restrictedBytes[3])
                 {
-                    return new Exception((string)(LocalizedResource<string>)new LocalizedString(typeof(FieldHelper), "AddressOverlap", "The {0} entered conflicts with the restricted network range.", description));
+                    return new Exception((string)new LocalizedString(typeof(FieldHelper), "AddressOverlap", "The {0} entered conflicts with the restricted network range.", description));
                 }
             }
             catch (NullReferenceException)
@@ -59,7 +59,7 @@ namespace Fax.Validation
         public static Exception ValidatePathNotRooted(string value, string description)
         {
             return Path.IsPathRooted(value)
-            ? new Exception((string)(LocalizedResource<string>)new LocalizedString(typeof(FieldHelper), "RootedPath", "{0} must be relative.  It cannot have a root.", description))
+            ? new Exception((string)new LocalizedString(typeof(FieldHelper), "RootedPath", "{0} must be relative.  It cannot have a root.", description))
             : null;
         }
 
@@ -67,7 +67,7 @@ namespace Fax.Validation
         public static Exception ValidatePathRooted(string value, string description)
         {
             return !Path.IsPathRooted(value)
-            ? new Exception((string)(LocalizedResource<string>)new LocalizedString(typeof(FieldHelper), "UnrootedPath", "{0} must have a root.  It cannot be relative.", description))
+            ? new Exception((string)new LocalizedString(typeof(FieldHelper), "UnrootedPath", "{0} must have a root.  It cannot be relative.", description))
             : null;
         }
 
@@ -78,7 +78,7 @@ namespace Fax.Validation
             // position.
             int index = value.IndexOf(Path.VolumeSeparatorChar);
             return index != -1
-            ? new Exception((string)(LocalizedResource<string>)new LocalizedString(typeof(FieldHelper), "PathWithDriveLetter", "{0} must not contain a drive letter specification and cannot contain the character {1}",
+            ? new Exception((string)new LocalizedString(typeof(FieldHelper), "PathWithDriveLetter", "{0} must not contain a drive letter specification and cannot contain the character {1}",
                 description, Path.VolumeSeparatorChar))
             : null;
         }
@@ -87,7 +87,7 @@ namespace Fax.Validation
         public static Exception ValidateFilePathExists(string value, string description)
         {
             return !File.Exists(value)
-            ? new Exception((string)(LocalizedResource<string>)new LocalizedString(typeof(FieldHelper), "FilePathDoesNotExist", "{0} must refer to an existing file.", description))
+            ? new Exception((string)new LocalizedString(typeof(FieldHelper), "FilePathDoesNotExist", "{0} must refer to an existing file.", description))
             : null;
         }
 
@@ -95,7 +95,7 @@ namespace Fax.Validation
         public static Exception ValidateFolderPathExists(string value, string description)
         {
             return !Directory.Exists(value)
-            ? new Exception((string)(LocalizedResource<string>)new LocalizedString(typeof(FieldHelper), "FolderPathDoesNotExist", "{0} must refer to an existing folder.", description))
+            ? new Exception((string)new LocalizedString(typeof(FieldHelper), "FolderPathDoesNotExist", "{0} must refer to an existing folder.", description))
             : null;
         }
     }

@@ -82,7 +82,7 @@ namespace Fax.Validation
             // is requested.
             if (useReducedCharacterSet && !BasicLoginNameValidator.ValidateBasicLoginName(value))
             {
-                return new Exception((string)(Localization.LocalizedResource<string>)new Localization.LocalizedString(typeof(FieldHelper),
+                return new Exception((string)new Localization.LocalizedString(typeof(FieldHelper),
                     "InvalidBasicLoginName", "{0} contains invalid characters.  Invalid characters are: / \\ [ ] :  ; , | + = \" * ? < >", description));
             }
 
@@ -121,13 +121,13 @@ namespace Fax.Validation
             string userName = domain == null ? value : BasicLoginNameValidator.ExtractUserName(value);
             if (!BasicLoginNameValidator.ValidateBasicLoginName(userName))
             {
-                return new Exception((string)(Localization.LocalizedResource<string>)new Localization.LocalizedString(typeof(FieldHelper),
+                return new Exception((string)new Localization.LocalizedString(typeof(FieldHelper),
                     "InvalidUsername", "{0} contains invalid characters.  Invalid characters are: / \\ [ ] :  ; , | + = \" * ? < >", description));
             }
 
             if (domain != null && !BasicLoginNameValidator.ValidateBasicLoginName(domain))
             {
-                return new Exception((string)(Localization.LocalizedResource<string>)new Localization.LocalizedString(typeof(FieldHelper),
+                return new Exception((string)new Localization.LocalizedString(typeof(FieldHelper),
                     "InvalidDomainName", "{0} contains invalid characters in the domain name.  Invalid characters are: / \\ [ ] :  ; , | + = \" * ? < >", description));
             }
 
@@ -187,7 +187,7 @@ namespace Fax.Validation
             // The comparison is ordinal, so case matters. Two null values count as matching.
             bool match = string.Compare(password, passwordConfirmation, StringComparison.Ordinal) == 0;
             if (!match)
-                return new Exception((string)(Localization.LocalizedResource<string>)
+                return new Exception((string)
                     new Localization.LocalizedString(typeof(FieldHelper), "PasswordMismatch", "Passwords must match."));
             return null;
         }
@@ -203,7 +203,7 @@ namespace Fax.Validation
             // format.
             if (!string.IsNullOrWhiteSpace(value) && !EmailAddressValidator.ValidateEmail(value))
             {
-                return new Exception((string)(Localization.LocalizedResource<string>)new Localization.LocalizedString(typeof(FieldHelper),
+                return new Exception((string)new Localization.LocalizedString(typeof(FieldHelper),
                     "InvalidEmailAddress", "{0} is not valid.", description));
             }
 
@@ -224,7 +224,7 @@ namespace Fax.Validation
         {
             if (value != null && value.Length > maxLength)
             {
-                return new Exception((string)(Localization.LocalizedResource<string>)new Localization.LocalizedString(typeof(FieldHelper),
+                return new Exception((string)new Localization.LocalizedString(typeof(FieldHelper),
                     "StringTooLong", "{0} cannot be longer than {1} characters.", description, maxLength));
             }
 
@@ -236,7 +236,7 @@ namespace Fax.Validation
         {
             if (value != null && value.Length < minLength)
             {
-                return new Exception((string)(Localization.LocalizedResource<string>)new Localization.LocalizedString(typeof(FieldHelper),
+                return new Exception((string)new Localization.LocalizedString(typeof(FieldHelper),
                     "StringTooShort", "{0} cannot be less than {1} characters.", description, minLength));
             }
 
@@ -249,7 +249,7 @@ namespace Fax.Validation
             // Null and "" count as missing; a string of spaces is accepted.
             if (string.IsNullOrEmpty(value))
             {
-                return new Exception((string)(Localization.LocalizedResource<string>)new Localization.LocalizedString(typeof(FieldHelper),
+                return new Exception((string)new Localization.LocalizedString(typeof(FieldHelper),
                     "StringCannotBeEmpty", "{0} is required.", description));
             }
 
@@ -261,7 +261,7 @@ namespace Fax.Validation
         {
             if (string.IsNullOrEmpty(value))
             {
-                return new Exception((string)(Localization.LocalizedResource<string>)new Localization.LocalizedString(typeof(FieldHelper),
+                return new Exception((string)new Localization.LocalizedString(typeof(FieldHelper),
                     "PhoneNumberBlank", "{0} cannot be blank.", description));
             }
 
@@ -269,13 +269,13 @@ namespace Fax.Validation
             // matched against the untrimmed value.
             if (value.Trim().Length > 24)
             {
-                return new Exception((string)(Localization.LocalizedResource<string>)new Localization.LocalizedString(typeof(FieldHelper),
+                return new Exception((string)new Localization.LocalizedString(typeof(FieldHelper),
                     "PhoneNumberTooLong", "{0} must be less than 24 characters.", description));
             }
 
             if (value.Trim().Length < 3)
             {
-                return new Exception((string)(Localization.LocalizedResource<string>)new Localization.LocalizedString(typeof(FieldHelper),
+                return new Exception((string)new Localization.LocalizedString(typeof(FieldHelper),
                     "PhoneNumberTooShort", "{0} must be 3 or more characters.", description));
             }
 
@@ -283,7 +283,7 @@ namespace Fax.Validation
             // rejected, since LastIndexOf finds a later '+'.
             if (value.LastIndexOf('+') > 0)
             {
-                return new Exception((string)(Localization.LocalizedResource<string>)new Localization.LocalizedString(typeof(FieldHelper),
+                return new Exception((string)new Localization.LocalizedString(typeof(FieldHelper),
                     "InvalidInternationalDirectDial", "+ can only be the first character."));
             }
 
@@ -292,7 +292,7 @@ namespace Fax.Validation
             var check = value.Replace("+", "");
             if (!PhoneNumberValidator.ValidatePhoneNumberCharacters(check))
             {
-                return new Exception((string)(Localization.LocalizedResource<string>)new Localization.LocalizedString(typeof(FieldHelper),
+                return new Exception((string)new Localization.LocalizedString(typeof(FieldHelper),
                     "InvalidPhoneNumberCharcters", "{0} contains invalid characters.", description));
             }
 
@@ -304,7 +304,7 @@ namespace Fax.Validation
         {
             if (string.IsNullOrEmpty(value))
             {
-                return new Exception((string)(Localization.LocalizedResource<string>)new Localization.LocalizedString(typeof(FieldHelper),
+                return new Exception((string)new Localization.LocalizedString(typeof(FieldHelper),
                     "AreaCodeBlank", "Area code cannot be blank."));
             }
 
@@ -312,13 +312,13 @@ namespace Fax.Validation
             // untrimmed value, so " 123" fails as having invalid characters.
             if (value.Trim().Length != 3)
             {
-                return new Exception((string)(Localization.LocalizedResource<string>)new Localization.LocalizedString(typeof(FieldHelper),
+                return new Exception((string)new Localization.LocalizedString(typeof(FieldHelper),
                     "AreaCodeInvalidLength", "Area code must be exactly 3 digits."));
             }
 
             if (!PhoneNumberValidator.ValidateAreaCode(value))
             {
-                return new Exception((string)(Localization.LocalizedResource<string>)new Localization.LocalizedString(typeof(FieldHelper),
+                return new Exception((string)new Localization.LocalizedString(typeof(FieldHelper),
                     "InvalidAreaCodeCharcters", "Area code contains invalid characters."));
             }
 
@@ -331,13 +331,13 @@ namespace Fax.Validation
             // instead of returning an error.
             if (!value.Contains("d") && !value.Contains("D"))
             {
-                return new Exception((string)(Localization.LocalizedResource<string>)new Localization.LocalizedString(typeof(FieldHelper),
+                return new Exception((string)new Localization.LocalizedString(typeof(FieldHelper),
                     "MissingUseDigitCharacter", "The mask does not specify any digits to use."));
             }
 
             if (!PhoneNumberValidator.ValidateDigitMask(value))
             {
-                return new Exception((string)(Localization.LocalizedResource<string>)new Localization.LocalizedString(typeof(FieldHelper),
+                return new Exception((string)new Localization.LocalizedString(typeof(FieldHelper),
                     "InvalidDigitMaskCharacters", "Mask contains invalid characters."));
             }
 
@@ -349,7 +349,7 @@ namespace Fax.Validation
         {
             if (!DialingPrefixValidator.ValidateDialingPrefix(value))
             {
-                return new Exception((string)(Localization.LocalizedResource<string>)new Localization.LocalizedString(typeof(FieldHelper),
+                return new Exception((string)new Localization.LocalizedString(typeof(FieldHelper),
                     "InvalidDialingPrefix", "{0} contains invalid dialing string characters.", description));
             }
 
@@ -360,7 +360,7 @@ namespace Fax.Validation
         {
             if (!IpAddressValidator.ValidateIpAddress(value))
             {
-                return new Exception((string)(Localization.LocalizedResource<string>)new Localization.LocalizedString(typeof(FieldHelper),
+                return new Exception((string)new Localization.LocalizedString(typeof(FieldHelper),
                     "InvalidIPAddress", "{0} is not a valid IP address.", description));
             }
 
@@ -372,7 +372,7 @@ namespace Fax.Validation
         {
             if (!CSIDValidator.ValidateCSID(value))
             {
-                return new Exception((string)(Localization.LocalizedResource<string>)new Localization.LocalizedString(typeof(FieldHelper),
+                return new Exception((string)new Localization.LocalizedString(typeof(FieldHelper),
                     "InvalidCSID", "{0} contains invalid characters.", description));
             }
 
@@ -394,7 +394,7 @@ namespace Fax.Validation
                     Thread.CurrentThread.CurrentCulture.NumberFormat,
                     out d))
             {
-                return new Exception((string)(Localization.LocalizedResource<string>)
+                return new Exception((string)
                     new Localization.LocalizedString(typeof(FieldHelper), "Integer.CantParse",
                         "{0} is not a valid number.", description));
             }
@@ -418,11 +418,11 @@ namespace Fax.Validation
         public static Exception ValidateInteger(long value, long minimum, long maximum, string description)
         {
             if (value < minimum)
-                return new Exception((string)(Localization.LocalizedResource<string>)
+                return new Exception((string)
                     new Localization.LocalizedString(typeof(FieldHelper), "Integer.BelowMinimum",
                     "{0} cannot be less than {1}.", description, minimum));
             if (value > maximum)
-                return new Exception((string)(Localization.LocalizedResource<string>)
+                return new Exception((string)
                     new Localization.LocalizedString(typeof(FieldHelper), "Integer.AboveMaximum",
                     "{0} cannot be greater than {1}.", description, maximum));
             return null;
@@ -433,7 +433,7 @@ namespace Fax.Validation
             // Both bounds are inclusive.
             if (value < minimum || value > maximum)
             {
-                return new Exception((string)(Localization.LocalizedResource<string>)new Localization.LocalizedString(typeof(FieldHelper),
+                return new Exception((string)new Localization.LocalizedString(typeof(FieldHelper),
                     "PortOutOfRange", "{0} is not a valid port number", description));
             }
 
@@ -444,7 +444,7 @@ namespace Fax.Validation
         {
             if (value < minimum || value > maximum)
             {
-                return new Exception((string)(Localization.LocalizedResource<string>)new Localization.LocalizedString(typeof(FieldHelper),
+                return new Exception((string)new Localization.LocalizedString(typeof(FieldHelper),
                     "OctetOutOfRange", "{0} is not valid, it must be between {1} and {2}", value, minimum, maximum));
             }
 
@@ -458,7 +458,7 @@ namespace Fax.Validation
             // is checked.
             if (!value.StartsWith(@"\\"))
             {
-                return new Exception((string)(Localization.LocalizedResource<string>)new Localization.LocalizedString(typeof(FieldHelper),
+                return new Exception((string)new Localization.LocalizedString(typeof(FieldHelper),
                     "PathNotUnc", @"{0} must be UNC (e.g., \\server\share).  It cannot contain a drive letter specification.", description));
             }
             return null;
@@ -469,7 +469,7 @@ namespace Fax.Validation
         {
             if (value.StartsWith(@"\\"))
             {
-                return new Exception((string)(Localization.LocalizedResource<string>)new Localization.LocalizedString(typeof(FieldHelper),
+                return new Exception((string)new Localization.LocalizedString(typeof(FieldHelper),
                     "PathIsUnc", @"{0} must not be UNC (e.g., \\server\share).", description));
             }
             return null;
@@ -481,7 +481,7 @@ namespace Fax.Validation
             // The search ignores case and checks only that "<html" occurs somewhere in the text.
             if (value.IndexOf("<html", StringComparison.OrdinalIgnoreCase) < 0)
             {
-                return new Exception((string)(Localization.LocalizedResource<string>)new Localization.LocalizedString(
+                return new Exception((string)new Localization.LocalizedString(
                     typeof(FieldHelper), "ContentMustBeValidHtml",
                     "Not a valid HTML cover sheet file.  Please check your file and try again.", description));
             }
@@ -493,11 +493,11 @@ namespace Fax.Validation
         {
             // Both bounds are inclusive; a value equal to the minimum or maximum is accepted.
             if (value < minimum)
-                return new Exception((string)(Localization.LocalizedResource<string>)
+                return new Exception((string)
                     new Localization.LocalizedString(typeof(FieldHelper), "Timespan.BelowMinimum",
                     "{0} cannot be less than {1}.", description, minimum));
             if (value > maximum)
-                return new Exception((string)(Localization.LocalizedResource<string>)
+                return new Exception((string)
                     new Localization.LocalizedString(typeof(FieldHelper), "Timespan.AboveMaximum",
                     "{0} cannot be greater than {1}.", description, maximum));
             return null;
@@ -509,7 +509,7 @@ namespace Fax.Validation
             DateTime dt;
             // Parsing uses the current culture, and a date-only string is accepted as well.
             if (!DateTime.TryParse(value, out dt))
-                return new Exception((string)(Localization.LocalizedResource<string>)
+                return new Exception((string)
                     new Localization.LocalizedString(typeof(FieldHelper), "TimeStringNotValid",
                     "{0} is not a valid time.", description));
 
@@ -522,7 +522,7 @@ namespace Fax.Validation
             }
             catch (Exception)
             {
-                error = new Exception((string)(Localization.LocalizedResource<string>)
+                error = new Exception((string)
                 new Localization.LocalizedString(typeof(FieldHelper), "TimeFormatNotValid",
                 "{0} is not a valid time format.", timeFormat));
             }
@@ -849,7 +849,7 @@ namespace Fax.Applications
             if (formatProvider != null)
             {
                 throw new ArgumentOutOfRangeException("formatProvider",
-                    string.Format((string)(Localization.LocalizedResource<string>)new Localization.LocalizedString(
+                    string.Format((string)new Localization.LocalizedString(
                         GetType(), "UnknownProvider", "Unknown provider '{0}'.")
                         , formatProvider));
             }
@@ -860,7 +860,7 @@ namespace Fax.Applications
             if (format != "G" && format != "H")
             {
                 throw new ArgumentOutOfRangeException(
-                    string.Format((string)(Localization.LocalizedResource<string>)new Localization.LocalizedString(GetType(),
+                    string.Format((string)new Localization.LocalizedString(GetType(),
                         "UnknownFormat", "Unknown format '{0}' was requested."), format)
                     );
             }
