@@ -20,7 +20,7 @@ namespace Fax.Configuration
 		{
 			if (siteName != DefaultSite)
 			{
-				throw new NotImplementedException((string)(Fax.Localization.LocalizedResource<string>)new Fax.Localization.LocalizedString(GetType(), "CreateNonDefaultSiteIsNotSupported", "The use of sites other than the default site is not yet implemented."));
+				throw new NotImplementedException((string)new Fax.Localization.LocalizedString(GetType(), "CreateNonDefaultSiteIsNotSupported", "The use of sites other than the default site is not yet implemented."));
 			}
 		}
 		
@@ -32,7 +32,7 @@ namespace Fax.Configuration
 		{
 			if (siteName != DefaultSite)
 			{
-				throw new NotImplementedException((string)(Fax.Localization.LocalizedResource<string>)new Fax.Localization.LocalizedString(GetType(), "SiteExistNonDefaultSiteIsNotSupported", "The use of sites other than the default site is not yet implemented."));
+				throw new NotImplementedException((string)new Fax.Localization.LocalizedString(GetType(), "SiteExistNonDefaultSiteIsNotSupported", "The use of sites other than the default site is not yet implemented."));
 			}
 			
 			return true;
@@ -467,7 +467,7 @@ namespace Fax.Configuration
 			
 			if (foundDirectory == null)
 			{
-				throw new InvalidOperationException((string)(Fax.Localization.LocalizedResource<string>)new Fax.Localization.LocalizedString(GetType(), "DirectoryNotFound", "Cannot find '{0}' under '{1}'.", directoryName, siteName));
+				throw new InvalidOperationException((string)new Fax.Localization.LocalizedString(GetType(), "DirectoryNotFound", "Cannot find '{0}' under '{1}'.", directoryName, siteName));
 			}
 			
 			return foundDirectory;

@@ -38,7 +38,7 @@ namespace Fax.Configuration
 		{
 			if (siteName != DefaultSite)
 			{
-				throw new NotImplementedException((string)(LocalizedResource<string>)new LocalizedString(GetType(), "CreateNonDefaultSiteIsNotSupported", "The use of sites other than the default site is not yet implemented."));
+				throw new NotImplementedException((string)new LocalizedString(GetType(), "CreateNonDefaultSiteIsNotSupported", "The use of sites other than the default site is not yet implemented."));
 			}
 		}
 
@@ -353,7 +353,7 @@ namespace Fax.Configuration
 			}
 			catch (Exception e)
 			{
-				throw new InvalidOperationException((string)(LocalizedResource<string>)new LocalizedString(typeof(Iis7Helper), "AppCmd.Error", "Error executing AppCmd.exe."), e);
+				throw new InvalidOperationException((string)new LocalizedString(typeof(Iis7Helper), "AppCmd.Error", "Error executing AppCmd.exe."), e);
 			}
 			finally
 			{
@@ -377,7 +377,7 @@ namespace Fax.Configuration
 			{
 				if (!acceptableExitCodes.Any(code => exitCode == code))
 				{
-					throw new InvalidOperationException((string)(LocalizedResource<string>)new LocalizedString(typeof(Iis7Helper), "AppCmd.ExitCode", "AppCmd.exe returned exit code {0}.", exitCode));
+					throw new InvalidOperationException((string)new LocalizedString(typeof(Iis7Helper), "AppCmd.ExitCode", "AppCmd.exe returned exit code {0}.", exitCode));
 				}
 			}
 

@@ -32,7 +32,7 @@ namespace Fax.Configuration
 			{
 				// HTTP sites other than DefaultSite are not supported, the same as in the base
 				// class.
-				throw new NotImplementedException((string)(LocalizedResource<string>)new LocalizedString(GetType(), "CreateNonDefaultSiteIsNotSupported", "The use of sites other than the default site is not yet implemented."));
+				throw new NotImplementedException((string)new LocalizedString(GetType(), "CreateNonDefaultSiteIsNotSupported", "The use of sites other than the default site is not yet implemented."));
 			}
 		}
 
