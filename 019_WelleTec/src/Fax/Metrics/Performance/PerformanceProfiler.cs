@@ -25,7 +25,7 @@ namespace Fax.Metrics.Performance
 
 			if (Provider == null)
 			{
-				throw new ArgumentException((string)(Localization.LocalizedResource<string>)new Localization.LocalizedString(this.GetType(), "InvalidProviderArgument", "A performance profiler was allocated with no place to put the result.", new object[] { "provider" }));
+				throw new ArgumentException((string)new Localization.LocalizedString(this.GetType(), "InvalidProviderArgument", "A performance profiler was allocated with no place to put the result.", new object[] { "provider" }));
 			}
 
 			// The provider is told before the timer starts, so recording overhead is not included
@@ -120,7 +120,7 @@ namespace Fax.Metrics.Performance
 			Suspend();
 			if (Provider == null)
 			{
-				throw new InvalidOperationException((string)(Localization.LocalizedResource<string>)new Localization.LocalizedString(this.GetType(), "RecordNoProvider", "PerformanceProfiler used with no provider."));
+				throw new InvalidOperationException((string)new Localization.LocalizedString(this.GetType(), "RecordNoProvider", "PerformanceProfiler used with no provider."));
 			}
 
 			// Adds one for this frame, so the distance counts from the public RecordResult or

@@ -209,7 +209,7 @@ namespace Fax.Metrics.Performance
 
 		public override string ToString()
 		{
-			return (string)(Localization.LocalizedResource<string>)new Localization.LocalizedString(this.GetType(), "ToStringFormat", "{0} from {1} to {2} ({3}ms)", new object[]
+			return (string)new Localization.LocalizedString(this.GetType(), "ToStringFormat", "{0} from {1} to {2} ({3}ms)", new object[]
 			{
 				this.Name,
 				this.Started.ToString("HH':'mm':'ss'.'fff"),
