@@ -153,7 +153,7 @@ namespace Fax.Security
 			// rejected rather than treated as local.
 			if (parts.Length != 2)
 			{
-				throw new ArgumentException((string)(Localization.LocalizedResource<string>)new Localization.LocalizedString(typeof(Impersonation), "MissingDomain", "The user name must be in the format <domain>\\<user>."));
+				throw new ArgumentException((string)new Localization.LocalizedString(typeof(Impersonation), "MissingDomain", "The user name must be in the format <domain>\\<user>."));
 			}
 
 			// Uses the default logonForNetworkConnections of true, so this overload always logs on
