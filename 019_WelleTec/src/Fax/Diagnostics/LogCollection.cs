@@ -27,7 +27,7 @@ namespace Fax.Diagnostics
         {
             if (logger == null)
             {
-                throw new InvalidOperationException((string)(LocalizedResource<string>)new LocalizedString(GetType(), "AddRangeLoggerNull", "Cannot add items to logger collection when logger is null"));
+                throw new InvalidOperationException((string)new LocalizedString(GetType(), "AddRangeLoggerNull", "Cannot add items to logger collection when logger is null"));
             }
 
             logsLock.EnterWriteLock();
