@@ -111,7 +111,7 @@ namespace Fax.Installation
             // this method.
             if (parameters.ContainsKey(name))
             {
-                throw new InvalidOperationException((string)(LocalizedResource<string>)new LocalizedString(GetType(), "ParameterAlreadyExists", "Parameter'{0}' cannot be added because it already exists.", new object[] { name }));
+                throw new InvalidOperationException((string)new LocalizedString(GetType(), "ParameterAlreadyExists", "Parameter'{0}' cannot be added because it already exists.", new object[] { name }));
             }
 
             parameters[name] = value;
@@ -151,7 +151,7 @@ namespace Fax.Installation
 
             if (!found && !hasDefault)
             {
-                throw new InvalidOperationException((string)(LocalizedResource<string>)new LocalizedString(GetType(), "ParameterMissing", "Parameter '{0}' was not found.", new object[] { name }));
+                throw new InvalidOperationException((string)new LocalizedString(GetType(), "ParameterMissing", "Parameter '{0}' was not found.", new object[] { name }));
             }
 
             // Only a found value is converted, and a conversion failure names the parameter, the
@@ -164,7 +164,7 @@ namespace Fax.Installation
                 }
                 catch (Exception ex)
                 {
-                    throw new InvalidOperationException((string)(LocalizedResource<string>)new LocalizedString(GetType(), "ParameterBadValue", "Parameter '{0}' has value '{1}' which could not be converted to type '{2}'", new object[] { name, value, typeof(T).Name }), ex);
+                    throw new InvalidOperationException((string)new LocalizedString(GetType(), "ParameterBadValue", "Parameter '{0}' has value '{1}' which could not be converted to type '{2}'", new object[] { name, value, typeof(T).Name }), ex);
                 }
             }
 

@@ -42,7 +42,7 @@ namespace Fax.Installation
 			// range.
 			if (startingPoint == int.MaxValue)
 				throw new ArgumentException(
-					(string)(Localization.LocalizedResource<string>)new Localization.LocalizedString(
+					(string)new Localization.LocalizedString(
 						GetType(), "StartingPointCannotBeMaxValue", "Cannot be int.MaxValue."), 
 					paramName: "startingPoint");
 
@@ -56,7 +56,7 @@ namespace Fax.Installation
 				// the next range's start.
 				if (checkPoint <= startingPoint)
 					throw new ArgumentException(
-						(string)(Localization.LocalizedResource<string>)new Localization.LocalizedString(
+						(string)new Localization.LocalizedString(
 							GetType(),
 							"CheckPointMustBeGreaterThanStartPoint",
 							"Check point ({0}) must be greater than starting point ({1}).",

@@ -30,7 +30,7 @@ namespace Fax.Installation
             // than the starting point.
             if (startingPoint == Int32.MaxValue)
             {
-                throw new ArgumentException((string)(LocalizedResource<string>)new LocalizedString(GetType(), "StartingPointCannotBeMaxValue", "Cannot be int.MaxValue."), "startingPoint");
+                throw new ArgumentException((string)new LocalizedString(GetType(), "StartingPointCannotBeMaxValue", "Cannot be int.MaxValue."), "startingPoint");
             }
          
             if (checkpoints.Length == 0)
@@ -45,7 +45,7 @@ namespace Fax.Installation
                 // after every range.
                 if (checkpoint <= startingPoint)
                 {
-                    throw new ArgumentException((string)(LocalizedResource<string>)new LocalizedString(GetType(), "CheckPointMustBeGreaterThanStartPoint", "Check point ({0}) must be greater than starting point ({1}).", checkpoint, startingPoint), "checkPoints");
+                    throw new ArgumentException((string)new LocalizedString(GetType(), "CheckPointMustBeGreaterThanStartPoint", "Check point ({0}) must be greater than starting point ({1}).", checkpoint, startingPoint), "checkPoints");
                 }
 
                 // Copied into locals because the Where query runs lazily, and capturing
