@@ -132,7 +132,7 @@ namespace Fax.Text
 			{
 				// Separators[0] is the separator written by MakeArgument, so at least one is
 				// required.
-				throw new ArgumentOutOfRangeException("separators", (LocalizedResource<string>)new LocalizedString(GetType(), "MustContainAtLeastOneCharacter", "Must contain at least one character."));
+				throw new ArgumentOutOfRangeException("separators", new LocalizedString(GetType(), "MustContainAtLeastOneCharacter", "Must contain at least one character."));
 			}
 
 			foreach (char separator in separators)
@@ -141,7 +141,7 @@ namespace Fax.Text
 				{
 					// A space separator would clash with ParseCommandLine splitting on spaces and
 					// with quoting values that contain spaces.
-					throw new ArgumentOutOfRangeException("separators", (LocalizedResource<string>)new LocalizedString(GetType(), "SeparatorCannotBeSpace", "The space character cannot be used as a separator."));
+					throw new ArgumentOutOfRangeException("separators", new LocalizedString(GetType(), "SeparatorCannotBeSpace", "The space character cannot be used as a separator."));
 				}
 			}
 
