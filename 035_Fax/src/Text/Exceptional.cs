@@ -2,7 +2,6 @@ namespace Fax.Text
 {
 	using System;
 	using System.Net;
-	using System.Reflection;
 	using System.ServiceModel;
 	using Fax.Localization;
 
@@ -92,7 +91,7 @@ namespace Fax.Text
 					// FaultException<T> type is not known here. Its detail is used only when it is
 					// an ExceptionDetail; otherwise this falls through to the plain inner
 					// exception.
-					var exceptionDetail = (this.Exception.GetType().GetProperty("Detail") as PropertyInfo).GetValue(this.Exception, null) as ExceptionDetail;
+					var exceptionDetail = this.Exception.GetType().GetProperty("Detail").GetValue(this.Exception, null) as ExceptionDetail;
 					if (exceptionDetail != null)
 						return (Exceptional)exceptionDetail.InnerException;
 				}
