@@ -125,10 +125,10 @@ namespace Fax.Storage
 			// from Create with no storage access.
 			if (CanLoad)
 			{
-				return (T)this.Load<T>();
+				return this.Load<T>();
 			}
 
-			return (T)this.Create<T>();
+			return this.Create<T>();
 		}
 
 		/// <summary>
