@@ -103,7 +103,7 @@ namespace Fax.Security
 		/// </returns>
 		public static implicit operator DataProtectionString(SaferString value)
 		{
-			return value == (SaferString)null ? new DataProtectionString() : new DataProtectionString { Value = ((string)value).FromNonSecureString() };
+			return value == null ? new DataProtectionString() : new DataProtectionString { Value = ((string)value).FromNonSecureString() };
 		}
 		#endregion
 	}
