@@ -474,7 +474,7 @@ namespace Fax.IO
         {
             // A top byte of 0x80 or more yields a negative result, e.g. FF FF FF FE read as Big
             // gives -2.
-            return endian == Endian.Big ? (int)((bytes[sourceIndex] << 24) + (bytes[sourceIndex + 1] << 16) + (bytes[sourceIndex + 2] << 8) + bytes[sourceIndex + 3]) : (int)((bytes[sourceIndex + 3] << 24) + (bytes[sourceIndex + 2] << 16) + (bytes[sourceIndex + 1] << 8) + bytes[sourceIndex]);
+            return endian == Endian.Big ? ((bytes[sourceIndex] << 24) + (bytes[sourceIndex + 1] << 16) + (bytes[sourceIndex + 2] << 8) + bytes[sourceIndex + 3]) : ((bytes[sourceIndex + 3] << 24) + (bytes[sourceIndex + 2] << 16) + (bytes[sourceIndex + 1] << 8) + bytes[sourceIndex]);
         }
 
         public static ulong BytesToULong(byte[] bytes, long sourceIndex, Endian endian)
