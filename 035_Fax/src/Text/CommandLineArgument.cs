@@ -51,8 +51,7 @@ namespace Fax.Text {
 		GetValue(CommandLineBuilder builder) {
 			// A present argument without a value throws instead of falling back to the default; a
 			// missing one yields DefaultValue.
-			var ret = builder.GetValue(Name, DefaultValue, true);
-			return ret;
+			return builder.GetValue(Name, DefaultValue, true);
 		}
 
 		/// <summary> Validates the command line element. </summary>

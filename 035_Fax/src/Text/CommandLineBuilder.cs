@@ -144,8 +144,7 @@ namespace Fax.Text {
 		public bool
 		Contains(string name) {
 			int index; string value;
-			var ret = Find(name, out index, out value);
-			return ret;
+			return Find(name, out index, out value);
 		}
 
 		/// <summary> Determines whether the specified argument exists and contains a value. </summary>
@@ -210,8 +209,7 @@ namespace Fax.Text {
 				throw new CommandLineException(string.Format(MissingValueError, name));
 			}
 
-			var ret = ConvertValue(name, value, default(T));
-			return ret;
+			return ConvertValue(name, value, default(T));
 		}
 
 		/// <summary> Gets the value of the specified argument. </summary>
@@ -244,8 +242,7 @@ namespace Fax.Text {
 			}
 			
 			// When the value is null, the default is returned as it is.
-			var ret = ConvertValue(name, value, defaultValue);
-			return ret;
+			return ConvertValue(name, value, defaultValue);
 		}
 
 		/// <summary>

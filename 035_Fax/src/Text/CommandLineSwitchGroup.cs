@@ -99,8 +99,7 @@ namespace Fax.Text {
 
 		private static string GetList(IEnumerable<CommandLineSwitch<T>> collection) {
 			// Each member is rendered through ToString, i.e. by its name, giving "a,b,c".
-			var ret = StringExtensions.Join(",", collection);
-			return ret;
+			return StringExtensions.Join(",", collection);
 		}
 
 		/// <summary> Gets the members. </summary>

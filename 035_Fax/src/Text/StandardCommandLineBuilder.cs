@@ -61,8 +61,7 @@ namespace Fax.Text {
 		GetExeName() {
 			// Entry assembly, not the executing one; GetEntryAssembly returns null when there is
 			// no managed entry point, as in some test hosts.
-			var ret = Path.GetFileName(Assembly.GetEntryAssembly().Location);
-			return ret;
+			return Path.GetFileName(Assembly.GetEntryAssembly().Location);
 		}
 
 		#region Common arguments
@@ -88,8 +87,7 @@ namespace Fax.Text {
 		GetQuietUsage(string format) {
 			var desc = new LocalizedString(GetType(), "QuietDescription", "Suppress all user interfaces.");
 			// The format takes the argument name as {0} and the description as {1}.
-			var ret = string.Format(format, QuietArgumentName, desc);
-			return ret;
+			return string.Format(format, QuietArgumentName, desc);
 		}
 
 		/// <summary>
@@ -100,8 +98,7 @@ namespace Fax.Text {
 		protected virtual string
 		GetShowUsageUsage(string format) {
 			var desc = new LocalizedString(GetType(), "ShowUsageDescription", "Shows command line usage.");
-			var ret = string.Format(format, UsageArgumentName, desc);
-			return ret;
+			return string.Format(format, UsageArgumentName, desc);
 		}
 
 		/// <summary>

@@ -229,8 +229,7 @@ namespace Fax.Text
 			string value;
 			// Find marks the match as accessed, so checking for existence also counts as using the
 			// argument.
-			bool result = Find(name, out index, out value);
-			return result;
+			return Find(name, out index, out value);
 		}
 
 		/// <summary>
@@ -305,8 +304,7 @@ namespace Fax.Text
 				throw new CommandLineException(String.Format(MissingValueError, name));
 			}
 
-			T retval = ConvertValue(name, value, default(T));
-			return retval;
+			return ConvertValue(name, value, default(T));
 		}
 
 		/// <summary>
@@ -346,8 +344,7 @@ namespace Fax.Text
 				}
 			}
 
-			T retval = ConvertValue(name, value, defaultValue);
-			return retval;
+			return ConvertValue(name, value, defaultValue);
 		}
 
 		/// <summary>

@@ -92,8 +92,7 @@ namespace Fax.Text
 
 		private static string GetList(IEnumerable<CommandLineSwitch<T>> collection)
 		{
-			var retval = StringExtensions.Join(",", collection);
-			return retval;
+			return StringExtensions.Join(",", collection);
 		}
 
 		public List<CommandLineSwitch<T>> Members

@@ -106,8 +106,7 @@ namespace Fax.Text
 		protected virtual string GetQuietUsage(string format)
 		{
 			var description = new LocalizedString(GetType(), "QuietDescription", "Suppress all user interfaces.");
-			string usage = String.Format(format, QuietArgumentName, description);
-			return usage;
+			return String.Format(format, QuietArgumentName, description);
 		}
 
 		/// <summary>
@@ -118,8 +117,7 @@ namespace Fax.Text
 		protected virtual string GetShowUsageUsage(string format)
 		{
 			var description = new LocalizedString(GetType(), "ShowUsageDescription", "Shows command line usage.");
-			string usage = String.Format(format, UsageArgumentName, description);
-			return usage;
+			return String.Format(format, UsageArgumentName, description);
 		}
 
 		/// <summary>
