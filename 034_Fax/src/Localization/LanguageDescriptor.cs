@@ -28,8 +28,7 @@ namespace Fax.Localization
             var cultureInfo = LocalizationHelper.GetCultureInfo(language);
             // Only the culture name and native name are filled in. IsUserSelectable and Collation
             // keep their default values.
-            var descriptor = new LanguageDescriptor { CultureName = cultureInfo.Name, NativeName = cultureInfo.NativeName };
-            return descriptor;
+            return new LanguageDescriptor { CultureName = cultureInfo.Name, NativeName = cultureInfo.NativeName };
         }
 
         /// <summary>
@@ -40,8 +39,7 @@ namespace Fax.Localization
             var specificCultureInfo = LocalizationHelper.IsSpecific(language)
                 ? LocalizationHelper.GetCultureInfo(language)
                 : LocalizationHelper.CreateSpecificCulture(language);
-            var specificNeutralCulture = GetDescriptor(specificCultureInfo.Name);
-            return specificNeutralCulture;
+            return GetDescriptor(specificCultureInfo.Name);
         }
 
         /// <summary>

@@ -105,8 +105,7 @@ namespace Fax.Localization
         {
             // For example, uniqueId "abc" gives "ChangeRequests_abc.xlf" in DataFolder.
             string fileName = FileNamePrefix + '_' + uniqueId + FileNameExtension;
-            string fullPath = Path.Combine(DataFolder, fileName);
-            return fullPath;
+            return Path.Combine(DataFolder, fileName);
         }
 
         public string DataFolder
@@ -128,8 +127,7 @@ namespace Fax.Localization
         {
             // Falls back to the current directory when the product has no data folder.
             string baseFolder = ApplicationServices.Get<IProductInfoProvider>(null).TryGetDataFolder() ?? Directory.GetCurrentDirectory();
-            string folder = Path.Combine(baseFolder, FolderName);
-            return folder;
+            return Path.Combine(baseFolder, FolderName);
         }
     }
 }

@@ -324,9 +324,7 @@ namespace Fax.Localization
             // A null type means the base XmlStorageProvider. Any type given must have a
             // parameterless constructor.
             Type type = storageProviderType ?? typeof(XmlStorageProvider);
-            var storageProvider = (XmlStorageProvider)Activator.CreateInstance(type);
-
-            return storageProvider;
+            return (XmlStorageProvider)Activator.CreateInstance(type);
         }
 
         /// <summary>
@@ -454,8 +452,7 @@ namespace Fax.Localization
         /// </returns>
         private string GetFullPath(string fileName, string languageSpec)
         {
-            string fullPath = Path.Combine(GetDataFolder(languageSpec), fileName);
-            return fullPath;
+            return Path.Combine(GetDataFolder(languageSpec), fileName);
         }
 
         /// <summary>
@@ -483,8 +480,7 @@ namespace Fax.Localization
         {
             // Uses the install folder, unlike the change requests, which use the data folder.
             string baseFolder = ApplicationServices.Get<IProductInfoProvider>(null).TryGetInstallFolder() ?? Directory.GetCurrentDirectory();
-            string folder = Path.Combine(baseFolder, FolderName);
-            return folder;
+            return Path.Combine(baseFolder, FolderName);
         }
 
         private static void TranslateFromStorageFormat(IEnumerable<XmlLocalizationElement> elements)

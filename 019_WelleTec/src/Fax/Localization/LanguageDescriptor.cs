@@ -50,8 +50,7 @@ namespace Fax.Localization
             // An unknown culture name resolves to the invariant culture, whose Name is empty, so
             // the descriptor then carries an empty CultureName.
             var options = LocalizationHelper.GetCultureInfo(language);
-            var result = new LanguageDescriptor { CultureName = options.Name, NativeName = options.NativeName };
-            return result;
+            return new LanguageDescriptor { CultureName = options.Name, NativeName = options.NativeName };
         }
 
         /// <summary>

@@ -254,8 +254,7 @@ namespace Fax.Localization
                 var items = from info in cache.Values
                             where info.Match == CultureMatchType.NoMatch
                             select info.Data;
-                var missingData = items.ToList();
-                return missingData;
+                return items.ToList();
             }
             finally
             {

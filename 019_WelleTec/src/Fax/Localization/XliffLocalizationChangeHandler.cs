@@ -149,8 +149,7 @@ namespace Fax.Localization
 		{
 			// Example: id "abc" gives "ChangeRequests_abc.xlf" inside DataFolder.
 			string fileName = FileNamePrefix + '_' + uniqueId + FileNameExtension;
-			string fullPath = Path.Combine(DataFolder, fileName);
-			return fullPath;
+			return Path.Combine(DataFolder, fileName);
 		}
 
 		/// <summary>
@@ -160,8 +159,7 @@ namespace Fax.Localization
 		{
 			// Falls back to the current working directory when no product data folder is known.
 			string installFolder = ApplicationServices.Get<IProductInfoProvider>().TryGetDataFolder() ?? Directory.GetCurrentDirectory();
-			string dataFolder = Path.Combine(installFolder, FolderName);
-			return dataFolder;
+			return Path.Combine(installFolder, FolderName);
 		}
 
 		/// <summary>

@@ -322,8 +322,7 @@ namespace Fax.Localization
 			// needs a public parameterless constructor and must derive from XmlStorageProvider or
 			// the cast throws.
 			var type = storageProviderType ?? typeof(XmlStorageProvider);
-			var storage = (XmlStorageProvider)Activator.CreateInstance(type);
-			return storage;
+			return (XmlStorageProvider)Activator.CreateInstance(type);
 		}
 
 		/// <summary>
@@ -414,8 +413,7 @@ namespace Fax.Localization
 		private string GetFullPath(string fileName, string languageSpec)
 		{
 			// The language is used as a subfolder name exactly as given, without mapping.
-			string fullPath = Path.Combine(GetDataFolder(languageSpec), fileName);
-			return fullPath;
+			return Path.Combine(GetDataFolder(languageSpec), fileName);
 		}
 
 		/// <summary>
@@ -456,8 +454,7 @@ namespace Fax.Localization
 			// Unlike the change handler, this default is based on the install folder, not the data
 			// folder.
 			var installFolder = ApplicationServices.Get<IProductInfoProvider>().TryGetInstallFolder() ?? Directory.GetCurrentDirectory();
-			var dataFolder = Path.Combine(installFolder, FolderName);
-			return dataFolder;
+			return Path.Combine(installFolder, FolderName);
 		}
 
 		/// <summary>

@@ -51,8 +51,7 @@ namespace Fax.Localization.Xliff
         public XliffTranslationUnitElement FindString(string sourceText)
         {
             IList<XliffTranslationUnitElement> unitValues = units.Values;
-            var result = unitValues.FirstOrDefault(x => x.Source.Text == sourceText);
-            return result;
+            return unitValues.FirstOrDefault(x => x.Source.Text == sourceText);
         }
 
         /// <summary>

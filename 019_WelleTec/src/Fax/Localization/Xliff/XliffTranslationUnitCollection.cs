@@ -28,8 +28,7 @@ namespace Fax.Localization.Xliff
         public XliffTranslationUnitElement FindString(string sourceText)
         {
             IList<XliffTranslationUnitElement> x = units.Values;
-            XliffTranslationUnitElement unit = x.FirstOrDefault(translationUnit => translationUnit.Source.Text == sourceText);
-            return unit;
+            return x.FirstOrDefault(translationUnit => translationUnit.Source.Text == sourceText);
         }
 
         #region ICollection<XliffTranslationUnitElement> Members
