@@ -152,8 +152,7 @@ namespace Fax.Storage
 
 				cache.AddOrReplace(path, data);
 			}
-			TItem item = serializer.Deserialize<TItem>(data);
-			return item;
+			return serializer.Deserialize<TItem>(data);
 		}
 
 		private string LoadData(string path)

@@ -164,9 +164,7 @@ namespace Fax.Storage
 			using (var fs = File.OpenRead(this.URI))
 			using (var xmlReader = XmlReader.Create(fs))
 			{
-				var result = serializer.ReadObject(xmlReader);
-
-				return result;
+				return serializer.ReadObject(xmlReader);
 			}
 		}
 

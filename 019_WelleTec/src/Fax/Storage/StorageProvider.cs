@@ -184,9 +184,7 @@ namespace Fax.Storage
 		{
 			// The default needs a public parameterless constructor; otherwise Activator throws and
 			// Create wraps the failure.
-			var result = Activator.CreateInstance(type);
-
-			return result;
+			return Activator.CreateInstance(type);
 		}
 
 		/// <summary>

@@ -189,9 +189,7 @@ namespace Fax.Storage
 			}
 
 			// Deserialize.
-			var item = serializer.Deserialize<TItem>(data);
-
-			return item;
+			return serializer.Deserialize<TItem>(data);
 		}
 
 		/// <summary>
