@@ -37,8 +37,7 @@ namespace Fax.Machine
             // For example, C:\Windows plus Microsoft.Net\Framework64\v4.0.30319 gives
             // C:\Windows\Microsoft.Net\Framework64\v4.0.30319. Whether the folder exists is not
             // checked.
-            string folder = Path.Combine(WindowsHelper.GetWindowsFolder(), relative);
-            return folder;
+            return Path.Combine(WindowsHelper.GetWindowsFolder(), relative);
         }
     }
 }

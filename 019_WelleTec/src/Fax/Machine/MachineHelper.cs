@@ -31,8 +31,7 @@ namespace Fax.Machine {
 
             // The comparison is ordinal, so the argument must equal an address's ToString form
             // exactly.
-            bool ip = entry.AddressList.Any(address => string.CompareOrdinal(machine, address.ToString()) == 0);
-            return ip;
+            return entry.AddressList.Any(address => string.CompareOrdinal(machine, address.ToString()) == 0);
         }
 
         /// <summary>

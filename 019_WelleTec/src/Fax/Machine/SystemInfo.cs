@@ -36,21 +36,18 @@ namespace Fax.Machine
             // On Windows, PROCESSOR_ARCHITEW6432 is set only for a 32-bit process running on
             // 64-bit Windows.
             string architecture = QueryEnvironmentVariable.GetEnvironmentVariable("PROCESSOR_ARCHITEW6432");
-            bool result = !string.IsNullOrEmpty(architecture);
-            return result;
+            return !string.IsNullOrEmpty(architecture);
         }
 
         public bool Is64BitProcess()
         {
             // Contains("64") matches both AMD64 and IA64.
-            bool result = QueryEnvironmentVariable.GetEnvironmentVariable("PROCESSOR_ARCHITECTURE").Contains("64");
-            return result;
+            return QueryEnvironmentVariable.GetEnvironmentVariable("PROCESSOR_ARCHITECTURE").Contains("64");
         }
 
         public bool Is64BitPlatform()
         {
-            bool result = Is64BitProcess() || IsWow64();
-            return result;
+            return Is64BitProcess() || IsWow64();
         }
 
         public string GetProgramFilesx86Folder()

@@ -10,8 +10,7 @@ namespace Fax.Machine
             // Takes the parent of the system directory, e.g. C:\Windows\system32 gives C:\Windows
             // with no trailing separator.
             int len = System.Environment.SystemDirectory.LastIndexOf(Path.DirectorySeparatorChar);
-            string folder = System.Environment.SystemDirectory.Substring(0, len);
-            return folder;
+            return System.Environment.SystemDirectory.Substring(0, len);
         }
     }
 }
