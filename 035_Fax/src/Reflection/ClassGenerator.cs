@@ -60,8 +60,7 @@ namespace Fax.Reflection
                 AddProperty(typeBuilder, property.Name, property.ValueType);
             }
 
-            Type type = typeBuilder.CreateType();
-            return type;
+            return typeBuilder.CreateType();
         }
 
         public object GenerateClassAndCreateInstance()

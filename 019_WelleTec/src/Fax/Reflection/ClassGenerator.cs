@@ -93,8 +93,7 @@ namespace Fax.Reflection
 
 			// Only property types are fixed here; the stored values are applied by
 			// GenerateClassAndCreateInstance.
-			var type = typeBuilder.CreateType();
-			return type;
+			return typeBuilder.CreateType();
 		}
 
 		private readonly List<PropertyInfo> properties = new List<PropertyInfo>();

@@ -46,9 +46,7 @@ namespace Fax.Reflection
 
             var catalog = catalogFactory.Create();
             // Every call builds a new container, and that container is not cached here.
-            var container = new CompositionContainer(catalog);
-
-            return container;
+            return new CompositionContainer(catalog);
         }
     }
 }

@@ -23,8 +23,7 @@ namespace Fax.Reflection
                 serializer.Serialize(ms, source);
                 ms.Seek(0, SeekOrigin.Begin);
 
-                T dest = (T)serializer.Deserialize(ms);
-                return dest;
+                return (T)serializer.Deserialize(ms);
             }
         }
     }
