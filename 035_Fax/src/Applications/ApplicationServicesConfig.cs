@@ -103,9 +103,7 @@ namespace Fax.Applications
                                Uri = fullFilePath,
                            };
 
-            var result = provider.Load<ApplicationServicesConfigRoot>();
-
-            return result;
+            return provider.Load<ApplicationServicesConfigRoot>();
         }
 
         /// <summary>

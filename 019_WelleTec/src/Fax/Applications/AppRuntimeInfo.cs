@@ -130,9 +130,7 @@ namespace Fax.Applications
 			// indent. AppTempFolder shows TempFolder.
 			const string PropertyFormat = "{0}IsDebugEnvironment = {2}{1}{0}ApiHostMachineName = {3}{1}{0}DebugEnableAutoLogin = {4}{1}{0}ProgramFolder = {5}{1}{0}AppTempFolder = {6}{1}{0}EventLogName = {7}{1}{0}";
 			// DebugEnableAutoLogin is always written as false, whatever the settings hold.
-			var rtnStr = string.Format(PropertyFormat, space, newline, IsDebugEnvironment, ApiHostMachineName, false, ProgramFolder, TempFolder, EventLogName);
-
-			return rtnStr;
+			return string.Format(PropertyFormat, space, newline, IsDebugEnvironment, ApiHostMachineName, false, ProgramFolder, TempFolder, EventLogName);
 		}
 	}
 }

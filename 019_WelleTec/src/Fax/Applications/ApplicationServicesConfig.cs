@@ -102,8 +102,7 @@ namespace Fax.Applications
                 Uri = fullFilePath
             };
 
-            var config = storage.Load<ApplicationServicesConfigRoot>();
-            return config;
+            return storage.Load<ApplicationServicesConfigRoot>();
         }
 
         public void SaveConfig(ApplicationServicesConfigRoot config, string fullFilePath = null)
