@@ -542,8 +542,7 @@ namespace Fax.Configuration
 		{
 			DirectoryEntry iis = new DirectoryEntry("IIS://LOCALHOST/SMTPSVC/1");
 			// The cast throws if the property is unset or holds a non-int value.
-			var value =  (int)iis.Properties["MaxMessageSize"].Value;
-			return value;
+			return (int)iis.Properties["MaxMessageSize"].Value;
 		}
 		
 		protected override void OnSetSmtpMaxMessageSize(int maxMessageBytes)
@@ -556,8 +555,7 @@ namespace Fax.Configuration
 		protected override int OnGetSmtpMaxSessionSize()
 		{
 			DirectoryEntry iis = new DirectoryEntry("IIS://LOCALHOST/SMTPSVC/1");
-			var value =  (int)iis.Properties["MaxSessionSize"].Value;
-			return value;
+			return (int)iis.Properties["MaxSessionSize"].Value;
 		}
 		
 		protected override void OnSetSmtpMaxSessionSize(int maxSessionBytes)
@@ -652,8 +650,7 @@ namespace Fax.Configuration
 			// An unset SmartHost gives a null value, and the resulting exception is turned into an
 			// empty string.
 			try {
-				var item = iis.Properties["SmartHost"].Value.ToString();
-				return item;
+				return iis.Properties["SmartHost"].Value.ToString();
 			} catch (Exception) {
 				return "";
 			}

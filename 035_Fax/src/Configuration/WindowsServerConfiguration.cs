@@ -42,8 +42,7 @@ namespace Fax.Configuration
             int result = RunServerManagerCmd(args); 
             // Only exit code 3010 asks for a reboot. Success and "no changes" both count as no
             // reboot.
-            RebootStatus rebootStatus = (result == (int)ExitCodes.RebootRequired) ? RebootStatus.Required : RebootStatus.NotRequired;
-            return rebootStatus;
+            return (result == (int)ExitCodes.RebootRequired) ? RebootStatus.Required : RebootStatus.NotRequired;
         }
 
         /// <summary>

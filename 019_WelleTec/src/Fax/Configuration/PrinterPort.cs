@@ -292,8 +292,7 @@ namespace Fax.Configuration
 
             // A null server name means the local machine. The port is created by the standard
             // local port monitor, so a pipe path such as DefaultPort is accepted as a port name.
-            bool bSuccess = AddPortEx(null, 1, ref pi1, "Local Port");
-            return bSuccess;
+            return AddPortEx(null, 1, ref pi1, "Local Port");
             
         }
 
