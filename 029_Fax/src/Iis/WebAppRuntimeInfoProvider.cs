@@ -46,8 +46,7 @@ namespace Fax.Iis
 			var assemblyName = Assembly.GetExecutingAssembly().GetName().Name;
 			var assemblyVersion = Assembly.GetExecutingAssembly().GetName().Version;
 
-			var info = new AppRuntimeInfo(installFolder, dataFolder, settingsFolder, temporaryFolder, eventSource, logo, remotingHost, assemblyName, assemblyVersion, debugSettings, isVanitySet);
-			return info;
+			return new AppRuntimeInfo(installFolder, dataFolder, settingsFolder, temporaryFolder, eventSource, logo, remotingHost, assemblyName, assemblyVersion, debugSettings, isVanitySet);
 		}
 	}
 }
