@@ -70,8 +70,7 @@ namespace Fax.Validation
         public static string CreateDialableFaxNumber(string faxNumber)
         {
             var regex = new Regex(NonDialablePhoneNumberCharacters);
-            var dialableFaxNumber = regex.Replace(faxNumber, String.Empty);
-            return dialableFaxNumber;
+            return regex.Replace(faxNumber, String.Empty);
         }
     }
 }

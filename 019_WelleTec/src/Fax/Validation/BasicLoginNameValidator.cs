@@ -41,9 +41,7 @@ namespace Fax.Validation
         public static bool ValidateBasicLoginName(String name)
         {
             //verify the name does not have and "invalid" chars
-            bool validName = HasNoInvalidLoginChars(name);
-
-            return validName;
+            return HasNoInvalidLoginChars(name);
         }
 
         /// <summary>
