@@ -344,8 +344,7 @@ namespace Fax.WindowsInstaller {
         /// </summary>
         public static UILevel MsiSetInternalUILevel(UILevel level)
         {
-            UILevel prev = MsiSetInternalUI_LevelOnly(level, IntPtr.Zero);
-            return prev;
+            return MsiSetInternalUI_LevelOnly(level, IntPtr.Zero);
         }
 
         /// <summary>

@@ -124,8 +124,7 @@ namespace Fax.WindowsInstaller
 
 		public static UILevel MsiSetInternalUILevel(UILevel level)
 		{
-			UILevel retVal = MsiSetInternalUI_LevelOnly(level, IntPtr.Zero);
-			return retVal;
+			return MsiSetInternalUI_LevelOnly(level, IntPtr.Zero);
 		}
 
 		public static IntPtr MsiSetInternalUIOwner(IntPtr owner)
