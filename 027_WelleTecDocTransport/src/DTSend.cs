@@ -321,7 +321,7 @@ namespace WelleTec.DocTransport
 			[System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.ByValArray, SizeConst = (4 * 4))]
 			public byte[] Reserved2;
 			/// <summary>
-			/// CR68307:  Force CSID for outbound faxes.  Only used if oOutboundCSID is set to csCommand.
+			/// Force CSID for outbound faxes.  Only used if oOutboundCSID is set to csCommand.
 			/// </summary>
 			[System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.ByValTStr, SizeConst = 22)]
 			public string CSIDToUse;
@@ -483,7 +483,7 @@ namespace WelleTec.DocTransport
 			[System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.ByValTStr, SizeConst = 22)]
 			public string GroupID;
 			/// <summary>
-			/// CR38374, protocol used for delivery
+			/// protocol used for delivery
 			/// </summary>
 			[System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.I4)]
 			public int Protocol;
@@ -618,9 +618,9 @@ namespace WelleTec.DocTransport
 			[System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.I4)]
 			public int RemoteID;
 			[System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U2)]
-			public short Protocol;		// CR38374
+			public short Protocol;
 			[System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U2)]
-			public short UpdateStats;	// CR38374
+			public short UpdateStats;
 			[System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.ByValArray, SizeConst = 70)]
 			public ushort[] Reserved1;
 
