@@ -871,7 +871,7 @@ namespace WelleTec.Api.Common
             SyncGuid,
             SyncSource,
             SyncUSN,
-            // Added for the callers: new names take the next free values.
+            // The members below take the next free values.
             AutoForwardType = 81,
             AutoForwardInfo = 82,
             RouteCode = 83

@@ -229,14 +229,14 @@ namespace WelleTec.Api.Common
         ForceAsap = 166,
         WorkerId = 167,
         GroupDelegatee = 168,
-        // Added for the callers: new names take the next free values.
+        // The members below take the next free values.
         FAX_STATUS = 169
     };
 
     public enum SqlStoredProcedure : int
     {
         PurgeDocument = 0,
-        // Added for the callers: new names take the next free values.
+        // The members below take the next free values.
         GetPurgeStoraged = 1
     }
 
@@ -292,7 +292,7 @@ namespace WelleTec.Api.Common
         SyncSchedules = 44,
         SyncSettings = 45,
         UserUsers = 46,
-        // Added for the callers: new names take the next free values.
+        // The members below take the next free values.
         AccountGroupView = 47,
         AccountGroup = 48,
         AccountGroups = 49,
