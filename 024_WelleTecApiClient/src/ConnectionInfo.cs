@@ -440,11 +440,11 @@ namespace WelleTec.Api.Client
         public static ConnectionInfo Parse (string ConnectionInfoString)
         {
             ConnectionInfo ci = new ConnectionInfo(CultureInfo.CurrentUICulture);
-            string[] astrConnectionKeyValuePair = ConnectionInfoString.Split ((char)'&');
+            string[] astrConnectionKeyValuePair = ConnectionInfoString.Split ('&');
 
             foreach (string sKeyValPairString in astrConnectionKeyValuePair)
             {
-                string[] sKeyVals = sKeyValPairString.Split ((char)'=');
+                string[] sKeyVals = sKeyValPairString.Split ('=');
 
                 if (sKeyVals.Length == 2)
                 {
