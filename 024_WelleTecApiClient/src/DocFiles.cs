@@ -54,7 +54,7 @@ namespace WelleTec.Api.Client
         {
             get
             {
-                return (int)get_intProp(Column.DocFiles.Links);
+                return get_intProp(Column.DocFiles.Links);
             }
             set
             {
@@ -68,7 +68,7 @@ namespace WelleTec.Api.Client
         {
             get
             {
-                return (int)get_intProp(Column.DocFiles.FineMode);
+                return get_intProp(Column.DocFiles.FineMode);
             }
             set
             {
@@ -106,7 +106,7 @@ namespace WelleTec.Api.Client
                 }
                 else
                 {
-                    Flags &= (FileFlags)~DocFile.FileFlags.NeedsPrescan;
+                    Flags &= ~DocFile.FileFlags.NeedsPrescan;
                 }
             }
         }
@@ -126,7 +126,7 @@ namespace WelleTec.Api.Client
                 }
                 else
                 {
-                    Flags &= (FileFlags)~DocFile.FileFlags.HasBFT;
+                    Flags &= ~DocFile.FileFlags.HasBFT;
                 }
             }
         }
@@ -148,7 +148,7 @@ namespace WelleTec.Api.Client
                 }
                 else
                 {
-                    Flags &= (FileFlags)~DocFile.FileFlags.NeedsNotesFile;
+                    Flags &= ~DocFile.FileFlags.NeedsNotesFile;
                 }
             }
         }
@@ -203,7 +203,7 @@ namespace WelleTec.Api.Client
                 }
                 else
                 {
-                    Flags &= (FileFlags)~DocFile.FileFlags.NeedsPDF;
+                    Flags &= ~DocFile.FileFlags.NeedsPDF;
                 }
             }
         }
@@ -235,7 +235,7 @@ namespace WelleTec.Api.Client
         {
             get
             {
-                return (int)get_intProp(Column.DocFiles.NumPages);
+                return get_intProp(Column.DocFiles.NumPages);
             }
             set
             {
@@ -251,7 +251,7 @@ namespace WelleTec.Api.Client
                 Form frm = null;
                 if ((Flags & DocFile.FileFlags.NeedsPaperConvert) != 0)
                 {
-                    int nFormNum = (int)get_intProp(Column.DocFiles.PaperNum);
+                    int nFormNum = get_intProp(Column.DocFiles.PaperNum);
                     if (nFormNum >= 0)
                     {
                         frm = Server.LoadForm(nFormNum);
