@@ -1041,32 +1041,32 @@ namespace WelleTec.Api.Client
                 base.Initialize();
                 this.OwnerID = this.Owner.handle;
                 this.ServerGuid = m_server.SharedGuid;
-                this.FaxDIDNum = ((User)this.Owner).PersonalFaxNum;
-                this.GeneralFaxNum = ((User)this.Owner).GeneralFaxNum;
-                this.OperatorNum = ((User)this.Owner).GeneralVoiceNum;
+                this.FaxDIDNum = this.Owner.PersonalFaxNum;
+                this.GeneralFaxNum = this.Owner.GeneralFaxNum;
+                this.OperatorNum = this.Owner.GeneralVoiceNum;
                 this.Initialized = true;
-                if (!((User)this.Owner).Cover)
+                if (!this.Owner.Cover)
                     this.NoCover = true;
                 else
                     this.NeedsFCSConvert = true;
                 this.Status = FAXSTAT.FAXSTAT_INITIALIZING;
-                this.FromName = ((User)this.Owner).FromName;
-                this.FromPhoneNum = ((User)this.Owner).PersonalVoiceNum;
-                this.Priority = ((User)this.Owner).DefaultPriority;
-                this.CallBack = ((User)this.Owner).CallbackRequested;
-                if (((User)this.Owner).AutoDelete == AUTODELETE.AUTODELETE_ON_OK)
+                this.FromName = this.Owner.FromName;
+                this.FromPhoneNum = this.Owner.PersonalVoiceNum;
+                this.Priority = this.Owner.DefaultPriority;
+                this.CallBack = this.Owner.CallbackRequested;
+                if (this.Owner.AutoDelete == AUTODELETE.AUTODELETE_ON_OK)
                     this.AutoDelete = true;
-                else if (((User)this.Owner).AutoDelete == AUTODELETE.AUTODELETE_ON_ALL_OK)
+                else if (this.Owner.AutoDelete == AUTODELETE.AUTODELETE_ON_ALL_OK)
                     this.AutoDelete = true;
-                this.FineCover = ((User)this.Owner).FineCover;
-                this.SmartResume = ((User)this.Owner).SmartResume;
-                this.SendNotify = ((User)this.Owner).NotifySendFlags;
-                this.BillInfo1 = ((User)this.Owner).DefaultBillingInfo1;
-                this.BillInfo2 = ((User)this.Owner).DefaultBillingInfo2;
-                this.CoverTemplate = ((User)this.Owner).CoverModelName;
+                this.FineCover = this.Owner.FineCover;
+                this.SmartResume = this.Owner.SmartResume;
+                this.SendNotify = this.Owner.NotifySendFlags;
+                this.BillInfo1 = this.Owner.DefaultBillingInfo1;
+                this.BillInfo2 = this.Owner.DefaultBillingInfo2;
+                this.CoverTemplate = this.Owner.CoverModelName;
 				this.DocFile.Links = 1;
 				this.DocFile.NeedsPrescan = true;
-				if(((User)this.Owner).FineBody)
+				if(this.Owner.FineBody)
 					this.DocFile.FineMode = 1;
 			}
 			catch(Exception ex)
