@@ -773,43 +773,43 @@ namespace WelleTec.Api.Client
 				case 107:                           // DRECVDFAIL7;    Local receive failure, no specific code
 				case 108: new_code = 41; break;     // DRECVDFAIL8;    Local receive failure, no specific code
 				// Hangups 1 to 3 become 42 to 44. For example, 2 + 41 = 43.
-				case 1: new_code = (int)HangupStatus + 41; break;   // BADLINE: Ring Received, not answered
-				case 2: new_code = (int)HangupStatus + 41; break;   // BADLINE: Ring Received, not answered
-				case 3: new_code = (int)HangupStatus + 41; break;   // BADLINE: Ring Received, not answered
+				case 1: new_code = HangupStatus + 41; break;        // BADLINE: Ring Received, not answered
+				case 2: new_code = HangupStatus + 41; break;        // BADLINE: Ring Received, not answered
+				case 3: new_code = HangupStatus + 41; break;        // BADLINE: Ring Received, not answered
 
 
-				case 258: new_code = (int)HangupStatus - 258 + 24; break;   // BADLINE:INVALIDNUMBER
-				case 259: new_code = (int)HangupStatus - 258 + 24; break;   // BADLINE:NODIALTONE
-				case 260: new_code = (int)HangupStatus - 258 + 24; break;   // BADLINE:NODCPRESENT
-				case 261: new_code = (int)HangupStatus - 258 + 24; break;   // BADLINE:NOLINEVOLTAGE
+				case 258: new_code = HangupStatus - 258 + 24; break;        // BADLINE:INVALIDNUMBER
+				case 259: new_code = HangupStatus - 258 + 24; break;        // BADLINE:NODIALTONE
+				case 260: new_code = HangupStatus - 258 + 24; break;        // BADLINE:NODCPRESENT
+				case 261: new_code = HangupStatus - 258 + 24; break;        // BADLINE:NOLINEVOLTAGE
 				// 265, 266 and 267 become 28, 29 and 30.
-				case 265: new_code = (int)HangupStatus - 265 + 28; break;   // BADLINE:LINECOLLISION
-				case 266: new_code = (int)HangupStatus - 265 + 28; break;   // BADLINE:REFUSEDTOANSWER
-				case 267: new_code = (int)HangupStatus - 265 + 28; break;   // BADLINE:TOOMANYREFUSED
-				case 301: new_code = (int)HangupStatus - 301 + 1; break;    // BADRING:NODOUBLERINGWITHIN15SEC	 // Special60 error.. "no DR with 60 sec"
-				case 302: new_code = (int)HangupStatus - 301 + 1; break;    // BADRING:NODOUBLERINGWITHIN30SEC
-				case 303: new_code = (int)HangupStatus - 301 + 1; break;    // BADRING:NODOUBLERINGWITHIN45SEC
-				case 304: new_code = (int)HangupStatus - 301 + 1; break;    // BADRING:NODOUBLERINGWITHIN60SEC
-				case 305: new_code = (int)HangupStatus - 301 + 1; break;    // BADRING:NODOUBLERINGWITHIN75SEC
-				case 306: new_code = (int)HangupStatus - 301 + 1; break;    // BADRING:NODOUBLERINGWITHIN90SEC
+				case 265: new_code = HangupStatus - 265 + 28; break;        // BADLINE:LINECOLLISION
+				case 266: new_code = HangupStatus - 265 + 28; break;        // BADLINE:REFUSEDTOANSWER
+				case 267: new_code = HangupStatus - 265 + 28; break;        // BADLINE:TOOMANYREFUSED
+				case 301: new_code = HangupStatus - 301 + 1; break;         // BADRING:NODOUBLERINGWITHIN15SEC	 // Special60 error.. "no DR with 60 sec"
+				case 302: new_code = HangupStatus - 301 + 1; break;         // BADRING:NODOUBLERINGWITHIN30SEC
+				case 303: new_code = HangupStatus - 301 + 1; break;         // BADRING:NODOUBLERINGWITHIN45SEC
+				case 304: new_code = HangupStatus - 301 + 1; break;         // BADRING:NODOUBLERINGWITHIN60SEC
+				case 305: new_code = HangupStatus - 301 + 1; break;         // BADRING:NODOUBLERINGWITHIN75SEC
+				case 306: new_code = HangupStatus - 301 + 1; break;         // BADRING:NODOUBLERINGWITHIN90SEC
 				// 308 becomes 7 and 309 becomes 8.
-				case 308: new_code = (int)HangupStatus - 308 + 7; break;    // BADRING:TTDDETECTEDRINGING		// no more rings after max retries
-				case 309: new_code = (int)HangupStatus - 308 + 7; break;    // BADRING:NORINGDETECTED			// no rings detected with max retries
-				case 316: new_code = (int)HangupStatus - 316 + 9; break;    // unspecified results
-				case 317: new_code = (int)HangupStatus - 316 + 9; break;    //
-				case 318: new_code = (int)HangupStatus - 316 + 9; break;    //
+				case 308: new_code = HangupStatus - 308 + 7; break;         // BADRING:TTDDETECTEDRINGING		// no more rings after max retries
+				case 309: new_code = HangupStatus - 308 + 7; break;         // BADRING:NORINGDETECTED			// no rings detected with max retries
+				case 316: new_code = HangupStatus - 316 + 9; break;         // unspecified results
+				case 317: new_code = HangupStatus - 316 + 9; break;         //
+				case 318: new_code = HangupStatus - 316 + 9; break;         //
 				// 324 to 334 become 12 to 22. For example, 330 - 324 + 12 = 18.
-				case 324: new_code = (int)HangupStatus - 324 + 12; break;   // unspecified results
-				case 325: new_code = (int)HangupStatus - 324 + 12; break;   //
-				case 326: new_code = (int)HangupStatus - 324 + 12; break;   //
-				case 327: new_code = (int)HangupStatus - 324 + 12; break;   //
-				case 328: new_code = (int)HangupStatus - 324 + 12; break;   //
-				case 329: new_code = (int)HangupStatus - 324 + 12; break;   //
-				case 330: new_code = (int)HangupStatus - 324 + 12; break;   //
-				case 331: new_code = (int)HangupStatus - 324 + 12; break;   //
-				case 332: new_code = (int)HangupStatus - 324 + 12; break;   //
-				case 333: new_code = (int)HangupStatus - 324 + 12; break;   //
-				case 334: new_code = (int)HangupStatus - 324 + 12; break;   // unspecified results
+				case 324: new_code = HangupStatus - 324 + 12; break;        // unspecified results
+				case 325: new_code = HangupStatus - 324 + 12; break;        //
+				case 326: new_code = HangupStatus - 324 + 12; break;        //
+				case 327: new_code = HangupStatus - 324 + 12; break;        //
+				case 328: new_code = HangupStatus - 324 + 12; break;        //
+				case 329: new_code = HangupStatus - 324 + 12; break;        //
+				case 330: new_code = HangupStatus - 324 + 12; break;        //
+				case 331: new_code = HangupStatus - 324 + 12; break;        //
+				case 332: new_code = HangupStatus - 324 + 12; break;        //
+				case 333: new_code = HangupStatus - 324 + 12; break;        //
+				case 334: new_code = HangupStatus - 324 + 12; break;        // unspecified results
 				case 339: new_code = 23; break;   // BeforeVP:   Answer tone detected On Original Call
 			}
 
