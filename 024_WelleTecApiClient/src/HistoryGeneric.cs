@@ -258,7 +258,7 @@ namespace WelleTec.Api.Client
 						StringBuilder s2 = new StringBuilder(32);
 						
 						// The error text is limited to the 32-character buffer passed here.
-						WelleTec.Api.Common.RFApi32.RFaxStringRFaxErr((uint)ErrCode, s2, (ushort) 32);
+						WelleTec.Api.Common.RFApi32.RFaxStringRFaxErr((uint)ErrCode, s2, 32);
 						s.Append(s2.ToString());
 						i += 3;
 					}
