@@ -207,7 +207,7 @@ namespace WelleTec.Api.Client
         {
             // The owner ID is HTML-decoded so it can be compared with the delegator list entries
             // as plain text.
-            string UserId = HttpUtility.HtmlDecode(Server.LoadDocument((int)NewDocHandle).Owner.UserID);
+            string UserId = HttpUtility.HtmlDecode(Server.LoadDocument(NewDocHandle).Owner.UserID);
 
             try
             {
