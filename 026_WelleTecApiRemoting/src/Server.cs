@@ -155,7 +155,7 @@ namespace WelleTec.Api.Remoting
                     m_iCommData = Convert.ToUInt16(RegistryUtil.GetValue(regKeyRfAPi, "CommProtocol", m_iCommData));
                     m_iSqlCommandTimeout = Convert.ToInt32(RegistryUtil.GetValue(regKeyRfAPi, "SqlCommandTimeout", m_iSqlCommandTimeout));
 
-                    m_sqlConnectionString = RegistryUtil.GetValue(regKey, "ADO SQLConnection", "") as string;
+                    m_sqlConnectionString = RegistryUtil.GetValue(regKey, "ADO SQLConnection", "");
                     m_iCommandTimeout = RegistryUtil.GetValue(regKeyRfAPi, "CommandTimeout", m_iCommandTimeout);
 
 				    var sqlConnectionStringBuilder =  CommonConnectionStringBuilder.FromSqlConnectionString(m_sqlConnectionString);
@@ -907,10 +907,10 @@ namespace WelleTec.Api.Remoting
 									(short)WelleTec.Api.Common.RFApi32.LOADFAX.LOADFAX_10, 
 									0, 
 									out fUpdate, 
-									(ushort)1, 
-									(ushort)0, 
-									(ushort)0,
-									(ushort)0);
+									1, 
+									0, 
+									0,
+									0);
 							}
 						}
 					}
@@ -1023,7 +1023,7 @@ namespace WelleTec.Api.Remoting
 				for( uint i = 1 ; i <= sendpagecount || sendpagecount == -1 ; i++ )
 				{
 					StringBuilder strPageNum = new StringBuilder( 5 );
-					WelleTec.Api.Common.RFApi32.RFaxIntToImageExtVoid( (uint) i, strPageNum );
+					WelleTec.Api.Common.RFApi32.RFaxIntToImageExtVoid( i, strPageNum );
 
 					string strTempBodySuffix = System.IO.Path.GetFileName(body) + "." + strPageNum.ToString();
 
@@ -1674,7 +1674,7 @@ namespace WelleTec.Api.Remoting
 
 				faxinfo.szDelegate_ID = callerInfo.m_strLoginID;
 				ErrorToEx = WelleTec.Api.Common.RFApi32.RFaxSaveFax4_F11( rfapi.Handle, ref faxinfo, (short)LOADFAX.LOADFAX_11, 0, out faxinfo.handle, 
-					usLockingMode, statusOnly?usFlagsForStateOnly:(ushort)0, (ushort)0, (ushort)0 );
+					usLockingMode, statusOnly?usFlagsForStateOnly:(ushort)0, 0, 0 );
 			}
 		}
 
@@ -1756,7 +1756,7 @@ namespace WelleTec.Api.Remoting
 
 			using( TempRfApi32Handle rfapi = NewAPIHandle() )
 			{
-				ret = WelleTec.Api.Common.RFApi32.RFaxVerifyUser2(rfapi.Handle, UserID, Password, 0, ref li, (byte)0);
+				ret = WelleTec.Api.Common.RFApi32.RFaxVerifyUser2(rfapi.Handle, UserID, Password, 0, ref li, 0);
 			}
 
 			return( ret == 0 );
