@@ -29,7 +29,7 @@ namespace WelleTec.DocTransport
             string messageHeader = "Queuing VM notification @ " + DateTime.Now;
 
             //don't care about time out
-            DTQueue.EnqueueItem<DTVmNotify.VmNotify>(QueueVmNotifyFormat, ref queueInfo, messageHeader, vmNotify, (short)1);
+            DTQueue.EnqueueItem<DTVmNotify.VmNotify>(QueueVmNotifyFormat, ref queueInfo, messageHeader, vmNotify, 1);
         }
 
         /// <summary>
