@@ -245,7 +245,7 @@ namespace WelleTec.DocTransport
                 faxInfo.fr_flags |= (uint)FaxFlags1.ADD_CHECKSUM;
 
                 uint jobNumber;
-                RFApi32.ErrorToEx = RFApi32.RFaxSaveFax4(tempRfApi32Handle.Handle, ref faxInfo, (Int16)SaveFaxType.FAXINFO_10_STRUCTURE, 0, out jobNumber, (ushort)FaxFilesType.SINGLE_FILE, (ushort)0, (ushort)FaxFileFormatTypes.WIN_TIF_RFW, (ushort)0);
+                RFApi32.ErrorToEx = RFApi32.RFaxSaveFax4(tempRfApi32Handle.Handle, ref faxInfo, (Int16)SaveFaxType.FAXINFO_10_STRUCTURE, 0, out jobNumber, (ushort)FaxFilesType.SINGLE_FILE, 0, (ushort)FaxFileFormatTypes.WIN_TIF_RFW, 0);
             }
         }
 
