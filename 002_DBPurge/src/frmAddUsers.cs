@@ -265,7 +265,7 @@ namespace DBPurge
 			{
 				iMaxPageCount = iTotalCount/UsersPerPage;
 
-				if (((int)(iTotalCount % UsersPerPage)) > 0)
+				if ((iTotalCount % UsersPerPage) > 0)
 					iMaxPageCount++;
 			}
 			
