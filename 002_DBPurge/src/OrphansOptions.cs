@@ -29,7 +29,7 @@ namespace DBPurge
 		{
 			get
 			{
-				DBPurger.PurgeConfigOrphans.Tables eTables = (DBPurger.PurgeConfigOrphans.Tables)0;
+				DBPurger.PurgeConfigOrphans.Tables eTables = DBPurger.PurgeConfigOrphans.Tables.None;
 				foreach (OrphanType ot in this.lbType.CheckedItems)
 					eTables |= ot.Table;
 
@@ -66,7 +66,7 @@ namespace DBPurge
 			foreach (Enum ePurgeTables in Enum.GetValues(typeof(DBPurger.PurgeConfigOrphans.Tables)))
 			{
 				// Skip the zero value
-				if (ePurgeTables.Equals((DBPurger.PurgeConfigOrphans.Tables)0))
+				if (ePurgeTables.Equals(DBPurger.PurgeConfigOrphans.Tables.None))
 					continue;
 
 				// Use the name of the enum value as its description

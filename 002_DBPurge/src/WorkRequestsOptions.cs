@@ -27,7 +27,7 @@ namespace DBPurge
 		{
 			get
 			{
-				WelleTec.Api.Common.RFApi32.REQUESTS eReqs = (WelleTec.Api.Common.RFApi32.REQUESTS)0;
+				WelleTec.Api.Common.RFApi32.REQUESTS eReqs = WelleTec.Api.Common.RFApi32.REQUESTS.NONE;
 				foreach (WorkRequestType wr in this.lbType.CheckedItems)
 					eReqs |= wr.Request;
 
