@@ -979,7 +979,7 @@ namespace WelleTec.Api.Remoting
 			{
 				FAXINFO_11	fr;
 				ErrorToEx = WelleTec.Api.Common.RFApi32.RFaxLoadFax4_F11( rfapi.Handle, (uint)docHandle, null, null, (ushort)LOADFAX.LOADFAX_11, 0, out fr, (short)LOADFAX.LOADFAX_11 );
-				if( attachmentType == AttachmentType.PDF && (fr.fr_flags2 & 0x00000080) != 0)
+				if( attachmentType == AttachmentType.PDF && (fr.fr_flags2 & (uint)FAXFLAG2.PDF_IMAGE) != 0)
 				{
 					// load the PDF image
 					if( WelleTec.Api.Common.RFApi32.RFaxFileRead2( 
