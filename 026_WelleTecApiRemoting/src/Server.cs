@@ -164,18 +164,18 @@ namespace WelleTec.Api.Remoting
 					
 					m_TempDir = Environment.ExpandEnvironmentVariables( "%TEMP%" );
 
-				    m_astrDirs[0] = ProductInfo.GetBaseFolder(m_strFaxDBHost);
-					m_astrDirs[1] = ProductInfo.GetLogicalFolder(m_strFaxDBHost, ProductInfo.LogicalFolder.Image);
-					m_astrDirs[5] = ProductInfo.GetLogicalFolder(m_strFaxDBHost, ProductInfo.LogicalFolder.Bin);
-				    m_astrDirs[2] = ProductInfo.GetLogicalFolder(m_strFaxDBHost, ProductInfo.LogicalFolder.Sig);
-					m_astrDirs[4] = ProductInfo.GetLogicalFolder(m_strFaxDBHost, ProductInfo.LogicalFolder.FCS);
-				    m_astrDirs[3] = ProductInfo.GetLogicalFolder(m_strFaxDBHost, ProductInfo.LogicalFolder.Papers);
-				    m_astrDirs[12] = ProductInfo.GetLogicalFolder(m_strFaxDBHost, ProductInfo.LogicalFolder.Database);
-                    m_astrDirs[6] = ProductInfo.GetLogicalFolder(m_strFaxDBHost, ProductInfo.LogicalFolder.Outgoing);
-                    m_astrDirs[7] = ProductInfo.GetLogicalFolder(m_strFaxDBHost, ProductInfo.LogicalFolder.BFT);
-					m_astrDirs[9] = ProductInfo.GetLogicalFolder(m_strFaxDBHost, ProductInfo.LogicalFolder.CmdData);
-					m_astrDirs[11] = ProductInfo.GetLogicalFolder(m_strFaxDBHost, ProductInfo.LogicalFolder.ProdInl);
-					m_astrDirs[10] = ProductInfo.GetLogicalFolder(m_strFaxDBHost, ProductInfo.LogicalFolder.Shared);
+				    m_astrDirs[(int)LogicalDirectory.Root] = ProductInfo.GetBaseFolder(m_strFaxDBHost);
+					m_astrDirs[(int)LogicalDirectory.Image] = ProductInfo.GetLogicalFolder(m_strFaxDBHost, ProductInfo.LogicalFolder.Image);
+					m_astrDirs[(int)LogicalDirectory.Bin] = ProductInfo.GetLogicalFolder(m_strFaxDBHost, ProductInfo.LogicalFolder.Bin);
+				    m_astrDirs[(int)LogicalDirectory.Sig] = ProductInfo.GetLogicalFolder(m_strFaxDBHost, ProductInfo.LogicalFolder.Sig);
+					m_astrDirs[(int)LogicalDirectory.FCS] = ProductInfo.GetLogicalFolder(m_strFaxDBHost, ProductInfo.LogicalFolder.FCS);
+				    m_astrDirs[(int)LogicalDirectory.Papers] = ProductInfo.GetLogicalFolder(m_strFaxDBHost, ProductInfo.LogicalFolder.Papers);
+				    m_astrDirs[(int)LogicalDirectory.Database] = ProductInfo.GetLogicalFolder(m_strFaxDBHost, ProductInfo.LogicalFolder.Database);
+                    m_astrDirs[(int)LogicalDirectory.Outgoing] = ProductInfo.GetLogicalFolder(m_strFaxDBHost, ProductInfo.LogicalFolder.Outgoing);
+                    m_astrDirs[(int)LogicalDirectory.BFT] = ProductInfo.GetLogicalFolder(m_strFaxDBHost, ProductInfo.LogicalFolder.BFT);
+					m_astrDirs[(int)LogicalDirectory.CmdData] = ProductInfo.GetLogicalFolder(m_strFaxDBHost, ProductInfo.LogicalFolder.CmdData);
+					m_astrDirs[(int)LogicalDirectory.ProdInl] = ProductInfo.GetLogicalFolder(m_strFaxDBHost, ProductInfo.LogicalFolder.ProdInl);
+					m_astrDirs[(int)LogicalDirectory.Shared] = ProductInfo.GetLogicalFolder(m_strFaxDBHost, ProductInfo.LogicalFolder.Shared);
 
                     var connectionHandeledLocaly = string.Compare(m_strFaxDBHost, "localhost", true) == 0;
                     var clusterKeyPath = Path.Combine(regKey, "Cluster");
