@@ -61,8 +61,7 @@ namespace WelleTec.Api.Client
 					History.HistoryGlobalization = m_server.LoadGlobalization(strNamespace, false);
 				}
 
-				string strMessage = History.HistoryGlobalization.GetElement(Key, m_server.ConnectionInfo.UICultureName, DefaultValue).Data;
-				return strMessage;
+				return History.HistoryGlobalization.GetElement(Key, m_server.ConnectionInfo.UICultureName, DefaultValue).Data;
 			}
 			catch (Exception)
 			{
