@@ -1417,8 +1417,7 @@ namespace WelleTec.Api.Remoting
 
 		private int SqlExecuteScalarInt(string strSqlStatement)
 		{
-			object oRetval			= SqlExecuteScalar(strSqlStatement);
-			return (int)oRetval;
+			return (int)SqlExecuteScalar(strSqlStatement);
 		} //end method
 
 
