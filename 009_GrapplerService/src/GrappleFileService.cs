@@ -24,10 +24,10 @@ namespace GrapplerService
                 {
                     // The native write copies from a path, so the bytes are first written to a
                     // temp file that is disposed afterwards.
-                    File.WriteAllBytes((string)(FileHelper.TempPath)file, data);
+                    File.WriteAllBytes((string)file, data);
                     using (var h = new NativeApiHandle(Environment.MachineName))
                     {
-                        var ecode = RFaxFileWrite((uint)h, LOGDIR.OUTGOING_DIRECTORY, fileName, (string)(FileHelper.TempPath)file);
+                        var ecode = RFaxFileWrite((uint)h, LOGDIR.OUTGOING_DIRECTORY, fileName, (string)file);
                         ErrorToEx = ecode;
                         if (ecode != 0)
                         {

@@ -33,9 +33,9 @@ namespace GrapplerService
             // summary never ends with a trailing newline. Codes above 20000 drop that offset, so
             // 20005 shows as 5. A null TermStat compares false and stays null.
             if (string.IsNullOrEmpty(ExtendStatus))
-                result.Append(string.Format(History.GetGlobalizedString("HistorySecureDocs.Result"), TermStat > 20000 ? TermStat - 20000 : (int?)TermStat, CurrentStatus));
+                result.Append(string.Format(History.GetGlobalizedString("HistorySecureDocs.Result"), TermStat > 20000 ? TermStat - 20000 : TermStat, CurrentStatus));
             else
-                result.AppendLine(string.Format(History.GetGlobalizedString("HistorySecureDocs.Result"), TermStat > 20000 ? TermStat - 20000 : (int?)TermStat, CurrentStatus));
+                result.AppendLine(string.Format(History.GetGlobalizedString("HistorySecureDocs.Result"), TermStat > 20000 ? TermStat - 20000 : TermStat, CurrentStatus));
 
             if (!string.IsNullOrEmpty(ExtendStatus))
                 result.Append(string.Format(History.GetGlobalizedString("HistorySecureDocs.ExtendStatus"), ExtendStatus));

@@ -33,7 +33,7 @@ namespace GrapplerService
             else
             {
                 LOGININFO logininfo = new LOGININFO();
-                RFApi32.RFaxVerifyUser2(this.hRfApi32Handle, "RFINLUSER", "", 16777216U, ref logininfo, (byte)0);
+                RFApi32.RFaxVerifyUser2(this.hRfApi32Handle, "RFINLUSER", "", 16777216U, ref logininfo, 0);
             }
         }
 
