@@ -44,8 +44,8 @@ namespace Fax.XamlTools
 
 				// A click runs the command through FilterButton.Command. Enter must execute it
 				// here, after Apply, in the same order as a click.
-				if (this.FilterButton.Command is ICommand && ((ICommand)this.FilterButton.Command).CanExecute(null))
-					((ICommand)this.FilterButton.Command).Execute(null);
+				if (this.FilterButton.Command is ICommand && this.FilterButton.Command.CanExecute(null))
+					this.FilterButton.Command.Execute(null);
 			}
 		}
 

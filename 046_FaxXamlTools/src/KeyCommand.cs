@@ -295,7 +295,7 @@ namespace Fax.XamlTools
         private static bool CanExecute(object sender, Func<UIElement, ICommand> commandGetter)
         {
             FrameworkElement element = (FrameworkElement)sender;
-            ICommand command = commandGetter((UIElement)element);
+            ICommand command = commandGetter(element);
             return command.CanExecute(element);
         }
 
@@ -306,7 +306,7 @@ namespace Fax.XamlTools
         private static void Execute(object sender, Func<UIElement, ICommand> commandGetter)
         {
             FrameworkElement element = (FrameworkElement)sender;
-            ICommand command = commandGetter((UIElement)element);
+            ICommand command = commandGetter(element);
             if (command.CanExecute(element))
             {
                 command.Execute(element);

@@ -220,7 +220,7 @@ namespace Fax.XamlTools
         {
             get
             {
-                return (string)(LocalizedResource<string>)this.description;
+                return (string)this.description;
             }
         }
 
@@ -474,7 +474,7 @@ namespace Fax.XamlTools
                 // "SALES". The processed value is the one compared.
                 if (duplicate || ExistingValues.Any(val => string.Compare(val, value, StringComparison.CurrentCultureIgnoreCase) == 0))
                 {
-                    ex = new Exception((string)(LocalizedResource<string>)new LocalizedString(this.GetType(), "NameUnavailable",
+                    ex = new Exception((string)new LocalizedString(this.GetType(), "NameUnavailable",
                                        "{0} '{1}' is already in use.", this.Description, value));
                 }
 
@@ -648,7 +648,7 @@ namespace Fax.XamlTools
             {
                 if (value != ValidValue.GetValueOrDefault() || !ValidValue.HasValue)
                 {
-                    return new Exception((string)(LocalizedResource<string>)new LocalizedString(this.GetType(), "BoolNotTrue", "Boolean value is not true."));
+                    return new Exception((string)new LocalizedString(this.GetType(), "BoolNotTrue", "Boolean value is not true."));
                 }
             }
 
@@ -933,7 +933,7 @@ namespace Fax.XamlTools
 
                 if (checkFolderName == formattedFolderName)
                 {
-                    ex = new Exception((string)(LocalizedResource<string>)new LocalizedString(typeof(FieldHelper), "FoldersInUse", "The folder is already being used. Please specify a different folder."));
+                    ex = new Exception((string)new LocalizedString(typeof(FieldHelper), "FoldersInUse", "The folder is already being used. Please specify a different folder."));
                 }
             }
 

@@ -75,7 +75,7 @@ namespace Fax.XamlTools
 
     public object StartCommandParameter 
     {
-      get { return (object)GetValue(StartCommandParameterProperty); }
+      get { return GetValue(StartCommandParameterProperty); }
       set { SetValue(StartCommandParameterProperty, value); }
     }
 
@@ -94,7 +94,7 @@ namespace Fax.XamlTools
 
     public object StopCommandParameter 
     {
-      get { return (object)GetValue(StopCommandParameterProperty); }
+      get { return GetValue(StopCommandParameterProperty); }
       set { SetValue(StopCommandParameterProperty, value); }
     }
 

@@ -73,25 +73,25 @@ namespace Fax.XamlTools
 
     public object CheckedContent
     {
-      get { return (object)this.GetValue(CheckedContentProperty); }
+      get { return this.GetValue(CheckedContentProperty); }
       set { this.SetValue(CheckedContentProperty, value); }
     }
 
     public object CheckedHoveredContent
     {
-      get { return (object)this.GetValue(CheckedHoveredContentProperty); }
+      get { return this.GetValue(CheckedHoveredContentProperty); }
       set { this.SetValue(CheckedHoveredContentProperty, value); }
     }
 
     public object UncheckedContent
     {
-      get { return (object)this.GetValue(UncheckedContentProperty); }
+      get { return this.GetValue(UncheckedContentProperty); }
       set { this.SetValue(UncheckedContentProperty, value); }
     }
 
     public object UncheckedHoveredContent
     {
-      get { return (object)this.GetValue(UncheckedHoveredContentProperty); }
+      get { return this.GetValue(UncheckedHoveredContentProperty); }
       set { this.SetValue(UncheckedHoveredContentProperty, value); }
     }
   }
