@@ -453,9 +453,9 @@ namespace GrapplerService
                         {
                             uint filenumber = 1;
 
-                            IOrderedEnumerable<string> sss = Directory.GetFiles(tempFolder).OrderBy(Path.GetExtension);
+                            IOrderedEnumerable<string> pageFiles = Directory.GetFiles(tempFolder).OrderBy(Path.GetExtension);
 
-                            foreach (string s in sss)
+                            foreach (string s in pageFiles)
                             {
                                 var sb = new StringBuilder(5);
                                 RFApi32.RFaxIntToImageExtVoid(filenumber, sb);
@@ -463,7 +463,7 @@ namespace GrapplerService
 
                                 if (tempret != 0)
                                 {
-                                    foreach (string file in sss)
+                                    foreach (string file in pageFiles)
                                     {
                                         File.Delete(file);
                                     }
