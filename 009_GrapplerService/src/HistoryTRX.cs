@@ -313,7 +313,7 @@ namespace GrapplerService
 
             // Bit 0x10 of the document flags selects the received layout, which shows only the
             // remote id. Sent faxes also show name, number and billing.
-            if ((fax.Flags & 0x10L) > 0) //Received
+            if ((fax.Flags & DocumentFlags.FAX_IS_RECEIVED_BIT) > 0) //Received
                 sb.AppendLine(string.Format(History.GetGlobalizedStringWithTabStart("HistoryTRX.ReceivedFrom"), RemoteID));
             else
             {
