@@ -808,7 +808,7 @@ namespace GrapplerService
 
                 int totalPages = (document.HasCover ? 1 : 0) + (document.DocFile.NumPages ?? 0);
 
-                using (var tempGuid = ServiceHelper.LoadTempImages(document, 0, totalPages, false))
+                using (var tempFolder = ServiceHelper.LoadTempImages(document, 0, totalPages, false))
                 {
                     // NOTE: Get image info first. . . This could return a different page count than the one from the database . . .
                     // as the database has some bugs where it will not update and keep holding an invalid page count after some
@@ -818,7 +818,7 @@ namespace GrapplerService
                     int width2 = 0;
                     int height2 = 0;
 
-                    foreach (string bitmap in Directory.EnumerateFiles(tempGuid).OrderBy(Path.GetExtension))
+                    foreach (string bitmap in Directory.EnumerateFiles(tempFolder).OrderBy(Path.GetExtension))
                     {
                         VicManagedImage.GetTiffInformation(bitmap, ref hdpiout, ref vdpiout, ref width2, ref height2);
 
