@@ -306,8 +306,7 @@ namespace Fax.XamlTools
         /// </summary>
         private static Control GetFocusedElement(DependencyObject attachee)
         {
-            var focusedElement = FocusManager.GetFocusedElement(attachee) as Control;
-            return focusedElement;
+            return FocusManager.GetFocusedElement(attachee) as Control;
         }
 
         #endregion

@@ -39,8 +39,7 @@ namespace Fax.XamlTools
 
         protected override Exception Validate(int value)
         {
-            var rslt = FieldHelper.ValidateInteger(value, this.Minimum, this.Maximum, Description);
-            return rslt;
+            return FieldHelper.ValidateInteger(value, this.Minimum, this.Maximum, Description);
         }
     }
 }

@@ -367,8 +367,7 @@ namespace Fax.XamlTools
 		}
 
 		public int IndexOf (TModel item) {
-			int index = sparseList.IndexOfFirst (v => EqualityComparer<TModel>.Default.Equals(v.Model, item));
-			return index;
+			return sparseList.IndexOfFirst (v => EqualityComparer<TModel>.Default.Equals(v.Model, item));
 		}
 
 		int IList.IndexOf (object value) {
