@@ -127,8 +127,7 @@ namespace Fax.Wcf
             string name = WcfEndpointHelper.GetContractName(typeof(TContract));
             Uri uri = WcfEndpointHelper.CreateUri(this.scheme, this.Host, this.port, name, this.path);
 
-            ServiceEndpoint serviceEndpoint = new ServiceEndpoint(contract, binding, new EndpointAddress(uri));
-            return serviceEndpoint;
+            return new ServiceEndpoint(contract, binding, new EndpointAddress(uri));
         }
 
         void IDisposable.Dispose()
