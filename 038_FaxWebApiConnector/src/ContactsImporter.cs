@@ -568,8 +568,7 @@ namespace Fax.WebApi.Connector
         {
             int commaIndex = record.Line.IndexOf(" -->> ", 0, StringComparison.Ordinal);
             string lineOnly = (commaIndex < 1) ? record.Line : record.Line.Remove(commaIndex);
-            string errorRecord = lineOnly + ", -->> " + message;
-            return errorRecord;
+            return lineOnly + ", -->> " + message;
         }
 
         private ItemDescriptor[] GetTargetColumnDescriptors()

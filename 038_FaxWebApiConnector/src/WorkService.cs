@@ -84,8 +84,7 @@ namespace Fax.WebApi.Connector
             this.cache.RemoveExpired();
 
             // Unknown ids and work with a different result type are left out without an error.
-            var workStates = this.cache.Find(work => ids.Contains(work.Id)).OfType<Work<TResult>>().Select(ToConnector).ToArray();
-            return workStates;
+            return this.cache.Find(work => ids.Contains(work.Id)).OfType<Work<TResult>>().Select(ToConnector).ToArray();
         }
 
         public WorkState<TResult> TryGetSingle<TResult>(string workId)
