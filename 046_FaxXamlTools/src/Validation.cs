@@ -74,7 +74,7 @@ namespace Fax.XamlTools
     /// <summary>
     /// Returns Description alone on failure, otherwise an empty array.
     /// </summary>
-    public virtual IEnumerable<string> Wtf()
+    public virtual IEnumerable<string> GetFailedDescriptions()
     {
       if (!Validate())
         return new string[] { Description };
@@ -110,7 +110,7 @@ namespace Fax.XamlTools
       return this.validators.All(validator => validator.Validate());
     }
 
-    public override IEnumerable<string> Wtf()
+    public override IEnumerable<string> GetFailedDescriptions()
     {
       // Lists only direct children's Descriptions, never this collection's own. ToArray runs every
       // child's Validate at call time.
