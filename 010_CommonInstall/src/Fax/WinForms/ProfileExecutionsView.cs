@@ -41,7 +41,7 @@ namespace Fax.WinForms
                 var endStartDelta = (curEndTime.Ticks - curStartTime.Ticks);
 
                 var curStart = this.StartTime;
-                var maxInt64 = endStartDelta / 2;
+                var delayBound = endStartDelta / 2;
                 var maxDelta = endStartDelta / 4;
                 var nestingLevel = 0;
 
@@ -51,12 +51,12 @@ namespace Fax.WinForms
                     if((int)maxDelta <= 0) {
                         maxDelta = 100;
                     }
-                    if((int)maxInt64 <= 0) {
-                        maxInt64 = 100;
+                    if((int)delayBound <= 0) {
+                        delayBound = 100;
                     }
 
                     var newExecution = new ProfileExecution();
-                    newExecution.Started = curStart + TimeSpan.FromTicks(rnd.Next((int)maxInt64));
+                    newExecution.Started = curStart + TimeSpan.FromTicks(rnd.Next((int)delayBound));
                     curStart = newExecution.Started;
                     // Recomputed from the new start. Only the sibling branch uses it.
                     endStartDelta = this.EndTime.Ticks - curStart.Ticks;
@@ -68,7 +68,7 @@ namespace Fax.WinForms
                     // There is an even chance that the next sample nests inside this one, bounded
                     // by half its duration, one level deeper.
                     if(rnd.Next(2) == 1) {
-                        maxInt64 = newExecution.Duration.Ticks / 2;
+                        delayBound = newExecution.Duration.Ticks / 2;
                         maxDelta = newExecution.Duration.Ticks / 2;
                         ++nestingLevel;
                     }
@@ -76,7 +76,7 @@ namespace Fax.WinForms
                         // Otherwise the next sample starts one Resolution after this one ends, one
                         // level up but never below 0.
                         curStart = newExecution.Ended + this.Resolution;
-                        maxInt64 = endStartDelta / 2;;
+                        delayBound = endStartDelta / 2;;
                         maxDelta = endStartDelta / 4;
                         if(--nestingLevel < 0) {
                             nestingLevel = 0;
