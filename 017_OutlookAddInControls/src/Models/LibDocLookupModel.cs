@@ -34,7 +34,7 @@ namespace OutlookAddInControls.Models
         public LibDocLookupModel(WelleTecServerConnection rfServer, string InProcessLibDocList)
         {
             this.RfServer = rfServer;
-            this.Title = (string)(LocalizedResource<string>)new LocalizedString(this.GetType(), "LibDocsTitle", "Select Library Document");
+            this.Title = (string)new LocalizedString(this.GetType(), "LibDocsTitle", "Select Library Document");
 
             localDoc = new LibraryDoc();
 
@@ -207,7 +207,7 @@ namespace OutlookAddInControls.Models
             this.LibraryDocs.BeginLoadData();
             // Only as many values as the available table has columns are copied back, so extra
             // columns in the selected table are dropped.
-            this.LibraryDocs.LoadDataRow(((object[])(this.SelectedDocs.Rows[SelectedDocsSelectedIndex].ItemArray)).Take(LibraryDocs.Columns.Count).ToArray(), true);
+            this.LibraryDocs.LoadDataRow(this.SelectedDocs.Rows[SelectedDocsSelectedIndex].ItemArray.Take(LibraryDocs.Columns.Count).ToArray(), true);
             this.LibraryDocs.EndLoadData();
             this.DoPropertyChanged("LibraryDocs");
             this.SelectedDocs.Rows.Remove(this.SelectedDocs.Rows[SelectedDocsSelectedIndex]);

@@ -71,7 +71,7 @@ namespace OutlookAddInControls.Windows
                         }
                         // Position is the body length, placing the attachment after the copied
                         // body text.
-                        this.currentMailItem.Attachments.Add((object)srcFile, (object)Microsoft.Office.Interop.Outlook.OlAttachmentType.olByValue, (object)this.currentMailItem.Body.Length, Type.Missing);
+                        this.currentMailItem.Attachments.Add(srcFile, Microsoft.Office.Interop.Outlook.OlAttachmentType.olByValue, this.currentMailItem.Body.Length, Type.Missing);
                         // The attachment is copied into the item when added, so the local file can
                         // be removed right away.
                         File.Delete(srcFile);
