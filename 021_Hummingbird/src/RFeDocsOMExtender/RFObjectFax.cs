@@ -40,7 +40,7 @@ namespace RFeDocsOMExtender
             {
                 var exceptionMsg = new LocalizedString(GetType(), "Send.FaxCtrlMissing",
                     "WelleTec FaxPrinter is not properly installed on this machine. FaxCtrlPath: {0}",
-                    (string)myConfigInfo.FaxCtrlPath);
+                    myConfigInfo.FaxCtrlPath);
                 throw new Exception(exceptionMsg);
             }
 
@@ -109,7 +109,7 @@ namespace RFeDocsOMExtender
             {
                 throw new FileNotFoundException(
                     new LocalizedString(GetType(), "SpaqnRfQuickFax.NoPclFile", "Could not locate {0}.",
-                        (string)"RFeDoc#.pcl"), "RFeDoc#.pcl");
+                        "RFeDoc#.pcl"), "RFeDoc#.pcl");
             }
 
             // File names in args are relative, so the working directory must be the temp folder.
@@ -176,8 +176,8 @@ namespace RFeDocsOMExtender
             if (!PrinterPort.AddPrinter(RfdocPrinterName, RfdocDriverName, rfdocPrinterLocalPort, false))
                 throw new Exception(
                     new LocalizedString(GetType(), "SetupRfPrinter.AddPrinter.Failure",
-                        "Failed to add printer {0} using driver {1} on port {2}.", (string)RfdocPrinterName,
-                        (string)RfdocDriverName, (string)rfdocPrinterLocalPort));
+                        "Failed to add printer {0} using driver {1} on port {2}.", RfdocPrinterName,
+                        RfdocDriverName, rfdocPrinterLocalPort));
             // Documents are printed through the default printer, so it is switched to the file
             // printer here.
             SetMyDefaultPrinter(RfdocPrinterName);

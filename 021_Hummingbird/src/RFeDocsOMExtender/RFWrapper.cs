@@ -194,7 +194,7 @@ namespace RFeDocsOMExtender
             rfbcBrowser = new RFBCBrowser();
             rfBcSession = new BCSessionClass();
             vbBrowser = new VBBrowserClass();
-            vbBrowser.ConnectToSession(rfBcSession as IBCSession, rfbcBrowser);
+            vbBrowser.ConnectToSession(rfBcSession, rfbcBrowser);
         }
 
         public bool ImportFile(string serverName, string filePath, int faxType)

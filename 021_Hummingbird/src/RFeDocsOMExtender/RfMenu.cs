@@ -101,7 +101,7 @@ namespace RFeDocsOMExtender
 			if (!menuAlreadyPresent)
 			{
 				var textForSendFaxVerb = new Fax.Localization.LocalizedString(GetType(), "Send.VerbName", "Send Fax via WelleTec");
-				pMenu.AddVerb(SendFaxVerb, (string)(Fax.Localization.LocalizedResource<string>)textForSendFaxVerb,
+				pMenu.AddVerb(SendFaxVerb, (string)textForSendFaxVerb,
 				              "DOCSOPEN.DOCUMENT",
 				              "DOCSOPEN.VIEW",
 				              0);
