@@ -27,7 +27,7 @@ namespace RFViewer
         {
             using (var tempTiff = FileHelper.GetTempFile())
             {
-                TiffHelper.Combine(fileNames, (FileHelper.TempPath) tempTiff);
+                TiffHelper.Combine(fileNames, tempTiff);
                 // The temp file is removed when the using block ends, after the started mail
                 // client process, if any, has exited.
                 using (var process = Process.Start(string.Format("mailto:?subject={0}&attachment={1}", Uri.EscapeDataString(subject ?? string.Empty), tempTiff)))
@@ -60,8 +60,8 @@ namespace RFViewer
             using (var tempTiff = FileHelper.GetTempFile())
             {
                 // Outlook needs a proper extension for some reason and not just 'temp'
-                ((FileHelper.TempPath) tempTiff).Path = Path.ChangeExtension(((FileHelper.TempPath) tempTiff).Path, "tif");
-                TiffHelper.Combine(fileNames, (FileHelper.TempPath) tempTiff);
+                tempTiff.Path = Path.ChangeExtension(tempTiff.Path, "tif");
+                TiffHelper.Combine(fileNames, tempTiff);
 
                 // Remembers whether Outlook was already running, so only an instance started here
                 // is closed afterwards.
@@ -76,7 +76,7 @@ namespace RFViewer
 
                 _MailItem mail = (MailItem) outlook.CreateItem(OlItemType.olMailItem);
 
-                mail.Attachments.Add((string)(FileHelper.TempPath) tempTiff, 1, 1, documentName);
+                mail.Attachments.Add((string)tempTiff, 1, 1, documentName);
 
                 mail.Subject = subject;
 
