@@ -183,8 +183,7 @@ namespace OutlookAddInControls.Models
             get
             {
                 // Billcodes is only assigned by SearchForBillingCodes.
-                DataTable list = Billcodes.Table;
-                return list;
+                return Billcodes.Table;
             }
         }
 

@@ -164,8 +164,7 @@ namespace OutlookAddInControls.Models
                     return "";
                 }
 
-                string ret = document.TotalPages.ToString(CultureInfo.InvariantCulture);
-                return ret;
+                return document.TotalPages.ToString(CultureInfo.InvariantCulture);
             } 
         }
         public bool Viewed { get { return (this.Flags & Document.DocumentFlags.Viewed) != 0; } }
