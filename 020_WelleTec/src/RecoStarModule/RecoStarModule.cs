@@ -189,7 +189,7 @@ namespace RecoStarModule
             // reaches the launcher as an unhandled exception.
             Int16 nStartPage = Convert.ToInt16(strStartPage);
             Int16 nEndPage = Convert.ToInt16(strEndPage);
-            string profDocConvMessage = ((nFileType == 11) ? "Searchable PDF Document" : "OCR Document");
+            string profDocConvMessage = ((nFileType == (int)OCEBaseClass.EFileTypes.USER_ROUTEFMT_PDFSRCH) ? "Searchable PDF Document" : "OCR Document");
 
             // This inner profile times only the engine call, under a label naming the output kind
             // (11 gives "Searchable PDF Document").
