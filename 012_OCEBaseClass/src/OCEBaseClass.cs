@@ -972,25 +972,25 @@ namespace OCEBaseClass
                             for (int i = 0; i < batch.Count; i++)
                             {
                                 DocumentParser enhancedImage = batch.get_Document(i);
-                                string errorEnhanced = "";
+                                string enhancedFileName = "";
                                 bool didSave = false;
                                 try
                                 {
                                     StringBuilder pageNum = new StringBuilder(10);
                                     WelleTec.Api.Common.RFApi32.RFaxIntToImageExtVoid((uint)i_ii++, pageNum);
-                                    errorEnhanced = (Path.ChangeExtension(mStrDstFile + "_enh", pageNum.ToString()));
-                                    trace.Info($"Image Enhancement is attempting to save the result file '{errorEnhanced}'.");
+                                    enhancedFileName = (Path.ChangeExtension(mStrDstFile + "_enh", pageNum.ToString()));
+                                    trace.Info($"Image Enhancement is attempting to save the result file '{enhancedFileName}'.");
                                     // A failed save for one page is logged and the loop continues,
                                     // so the other pages are still written and returnStatus is not
                                     // changed.
-                                    didSave = enhancedImage.SaveResultImageToFile(errorEnhanced);
+                                    didSave = enhancedImage.SaveResultImageToFile(enhancedFileName);
                                     if (!didSave)
-                                        trace.Error($"Image Enhancement failed to save the result file '{errorEnhanced}', and is gracefully exiting.");
+                                        trace.Error($"Image Enhancement failed to save the result file '{enhancedFileName}', and is gracefully exiting.");
                                 }
                                 catch (Exception e)
                                 {
 
-                                    trace.Error($"OCR cannot save the result file '{errorEnhanced}':'{didSave}'. {e.Message}");
+                                    trace.Error($"OCR cannot save the result file '{enhancedFileName}':'{didSave}'. {e.Message}");
                                 }
                             }
                         }
