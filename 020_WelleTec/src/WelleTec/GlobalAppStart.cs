@@ -43,7 +43,6 @@ namespace WelleTec
                     new RegValue(Registry.ClassesRoot, @"WelleTec\Client",     "Path", @"%ProgramFiles%\WelleTec"),
                     new RegValue(Registry.ClassesRoot, @"WelleTec\Server",     "Path", @"%ProgramFiles%\WelleTec"),
                 };
-        // WELLETEC-71010 - Generating Javascript Output via API does not work
         // We need to load the assemblies specyfing the exact file
         // This collection keeps track of resolved assemblies in order to do this
         static readonly SortedList asms = new SortedList();
