@@ -64,7 +64,7 @@ namespace OutlookAddInControls.Models
         public double UserScaleY
         {
             // Corrects for non-square pixels, e.g. scale 1 with 200 by 100 DPI gives 2.
-            get { return this.UserScale * ((double) this.CurrentPage.ImagePage.DpiX / (double) this.CurrentPage.ImagePage.DpiY); }
+            get { return this.UserScale * (this.CurrentPage.ImagePage.DpiX / this.CurrentPage.ImagePage.DpiY); }
         }
 
         public double ThumbScaleX
@@ -76,7 +76,7 @@ namespace OutlookAddInControls.Models
 
         public double ThumbScaleY
         {
-            get { return this.ThumbScaleX * ((double)this.CurrentPage.ImagePage.DpiX / (double)this.CurrentPage.ImagePage.DpiY); }
+            get { return this.ThumbScaleX * (this.CurrentPage.ImagePage.DpiX / this.CurrentPage.ImagePage.DpiY); }
         }
 
         public double InverseScaleX
@@ -87,7 +87,7 @@ namespace OutlookAddInControls.Models
                 if (this.UserScale == 0)
                     return 1.0;
 
-                return 1.0 / (double)this.UserScaleX;
+                return 1.0 / this.UserScaleX;
             }
         }
 
@@ -98,7 +98,7 @@ namespace OutlookAddInControls.Models
                 if (this.UserScale == 0)
                     return 1.0;
 
-                return 1.0 / (double)this.UserScaleY;
+                return 1.0 / this.UserScaleY;
             }
         }
 
