@@ -137,9 +137,9 @@ namespace OutlookAddInControls.Models
                // project enables checked arithmetic.
                unchecked
                {
-                   UInt64 hiword = System.Convert.ToUInt64(dataRow[Documents.Flags.ToString()]);
-                   UInt64 loword = System.Convert.ToUInt64(dataRow[Documents.FRFlags2.ToString()]);
-                   return (Document.DocumentFlags)(hiword | (loword << 32));
+                   UInt64 loword = System.Convert.ToUInt64(dataRow[Documents.Flags.ToString()]);
+                   UInt64 hiword = System.Convert.ToUInt64(dataRow[Documents.FRFlags2.ToString()]);
+                   return (Document.DocumentFlags)(loword | (hiword << 32));
                }
             }
         }
