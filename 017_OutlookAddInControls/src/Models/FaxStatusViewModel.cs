@@ -41,7 +41,7 @@ namespace OutlookAddInControls.Models
         public FaxStatusModel()
         {
             FaxList = new System.Collections.ObjectModel.ObservableCollection<FaxModel>();
-            TaskStack = new Queue<FaxModel>();
+            TaskQueue = new Queue<FaxModel>();
             InitRelayCommands();
             // All state after this point is set only when the connection succeeds, so UserId,
             // SyncContext and the folder tree stay unset otherwise.
@@ -111,7 +111,7 @@ namespace OutlookAddInControls.Models
             LoadFaxList();
         }
 
-        Queue<FaxModel> TaskStack { get; set; }
+        Queue<FaxModel> TaskQueue { get; set; }
         private bool loadRunning;
         /// <summary>
         /// Starts a worker only when none is running, so one task serves the queue; page count
@@ -119,9 +119,9 @@ namespace OutlookAddInControls.Models
         /// </summary>
         public void AddLoadTask(FaxModel model)
         {
-            lock (TaskStack)
+            lock (TaskQueue)
             {
-                TaskStack.Enqueue(model);
+                TaskQueue.Enqueue(model);
                 if (!loadRunning)
                 {
                     loadRunning = true;
@@ -144,18 +144,18 @@ namespace OutlookAddInControls.Models
                     while (true)
                     {
                         FaxModel next;
-                        lock (TaskStack)
+                        lock (TaskQueue)
                         {
-                            if (TaskStack.Count == 0)
+                            if (TaskQueue.Count == 0)
                                 break;
-                            next = TaskStack.Dequeue();
+                            next = TaskQueue.Dequeue();
                         }
                         next.GetPageCount();
                     }
                     Thread.Sleep(500);
-                    lock (TaskStack)
+                    lock (TaskQueue)
                     {
-                        if (TaskStack.Count == 0)
+                        if (TaskQueue.Count == 0)
                         {
                             done = true;
                             loadRunning = false;
@@ -167,7 +167,7 @@ namespace OutlookAddInControls.Models
             {
                 if (!done)
                 {
-                    lock (TaskStack)
+                    lock (TaskQueue)
                     {
                         loadRunning = false;
                     }
