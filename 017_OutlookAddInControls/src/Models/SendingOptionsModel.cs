@@ -278,8 +278,8 @@ namespace OutlookAddInControls.Models {
          // Defaults apply only when the "DefaultSettings" registry key is exactly "1"; a missing
          // fine mode or smart resume key falls back to normal resolution and no smart resume.
          if (OutlookRegistryInfo.ReadRegistryKey("DefaultSettings") == "1") {
-            var branch1IsRequired = this.BillingCode1Property.IsRequired;
-            var branch2IsRequired = this.BillingCode2Property.IsRequired;
+            var billingCode1IsRequired = this.BillingCode1Property.IsRequired;
+            var billingCode2IsRequired = this.BillingCode2Property.IsRequired;
 
             var fm = OutlookRegistryInfo.ReadRegistryKey("FineMode") ?? "1";
             var us = OutlookRegistryInfo.ReadRegistryKey("UseSmartResume") ?? "0";
@@ -295,8 +295,8 @@ namespace OutlookAddInControls.Models {
             this.IsFineModeChecked = fm == "2";
             this.IsUseSmartResumeChecked = us == "1";
 
-            this.BillingCode1Property.IsRequired = branch1IsRequired;
-            this.BillingCode2Property.IsRequired = branch2IsRequired;
+            this.BillingCode1Property.IsRequired = billingCode1IsRequired;
+            this.BillingCode2Property.IsRequired = billingCode2IsRequired;
          }
       }
 
