@@ -96,10 +96,10 @@ namespace OutlookAddInControls
       {
       // An address containing "@" switches the type to E-mail; removing it switches back to Fax
       // only when E-mail was selected, so a manual choice of Fax is never overridden.
-      if( ( !FaxAddress.Text.Contains( "@" ) ) && ( MessageType.SelectedIndex == 1 ) )
-        MessageType.SelectedIndex = 0;
+      if( ( !FaxAddress.Text.Contains( "@" ) ) && ( MessageType.SelectedIndex == (int)Outlook2010Tools.MessageTypes.Emailaddress ) )
+        MessageType.SelectedIndex = (int)Outlook2010Tools.MessageTypes.Faxnumber;
       else if( FaxAddress.Text.Contains( "@" ) )
-        MessageType.SelectedIndex = 1;
+        MessageType.SelectedIndex = (int)Outlook2010Tools.MessageTypes.Emailaddress;
       }
     }
   }

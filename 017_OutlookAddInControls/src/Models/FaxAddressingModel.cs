@@ -62,7 +62,7 @@ namespace OutlookAddInControls.Models
             }
 
             // initialize list box index
-            messageTypeIndex = 0;
+            messageTypeIndex = (int)MessageTypes.Faxnumber;
 
             /*--- Message Types ---*/
             MessageTypeOptions = new ObservableCollection<string>()
@@ -245,10 +245,10 @@ namespace OutlookAddInControls.Models
                 switch (this.messageTypeIndex)
                 {
 
-                    case 0:
+                    case (int)MessageTypes.Faxnumber:
                         length = 31;
                         break;
-                    case 1:
+                    case (int)MessageTypes.Emailaddress:
                         length = 59;
                         break;
                     default:
@@ -312,7 +312,7 @@ namespace OutlookAddInControls.Models
         /// </summary>
         void ResetAddress()
         {
-            MessageTypeIndex = 0;
+            MessageTypeIndex = (int)MessageTypes.Faxnumber;
             DoPropertyChanged("MessageTypeIndex");
              this.addressProperty.IsEnabled = false;
             this.toNameProperty.IsRequired = false;
