@@ -51,9 +51,9 @@ namespace OutlookAddInControls.Models
             selectedDocuments = this.RfServer.Server.GetEmptyLibraryDocumentsCollection();
             // InProcessLibDocList is a semicolon-separated list of ObjectIDs already chosen; empty
             // entries are dropped and each is trimmed before matching.
-            string[] InvalidItems = InProcessLibDocList.Split(new Char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+            string[] ChosenObjectIDs = InProcessLibDocList.Split(new Char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
 
-            foreach (var i in InvalidItems)
+            foreach (var i in ChosenObjectIDs)
             {
                 string FindGUID = i.Trim();
 
