@@ -134,8 +134,8 @@ namespace OutlookAddInControls.Models
                 // has nothing to decrypt.
                 if (!rfMailItem.UserProperties["RFSDPDFPassword"].Value.Equals(string.Empty))
                 {
-                    string encryptedSaveString = RFApi32.strDecrypt(rfMailItem.UserProperties["RFSDPDFPassword"].Value, RFApi32.GetEncryptionKey());
-                    rfMailItem.UserProperties["RFSDPDFPassword"].Value = encryptedSaveString;
+                    string decryptedPassword = RFApi32.strDecrypt(rfMailItem.UserProperties["RFSDPDFPassword"].Value, RFApi32.GetEncryptionKey());
+                    rfMailItem.UserProperties["RFSDPDFPassword"].Value = decryptedPassword;
                 }
                 rfMailItem.UserProperties["RFSDPDFPrint"].Value = OutlookRegistryInfo.ReadRegistryKey("SDPDFPrint") ?? String.Empty;
                 rfMailItem.UserProperties["RFSDPDFChange"].Value = OutlookRegistryInfo.ReadRegistryKey("SDPDFChange") ?? String.Empty;
