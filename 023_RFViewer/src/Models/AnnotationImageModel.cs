@@ -122,8 +122,7 @@ namespace RFViewer.Models
 
     public void SetImage(BitmapSource newImage)
     {
-      var opaque = ImagingHelper.MakeTransparent(newImage);
-      Image = opaque;
+      Image = ImagingHelper.MakeTransparent(newImage);
     }
 
     public BitmapSource Image
