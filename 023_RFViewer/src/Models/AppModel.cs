@@ -256,9 +256,9 @@ namespace RFViewer.Models
         /// ArgumentException once it is gone; the viewer then shuts down with exit code -1 on the
         /// UI thread, since this loop runs on a pool thread.
         /// </summary>
-        private void FollowSourceToGrave(CancellationToken cancellationTokenSource)
+        private void FollowSourceToGrave(CancellationToken cancellationToken)
         {
-            while (!cancellationTokenSource.WaitHandle.WaitOne(TimeSpan.FromSeconds(2)))
+            while (!cancellationToken.WaitHandle.WaitOne(TimeSpan.FromSeconds(2)))
             {
                 try
                 {
