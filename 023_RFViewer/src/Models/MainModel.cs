@@ -1106,15 +1106,14 @@ namespace RFViewer.Models
             }
 
             // Selection coordinates are in WPF units of 1/96 inch and are scaled to image pixels
-            // by the image DPI. Example: X = 96 at 200 DPI gives pixel 200. The names height and
-            // length hold the Y offset and the selection height respectively.
-            var origin = item.X / 96d * doc.Image.DpiX;
-            var height = item.Y / 96d * doc.Image.DpiY;
+            // by the image DPI. Example: X = 96 at 200 DPI gives pixel 200.
+            var x = item.X / 96d * doc.Image.DpiX;
+            var y = item.Y / 96d * doc.Image.DpiY;
             var width = item.Width / 96d * doc.Image.DpiX;
-            var length = item.Height / 96d * doc.Image.DpiY;
+            var height = item.Height / 96d * doc.Image.DpiY;
 
             using (var sigBitmap = ImagingHelper.FullSizeImageFromSelection(
-                doc.PagedImage.CurrentFileName, (int)origin, (int)height, (int)width, (int)length))
+                doc.PagedImage.CurrentFileName, (int)x, (int)y, (int)width, (int)height))
             {
                 // The temporary file is disposed after the await, so it still exists while the fax
                 // utility handles the message.
