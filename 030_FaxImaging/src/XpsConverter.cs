@@ -248,11 +248,11 @@ namespace Fax.Imaging {
 
 		public static void ToRaster(string xpsFile, int pageStart, int pageCount, FaxFormatterWork[] work, Stream stream) {
 			//进入线程封锁状态
-			XpsHelper.WpfInvoker(() => ToTiffWorkerSchmorker(xpsFile, pageStart, pageCount, work, stream));
+			XpsHelper.WpfInvoker(() => ToRasterSta(xpsFile, pageStart, pageCount, work, stream));
 		}
 
 		public static void ToRaster(string xpsFile, int pageStart, int pageCount, FaxFormatterWork[] work, Func<int, string> getFileName) {
-			XpsHelper.WpfInvoker(() => ToTiffWorkerSchmorker(xpsFile, pageStart, pageCount, work, getFileName));
+			XpsHelper.WpfInvoker(() => ToRasterSta(xpsFile, pageStart, pageCount, work, getFileName));
 		}
 
 		internal static BitmapScalingMode ToRasterBitmapScalingMode = BitmapScalingMode.HighQuality;
@@ -292,7 +292,7 @@ namespace Fax.Imaging {
 			}
 		}
 
-		private static void ToTiffWorkerSchmorker(string xpsFile, int pageStart, int pageCount, FaxFormatterWork[] work, Func<int, string> getFileName) {
+		private static void ToRasterSta(string xpsFile, int pageStart, int pageCount, FaxFormatterWork[] work, Func<int, string> getFileName) {
 			int pageIndex = 0;
 
 			foreach (BitmapSource image in ToRasterPages(xpsFile, pageStart, pageCount, work)) {
@@ -307,7 +307,7 @@ namespace Fax.Imaging {
 			}
 		}
 
-		private static void ToTiffWorkerSchmorker(string xpsFile, int pageStart, int pageCount, FaxFormatterWork[] work,
+		private static void ToRasterSta(string xpsFile, int pageStart, int pageCount, FaxFormatterWork[] work,
 			Stream faxFileStream) {
 			BitmapEncoder encoder = GetRasterEncoder(work.First().FileFormat);
 

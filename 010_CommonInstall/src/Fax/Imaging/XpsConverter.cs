@@ -333,12 +333,12 @@ namespace Fax.Imaging
 
         public static void ToRaster(string xpsFile, int pageStart, int pageCount, FaxFormatterWork[] work, Stream stream)
         {
-            XpsHelper.WpfInvoker(() => ToTiffWorkerSchmorker(xpsFile, pageStart, pageCount, work, stream));
+            XpsHelper.WpfInvoker(() => ToRasterSta(xpsFile, pageStart, pageCount, work, stream));
         }
 
         public static void ToRaster(string xpsFile, int pageStart, int pageCount, FaxFormatterWork[] work, Func<int, string> getFileName)
         {
-            XpsHelper.WpfInvoker(() => ToTiffWorkerSchmorker(xpsFile, pageStart, pageCount, work, getFileName));
+            XpsHelper.WpfInvoker(() => ToRasterSta(xpsFile, pageStart, pageCount, work, getFileName));
         }
 
         static IEnumerable<BitmapSource> ToRasterPages(string xpsFile, int pageStart, int pageCount, FaxFormatterWork[] work)
@@ -374,7 +374,7 @@ namespace Fax.Imaging
             }
         }
 
-        static void ToTiffWorkerSchmorker(string xpsFile, int pageStart, int pageCount, FaxFormatterWork[] work,
+        static void ToRasterSta(string xpsFile, int pageStart, int pageCount, FaxFormatterWork[] work,
                                           Func<int, string> getFileName)
         {
             var i = 0;
@@ -393,7 +393,7 @@ namespace Fax.Imaging
             }
         }
 
-        static void ToTiffWorkerSchmorker(string xpsFile, int pageStart, int pageCount, FaxFormatterWork[] work,
+        static void ToRasterSta(string xpsFile, int pageStart, int pageCount, FaxFormatterWork[] work,
                                           Stream faxFileStream)
         {
             // Only the first work entry's format is used, so all pages share one multi-frame
