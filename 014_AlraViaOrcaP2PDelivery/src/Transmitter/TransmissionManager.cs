@@ -253,7 +253,7 @@ namespace AlraVia.Orca.P2PDelivery.Transmitter
 
                             // The log row is inserted with status "Initiated" before the receiver
                             // is contacted, so a failure from this point on can still be finalised
-                            // at 346. The destination id and received bytes start empty.
+                            // by the final log update. The destination id and received bytes start empty.
                             objP2PTransmissionLog = objTransmissionDa.InsertP2P_TransmissionLog(objTransmissionRequest.JobId, _objp2PReceiver.FaxSystemId,
                                 null, objTransmissionRequest.FilePath, sentDateTime, _totalSize, 0, null, "Initiated", string.Empty,
                                 pstnNumber, objTransmissionRequest.Csid, (int)objTransmissionRequest.NoOfPages);
@@ -375,7 +375,7 @@ namespace AlraVia.Orca.P2PDelivery.Transmitter
                     _objReceiverServiceClient.Abort();
 
                 // The success flag and error are set here first so the response is filled in
-                // before EndTransmission. They are set again at 380, after EndTransmission has had
+                // before EndTransmission. They are set again below, after EndTransmission has had
                 // a chance to change the outcome.
                 objTransmissionResponse.Success = blnIsTransmissionSuccess;
 
@@ -563,7 +563,7 @@ namespace AlraVia.Orca.P2PDelivery.Transmitter
                 else
                 {
                     // Only a failed EndTransmission replaces the error code. The code is null when
-                    // the response was built locally from an exception at 920.
+                    // the response was built locally from an exception in SendEndTransmissionRequest.
                     strErrorCode = objEndTransmissionResponse.ErrorCode;
                     trace.Error("TransmissionManager.SentFaxDataToRecipient : " + objEndTransmissionResponse.ErrorMessage);
                 }
@@ -644,7 +644,7 @@ namespace AlraVia.Orca.P2PDelivery.Transmitter
                     var bytesReadInChunk = chunkManager.CurrentChunk.Length;
                     // The chunk hash is computed before sending and compared with the hash the
                     // receiver returns for the same packet. Both sides have to agree on the
-                    // argument passed to GenerateHash. The file hash at 629 uses a different
+                    // argument passed to GenerateHash. The file hash (_fileHash) uses a different
                     // argument.
                     byte[] chunkHash = hashManager.GenerateHash(chunkManager.CurrentChunk, 10);
                     TransmitContentRequest transmitDataRequest = new TransmitContentRequest
@@ -1119,7 +1119,7 @@ namespace AlraVia.Orca.P2PDelivery.Transmitter
                                                    : objp2PReceiver.ReceiverUrl + "/receiver.svc";
 
                 // A fresh pooled proxy is taken on every poll, then released and the pool disposed
-                // at 978. Because of this, no connection is held open during the sleep, which can
+                // after the call. Because of this, no connection is held open during the sleep, which can
                 // last minutes.
                 ContentReceiverServiceClient receiverServiceClient = ObjectPool<ContentReceiverServiceClient, ProxyObjectPoolSupport<ContentReceiverServiceClient>>.CreateObject(objp2PReceiver.ReceiverUrl, objp2PReceiver.PublicKey);
                 trace.Verbose(
