@@ -300,17 +300,17 @@ namespace Fax.Imaging.Tiff
                 case 0x10A:
                     return new TiffFillOrderEntry(tag, valueType, count, valueOffset, offset);
                 case 0x111:
-                    return new TiffFlexibleUIntEntry(tag, (ushort)TiffValueType.Long, count, valueOffset, offset, fileValueType: valueType);
+                    return new TiffFlexibleUIntEntry(tag, TiffValueType.Long, count, valueOffset, offset, fileValueType: valueType);
                 case 0x112:
                     return new TiffOrientationEntry(tag, valueType, count, valueOffset, offset);
                 case 0x115:
                     return new TiffShortEntry(tag, valueType, count, valueOffset, offset,
                         new ushort[] { 1 });
                 case 0x116:
-                    return new TiffFlexibleUIntEntry(tag, (ushort)TiffValueType.Long, count, valueOffset, offset,
+                    return new TiffFlexibleUIntEntry(tag, TiffValueType.Long, count, valueOffset, offset,
                         new uint[] { uint.MaxValue }, valueType);
                 case 0x117:
-                    return new TiffFlexibleUIntEntry(tag, (ushort)TiffValueType.Long, count, valueOffset, offset, fileValueType: valueType);
+                    return new TiffFlexibleUIntEntry(tag, TiffValueType.Long, count, valueOffset, offset, fileValueType: valueType);
                 case 0x11c:
                     return new TiffShortEntry(tag, valueType, count, valueOffset, offset,
                         new ushort[] { 1 });

@@ -43,7 +43,7 @@ namespace Fax.Imaging.Tiff
                 case TiffValueType.Long:
                     return EndianHelper.BytesToUInts(bytes, endianess).Select(i => (TEnum)Enum.ToObject(typeof(TEnum), i)).ToList();
                 default:
-                    throw new InvalidOperationException((LocalizedString)new LocalizedString(GetType(), "UnsupportedValueType1", "Value type {0} is not supported.", ValueType));
+                    throw new InvalidOperationException(new LocalizedString(GetType(), "UnsupportedValueType1", "Value type {0} is not supported.", ValueType));
             }
         }
 
@@ -67,7 +67,7 @@ namespace Fax.Imaging.Tiff
                     EndianHelper.ToBytes(values.Select(i => (uint)(Object)i).ToArray(), 0, values.Count, ref bytes, 0, endianess);
                     break;
                 default:
-                    throw new InvalidOperationException((LocalizedString)new LocalizedString(GetType(), "UnsupportedValueType2", "Value type {0} is not supported.", ValueType));
+                    throw new InvalidOperationException(new LocalizedString(GetType(), "UnsupportedValueType2", "Value type {0} is not supported.", ValueType));
             }
             return bytes;
         }
@@ -194,11 +194,11 @@ namespace Fax.Imaging.Tiff
         {
             if (offset > uint.MaxValue)
             {
-                throw new InvalidOperationException((LocalizedString)new LocalizedString(GetType(), "OffsetTooBig", "Offset cannot exceed 4GB."));
+                throw new InvalidOperationException(new LocalizedString(GetType(), "OffsetTooBig", "Offset cannot exceed 4GB."));
             }
             if (offset != 0 && offset < 8)
             {
-                throw new InvalidOperationException((LocalizedString)new LocalizedString(GetType(), "OffsetIntoHeader", "Offset cannot be less than 8."));
+                throw new InvalidOperationException(new LocalizedString(GetType(), "OffsetIntoHeader", "Offset cannot be less than 8."));
             }
         }
 
@@ -227,7 +227,7 @@ namespace Fax.Imaging.Tiff
             {
                 if (!visitedOffsets.Add(offset))
                 {
-                    throw new InvalidOperationException((LocalizedString)new LocalizedString(GetType(), "DirectoryChainLoop", "Directory chain refers back to a directory that was already read."));
+                    throw new InvalidOperationException(new LocalizedString(GetType(), "DirectoryChainLoop", "Directory chain refers back to a directory that was already read."));
                 }
 
                 TiffDirectory directory = this.ReadDirectory(offset);
@@ -250,7 +250,7 @@ namespace Fax.Imaging.Tiff
 
         public long ReadOffset()
         {
-            long offset = (long)ReadUInt();
+            long offset = ReadUInt();
             ValidateOffset(offset);
             return offset;
         }
@@ -334,7 +334,7 @@ namespace Fax.Imaging.Tiff
             long byteCount = (long)count * bytesPerCount;
             if (byteCount > int.MaxValue)
             {
-                throw new InvalidOperationException((LocalizedString)new LocalizedString(GetType(), "ReadBlockEntryCountTooLarge", "Reads of more than 2GB worth of bytes are not currently supported.", int.MaxValue));
+                throw new InvalidOperationException(new LocalizedString(GetType(), "ReadBlockEntryCountTooLarge", "Reads of more than 2GB worth of bytes are not currently supported.", int.MaxValue));
             }
 
             // BinaryReader returns fewer bytes at end of stream instead of throwing, so a short
@@ -342,7 +342,7 @@ namespace Fax.Imaging.Tiff
             byte[] bytes = this.reader.ReadBytes((int)byteCount);
             if (bytes.Length < byteCount)
             {
-                throw new InvalidOperationException((LocalizedString)new LocalizedString(GetType(), "UnexpectedEndOfFile", "Attempted to read past end of file."));
+                throw new InvalidOperationException(new LocalizedString(GetType(), "UnexpectedEndOfFile", "Attempted to read past end of file."));
             }
 
             return bytes;
@@ -395,7 +395,7 @@ namespace Fax.Imaging.Tiff
             long byteCount = (long)count * bytesPerCount;
             if (byteCount > int.MaxValue)
             {
-                throw new InvalidOperationException((LocalizedString)new LocalizedString(GetType(), "WriteBlockEntryCountTooLarge", "Writes of more than 2GB worth of bytes are not currently supported.", int.MaxValue));
+                throw new InvalidOperationException(new LocalizedString(GetType(), "WriteBlockEntryCountTooLarge", "Writes of more than 2GB worth of bytes are not currently supported.", int.MaxValue));
             }
 
             this.writer.Write(buffer, startingIndex, (int)byteCount);
@@ -525,7 +525,7 @@ namespace Fax.Imaging.Tiff
                 case TiffValueType.SLong:
                     return EndianHelper.BytesToInts(bytes, endianess).ToList();
                 default:
-                    throw new InvalidOperationException((LocalizedString)new LocalizedString(GetType(), "SIntBytesToValuesUnexpectedValueType", "Unexpected value type {0}.", ValueType));
+                    throw new InvalidOperationException(new LocalizedString(GetType(), "SIntBytesToValuesUnexpectedValueType", "Unexpected value type {0}.", ValueType));
             }
         }
 
@@ -546,7 +546,7 @@ namespace Fax.Imaging.Tiff
                     EndianHelper.ToBytes(values.ToArray(), 0, values.Count, ref bytes, 0, endianess);
                     break;
                 default:
-                    throw new InvalidOperationException((LocalizedString)new LocalizedString(GetType(), "SIntValuesToBytesUnexpectedValueType", "Unexpected value type {0}.", ValueType));
+                    throw new InvalidOperationException(new LocalizedString(GetType(), "SIntValuesToBytesUnexpectedValueType", "Unexpected value type {0}.", ValueType));
             }
             return bytes;
         }
@@ -590,7 +590,7 @@ namespace Fax.Imaging.Tiff
                 case TiffValueType.Long:
                     return EndianHelper.BytesToUInts(bytes, endianess).ToList();
                 default:
-                    throw new InvalidOperationException((LocalizedString)new LocalizedString(GetType(), "UIntBytesToValuesUnexpectedValueType", "Unexpected value type {0}.", ValueType));
+                    throw new InvalidOperationException(new LocalizedString(GetType(), "UIntBytesToValuesUnexpectedValueType", "Unexpected value type {0}.", ValueType));
             }
         }
 
@@ -610,7 +610,7 @@ namespace Fax.Imaging.Tiff
                     EndianHelper.ToBytes(values.ToArray(), 0, values.Count, ref bytes, 0, endianess);
                     break;
                 default:
-                    throw new InvalidOperationException((LocalizedString)new LocalizedString(GetType(), "UIntValuesToBytesUnexpectedValueType", "Unexpected value type {0}.", ValueType));
+                    throw new InvalidOperationException(new LocalizedString(GetType(), "UIntValuesToBytesUnexpectedValueType", "Unexpected value type {0}.", ValueType));
             }
             return bytes;
         }

@@ -26,12 +26,12 @@ namespace Fax.Imaging.Tiff
                     this.Endianess = Endian.Big;
                     break;
                 default:
-                    throw new InvalidOperationException((LocalizedString)new LocalizedString(GetType(), "Read.InvalidEndianWord", "Invalid TIFF header: first word was not one of the two allowable values."));
+                    throw new InvalidOperationException(new LocalizedString(GetType(), "Read.InvalidEndianWord", "Invalid TIFF header: first word was not one of the two allowable values."));
             }
             ushort magicWord = file.ReadUShort();
             if (magicWord != HeaderMagicWord)
             {
-                throw new InvalidOperationException((LocalizedString)new LocalizedString(GetType(), "Read.InvalidMagicWord", "Invalid TIFF header: second word was not the expected value."));
+                throw new InvalidOperationException(new LocalizedString(GetType(), "Read.InvalidMagicWord", "Invalid TIFF header: second word was not the expected value."));
             }
 
             // ReadOffset already uses the byte order just set, so the order of these reads
