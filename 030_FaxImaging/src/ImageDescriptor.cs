@@ -125,15 +125,15 @@ namespace Fax.Imaging
 			return new ImageDescriptor(
 				null,
 				null,
-				(int?)pixelWidth,
-				(int?)pixelHeight,
+				pixelWidth,
+				pixelHeight,
 				horizontalResolution,
 				verticalResolution);
 		}
 
 		public static ImageDescriptor FromInchesAndPixels(double width, double height, int pixelWidth, int pixelHeight)
 		{
-			return new ImageDescriptor(width, height, (int?)pixelWidth, (int?)pixelHeight, null, null);
+			return new ImageDescriptor(width, height, pixelWidth, pixelHeight, null, null);
 		}
 
 		public static ImageDescriptor FromMillimetersAndPixels(double width, double height, int pixelWidth, int pixelHeight)

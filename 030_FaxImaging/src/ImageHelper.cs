@@ -442,7 +442,7 @@ namespace Fax.Imaging
                 // the page image itself is not disposed here.
                 var file = FileHelper.GetTempFile();
                 // Save with only a path keeps the image's own raw format where the image has one.
-                image.Save((string)(FileHelper.TempPath)file);
+                image.Save((string)file);
                 yield return file;
             }
         }
