@@ -1320,83 +1320,83 @@ namespace Fax.ZenreRoApi
                 // Codes map to localized texts. 3934 and 3936 share one text. 5000 uses the key
                 // "OperatorCancelled" with the text "Number not allowed."
                 case 2008: // Remote disconnect prior to fax negotiation.
-                    return (string)(LocalizedResource<string>)new LocalizedString(
+                    return (string)new LocalizedString(
                         typeof(ZenreRoClient), "RemoteDisconnect", "Remote disconnect prior to fax negotiation.");
 
                 case 2009: // Human answered fax, recipient disconnected.
-                    return (string)(LocalizedResource<string>)new LocalizedString(
+                    return (string)new LocalizedString(
                         typeof(ZenreRoClient), "HumanDisconnected", "Human answered fax, recipient disconnected.");
 
                 case 2010: // Recipient disconnected call before message delivery.
-                    return (string)(LocalizedResource<string>)new LocalizedString(
+                    return (string)new LocalizedString(
                         typeof(ZenreRoClient), "RecipientDisconnected", "Recipient disconnected call before message delivery.");
 
                 case 2011: // Remote disconnect during fax negotiation after entering extension.
-                    return (string)(LocalizedResource<string>)new LocalizedString(
+                    return (string)new LocalizedString(
                         typeof(ZenreRoClient), "RemoteDisconnectAfterExtension", "Remote disconnect during fax negotiation after entering extension.");
 
                 case 3201: // Transmission failure.
-                    return (string)(LocalizedResource<string>)new LocalizedString(
+                    return (string)new LocalizedString(
                         typeof(ZenreRoClient), "TransmissionFailure", "Transmission failure.");
 
                 case 3202: // Transmission failure, partial fax delivered.
-                    return (string)(LocalizedResource<string>)new LocalizedString(
+                    return (string)new LocalizedString(
                         typeof(ZenreRoClient), "PartialDelivery", "Transmission failure, partial fax delivered.");
 
                 case 3220: // Fax connection failed, not a G3 fax machine.
-                    return (string)(LocalizedResource<string>)new LocalizedString(
+                    return (string)new LocalizedString(
                         typeof(ZenreRoClient), "RemoteMachineNotG3", "Fax connection failed, not a G3 fax machine.");
 
                 case 3224: // Fax connection timed out.
-                    return (string)(LocalizedResource<string>)new LocalizedString(
+                    return (string)new LocalizedString(
                         typeof(ZenreRoClient), "ConnectionTimedOut", "Fax connection timed out.");
 
                 case 3233: // Remote machine does not support required transmission capabilities.
-                    return (string)(LocalizedResource<string>)new LocalizedString(
+                    return (string)new LocalizedString(
                         typeof(ZenreRoClient), "RemoteMachineDeficient", "Remote machine does not support required transmission capabilities.");
 
                 case 3242: // Fax protocol error, page not confirmed by remote fax machine.
-                    return (string)(LocalizedResource<string>)new LocalizedString(
+                    return (string)new LocalizedString(
                         typeof(ZenreRoClient), "RemoteDidntConfirmPage", "Fax protocol error, page not confirmed by remote fax machine.");
 
                 case 3290: // Remote disconnect during transmission.
-                    return (string)(LocalizedResource<string>)new LocalizedString(
+                    return (string)new LocalizedString(
                         typeof(ZenreRoClient), "RemoteDisconnectDuringTransmission", "Remote disconnect during transmission.");
 
                 case 3910: // Phone circuit/carrier circuit outage.
-                    return (string)(LocalizedResource<string>)new LocalizedString(
+                    return (string)new LocalizedString(
                         typeof(ZenreRoClient), "CircuitOutage", "Phone circuit/carrier circuit outage. Could not place call on line due to outage.");
 
                 case 3931: // Recipient phone number busy.
-                    return (string)(LocalizedResource<string>)new LocalizedString(
+                    return (string)new LocalizedString(
                         typeof(ZenreRoClient), "PhoneNumberBusy", "Recipient phone number busy.");
 
                 case 3932: // PSTN congestion or outage detected.
-                    return (string)(LocalizedResource<string>)new LocalizedString(
+                    return (string)new LocalizedString(
                         typeof(ZenreRoClient), "PstnCongestion", "PSTN congestion or outage detected.");
 
                 case 3934: // Human answer detected.
                 case 3936:
-                    return (string)(LocalizedResource<string>)new LocalizedString(
+                    return (string)new LocalizedString(
                         typeof(ZenreRoClient), "HumanAnswerDetected", "Human answer detected.");
 
                 case 3935: // Ring, no answer.
-                    return (string)(LocalizedResource<string>)new LocalizedString(
+                    return (string)new LocalizedString(
                         typeof(ZenreRoClient), "NoAnswer", "Ring, no answer.");
 
                 case 5000: // Number not allowed.
-                    return (string)(LocalizedResource<string>)new LocalizedString(
+                    return (string)new LocalizedString(
                         typeof(ZenreRoClient), "OperatorCancelled", "Number not allowed.");
 
                 case 5104: // Number has too few digits.
-                    return (string)(LocalizedResource<string>)new LocalizedString(
+                    return (string)new LocalizedString(
                         typeof(ZenreRoClient), "TooFewDigits", "Number has too few digits.");
 
                 // Fallback upon unmatched error code.
                 default: // Failed to send with code [gammacode].
                     // Unknown codes produce a generic message containing the number, for example
                     // "Failed to send with code 4001."
-                    return (string)(LocalizedResource<string>)new LocalizedString(
+                    return (string)new LocalizedString(
                             typeof(ZenreRoClient),
                             "GeneralFallback",
                             "Failed to send with code {0}.",
