@@ -42,7 +42,7 @@ namespace AlraVia.Orca.P2PDelivery.WelleTecTransmitter.ObjectPool
                 //Registrar URL has to be given
                 if (!Parameters.ContainsKey(ParameterOne))
                     throw new Exception("Registrar Url is not given as parameter");
-                url = Parameters[ParameterOne] as string;
+                url = Parameters[ParameterOne];
 
                 if (typeof(T) == typeof(RegistrarClient))
                 {
@@ -57,7 +57,7 @@ namespace AlraVia.Orca.P2PDelivery.WelleTecTransmitter.ObjectPool
                     baseInstance = (T)(object)ProxyObjectPoolSupport<T>.GetReceiverServiceClient(url, publicCertificateKey);
                 }
 
-                proxy = baseInstance as ICommunicationObject;
+                proxy = baseInstance;
                 if (proxy != null && proxy.State == CommunicationState.Created)
                 {
                     proxy.Open();
@@ -76,7 +76,7 @@ namespace AlraVia.Orca.P2PDelivery.WelleTecTransmitter.ObjectPool
       
         protected virtual ObjectPoolSupportState EvaluateObjectSupportState(ObjectPoolSupportState poolSupportState)
         {
-            ICommunicationObject comObject = (ICommunicationObject)baseInstance;
+            ICommunicationObject comObject = baseInstance;
             if (comObject == null || comObject.State != CommunicationState.Opened)
             {
                 Dispose();
@@ -87,7 +87,7 @@ namespace AlraVia.Orca.P2PDelivery.WelleTecTransmitter.ObjectPool
 
         public override void ExecuteObjectParameters()
         {
-            ICommunicationObject comObject = (ICommunicationObject)baseInstance;
+            ICommunicationObject comObject = baseInstance;
             if (comObject != null && comObject.State != CommunicationState.Opened)
             {
                 base.Initialize();
@@ -103,7 +103,7 @@ namespace AlraVia.Orca.P2PDelivery.WelleTecTransmitter.ObjectPool
         {
             try
             {
-                ICommunicationObject comObject = (ICommunicationObject)baseInstance;
+                ICommunicationObject comObject = baseInstance;
                 if (comObject != null)
                 {
                     comObject.Close();
@@ -180,7 +180,7 @@ namespace AlraVia.Orca.P2PDelivery.WelleTecTransmitter.ObjectPool
             foreach (OperationDescription op in contractDescription.Operations)
             {
                 DataContractSerializerOperationBehavior dataContractBehavior =
-                    op.Behaviors.Find<DataContractSerializerOperationBehavior>() as DataContractSerializerOperationBehavior;
+                    op.Behaviors.Find<DataContractSerializerOperationBehavior>();
                 if (dataContractBehavior == null)
                 {
                     dataContractBehavior = new DataContractSerializerOperationBehavior(op);
