@@ -256,7 +256,7 @@ namespace AlraVia.Orca.P2PDelivery.Transmitter
                             // by the final log update. The destination id and received bytes start empty.
                             objP2PTransmissionLog = objTransmissionDa.InsertP2P_TransmissionLog(objTransmissionRequest.JobId, _objp2PReceiver.FaxSystemId,
                                 null, objTransmissionRequest.FilePath, sentDateTime, _totalSize, 0, null, "Initiated", string.Empty,
-                                pstnNumber, objTransmissionRequest.Csid, (int)objTransmissionRequest.NoOfPages);
+                                pstnNumber, objTransmissionRequest.Csid, objTransmissionRequest.NoOfPages);
                             _iTransactionId = objP2PTransmissionLog.TransactionID;
 
                             //Make a call to receiver for initiating the transmission
@@ -437,7 +437,7 @@ namespace AlraVia.Orca.P2PDelivery.Transmitter
                                                                     objTransmissionRequest.FilePath, sentDateTime, _totalSize,
                                                                     contentLength==-1 ? 0 :contentLength, DateTime.UtcNow,
                                                                     sentStatus, exMsg, pstnNumber,
-                                                                    objTransmissionRequest.Csid, (int)objTransmissionRequest.NoOfPages);
+                                                                    objTransmissionRequest.Csid, objTransmissionRequest.NoOfPages);
                     }
                 }
 
