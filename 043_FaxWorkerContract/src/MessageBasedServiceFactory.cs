@@ -53,7 +53,7 @@ namespace Fax.WorkerContract
         /// </summary>
         protected static IMessageEndpoint<TMessage> GetMessageEndpoint()
         {
-            return (IMessageEndpoint<TMessage>)ApplicationServices.Get<IMessageEndpoint<TMessage>>();
+            return ApplicationServices.Get<IMessageEndpoint<TMessage>>();
         }
     }
 }
