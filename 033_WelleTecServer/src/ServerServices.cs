@@ -35,7 +35,7 @@ namespace WelleTec.Server
 			if (Environment.UserInteractive)
 				Fax.StandardServices.StandardServicesHelper.RegisterConsoleListener();
 			else
-				Fax.StandardServices.StandardServicesHelper.RegisterEventLogListener(((WelleTec.Tools.Configuration.ProcessInfo)new WelleTec.Tools.Configuration.WelleTecServiceInfos().WelleTecServer).DisplayName, "WelleTec");
+				Fax.StandardServices.StandardServicesHelper.RegisterEventLogListener(new WelleTec.Tools.Configuration.WelleTecServiceInfos().WelleTecServer.DisplayName, "WelleTec");
 
 			// Standard services come first so logging is available while queueing is set up.
 			RegisterQueueing(queuesHost);
