@@ -492,8 +492,7 @@ namespace Fax.Imaging
 
 		public static int CalculatePixels(double length, double crop1, double crop2, double resolution)
 		{
-			int value = CalculatePixels(length - crop1 - crop2, resolution);
-			return value;
+			return CalculatePixels(length - crop1 - crop2, resolution);
 		}
 
 		/// <summary>

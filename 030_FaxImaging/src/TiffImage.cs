@@ -472,9 +472,7 @@ namespace Fax.Imaging
 
             internalImage.SelectActiveFrame(FrameDimension.Page, page);
 
-            var bmp = new Bitmap(internalImage, size);
-
-            return bmp;
+            return new Bitmap(internalImage, size);
         }
 
         /// <summary>

@@ -523,8 +523,7 @@ namespace Fax.Imaging
         /// </summary>
         public static int CalculatePixels(double length, double crop1, double crop2, double resolution)
         {
-            int result = CalculatePixels(length - crop1 - crop2, resolution);
-            return result;
+            return CalculatePixels(length - crop1 - crop2, resolution);
         }
 
         static int CalculatePixels(double length, double resolution)

@@ -459,8 +459,7 @@ namespace Fax.Imaging
             }
 
             internalImage.SelectActiveFrame(FrameDimension.Page, page);
-            var result = new Bitmap(internalImage, size);
-            return result;
+            return new Bitmap(internalImage, size);
         }
 
         /// <summary>

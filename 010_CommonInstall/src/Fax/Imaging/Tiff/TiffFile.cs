@@ -215,8 +215,7 @@ namespace Fax.Imaging.Tiff
 
         public byte[] ReadBytes(uint count)
         {
-            var bytes = this.ReadBlock(count, 1);
-            return bytes;
+            return this.ReadBlock(count, 1);
         }
 
         public sbyte[] ReadSBytes(uint count)
