@@ -633,8 +633,7 @@ namespace Fax.ZenreRoApi
         public StatusResult GetNextStatus()
         {
             SomebodyGetTheStatus();
-            var nextStatus = state.GetNextStatus();
-            return nextStatus;
+            return state.GetNextStatus();
         }
 
         #endregion Methods that work on outbound documents.

@@ -844,9 +844,7 @@ namespace Fax.ZenreRoApi
             // JobData may be absent. In that case the status stays Unknown with only the JobId
             // set.
             JobDeliveryStatus.JobDataType myJobData = jobDeliveryStatus.JobData != null ? jobDeliveryStatus.JobData.Single() : null;
-            var myStatus = this.MapStatusWithJobData(myJobData, jobId);
-
-            return myStatus;
+            return this.MapStatusWithJobData(myJobData, jobId);
         }
 
         private StatusResult MapStatusWithJobData(JobDeliveryStatus.JobDataType myJobData, string jobId)
