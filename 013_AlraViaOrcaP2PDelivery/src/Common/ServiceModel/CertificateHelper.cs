@@ -75,9 +75,7 @@ namespace AlraVia.Orca.P2PDelivery.Common.ServiceModel
 			var assembly = type.Assembly;
 			// This returns null when no resource matches. The name must be the full manifest
 			// resource name.
-			var stream = assembly.GetManifestResourceStream(embeddedFilePath);
-
-			return stream;
+			return assembly.GetManifestResourceStream(embeddedFilePath);
 		}
 
 		/// <summary>
@@ -98,9 +96,7 @@ namespace AlraVia.Orca.P2PDelivery.Common.ServiceModel
 			x509Certs.Import(certBlob, certPassword, X509KeyStorageFlags.MachineKeySet);
 
 			// Only the first certificate in import order is returned.
-			X509Certificate2 cert1 = x509Certs[0];
-
-			return cert1;
+			return x509Certs[0];
 		}
 
 		[System.Security.Permissions.EnvironmentPermission(System.Security.Permissions.SecurityAction.LinkDemand, Unrestricted=true)]
