@@ -132,8 +132,7 @@ namespace Fax.Messaging.Queueing
                     // cloning, so the returned copy carries the new value. The caller gets a deep
                     // copy, and changes to it do not alter the instance that was cloned.
                     takenOwnershipOf.OwnedCount = takenOwnershipOf.OwnedCount + 1;
-                    Message result = this.Clone(takenOwnershipOf);
-                    return result;
+                    return this.Clone(takenOwnershipOf);
                 }
 
                 // A zero or negative timeout means one take attempt and no waiting.
@@ -373,9 +372,7 @@ namespace Fax.Messaging.Queueing
                 // Writing leaves the stream positioned at the end, so reading must start again
                 // from the beginning.
                 stream.Seek(0, SeekOrigin.Begin);
-                Message cloned = (Message)serializer.ReadObject(stream);
-
-                return cloned;
+                return (Message)serializer.ReadObject(stream);
             }
         }
 
@@ -399,9 +396,7 @@ namespace Fax.Messaging.Queueing
             {
                 serializer.WriteObject(stream, original);
                 stream.Seek(0, SeekOrigin.Begin);
-                var cloned = (T)serializer.ReadObject(stream);
-
-                return cloned;
+                return (T)serializer.ReadObject(stream);
             }
         }
 

@@ -68,8 +68,7 @@ namespace Fax.Messaging.Queueing
         {
             // Falls back to the application-wide factory when none was supplied.
             var queueFactory = this.queueFactory ?? ApplicationServices.Get<IMessageQueueFactory>();
-            var messageQueue = queueFactory.Open(messageType, createIfNotExists);
-            return messageQueue;
+            return queueFactory.Open(messageType, createIfNotExists);
         }
 
         /// <summary>
