@@ -153,9 +153,7 @@ namespace WelleTec.Server
 				// The cast assumes the MSMQ-backed queue that RegisterQueueing installs; other
 				// queue types throw and yield null.
 				var mqQueue = (MsmqMessageQueue)Fax.Applications.ApplicationServices.Get<IMessageQueueCache>().Get(typeof(FaxServerEvent), false);
-				var result = DequeueByMessageId(mqQueue.GetQueue(), eventId) ?? DequeueByMessageId(mqQueue.GetDeferredQueue<FaxServerEvent>(), eventId);
-
-				return result;
+				return DequeueByMessageId(mqQueue.GetQueue(), eventId) ?? DequeueByMessageId(mqQueue.GetDeferredQueue<FaxServerEvent>(), eventId);
 			}
 			catch (Exception exception)
 			{
@@ -169,9 +167,7 @@ namespace WelleTec.Server
 			try
 			{
 				var mqQueue = (MsmqMessageQueue)Fax.Applications.ApplicationServices.Get<IMessageQueueCache>().Get(typeof(FaxServerEvent), false);
-				var result = PeekByMessageId(mqQueue.GetQueue(), eventId) ?? PeekByMessageId(mqQueue.GetDeferredQueue<FaxServerEvent>(), eventId);
-
-				return result;
+				return PeekByMessageId(mqQueue.GetQueue(), eventId) ?? PeekByMessageId(mqQueue.GetDeferredQueue<FaxServerEvent>(), eventId);
 			}
 			catch (Exception exception)
 			{
