@@ -287,46 +287,46 @@ namespace Fax.Imaging.Tiff
 
             switch (tag)
             {
-                case 0xFE:
+                case (ushort)TiffTag.ImageType:
                     return new TiffImageTypeEntry(tag, valueType, count, valueOffset, offset);
-                case 0x102:
+                case (ushort)TiffTag.BitsPerSample:
                     return new TiffShortEntry(tag, valueType, count, valueOffset, offset, 
                         new ushort [] { 1 });
-                case 0x103:
+                case (ushort)TiffTag.Compression:
                     return new TiffCompressionEntry(tag, valueType, count, valueOffset, offset);
-                case 0x106:
+                case (ushort)TiffTag.PhotometricInterpretation:
                     return new TiffPhotometricInterpretationEntry(tag, valueType, count, valueOffset,
                         offset);
-                case 0x10A:
+                case (ushort)TiffTag.FillOrder:
                     return new TiffFillOrderEntry(tag, valueType, count, valueOffset, offset);
-                case 0x111:
+                case (ushort)TiffTag.StripOffsets:
                     return new TiffFlexibleUIntEntry(tag, TiffValueType.Long, count, valueOffset, offset, fileValueType: valueType);
-                case 0x112:
+                case (ushort)TiffTag.Orientation:
                     return new TiffOrientationEntry(tag, valueType, count, valueOffset, offset);
-                case 0x115:
+                case (ushort)TiffTag.SamplesPerPixel:
                     return new TiffShortEntry(tag, valueType, count, valueOffset, offset,
                         new ushort[] { 1 });
-                case 0x116:
+                case (ushort)TiffTag.RowsPerStrip:
                     return new TiffFlexibleUIntEntry(tag, TiffValueType.Long, count, valueOffset, offset,
                         new uint[] { uint.MaxValue }, valueType);
-                case 0x117:
+                case (ushort)TiffTag.StripByteCounts:
                     return new TiffFlexibleUIntEntry(tag, TiffValueType.Long, count, valueOffset, offset, fileValueType: valueType);
-                case 0x11c:
+                case (ushort)TiffTag.PlanarConfiguration:
                     return new TiffShortEntry(tag, valueType, count, valueOffset, offset,
                         new ushort[] { 1 });
-                case 0x124:
+                case (ushort)TiffTag.T4Options:
                     return new TiffLongEntry(tag, valueType, count, valueOffset, offset,
                         new uint[] { 0 });
-                case 0x125:
+                case (ushort)TiffTag.T6Options:
                     return new TiffLongEntry(tag, valueType, count, valueOffset, offset,
                         new uint[] { 0 });
 
-                case 0x128:
+                case (ushort)TiffTag.ResolutionUnit:
                     return new TiffResolutionUnitEntry(tag, valueType, count, valueOffset, offset);
-                case 0x129:
+                case (ushort)TiffTag.PageNumber2:
                     return new TiffShortEntry(tag, valueType, count, valueOffset, offset,
                         new ushort[] { 0, 0 });
-                case 0x13D:
+                case (ushort)TiffTag.Predictor:
                     return new TiffShortEntry(tag, valueType, count, valueOffset, offset,
                         new ushort[] { 1 });
                 default:

@@ -12,58 +12,58 @@ namespace Fax.Imaging.Tiff
         {
             switch (entry.Tag)
             {
-                case 0x100:
+                case (ushort)TiffTag.ImageWidth:
                     imageWidthEntry = (TiffFlexibleUIntEntry) entry;
                     break;
-                case 0x101:
+                case (ushort)TiffTag.ImageLength:
                     imageLengthEntry = (TiffFlexibleUIntEntry) entry;
                     break;
-                case 0x103:
+                case (ushort)TiffTag.Compression:
                     compressionEntry = (TiffCompressionEntry) entry;
                     break;
-                case 0x106:
+                case (ushort)TiffTag.PhotometricInterpretation:
                     photometricInterpretationEntry = (TiffPhotometricInterpretationEntry) entry;
                     break;
-                case 0x111:
+                case (ushort)TiffTag.StripOffsets:
                     stripOffsetsEntry = (TiffFlexibleUIntEntry) entry;
                     break;
-                case 0x116:
+                case (ushort)TiffTag.RowsPerStrip:
                     rowsPerStripEntry = (TiffFlexibleUIntEntry) entry;
                     break;
-                case 0x117:
+                case (ushort)TiffTag.StripByteCounts:
                     stripByteCountsEntry = (TiffFlexibleUIntEntry) entry;
                     break;
-                case 0x11a:
+                case (ushort)TiffTag.XResolution:
                     xResolutionEntry = (TiffRationalEntry) entry;
                     break;
-                case 0x11b:
+                case (ushort)TiffTag.YResolution:
                     yResolutionEntry = (TiffRationalEntry) entry;
                     break;
-                case 0x128:
+                case (ushort)TiffTag.ResolutionUnit:
                     resolutionUnitEntry = (TiffResolutionUnitEntry) entry;
                     break;
-                case 0x102:
+                case (ushort)TiffTag.BitsPerSample:
                     bitsPerSampleEntry = (TiffShortEntry) entry;
                     break;
-                case 0x115:
+                case (ushort)TiffTag.SamplesPerPixel:
                     samplesPerPixelEntry = (TiffShortEntry) entry;
                     break;
-                case 0xFE:
+                case (ushort)TiffTag.ImageType:
                     imageTypeEntry = (TiffImageTypeEntry) entry;
                     break;
-                case 0x129:
+                case (ushort)TiffTag.PageNumber2:
                     pageNumberEntry = (TiffShortEntry) entry;
                     break;
-                case 0x10A:
+                case (ushort)TiffTag.FillOrder:
                     fillOrderEntry = (TiffFillOrderEntry) entry;
                     break;
-                case 0x112:
+                case (ushort)TiffTag.Orientation:
                     orientationEntry = (TiffOrientationEntry) entry;
                     break;
-                case 0x124:
+                case (ushort)TiffTag.T4Options:
                     t4Group3Options = (TiffLongEntry) entry;
                     break;
-                case 0x125:
+                case (ushort)TiffTag.T6Options:
                     t6Group4Options = (TiffLongEntry) entry;
                     break;
                 default:
