@@ -16,27 +16,27 @@ namespace Fax.Imaging
 				// Common shares the A4 pixel table and its 216 by 297 millimeter page.
 				case FaxSize.Common:
 					var common = GetA4PixelSize(faxResolution);
-					return ImageDescriptor.FromMillimetersAndPixels(216, 297, common.Width, common.Height);
+					return ImageDescriptor.FromMillimetersAndPixels(FaxConstants.A4WidthMillimeters, FaxConstants.A4HeightMillimeters, common.Width, common.Height);
 				case FaxSize.USLegal:
 					var legal = GetLegalPixelSize(faxResolution);
-					return ImageDescriptor.FromMillimetersAndPixels(216, 356, legal.Width, legal.Height);
+					return ImageDescriptor.FromMillimetersAndPixels(FaxConstants.UsLegalWidthMillimeters, FaxConstants.UsLegalHeightMillimeters, legal.Width, legal.Height);
 				case FaxSize.CommonUnlimitedLength:
 					throw new NotSupportedException();
 				case FaxSize.B4:
 					var resolution = GetResolution(faxResolution);
 					// B4 has no pixel table, so its pixel counts are calculated from the nominal
 					// resolutions in GetResolution.
-					return ImageDescriptor.FromMillimetersAndResolution(250, 353, resolution.Width, resolution.Height);
+					return ImageDescriptor.FromMillimetersAndResolution(FaxConstants.B4WidthMillimeters, FaxConstants.B4HeightMillimeters, resolution.Width, resolution.Height);
 				case FaxSize.A3:
 					throw new NotSupportedException();
 				case FaxSize.USLetter:
 					var usletter = GetUsLetterPixelSize(faxResolution);
 					// US Letter and Legal support only Standard and Fine resolutions. Any other
 					// resolution throws from their pixel-size helpers.
-					return ImageDescriptor.FromMillimetersAndPixels(216, 280, usletter.Width, usletter.Height);
+					return ImageDescriptor.FromMillimetersAndPixels(FaxConstants.UsLetterWidthMillimeters, FaxConstants.UsLetterHeightMillimeters, usletter.Width, usletter.Height);
 				case FaxSize.A4:
 					var a4 = GetA4PixelSize(faxResolution);
-					return ImageDescriptor.FromMillimetersAndPixels(216, 297, a4.Width, a4.Height);
+					return ImageDescriptor.FromMillimetersAndPixels(FaxConstants.A4WidthMillimeters, FaxConstants.A4HeightMillimeters, a4.Width, a4.Height);
 				case FaxSize.A4TopMargin:
 					// Fixed pixel size at 200 per inch on both axes. The fax resolution argument
 					// is ignored here.
@@ -84,21 +84,21 @@ namespace Fax.Imaging
 			switch (resolution)
 			{
 				case FaxResolution.Standard:
-					return new Size(1728, 1145);
+					return new Size(FaxConstants.A4R8Pels, FaxConstants.A4NormalLines);
 				case FaxResolution.Fine:
-					return new Size(1728, 2290);
+					return new Size(FaxConstants.A4R8Pels, FaxConstants.A4FineLines);
 				case FaxResolution.SuperFine:
-					return new Size(1728, 4580);
+					return new Size(FaxConstants.A4R8Pels, FaxConstants.A4SuperFineLines);
 				case FaxResolution.ThreeByThree:
-					return new Size(2490, 3508);
+					return new Size(FaxConstants.A4ThreeHundredPels, FaxConstants.A4ThreeHundredLines);
 				case FaxResolution.FourByFour:
-					return new Size(3320, 4678);
+					return new Size(FaxConstants.A4FourHundredPels, FaxConstants.A4FourHundredLines);
 				case FaxResolution.SixBySix:
-					return new Size(4980, 7016);
+					return new Size(FaxConstants.A4SixHundredPels, FaxConstants.A4SixHundredLines);
 				case FaxResolution.EightByEight:
-					return new Size(6640, 9355);
+					return new Size(FaxConstants.A4EightHundredPels, FaxConstants.A4EightHundredLines);
 				case FaxResolution.TwelveByTwelve:
-					return new Size(9960, 14032);
+					return new Size(FaxConstants.A4TwelveHundredPels, FaxConstants.A4TwelveHundredLines);
 				default:
 					throw new ArgumentOutOfRangeException("resolution");
 			}
@@ -109,9 +109,9 @@ namespace Fax.Imaging
 			switch (resolution)
 			{
 				case FaxResolution.Standard:
-					return new Size(1728, 1078);
+					return new Size(FaxConstants.LetterPels, FaxConstants.UsLetterNormalLines);
 				case FaxResolution.Fine:
-					return new Size(1728, 2156);
+					return new Size(FaxConstants.LetterPels, FaxConstants.UsLetterFineLines);
 				default:
 					throw new ArgumentOutOfRangeException("resolution");
 			}
@@ -122,9 +122,9 @@ namespace Fax.Imaging
 			switch (resolution)
 			{
 				case FaxResolution.Standard:
-					return new Size(1728, 1372);
+					return new Size(FaxConstants.LegalPels, FaxConstants.LegalNormalLines);
 				case FaxResolution.Fine:
-					return new Size(1728, 2744);
+					return new Size(FaxConstants.LegalPels, FaxConstants.LegalFineLines);
 				default:
 					throw new ArgumentOutOfRangeException("resolution");
 			}
