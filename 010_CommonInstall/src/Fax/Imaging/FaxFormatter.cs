@@ -35,7 +35,7 @@ namespace Fax.Imaging
                 throw new ArgumentNullException("settings");
 
             if (settings.AvailableTargets.Count == 0) 
-                throw new InvalidOperationException((string)(Localization.LocalizedResource<string>)new Localization.LocalizedString(typeof(FaxFormatter), "NoTargets", "At least one target must be defined in the settings."));
+                throw new InvalidOperationException((string)new Localization.LocalizedString(typeof(FaxFormatter), "NoTargets", "At least one target must be defined in the settings."));
 
             var foundFormats = new List<FaxFormatterWork>();
             foreach (var target in settings.AvailableTargets)
@@ -57,7 +57,7 @@ namespace Fax.Imaging
             // OrderByDescending is stable, so the earlier target in AvailableTargets wins.
             var success = foundFormats.OrderByDescending(b => b.Quality).First();
             if (success.Quality <= 0.0) 
-                throw new InvalidOperationException((string)(Localization.LocalizedResource<string>)new Localization.LocalizedString(typeof(FaxFormatter), "CannotBeFormattedException", "The source image cannot be formatted to one of the specified formats via the given methods."));
+                throw new InvalidOperationException((string)new Localization.LocalizedString(typeof(FaxFormatter), "CannotBeFormattedException", "The source image cannot be formatted to one of the specified formats via the given methods."));
 
             // Options are applied only after the best target is chosen, so they never affect which
             // target wins.

@@ -39,7 +39,7 @@ namespace Fax.Imaging
                     // is written.
                     if (sequence == null)
                     {
-                        throw new InvalidOperationException((string)(LocalizedResource<string>)new LocalizedString(typeof(XpsCombiner), "NoDocumentSequence", "{0} has no document sequence.", new object[] { xpsFile }));
+                        throw new InvalidOperationException((string)new LocalizedString(typeof(XpsCombiner), "NoDocumentSequence", "{0} has no document sequence.", new object[] { xpsFile }));
                     }
 
                     foreach (DocumentReference docRef in sequence.References)

@@ -28,7 +28,7 @@ namespace Fax.Imaging
 				IXpsFixedDocumentSequenceReader fdReader = xpsDoc.FixedDocumentSequenceReader;
 				if (fdReader == null)
 					throw new InvalidOperationException(
-						(string)(Localization.LocalizedResource<string>)new Localization.LocalizedString(
+						(string)new Localization.LocalizedString(
 							typeof(XpsHelper),
 							"NoDocumentReader",
 							"Could not get fixed document sequence reader for {0}.",
@@ -90,7 +90,7 @@ namespace Fax.Imaging
 						if (aggEx != null && aggEx.InnerExceptions.Count == 1)
 							ex = aggEx.InnerExceptions.Single();
 						throw new Exception(
-							(string)(Localization.LocalizedResource<string>)new Localization.LocalizedString(
+							(string)new Localization.LocalizedString(
 								typeof(XpsHelper),
 								"InvokedImagingError",
 								"An imaging error has occurred: {0}",
