@@ -60,7 +60,7 @@ namespace WelleTec.Tools.Configuration
         [DllImport("advapi32.dll", EntryPoint="LockServiceDatabase")]
         private static extern nint LockServiceDatabase(nint hSCManager);
         [DllImport("advapi32.dll", EntryPoint="UnlockServiceDatabase")]
-        private static extern bool UnlockServiceDatabase(nint hSCManager);
+        private static extern bool UnlockServiceDatabase(nint scLock);
         [DllImport("advapi32.dll", EntryPoint="CreateService", CharSet=CharSet.Auto, SetLastError=true)]
         private static extern nint CreateService(nint hSCManager, string lpServiceName, string lpDisplayName, ServiceRights dwDesiredAccess, int dwServiceType, ServiceBootFlag dwStartType, ServiceError dwErrorControl, string lpBinaryPathName, string lpLoadOrderGroup, nint lpdwTagId, string lpDependencies, string lp, string lpPassword);
         [DllImport("advapi32.dll", EntryPoint="ChangeServiceConfig2")]
@@ -192,9 +192,9 @@ namespace WelleTec.Tools.Configuration
                                 }
                             }
                         }
-                        catch (Exception exception2)
+                        catch (Exception killException)
                         {
-                            EzTrace.ProcessTrace.Verbose(string.Format("Cantata error killing DocTransport {0}", exception2.Message));
+                            EzTrace.ProcessTrace.Verbose(string.Format("Cantata error killing DocTransport {0}", killException.Message));
                         }
                     }
                     else
