@@ -73,7 +73,7 @@ namespace WelleTec.Tools.Validation
             else if(PropertyToValidate.Type == typeof(decimal))
             {
                 decimal value = Convert.ToDecimal(PropertyToValidate.Value);
-                decimal initval = initValue == null ? (decimal)0: Convert.ToDecimal(initValue);
+                decimal initval = initValue == null ? 0: Convert.ToDecimal(initValue);
                 return Validation.IsRequiredValid<decimal> (
                     (decimal)value,
                     (decimal)initval);
@@ -81,7 +81,7 @@ namespace WelleTec.Tools.Validation
             else if(PropertyToValidate.Type == typeof(float))
             {
                 float value = Convert.ToSingle(PropertyToValidate.Value);
-                float initval = initValue == null ? (float) 0: Convert.ToSingle(initValue);
+                float initval = initValue == null ? 0: Convert.ToSingle(initValue);
                 return Validation.IsRequiredValid<float> (
                     (float)value,
                     (float)initval);
@@ -89,7 +89,7 @@ namespace WelleTec.Tools.Validation
             else if(PropertyToValidate.Type == typeof(double))
             {
                 double value = Convert.ToDouble(PropertyToValidate.Value);
-                double initval = initValue == null ? (double) 0: Convert.ToDouble(initValue);
+                double initval = initValue == null ? 0: Convert.ToDouble(initValue);
                 return Validation.IsRequiredValid<double> (
                     (double)value,
                     (double)initval);
