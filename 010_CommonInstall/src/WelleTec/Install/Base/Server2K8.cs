@@ -38,7 +38,7 @@ namespace WelleTec.Install.Base
         /// </summary>
         private static string ExecutePowerShell(ServerFeature feature, EzTrace traceLog, string args)
         {
-            using (Fax.Applications.ApplicationServices.Get<Fax.Metrics.Performance.ProfilerProvider>((string)null).Record(string.Format("{0}.ExecutePowerShell({1}, {2})", typeof(Server2K8).Name, feature, args)))
+            using (Fax.Applications.ApplicationServices.Get<Fax.Metrics.Performance.ProfilerProvider>(null).Record(string.Format("{0}.ExecutePowerShell({1}, {2})", typeof(Server2K8).Name, feature, args)))
             {
                 switch (feature)
                 {
@@ -111,7 +111,7 @@ namespace WelleTec.Install.Base
         {
             // Errors are logged and swallowed, so a failure returns an empty string rather than
             // throwing.
-            using (Fax.Applications.ApplicationServices.Get<Fax.Metrics.Performance.ProfilerProvider>((string)null).Record(string.Format("{0}.RunPowerShellScriptX64({1})", typeof(Server2K8).Name, script)))
+            using (Fax.Applications.ApplicationServices.Get<Fax.Metrics.Performance.ProfilerProvider>(null).Record(string.Format("{0}.RunPowerShellScriptX64({1})", typeof(Server2K8).Name, script)))
             {
                 string results = "";
                 ProcessStartInfo processInfo = new ProcessStartInfo();
@@ -161,7 +161,7 @@ namespace WelleTec.Install.Base
         [System.Runtime.InteropServices.ComVisible(false)]
         public static bool ExecutePowerShellQuery(ServerFeature feature, EzTrace traceLog)
         {
-            using (Fax.Applications.ApplicationServices.Get<Fax.Metrics.Performance.ProfilerProvider>((string)null).Record(string.Format("{0}.ExecutePowerShellQuery({1})", typeof(Server2K8).Name, feature)))
+            using (Fax.Applications.ApplicationServices.Get<Fax.Metrics.Performance.ProfilerProvider>(null).Record(string.Format("{0}.ExecutePowerShellQuery({1})", typeof(Server2K8).Name, feature)))
             {
                 string result = ExecutePowerShell(feature, traceLog, "-query ");
                 string isPresentForWin2xxx;
@@ -241,7 +241,7 @@ namespace WelleTec.Install.Base
         /// </summary>
         private static bool ExecutePowerShellInstall(ServerFeature feature, EzTrace traceLog)
         {
-            using (Fax.Applications.ApplicationServices.Get<Fax.Metrics.Performance.ProfilerProvider>((string)null).Record(string.Format("{0}.ExecutePowerShellInstall({1})", typeof(Server2K8).Name, feature)))
+            using (Fax.Applications.ApplicationServices.Get<Fax.Metrics.Performance.ProfilerProvider>(null).Record(string.Format("{0}.ExecutePowerShellInstall({1})", typeof(Server2K8).Name, feature)))
             {
                 bool rebootRequired = false;
                 string result = ExecutePowerShell(feature, traceLog, "-install ");
