@@ -180,8 +180,7 @@ namespace WelleTec.Tools.WindowsInstaller
         public static UILevel MsiSetInternalUILevel(UILevel level)
         {
             // MsiSetInternalUI requires the second argument to be zero when only the level is set.
-            UILevel result = MsiSetInternalUI_LevelOnly(level, IntPtr.Zero);
-            return result;
+            return MsiSetInternalUI_LevelOnly(level, IntPtr.Zero);
         }
 
         /// <summary>
