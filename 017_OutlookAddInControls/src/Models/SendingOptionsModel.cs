@@ -771,8 +771,8 @@ namespace OutlookAddInControls.Models {
          var bc = (System.Data.DataRowView) vm.SelectedBillingCode;
 
          if (ret && (bc != null)) {
-            var b0 = this.BillingCode1Property.IsRequired;
-            var b1 = this.BillingCode2Property.IsRequired;
+            var billingCode1IsRequired = this.BillingCode1Property.IsRequired;
+            var billingCode2IsRequired = this.BillingCode2Property.IsRequired;
 
             // Required checks are lifted while both codes are replaced from the chosen row, then
             // put back to their earlier state, so the pair is assigned without a half-filled
@@ -782,8 +782,8 @@ namespace OutlookAddInControls.Models {
             var model = bc.Row;
             this.BillingCode1 = model["BillInfo1"].ToString();
             this.BillingCode2 = model["BillInfo2"].ToString();
-            this.BillingCode1Property.IsRequired = b0;
-            this.BillingCode2Property.IsRequired = b1;
+            this.BillingCode1Property.IsRequired = billingCode1IsRequired;
+            this.BillingCode2Property.IsRequired = billingCode2IsRequired;
          }
          // Raised even when the dialog is cancelled, so the validity colour is always refreshed.
          this.DoPropertyChanged("ValidityBackground");
