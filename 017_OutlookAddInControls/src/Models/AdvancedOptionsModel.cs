@@ -104,11 +104,11 @@ namespace OutlookAddInControls.Models
 
          public void LoadDefaultSettings()
          {
-             int myTestValue;
+             int defaultSettings;
              if (OutlookRegistryInfo.ReadRegistryKey("DefaultSettings") == "1")
-                 myTestValue = 1;
+                 defaultSettings = 1;
              else
-                 myTestValue = 0;
+                 defaultSettings = 0;
 
          }
 
