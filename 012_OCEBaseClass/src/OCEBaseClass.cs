@@ -967,7 +967,7 @@ namespace OCEBaseClass
                             // Page numbering starts at 1 and is turned into an image extension by
                             // the fax API. Each page is saved as the destination name plus "_enh"
                             // with that extension.
-                            int i_ii = 1;
+                            int pageNumber = 1;
                             // enumerate Batch class to print informations
                             for (int i = 0; i < batch.Count; i++)
                             {
@@ -977,7 +977,7 @@ namespace OCEBaseClass
                                 try
                                 {
                                     StringBuilder pageNum = new StringBuilder(10);
-                                    WelleTec.Api.Common.RFApi32.RFaxIntToImageExtVoid((uint)i_ii++, pageNum);
+                                    WelleTec.Api.Common.RFApi32.RFaxIntToImageExtVoid((uint)pageNumber++, pageNum);
                                     enhancedFileName = (Path.ChangeExtension(mStrDstFile + "_enh", pageNum.ToString()));
                                     trace.Info($"Image Enhancement is attempting to save the result file '{enhancedFileName}'.");
                                     // A failed save for one page is logged and the loop continues,
