@@ -330,20 +330,18 @@ namespace Fax.WebApi.Connector
                             int duplicates = 0;
                             if (!importedContact.IsGroup)
                             {
-                                foreach (Contact importedContact2 in contacts)
+                                foreach (Contact c in contacts)
                                 {
-                                    Contact c = importedContact2;
-
                                     if (c != null && !c.IsGroup && c.Name == importedContact.Name &&
                                         c.FaxNumber == importedContact.FaxNumber)
                                     {
                                         duplicates++;
                                         if (c.PhoneNumber != importedContact.PhoneNumber ||
                                             c.Company != importedContact.Company)
-                                        // RFH-17058 - Two "duplicate" records in the incoming .csv file are not identical, so at least
+                                        // Two "duplicate" records in the incoming .csv file are not identical, so at least
                                         // one value is inadvertently overwritten
                                         {
-                                            // RFH-17580 - Record  is listed in Error Report even though its duplicate record is imported successfully
+                                            // Record  is listed in Error Report even though its duplicate record is imported successfully
                                             LocalizedString nonIdenticalDuplicateMessage = new LocalizedString(GetType(), "NonIdenticalDuplicateRecord",
                                                                                             "Cannot import contact with same name and fax number as previously imported contact because it redefines the contact's company or phone number.");
                                             badLines.Add(CreateErrorRecord(record, nonIdenticalDuplicateMessage));
