@@ -581,7 +581,7 @@ namespace WelleTec.Tools
 
                         if (version.Major == 9 && version.Minor == 3 && version.Build == 2)
                         {
-                            // per CAPT-57590 there will never be an update to rfwin32.dll so we have to check
+                            // There will never be an update to rfwin32.dll so we have to check
                             // the 9.3.2 FP2 registry equivalent hotfix to rfwin32.dll as a standin.
                             version = new Version(version.Major, version.Minor, version.Build,
                                 RegistryUtil.GetValue(@"\HKLM\Software\WelleTec", "93FP2Hotfix", 0));
@@ -592,7 +592,7 @@ namespace WelleTec.Tools
                         int iMajor = RegistryUtil.GetValue(remoteKey, "Version", 0);
                         int iMinor = RegistryUtil.GetValue(remoteKey, "MinorVersion", 0);
 
-                        // The following works around a problem in the installer, see CAPT-49278.
+                        // The following works around a problem in the installer.
                         // Since we can't release a new client like that, we have to fix the minor version
                         // like this if it is more than 40 which implies at least 0x40 minor version.
                         if (iMinor > 40)
@@ -612,7 +612,7 @@ namespace WelleTec.Tools
 
                         if (version.Major == 9 && version.Minor == 3 && version.Build == 2)
                         {
-                            // per CAPT-57590 there will never be an update to rfwin32.dll so we have to check
+                            // There will never be an update to rfwin32.dll so we have to check
                             // the 9.3.2 FP2 registry equivalent hotfix to rfwin32.dll as a standin.
                             version = new Version(version.Major, version.Minor, version.Build,
                                 RegistryUtil.GetValue(@"\HKLM\Software\WelleTec", "93FP2Hotfix", 0));
