@@ -34,8 +34,8 @@ namespace Fax.Imaging
                     ? queue.AddJob(jobName, xpsFile, true)
                     : SpoolToFile(queue, jobName, xpsFile, outputFile);
 
-                // Any of these statuses ends the wait, so a blocked, offline or failed job returns
-                // without an error being raised.
+                // Any of these statuses ends the wait; only printed and completed are success, so a
+                // blocked, offline or failed job raises an error below.
                 while ((info.JobStatus & (PrintJobStatus.Blocked
                    | PrintJobStatus.UserIntervention
                    | PrintJobStatus.Deleted
@@ -49,10 +49,12 @@ namespace Fax.Imaging
                     if (!canContinue(info.JobStatus))
                     {
                         info.Cancel();
-                        break;
+                        return;
                     }
                     info.Refresh();
                 }
+                if ((info.JobStatus & (PrintJobStatus.Printed | PrintJobStatus.Completed)) == 0)
+                    throw new InvalidOperationException(new Localization.LocalizedString(typeof(XpsPrint), "PrintFailed", "Printing {0} on {1} stopped with job status {2}.", xpsFile, printerName, info.JobStatus));
             }
         }
 

@@ -50,7 +50,7 @@ namespace Fax.Imaging
 					// check or the loop would spin on stale state.
 					jobInfo.Refresh();
 					// Blocked, needing intervention, deleted, error, offline, printed and completed all end
-					// the wait without cancelling and without reporting failure.
+					// the wait without cancelling; only printed and completed are success.
 					if ((jobInfo.JobStatus & (PrintJobStatus.Blocked |
 						PrintJobStatus.UserIntervention |
 						PrintJobStatus.Deleted |
@@ -58,7 +58,11 @@ namespace Fax.Imaging
 						PrintJobStatus.Offline |
 						PrintJobStatus.Printed |
 						PrintJobStatus.Completed)) != 0)
+					{
+						if ((jobInfo.JobStatus & (PrintJobStatus.Printed | PrintJobStatus.Completed)) == 0)
+							throw new InvalidOperationException(new Localization.LocalizedString(typeof(XpsPrint), "PrintFailed", "Printing {0} on {1} stopped with job status {2}.", xpsFile, printerName, jobInfo.JobStatus));
 						break;
+					}
 					//If told to stop, cancel the job and stop waiting.
 					if (!canContinue(jobInfo.JobStatus))
 					{
