@@ -32,7 +32,7 @@ namespace Fax.Wcf
                                {
                                    TransferMode = TransferMode.Streamed,
                                    MaxConnections = 42,
-                                   Security = new NetTcpSecurity {Mode = SecurityMode.None},
+                                   Security = new NetTcpSecurity {Mode = SecurityMode.Transport},
                                    MaxReceivedMessageSize = maxMessageSize.Value,
                                    MaxBufferSize = maxMessageSize.Value,
                                    ReaderQuotas =
