@@ -192,9 +192,10 @@ namespace CommonInstall.Features
                 }
 
                 string code = "Software\\WelleTec";
-                // Removes the whole Software\WelleTec key under HKLM, not only this connector's
-                // values.
-                WelleTec.Tools.Registry.RegistryUtil.Delete("\\HKLM\\" + code);
+                // The whole Software\WelleTec key under HKLM is shared with the other features, so
+                // it is removed only when the whole product is removed.
+                if (Manager.Settings.IsRemoval)
+                    WelleTec.Tools.Registry.RegistryUtil.Delete("\\HKLM\\" + code);
 			}
 		}
 		#endregion
