@@ -68,10 +68,11 @@ namespace WelleTec.Tools
                     //
                     string test = Path.Combine(ProductInfo.GetBaseFolder(), desc.Exe.Substring(WelleTecInstallFolderMacro64Bit.Length));
                     // For the 64-bit macro, "Program Files (x86)" in the base folder is rewritten
-                    // to "Program Files"; if the base folder does not contain it, the unexpanded
-                    // Exe with its macro is returned.
+                    // to "Program Files"; if the base folder does not contain it, the expanded
+                    // path is returned as it is.
                     if (test != null && test.Contains(@"Program Files (x86)"))
                         return test.Replace(@"Program Files (x86)",@"Program Files");
+                    return test;
 
                 }
                 // A null Exe throws on ToLower before this point is reached.

@@ -28,7 +28,7 @@ namespace WelleTec.Tools
 		/// <summary>
 		/// Expands the install-folder macros, comparing them without regard to case. The 64-bit
 		/// macro points to "Program Files" instead of "Program Files (x86)". If the path has no x86
-		/// folder, the raw Exe, macro included, is returned.
+		/// folder, the expanded path is returned as it is.
 		/// </summary>
 		public string ExeFullName
 		{
@@ -46,6 +46,7 @@ namespace WelleTec.Tools
 					{
 						return path.Replace("Program Files (x86)", "Program Files");
 					}
+					return path;
 				}
 				return desc.Exe;
             }
