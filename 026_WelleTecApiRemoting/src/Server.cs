@@ -787,7 +787,7 @@ namespace WelleTec.Api.Remoting
 		// Private (no remoting necessary)
 		static string GetFileLogDir( LogicalDirectory logicalDirectory, string fileName )
 		{
-			return( Path.Combine( GetPhysicalLogDir( logicalDirectory ), fileName ) );
+			return( Path.Combine( GetPhysicalLogDir( logicalDirectory ), Path.GetFileName( fileName ) ) );
 		}
 
 		private static SqlCommand GenerateUpdateCommandFor(DataTable tbl)
@@ -2368,7 +2368,7 @@ namespace WelleTec.Api.Remoting
 					return;
 			}
 
-			string tempFile = Path.Combine( Path.GetTempPath(), fileName );
+			string tempFile = Path.Combine( Path.GetTempPath(), Path.GetFileName( fileName ) );
 			FileStream fileStream2 = new FileStream( tempFile, FileMode.Create );
 			BinaryWriter binaryWriter2 = new BinaryWriter( fileStream2 );
 			binaryWriter2.Write( data );
@@ -2377,7 +2377,7 @@ namespace WelleTec.Api.Remoting
 
 			using( TempRfApi32Handle rfapi = NewAPIHandle() )
 			{
-				ErrorToEx = WelleTec.Api.Common.RFApi32.RFaxFileWrite( rfapi.Handle, logdir, fileName, tempFile );
+				ErrorToEx = WelleTec.Api.Common.RFApi32.RFaxFileWrite( rfapi.Handle, logdir, Path.GetFileName( fileName ), tempFile );
 			}
 		}
 

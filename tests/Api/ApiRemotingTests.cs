@@ -149,6 +149,28 @@ namespace Fax.Suite.Tests.Api
             }
         }
 
+        /// <summary>
+        /// A caller's file name names a file of the logical folder (or of the temp folder that rfapi files
+        /// pass through), never one outside it: a rooted name is neither read nor overwritten.
+        /// </summary>
+        [Fact]
+        public void FileNamesStayInsideTheirFolder()
+        {
+            Server server = NewServer();
+            string name = Guid.NewGuid().ToString("N") + ".txt", folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            string outside = Path.Combine(folder, name);
+            Directory.CreateDirectory(folder);
+            System.IO.File.WriteAllText(outside, "kept");
+            byte[] read = null;
+            try { read = server.RemoteServer.LoadFile(null, outside, LogicalDirectory.Root); } catch (IOException) { }
+            Assert.Null(read);
+            foreach (LogicalDirectory dir in new[] { LogicalDirectory.Root, LogicalDirectory.CmdData })
+                try { server.RemoteServer.SaveFile(null, new byte[] { 1 }, outside, dir); } catch (Exception) { }
+            Assert.Equal("kept", System.IO.File.ReadAllText(outside));
+            Directory.Delete(folder, true);
+            System.IO.File.Delete(Path.Combine(Path.GetTempPath(), name));
+        }
+
         [Fact]
         public void CombineFaxInfoListRemovesTheGivenEntry()
         {
