@@ -2490,7 +2490,7 @@ namespace WelleTec.Api.Remoting
 
 			foreach( NativeFileInfo nfi in list )
 			{
-				string srcFilename = Path.Combine( zipfolder, nfi.OriginalFileName );
+				string srcFilename = Path.Combine( zipfolder, Path.GetFileName( nfi.OriginalFileName ) );
 
 				byte[] data = LoadFile( ci, nfi.SystemFileName, LogicalDirectory.CmdData );
 
