@@ -1327,6 +1327,8 @@ namespace WelleTec.Api.Client
 		///	<param name="strNotes">Notes to be sent back to the user</param>
 		public void Disapprove(string strNotes)
 		{
+			DemandApprove();
+
 			m_server.RemoteServer.ApproveDocument(
 				m_server.ConnectionInfo.CallerInfo,
 				handle,

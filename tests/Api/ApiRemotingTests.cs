@@ -171,6 +171,23 @@ namespace Fax.Suite.Tests.Api
             System.IO.File.Delete(Path.Combine(Path.GetTempPath(), name));
         }
 
+        /// <summary>
+        /// A delegate without the right to approve documents may not disapprove one either.
+        /// </summary>
+        [Fact]
+        public void DisapproveDemandsTheApprovalRight()
+        {
+            const BindingFlags member = BindingFlags.NonPublic | BindingFlags.Instance;
+            var ci = new ConnectionInfo("127.0.0.1", CultureInfo.InvariantCulture, RemotingServerFixture.Port, "ASSISTANT", "secret");
+            var delegation = new DataTable();
+            delegation.Columns.Add("MiscPermissions", typeof(long));
+            delegation.Rows.Add(0L);
+            typeof(ConnectionInfo).GetField("m_tblDelegate", member).SetValue(ci, delegation);
+            var doc = (Document)FormatterServices.GetUninitializedObject(typeof(Document));
+            typeof(ApiBase).GetField("m_server", member).SetValue(doc, new Server(ci));
+            Assert.Throws<NoDelegateAuthorityException>(() => doc.Disapprove("Wrong number"));
+        }
+
         [Fact]
         public void CombineFaxInfoListRemovesTheGivenEntry()
         {
