@@ -103,9 +103,11 @@ namespace WelleTec.DocTransport
             {
                 //Load the Connection settings for the SMTP Connector
                 smtpSettings = DtSmtpSettings.Load();
-                // Only the server name is passed; SmtpPort and Smtpssl from the settings are not
-                // applied to this client.
+                // An unset port (InvalidPort) keeps the client's default port.
                 smtpClient = new SmtpClient(smtpSettings.SmtpServer);
+                if (smtpSettings.SmtpPort > 0)
+                    smtpClient.Port = smtpSettings.SmtpPort;
+                smtpClient.EnableSsl = smtpSettings.Smtpssl;
 
                 //The password needs to be configured by text setup
                 //The Smtpps bit will need to be there to denote that it plain text password needs to get encrypted

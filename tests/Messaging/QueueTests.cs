@@ -1,8 +1,11 @@
 using System;
 using System.IO;
+using System.Net.Mail;
+using System.Reflection;
 using System.Threading;
 using Fax.Messaging.Queueing;
 using Fax.WorkerContract.Feeds;
+using WelleTec.DocTransport;
 using Xunit;
 
 namespace Fax.Suite.Tests.Messaging
@@ -53,6 +56,35 @@ namespace Fax.Suite.Tests.Messaging
             finally
             {
                 Directory.Delete(folder, true);
+            }
+        }
+
+        /// <summary>
+        /// The SMTP connector's client takes the port and SSL of its settings (SmtpSettings.xml in the
+        /// working folder).
+        /// </summary>
+        [Fact]
+        public void SmtpConnectorUsesTheConfiguredPortAndSsl()
+        {
+            var settings = new DtSmtpSettings { SmtpServer = "127.0.0.1", SmtpPort = 2525, Smtpssl = true, UmFaxDirectory = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N")) };
+            settings.SetSmtpPassword("secret");
+            settings.SetSmtpPs(true);
+            settings.SaveSettings();
+            var connector = new DtSmtpConnector();
+            try
+            {
+                connector.OnRun();
+                var field = typeof(DtSmtpConnector).GetField("smtpClient", BindingFlags.NonPublic | BindingFlags.Instance);
+                SmtpClient client = null;
+                for (var end = DateTime.Now.AddSeconds(10); (client == null || client.Credentials == null) && DateTime.Now < end; Thread.Sleep(50))
+                    client = (SmtpClient)field.GetValue(connector);
+                Assert.Equal(2525, client.Port);
+                Assert.True(client.EnableSsl);
+            }
+            finally
+            {
+                connector.OnShutdown();
+                File.Delete("SmtpSettings.xml");
             }
         }
     }
