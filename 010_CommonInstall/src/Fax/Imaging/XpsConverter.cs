@@ -486,9 +486,9 @@ namespace Fax.Imaging
             // rasterised at source size first so scaling and rotation act on bitmaps.
             if (work.Scale == 1)
             {
-                // Passing the height twice means the rotation centre is a point on the diagonal;
-                // for non-square content a 90 or 270 turn places the result differently from the
-                // scaled branch, which passes width and height.
+                // Passing the height twice turns about (h/2, h/2), which puts a 90 turn (the only
+                // one the formatter asks for) at the origin, as the scaled branch's TransformedBitmap
+                // does whatever the centre; 180 and 270 would need other centres.
                 clip.Transform = GetRotationTransform(work.Rotate, sourceContent.PixelHeight, sourceContent.PixelHeight);
 
                 //Lay the resulting page over the target
