@@ -1113,6 +1113,7 @@ namespace WelleTec.Api.Remoting
 			if( fCoverTempUsed ) 
 				CleanupTempFiles( tempFile );
 			CleanupTempFiles( body );
+			File.Delete( Path.ChangeExtension( tempFile, null ) ); // the empty file GetTempFileName made
 
 			if( attachmentType == AttachmentType.GIF )
 			{
