@@ -161,9 +161,10 @@ namespace OutlookAddInControls.Models
 
                 this.mayChangeFcs = senderUserInfo.AllowChangeCover;
 
-                // The checkbox is stored on the mail item as "1" or "0"; the non-new branch and
-                // the registry load read it back by comparing with "1".
-                SenderCoverSheetChecked = isCoverSheetChecked ? "1" : "0";
+                // The setter stores the checkbox on the mail item as "1" or "0" (the non-new
+                // branch and the registry load read it back by comparing with "1") and, now that
+                // the box is set, the sheet name at the index found above.
+                IsCoverSheetChecked = isCoverSheetChecked;
 
                 this.canEditFromName = userGroup.EditFromName;
                 this.canEditGeneralFaxNum = userGroup.EditGeneralFromFaxNumber;
