@@ -106,9 +106,13 @@ namespace OutlookAddInControls.Models
                     System.IO.File.Delete(filename);
             }
             // Directory.Delete without recursion throws if anything is left in the folder, so the
-            // per-file deletes above must run first.
+            // per-file deletes above must run first; while another open viewer still has its
+            // images there, the shared folder stays.
             if (System.IO.Directory.Exists(viewer.tempFolder))
-                System.IO.Directory.Delete(viewer.tempFolder);
+            {
+                try { System.IO.Directory.Delete(viewer.tempFolder); }
+                catch (System.IO.IOException) { }
+            }
             viewer.Dispose();
             GC.Collect();
             document.Mark(MARKFAX.SEEN);
