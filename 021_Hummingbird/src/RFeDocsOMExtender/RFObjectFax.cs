@@ -27,11 +27,13 @@ namespace RFeDocsOMExtender
         }
 
         /// <summary>
-        /// Puts the user's previous default printer back even if Send threw before restoring it.
+        /// Puts the user's previous default printer back if this object's Send switched it and
+        /// threw, or printed nothing, before restoring it.
         /// </summary>
         ~RFObjectFax()
         {
-            RestoreDefaultPrinter();
+            if (defaultPrinterSwitched)
+                RestoreDefaultPrinter();
         }
 
         public void Send()
@@ -82,6 +84,7 @@ namespace RFeDocsOMExtender
             {
                 SpawnRfQuickFax();
                 RestoreDefaultPrinter();
+                defaultPrinterSwitched = false;
             }
         }
 
@@ -181,6 +184,7 @@ namespace RFeDocsOMExtender
             // Documents are printed through the default printer, so it is switched to the file
             // printer here.
             SetMyDefaultPrinter(RfdocPrinterName);
+            defaultPrinterSwitched = true;
             rfdocPrinterValid = true;
         }
 
@@ -224,6 +228,7 @@ namespace RFeDocsOMExtender
         private const string RfdocDriverName = "HP LaserJet 5200 Series PCL 5";
         private static bool rfdocPrinterValid;
         private static string rfdocPrevDefaultPrinterName;
+        private bool defaultPrinterSwitched;
         private readonly RfClientConfiguration myConfigInfo = new RfClientConfiguration();
         private static void CleanupTempPath()
         {
