@@ -177,6 +177,17 @@ namespace Fax.Suite.Tests.Imaging
             }
         }
 
+        [Fact]
+        public void CombinesPagesWithOffsetsInsideTheirEntries()
+        {
+            // two strips a page, their offsets and byte counts stored as two Shorts inside each entry
+            var fax = WriteFax(PathOf("fax.tif"), 2, offsetType: TiffValueType.Short, rowsPerStrip: 1200);
+            var combined = PathOf("combined.tif");
+
+            Assert.Equal(2, TiffHelper.Combine(new[] { fax }, combined));
+            AssertPages(combined, 0, 1);
+        }
+
         /// <summary>Checks that page i of the file holds the G4 data of source page pages[i] (libgdiplus decodes no bilevel TIFF).</summary>
         static void AssertPages(string file, params int[] pages)
         {

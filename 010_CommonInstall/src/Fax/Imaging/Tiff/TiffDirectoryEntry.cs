@@ -170,6 +170,7 @@ namespace Fax.Imaging.Tiff
             {
                 byte[] bytes = result.ReadEmbeddedValueBytes(file.Header.Endianess);
                 result.SetValuesFromBytes(bytes, file.Header.Endianess);
+                result.pendingReadValues = false;
             }
 
             return result;
