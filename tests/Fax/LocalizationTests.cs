@@ -52,6 +52,21 @@ namespace Fax.Suite.Tests.Fax
         }
 
         [Fact]
+        public void ListsChangedTextsWhileAnotherThreadLocalizes()
+        {
+            var provider = NewProvider();
+            provider.Localize("Fax", "Sent", CultureInfo.InvariantCulture, "Fax was sent");
+            var localizing = System.Threading.Tasks.Task.Run(() =>
+            {
+                for (var i = 0; i < 2000; i++)
+                    provider.Localize("Fax", "Text" + i, CultureInfo.InvariantCulture, "Text " + i);
+            });
+            while (!localizing.IsCompleted)
+                Assert.Equal("Fax was sent", provider.GetChangedData().Single().Value);
+            localizing.Wait();
+        }
+
+        [Fact]
         public void ReadsXliffWithTextAndWithoutWhitespaceBetweenElements()
         {
             const string xml = "<xliff version=\"1.0\"><file original=\"Fax\" source-language=\"en\"><header>notes</header>"

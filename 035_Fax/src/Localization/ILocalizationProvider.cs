@@ -460,7 +460,14 @@ namespace Fax.Localization {
     /// <returns>The list of data items.</returns>
     public IList<ILocalizationData> GetChangedData() {
       List<ILocalizationData> data = new List<ILocalizationData>();
-      foreach (var reference in references.Values) {
+      List<LocalizationData> tracked;
+      threadingLock.EnterReadLock();
+      try {
+        tracked = new List<LocalizationData>(references.Values);
+      } finally {
+        threadingLock.ExitReadLock();
+      }
+      foreach (var reference in tracked) {
         // Only a single language is supported, so always use the invariant
         ILocalizationData databaseData = DataReader.Get(reference.Pool, reference.Key, new string[] {CultureInfo.InvariantCulture.Name});
         if (databaseData != null && databaseData.Value != reference.Value) {

@@ -24,8 +24,7 @@ namespace Fax.Localization
 	    private readonly LocalizationProviderStats stats = new LocalizationProviderStats();
 	    /// <summary>
 	    /// Localize holds the write lock even for cache reads, because a lookup can add to cache,
-	    /// references and stats. GetChangedData does not take the
-	    /// lock.
+	    /// references and stats.
 	    /// </summary>
 	    private readonly ReaderWriterLockSlim threadingLock = new ReaderWriterLockSlim(LockRecursionPolicy.SupportsRecursion);
 	    private readonly LocalizationDecorator decorator = new LocalizationDecorator();
@@ -270,7 +269,17 @@ namespace Fax.Localization
         public IList<ILocalizationData> GetChangedData()
         {
             var changedData = new List<ILocalizationData>();
-            foreach (var reference in references.Values)
+            List<LocalizationData> tracked;
+            threadingLock.EnterReadLock();
+            try
+            {
+                tracked = new List<LocalizationData>(references.Values);
+            }
+            finally
+            {
+                threadingLock.ExitReadLock();
+            }
+            foreach (var reference in tracked)
             {
                 var data = DataReader.Get(reference.Pool, reference.Key, new[] { CultureInfo.InvariantCulture.Name });
                 if (data != null && data.Value != reference.Value)
