@@ -136,7 +136,6 @@ public class Contacts:ApiBaseTable
             arFilters.Add(sbPhonebooks.ToString());
         }
 
-        Contacts.AddFilter(arFilters,@"{0} = dbo.fnUserHandleFromID('{1}')",Column.Contacts.OwnerHandle,filter.OwnerID);
         Contacts.AddFilter(arFilters,@"{0} LIKE '%{1}%'", Column.Contacts.ID,filter.ID);
         Contacts.AddFilter(arFilters,@"{0} LIKE '%{1}%'", Column.Contacts.Name,filter.Name);
         Contacts.AddFilter(arFilters,@"{0} LIKE '%{1}%' OR {2} LIKE '%{1}%'",Column.Contacts.PrimaryFax,filter.FaxNumber,Column.Contacts.SecondaryFax);

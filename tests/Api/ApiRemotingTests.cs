@@ -7,6 +7,8 @@ using System.IO;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Runtime.Remoting;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
 using System.Runtime.Serialization;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -44,11 +46,43 @@ namespace Fax.Suite.Tests.Api
         }
     }
 
+    /// <summary>
+    /// Plays the remoting server for a client Server: keeps the SQL of each SqlFill and answers with empty tables.
+    /// </summary>
+    class SqlCapture : RealProxy
+    {
+        public string Sql = "";
+
+        SqlCapture() : base(typeof(WelleTec.Api.Remoting.Server)) { }
+
+        public static Server NewServer(out SqlCapture capture)
+        {
+            Server server = new Server(new ConnectionInfo("127.0.0.1", CultureInfo.InvariantCulture, RemotingServerFixture.Port, "ADMIN", "secret"));
+            capture = new SqlCapture();
+            typeof(Server).GetField("m_remote", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(server, capture.GetTransparentProxy());
+            return server;
+        }
+
+        public override IMessage Invoke(IMessage msg)
+        {
+            var call = (IMethodCallMessage)msg;
+            if (call.MethodName == "SqlFill")
+                Sql = Regex.Match((string)call.Args[1], @"WHERE (.*)").Groups[1].Value.Trim();
+            object result = call.MethodName == "ExecuteScalar" ? (object)0 : new DataTable();
+            return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
+        }
+    }
+
     public class ApiRemotingTests : IClassFixture<RemotingServerFixture>
     {
         static Server NewServer()
         {
             return new Server(new ConnectionInfo("127.0.0.1", CultureInfo.InvariantCulture, RemotingServerFixture.Port, "ADMIN", "secret"));
+        }
+
+        static T Load<T>(params object[] args)
+        {
+            return (T)Activator.CreateInstance(typeof(T), BindingFlags.NonPublic | BindingFlags.Instance, null, args, null);
         }
 
         [Fact]
@@ -198,6 +232,24 @@ namespace Fax.Suite.Tests.Api
             list.Remove(second);
             Assert.Equal(1, list.Count);
             Assert.Same(first, list[0]);
+        }
+
+        /// <summary>
+        /// A contacts filter with other phonebooks keeps the owner's contacts or the published contacts of those phonebooks.
+        /// </summary>
+        [Fact]
+        public void ContactsFilterKeepsEachConditionWhole()
+        {
+            SqlCapture capture;
+            Server server = SqlCapture.NewServer(out capture);
+            var table = new DataTable();
+            foreach (string name in new[] { "OtherPBID_", "OtherPBPass_" })
+                for (int i = 0; i < 4; i++)
+                    table.Columns.Add(name + i);
+            var filter = new Contacts.Filter { OwnerID = "ME" };
+            filter.SetOtherPhonebooks(new User(server, server, table.Rows.Add("BOSS")));
+            Load<Contacts>(server, server, filter);
+            Assert.Equal("(OwnerHandle = dbo.fnUserHandleFromID('ME') OR (OwnerHandle = dbo.fnUserHandleFromID('BOSS') AND Flags & 2 != 0))", capture.Sql);
         }
     }
 }
