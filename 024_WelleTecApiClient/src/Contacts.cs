@@ -138,11 +138,11 @@ public class Contacts:ApiBaseTable
 
         Contacts.AddFilter(arFilters,@"{0} LIKE '%{1}%'", Column.Contacts.ID,filter.ID);
         Contacts.AddFilter(arFilters,@"{0} LIKE '%{1}%'", Column.Contacts.Name,filter.Name);
-        Contacts.AddFilter(arFilters,@"{0} LIKE '%{1}%' OR {2} LIKE '%{1}%'",Column.Contacts.PrimaryFax,filter.FaxNumber,Column.Contacts.SecondaryFax);
+        Contacts.AddFilter(arFilters,@"({0} LIKE '%{1}%' OR {2} LIKE '%{1}%')",Column.Contacts.PrimaryFax,filter.FaxNumber,Column.Contacts.SecondaryFax);
         Contacts.AddFilter(arFilters,@"{0} LIKE '%{1}%'",Column.Contacts.EmailAddress,filter.Email);
         Contacts.AddFilter(arFilters,@"{0} LIKE '%{1}%'", Column.Contacts.Company,filter.Company);
         Contacts.AddFilter(arFilters,@"{0} LIKE '%{1}%'", Column.Contacts.MobilePhone,filter.Mobile);
-        Contacts.AddFilter(arFilters,@"{0} LIKE '%{1}%' OR {2} LIKE '%{1}%'",Column.Contacts.PrimaryVoice,filter.Voice,Column.Contacts.SecondaryVoice);
+        Contacts.AddFilter(arFilters,@"({0} LIKE '%{1}%' OR {2} LIKE '%{1}%')",Column.Contacts.PrimaryVoice,filter.Voice,Column.Contacts.SecondaryVoice);
         Contacts.AddFilter(arFilters,@"{0} LIKE '%{1}%'", Column.Contacts.City,filter.City);
         Contacts.AddFilter(arFilters,@"({0} & {1}) != 0", Column.Contacts.Flags,(ulong)filter.Flags);
         Contacts.AddFilter(arFilters,@"({0} & {1}) = 0", Column.Contacts.Flags,(ulong)filter.NotFlags);

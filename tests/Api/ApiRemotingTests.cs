@@ -235,7 +235,8 @@ namespace Fax.Suite.Tests.Api
         }
 
         /// <summary>
-        /// A contacts filter with other phonebooks keeps the owner's contacts or the published contacts of those phonebooks.
+        /// A contacts filter with other phonebooks keeps the owner's contacts or the published contacts of those phonebooks;
+        /// a fax number filter keeps to the owner's contacts.
         /// </summary>
         [Fact]
         public void ContactsFilterKeepsEachConditionWhole()
@@ -250,6 +251,8 @@ namespace Fax.Suite.Tests.Api
             filter.SetOtherPhonebooks(new User(server, server, table.Rows.Add("BOSS")));
             Load<Contacts>(server, server, filter);
             Assert.Equal("(OwnerHandle = dbo.fnUserHandleFromID('ME') OR (OwnerHandle = dbo.fnUserHandleFromID('BOSS') AND Flags & 2 != 0))", capture.Sql);
+            Load<Contacts>(server, server, new Contacts.Filter { OwnerID = "ME", FaxNumber = "555" });
+            Assert.Equal("OwnerHandle = dbo.fnUserHandleFromID('ME') AND (PrimaryFax LIKE '%555%' OR SecondaryFax LIKE '%555%')", capture.Sql);
         }
     }
 }
