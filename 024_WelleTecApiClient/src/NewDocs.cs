@@ -70,11 +70,11 @@ namespace WelleTec.Api.Client
 			ArrayList conditions = new ArrayList();
 			if (filter.StartTime != DateTime.MinValue)
 			{
-				conditions.Add(string.Format("({0} >= {1})", Column.NewDocs.CreationTime, filter.StartTime.ToString("d"))); 
+				conditions.Add(string.Format("({0} >= {1})", Column.NewDocs.CreationTime, DBDate(filter.StartTime))); 
 			}
 			if (filter.EndTime != DateTime.MaxValue)
 			{
-				conditions.Add(string.Format("({0} < {1})", Column.NewDocs.CreationTime, filter.EndTime.ToString("d"))); 
+				conditions.Add(string.Format("({0} < {1})", Column.NewDocs.CreationTime, DBDate(filter.EndTime))); 
 			}
 
 			ArrayList ids = new ArrayList();
@@ -164,6 +164,13 @@ namespace WelleTec.Api.Client
 			ndNew.FromDocument(docSrc);
 
 			return ndNew;
+		}
+		//=========================================================================
+		internal string DBDate(DateTime dt)
+		{
+			DateTime dtDB = m_server.LocalTimeToDBTime(dt);
+			return string.Format("CONVERT(DATETIME, '{0}-{1}-{2} {3}:{4}:{5}', 120)",
+				dtDB.Year, dtDB.Month, dtDB.Day, dtDB.Hour, dtDB.Minute, dtDB.Second);
 		}
 		//=========================================================================
 		internal override string[] GetSelectionFields()
