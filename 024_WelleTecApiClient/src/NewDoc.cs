@@ -483,7 +483,7 @@ namespace WelleTec.Api.Client
 				FromGeneralFaxNum = Owner.GeneralFaxNum;
 				FromOperatorNum = Owner.GeneralVoiceNum;
 				// An empty personal cover model falls back to the owner's group cover template.
-				CoverTemplate = (Owner.CoverModelName.Length > 0) ? Owner.CoverModelName : Owner.Group.GroupFCS;
+				CoverTemplate = (Owner.CoverModelName.Length > 0 || Owner.Group == null) ? Owner.CoverModelName : Owner.Group.GroupFCS;
 
 				// FineBody is only ever turned on here, never off, so a value already set to true
 				// is kept.

@@ -221,9 +221,8 @@ namespace WelleTec.Api.Client
 			get
 			{
 				string cover = get_strProp(SqlColumn.FCSModelName);
-				// This reads the Group property, which can be null when GroupID is 0, and a null
-				// group makes this throw.
-				if ((cover == null) || (cover.Length == 0))
+				// A user without a group (GroupID 0) keeps the empty name.
+				if (((cover == null) || (cover.Length == 0)) && (Group != null))
 					cover = Group.GroupFCS;
 
 				foreach (File cs in new CoverSheets(m_server, m_parent))
@@ -242,7 +241,7 @@ namespace WelleTec.Api.Client
 			get
 			{
 				string cover = get_strProp(SqlColumn.FCSModelName);
-				if ((cover == null) || (cover.Length == 0))
+				if (((cover == null) || (cover.Length == 0)) && (Group != null))
 					cover = Group.GroupFCS;
 
 				return cover;

@@ -254,5 +254,18 @@ namespace Fax.Suite.Tests.Api
             Load<Contacts>(server, server, new Contacts.Filter { OwnerID = "ME", FaxNumber = "555" });
             Assert.Equal("OwnerHandle = dbo.fnUserHandleFromID('ME') AND (PrimaryFax LIKE '%555%' OR SecondaryFax LIKE '%555%')", capture.Sql);
         }
+
+        /// <summary>
+        /// A user without a cover sheet of their own and without a group has no cover sheet name.
+        /// </summary>
+        [Fact]
+        public void CoverModelNameOfUserWithoutGroup()
+        {
+            var table = new DataTable();
+            table.Columns.Add("FCSModelName");
+            table.Columns.Add("GroupID", typeof(int));
+            Server server = NewServer();
+            Assert.Equal("", new User(server, server, table.Rows.Add("", 0)).CoverModelName);
+        }
     }
 }
