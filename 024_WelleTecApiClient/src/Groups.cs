@@ -79,9 +79,9 @@ namespace WelleTec.Api.Client
 
 		#region ·- Public Functions 
 
-		public User New()
+		public Group New()
 		{
-			return new User(this.m_server, this);
+			return new Group(this.m_server, this);
 		}
         
 		#endregion

@@ -267,5 +267,16 @@ namespace Fax.Suite.Tests.Api
             Server server = NewServer();
             Assert.Equal("", new User(server, server, table.Rows.Add("", 0)).CoverModelName);
         }
+
+        /// <summary>
+        /// A collection's New gives a row of its own kind, ready to be populated and created.
+        /// </summary>
+        [Fact]
+        public void NewGivesTheCollectionsRow()
+        {
+            SqlCapture capture;
+            Server server = SqlCapture.NewServer(out capture);
+            Assert.IsType<WelleTec.Api.Client.Group>((object)Load<Groups>(server, server).New());
+        }
     }
 }
