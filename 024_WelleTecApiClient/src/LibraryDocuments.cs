@@ -231,11 +231,10 @@ namespace WelleTec.Api.Client
 		/// Returns a container, ready to be populated and added to this table. It has not been added to the server. If you
 		/// intend to submit this to the server, Create() must be called.
 		/// </summary>
-		public User New()
+		public LibraryDocument New()
 		{
-			// The returned container is a User, not a LibraryDocument, and it is not added to the
-			// server until Create() is called.
-			return new User(m_server, this);
+			// The returned container is not added to the server until Create() is called.
+			return new LibraryDocument(m_server, this);
 		}
 
 		#endregion

@@ -277,6 +277,7 @@ namespace Fax.Suite.Tests.Api
             SqlCapture capture;
             Server server = SqlCapture.NewServer(out capture);
             Assert.IsType<WelleTec.Api.Client.Group>((object)Load<Groups>(server, server).New());
+            Assert.IsType<LibraryDocument>((object)server.GetEmptyLibraryDocumentsCollection().New());
         }
     }
 }
