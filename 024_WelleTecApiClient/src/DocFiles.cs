@@ -40,7 +40,7 @@ namespace WelleTec.Api.Client
             m_OwnerHandle = DocFileOwnerHandle;
         }
 
-        /// <summary>Gets the document handle of the document that owns this docfile.</summary>
+        /// <summary>Gets the handle of the user who owns the document of this docfile.</summary>
         public int OwnerHandle
         {
             get
@@ -330,7 +330,7 @@ namespace WelleTec.Api.Client
             }
         }
 
-        /// <summary>Gets the document handle of the document that owns this docfile.</summary>
+        /// <summary>Gets the handle of the user who owns the document of this docfile.</summary>
         public int OwnerHandle
         {
             get
