@@ -4,7 +4,9 @@ using System.Linq;
 using System.Net;
 using System.Xml.Linq;
 using AlraVia.Orca.P2PDelivery.ClientDataAccess.Registrar;
+using AlraVia.Orca.P2PDelivery.Transmitter;
 using AlraVia.Orca.P2PDelivery.Transmitter.Com;
+using AlraVia.Orca.P2PDelivery.Utilities.WelleTec;
 using AlraVia.Orca.P2PPeers;
 using Xunit;
 
@@ -87,6 +89,42 @@ namespace Fax.Suite.Tests.P2P
             Assert.Equal(107, noRegistrar.Result);
             Assert.Equal(0, noRegistrar.FailureSuccession);
             Assert.Null(XDocument.Load(unconfigured).Root.Element("P2P_TransmissionLog"));
+        }
+
+        [Fact]
+        public void SendFax_OnTheSameTransmissionManager_DeliversASecondFax()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "p2p-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            var certificate = P2PTestPeers.Certificate(folder);
+            string registrarUrl = "http://127.0.0.1:" + P2PTestPeers.FreePort() + "/orca";
+            string receiverUrl = "net.tcp://127.0.0.1:" + P2PTestPeers.FreePort() + "/receiver.svc";
+            string database = Path.Combine(folder, "p2p.xml");
+            new XElement("OrcaEntities", new XElement("P2P_Configurations",
+                new XElement("WelleTecServerName", Dns.GetHostName()), new XElement("RegistrarUri", registrarUrl))).Save(database);
+            string fax = Path.Combine(folder, "job3.tif");
+            File.WriteAllBytes(fax, new byte[1000]);
+
+            using (var registrar = new RegistrarService())
+            using (var receiver = new ContentReceiverService(folder))
+            {
+                registrar.Receivers["5551234"] = new GetReceiverDetailsResponse
+                {
+                    Success = true, FaxSystemId = 7, ReceiverUrl = receiverUrl, PublicKey = certificate.RawData, SelectedLicense = 3
+                };
+                registrar.Open(registrarUrl, certificate);
+                receiver.Open(receiverUrl, certificate);
+
+                var manager = new TransmissionManager();
+                foreach (string job in new[] { "J3", "J4" })
+                {
+                    TransmissionResponse response = manager.SendFax(new TransmissionRequest
+                    {
+                        JobId = job, NoOfPages = 1, RecipientPstnNumber = "5551234", FilePath = fax, SqlConnectionString = database
+                    });
+                    Assert.True(response.Success, job + ": " + response.ErrorMessage);
+                }
+            }
         }
     }
 }

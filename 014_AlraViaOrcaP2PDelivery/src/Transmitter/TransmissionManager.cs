@@ -483,9 +483,10 @@ namespace AlraVia.Orca.P2PDelivery.Transmitter
         /// </summary>
         private void CreateReceiverServiceClient()
         {
-            // An instance built with a supplied client keeps that client, and no pooled proxy is
-            // created in that case.
-            if (_objReceiverServiceClient == null)
+            // An instance built with a supplied client keeps that client until it is closed, and
+            // no pooled proxy is created in that case. A closed client, such as the pooled proxy
+            // that an earlier call released and disposed, is replaced by a new pooled proxy.
+            if (_objReceiverServiceClient == null || _objReceiverServiceClient.State == CommunicationState.Closed)
             {
                 _objp2PReceiver.ReceiverUrl = _objp2PReceiver.ReceiverUrl.ToLower().TrimEnd('/');
 
