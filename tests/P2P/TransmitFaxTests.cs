@@ -92,7 +92,7 @@ namespace Fax.Suite.Tests.P2P
         }
 
         [Fact]
-        public void SendFax_OnTheSameTransmissionManager_DeliversASecondFax()
+        public void SendFax_OnTheSameTransmissionManager_DeliversEachFax_AndLeavesEarlierLogRowsAlone()
         {
             string folder = Path.Combine(Path.GetTempPath(), "p2p-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
@@ -124,6 +124,12 @@ namespace Fax.Suite.Tests.P2P
                     });
                     Assert.True(response.Success, job + ": " + response.ErrorMessage);
                 }
+                Assert.False(manager.SendFax(new TransmissionRequest
+                {
+                    JobId = "J5", NoOfPages = 1, RecipientPstnNumber = "5559999", FilePath = fax, SqlConnectionString = database
+                }).Success);
+                Assert.Equal(new[] { "J3 Delivered", "J4 Delivered" }, XDocument.Load(database).Root.Elements("P2P_TransmissionLog")
+                    .Select(row => (string)row.Element("JobID") + " " + (string)row.Element("Status")));
             }
         }
     }

@@ -113,8 +113,7 @@ namespace AlraVia.Orca.P2PDelivery.Transmitter
                 objTransmissionResponse = SentFaxDataToRecipient(objTransmissionRequest);
 
                 // Reception status is polled only when the transfer succeeded and the receiver
-                // returned a MessageID. _messageId is an instance field, so on a reused instance
-                // it can still hold a value from an earlier call.
+                // returned a MessageID.
                 if (objTransmissionResponse.Success && !String.IsNullOrEmpty(_messageId))
                 {
                     string strErrorMessage = string.Empty;
@@ -204,6 +203,10 @@ namespace AlraVia.Orca.P2PDelivery.Transmitter
             // connection string. That storage also means one instance serves one request at a
             // time.
             transmisisonRequest = objTransmissionRequest;
+            // The log row id and the receiver's MessageID of an earlier call on this instance
+            // belong to that call's fax.
+            _iTransactionId = 0;
+            _messageId = null;
 
             TransmissionDataAccess objTransmissionDa = null;
 
@@ -403,7 +406,6 @@ namespace AlraVia.Orca.P2PDelivery.Transmitter
 
                 // A zero _iTransactionId means no log row was inserted, because validation failed
                 // or the registrar gave no receiver. In that case there is no row to finalise.
-                // Note that the field keeps its value across calls on the same instance.
                 if (_iTransactionId != 0)
                 {
                     string exMsg = null;
