@@ -244,8 +244,8 @@ namespace WelleTec.Api.Remoting
 					object	objTime0 = mytable.Rows[0][Column.Locks.BlockReads.ToString()];
 					object	objTime1 = mytable.Rows[0][Column.Locks.BlockWrites.ToString()];
 					m_dblockstatus = 
-						(objTime0==null?DBLockStatus.NoLock:DBLockStatus.NoReads) | 
-						(objTime1!=null?DBLockStatus.NoWrites:DBLockStatus.NoLock);
+						(objTime0==DBNull.Value?DBLockStatus.NoLock:DBLockStatus.NoReads) | 
+						(objTime1!=DBNull.Value?DBLockStatus.NoWrites:DBLockStatus.NoLock);
 				}
 				else
 				{
