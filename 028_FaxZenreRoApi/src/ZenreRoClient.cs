@@ -30,7 +30,8 @@ namespace Fax.ZenreRoApi
     using System.Xml.Linq;
 
     /// <summary>
-    /// Wraps each hosted fax web service operation in its own lazily created WCF client. Every
+    /// Wraps each hosted fax web service operation in its own lazily created WCF client; a client
+    /// that has faulted or been aborted is replaced by a new one on the next call. Every
     /// request carries the same Username, Password and ReceiverKey. Calls go through
     /// operationContext, which receives the status code and message selectors for each response. An
     /// instance keeps per-channel state (the clients and lastOwner), so it is meant for one caller
@@ -107,7 +108,7 @@ namespace Fax.ZenreRoApi
 
         public UserData GetUserInfo()
         {
-            if (this.userInfoClient == null)
+            if (this.userInfoClient == null || this.userInfoClient.State == CommunicationState.Faulted || this.userInfoClient.State == CommunicationState.Closed)
             {
                 this.userInfoClient = CreateClient<UserInfoPortTypeClient, UserInfoPortType>("UserInfo");
             }
@@ -164,7 +165,7 @@ namespace Fax.ZenreRoApi
         /// <param name="value">The new value of the profile item.</param>
         public void ProfileUpdate(string name, string value)
         {
-            if (this.profileUpdateClient == null)
+            if (this.profileUpdateClient == null || this.profileUpdateClient.State == CommunicationState.Faulted || this.profileUpdateClient.State == CommunicationState.Closed)
             {
                 this.profileUpdateClient = CreateClient<ProfileUpdatePortTypeClient, ProfileUpdatePortType>("ProfileUpdate");
             }
@@ -219,7 +220,7 @@ namespace Fax.ZenreRoApi
 
         public void ProfileUpdateReportFormat(string name, string password, bool production)
         {
-            if (this.profileUpdateClient == null)
+            if (this.profileUpdateClient == null || this.profileUpdateClient.State == CommunicationState.Faulted || this.profileUpdateClient.State == CommunicationState.Closed)
             {
                 this.profileUpdateClient = CreateClient<ProfileUpdatePortTypeClient, ProfileUpdatePortType>("ProfileUpdate");
             }
@@ -272,7 +273,7 @@ namespace Fax.ZenreRoApi
 
         public string ProfileRead(string itemName)
         {
-            if (this.profileReadClient == null)
+            if (this.profileReadClient == null || this.profileReadClient.State == CommunicationState.Faulted || this.profileReadClient.State == CommunicationState.Closed)
             {
                 this.profileReadClient = CreateClient<ProfileReadPortTypeClient, ProfileReadPortType>("ProfileRead");
             }
@@ -335,7 +336,7 @@ namespace Fax.ZenreRoApi
 
             Fax.ZenreRoApi.JobCancel.JobIdType jobIdType = new Fax.ZenreRoApi.JobCancel.JobIdType { XDN = xdn, MRN = mrn };
 
-            if (this.jobCancelClient == null)
+            if (this.jobCancelClient == null || this.jobCancelClient.State == CommunicationState.Faulted || this.jobCancelClient.State == CommunicationState.Closed)
             {
                 this.jobCancelClient = CreateClient<JobCancelPortTypeClient, JobCancelPortType>("Cancel");
             }
@@ -390,7 +391,7 @@ namespace Fax.ZenreRoApi
 
             Fax.ZenreRoApi.JobDocumentTransmit.JobIdType jobIdType = new Fax.ZenreRoApi.JobDocumentTransmit.JobIdType { XDN = xdn, MRN = mrn };
 
-            if (this.jobDocumentTransmitClient == null)
+            if (this.jobDocumentTransmitClient == null || this.jobDocumentTransmitClient.State == CommunicationState.Faulted || this.jobDocumentTransmitClient.State == CommunicationState.Closed)
             {
                 this.jobDocumentTransmitClient = CreateClient<JobDocumentTransmitPortTypeClient, JobDocumentTransmitPortType>(
                     "JobDocumentTransmit",
@@ -564,7 +565,7 @@ namespace Fax.ZenreRoApi
 
         private List<JobListItemType> GetCompletedInboundJobsPaged(DateTime from, DateTime to, Fax.ZenreRoApi.JobList.JobIdType startingJobId, int pageSize)
         {
-            if (this.jobListClient == null)
+            if (this.jobListClient == null || this.jobListClient.State == CommunicationState.Faulted || this.jobListClient.State == CommunicationState.Closed)
             {
                 this.jobListClient = CreateClient<JobListPortTypeClient, JobListPortType>("JobList");
             }
@@ -669,7 +670,7 @@ namespace Fax.ZenreRoApi
         /// <returns>A list of job items that match the specified customer reference.</returns>
         private List<JobListItemType> GetJobsFromCustomerReference(string customerReference, int WindowInMinutes)
         {
-            if (this.jobListClient == null)
+            if (this.jobListClient == null || this.jobListClient.State == CommunicationState.Faulted || this.jobListClient.State == CommunicationState.Closed)
             {
                 this.jobListClient = CreateClient<JobListPortTypeClient, JobListPortType>("JobList");
             }
@@ -780,7 +781,7 @@ namespace Fax.ZenreRoApi
 
         private IEnumerable<JobDeliveryStatusType> GetJobDeliveryStatus(IEnumerable<JobDeliveryStatus.JobIdType> jobIdTypes)
         {
-            if (this.jobDeliveryStatusClient == null)
+            if (this.jobDeliveryStatusClient == null || this.jobDeliveryStatusClient.State == CommunicationState.Faulted || this.jobDeliveryStatusClient.State == CommunicationState.Closed)
             {
                 this.jobDeliveryStatusClient = CreateClient<JobDeliveryStatusPortTypeClient, JobDeliveryStatusPortType>("JobDeliveryStatus");
             }
@@ -951,7 +952,7 @@ namespace Fax.ZenreRoApi
                 throw new ArgumentNullException("customId");
             }
 
-            if (this.jobSubmitClient == null)
+            if (this.jobSubmitClient == null || this.jobSubmitClient.State == CommunicationState.Faulted || this.jobSubmitClient.State == CommunicationState.Closed)
             {
                 this.jobSubmitClient = CreateClient<JobSubmitPortTypeClient, JobSubmitPortType>(
                     "JobSubmit",
@@ -1486,7 +1487,7 @@ namespace Fax.ZenreRoApi
         /// <returns>The round-trip time of the ping.</returns>
         public TimeSpan Ping()
         {
-            if (this.authenticateClient == null)
+            if (this.authenticateClient == null || this.authenticateClient.State == CommunicationState.Faulted || this.authenticateClient.State == CommunicationState.Closed)
             {
                 this.authenticateClient =
                     CreateClient<AuthenticatePortTypeClient, AuthenticatePortType>(
@@ -1550,7 +1551,7 @@ namespace Fax.ZenreRoApi
         /// </summary>
         public DocumentInfo QueuedDocumentRetrieveEx(uint? groupNumber, bool ignoreReport = false)
         {
-            if (this.queuedDocumentRetrieveClient == null)
+            if (this.queuedDocumentRetrieveClient == null || this.queuedDocumentRetrieveClient.State == CommunicationState.Faulted || this.queuedDocumentRetrieveClient.State == CommunicationState.Closed)
             {
                 this.queuedDocumentRetrieveClient = CreateClient<QueuedDocumentRetrievePortTypeClient, QueuedDocumentRetrievePortType>(
                     "QueuedDocumentRetrieve",
@@ -2021,7 +2022,7 @@ namespace Fax.ZenreRoApi
         /// </summary>
         public void QueuedDocumentRelease(QueuedDocumentId documentId)
         {
-            if (this.queuedDocumentReleaseClient == null)
+            if (this.queuedDocumentReleaseClient == null || this.queuedDocumentReleaseClient.State == CommunicationState.Faulted || this.queuedDocumentReleaseClient.State == CommunicationState.Closed)
             {
                 this.queuedDocumentReleaseClient = CreateClient<QueuedDocumentReleasePortTypeClient, QueuedDocumentReleasePortType>("QueuedDocumentRelease");
             }
