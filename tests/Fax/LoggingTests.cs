@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using Fax.Diagnostics;
 using Xunit;
@@ -55,6 +56,19 @@ namespace Fax.Suite.Tests.Fax
             }
 
             Assert.Equal(new[] { "normal warning" }, Array.ConvertAll(File.ReadAllLines(file), line => line.Contains("normal warning") ? "normal warning" : line));
+        }
+
+        [Fact]
+        public void TraceSourceLogWritesWhatIsTracedThroughItsSource()
+        {
+            var log = new TraceSourceLog("FaxTrace", "Fax trace output.") { Listeners = new LogListenerCollection() };
+            using (var listener = new IsolatedStorageLogListener(File.Create(file)))
+            {
+                log.Listeners.Add(listener);
+                log.TraceSource.TraceEvent(TraceEventType.Information, 1, "Fax 42 sent");
+            }
+
+            Assert.Contains("Fax 42 sent", File.ReadAllText(file));
         }
     }
 }

@@ -7,8 +7,8 @@ namespace Fax.Diagnostics
     public class TraceSourceLog : Log
     {
         /// <summary>
-        /// Attaches a listener to a TraceSource with this source name, so trace output from that
-        /// source is forwarded into this log at Normal level.
+        /// Attaches a listener to a new TraceSource with this source name, kept in TraceSource, so
+        /// trace output from that source is forwarded into this log at Normal level.
         /// </summary>
         public TraceSourceLog(string sourceName, string description) : base(sourceName, description)
         {
@@ -16,9 +16,15 @@ namespace Fax.Diagnostics
             // All levels pass the switch, so this log alone decides what is kept.
             traceSource.Switch.Level = SourceLevels.All;
             traceSource.Listeners.Add(new MyTraceListener(this));
+            TraceSource = traceSource;
 
             CallerLoggingOptions = CallerLoggingOptions.None;
         }
+
+        /// <summary>
+        /// The trace source whose output is forwarded into this log.
+        /// </summary>
+        public TraceSource TraceSource { get; private set; }
 
         private void Write(string message)
         {

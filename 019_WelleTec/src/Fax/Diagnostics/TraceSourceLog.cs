@@ -16,18 +16,24 @@ namespace Fax.Diagnostics
 		/// <param name="description">Event source description.</param>
 		public TraceSourceLog(string sourceName, string description) : base(sourceName, description)
 		{
-			// The TraceSource is not stored; the listener holds a reference back to this log so
-			// trace output flows here.
+			// Trace output sent through TraceSource flows here, since its listener holds a
+			// reference back to this log.
 			var tracer = new TraceSource(sourceName);
 			// All levels pass the switch, so filtering happens in the log rather than at the trace
 			// source.
 			tracer.Switch.Level = SourceLevels.All;
 			tracer.Listeners.Add(new MyTraceListener(this));
+			TraceSource = tracer;
 
 			// Caller details are turned off, since the caller would always be this listener rather
 			// than the traced code.
 			CallerLoggingOptions = CallerLoggingOptions.None;
 		}
+
+		/// <summary>
+		/// The trace source whose output is written to this log.
+		/// </summary>
+		public TraceSource TraceSource { get; private set; }
 
 		void Write(string message)
 		{
