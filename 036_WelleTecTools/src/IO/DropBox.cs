@@ -45,14 +45,15 @@ namespace WelleTec.Tools.IO
         #region Controls
 
         /// <summary>
-        /// The mutex is held until events are enabled, so a file created during the scan cannot be
-        /// enqueued ahead of the existing ones. Enqueue takes the same mutex again, and a Mutex
-        /// lets its owning thread re-acquire it.
+        /// Events are enabled before the scan and the mutex is held until the scan ends, so a file
+        /// created during the scan is not missed and cannot be enqueued ahead of the existing ones.
+        /// Enqueue takes the same mutex again, and a Mutex lets its owning thread re-acquire it.
         /// </summary>
         public void Start()
         {
             // Collect existing files.
             mutexFiles.WaitOne();
+            watcher.EnableRaisingEvents = true;
             DirectoryInfo dirinfo = new DirectoryInfo(watcher.Path);
 
             // Only the top folder is scanned here, even when IncludeSubdirectories is true. Files
@@ -61,7 +62,6 @@ namespace WelleTec.Tools.IO
             {
                 Enqueue(file.FullName);
             }
-            watcher.EnableRaisingEvents = true;
             mutexFiles.ReleaseMutex();
         }
 

@@ -45,11 +45,11 @@ namespace WelleTec.Tools {
         public void Start() {
             // start viewing the Drop-Box directory
 			this.mutexFiles.WaitOne();
+			this.watcher.EnableRaisingEvents = true;
 			DirectoryInfo directory = new DirectoryInfo(this.watcher.Path);
 			foreach(FileInfo file in directory.GetFiles(this.watcher.Filter)) {
 				this.Enqueue(file.FullName);
 			}		
-			this.watcher.EnableRaisingEvents = true;
 			this.mutexFiles.ReleaseMutex();
         }
         public void Stop() {

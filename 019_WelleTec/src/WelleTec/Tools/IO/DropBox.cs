@@ -56,11 +56,14 @@ namespace WelleTec.Tools.IO
 
 		public void Start()
 		{
-			// The scan and enabling the watcher run under the mutex so Dequeue cannot run between
-			// them; a file created during the scan may still be queued twice, but Enqueue drops
+			// The watcher is enabled before the scan, both under the mutex so Dequeue cannot run
+			// between them; a file created during the scan is found by both, but Enqueue drops
 			// the duplicate.
 			mutexFiles.WaitOne();
 		
+			// start watching
+			watcher.EnableRaisingEvents = true;  
+
 			// build a list for the existing files 
 			DirectoryInfo di = new DirectoryInfo(watcher.Path);
 
@@ -70,9 +73,6 @@ namespace WelleTec.Tools.IO
 				Enqueue( file.FullName );
 			}
             
-			// start watching
-			watcher.EnableRaisingEvents = true;  
-
 			mutexFiles.ReleaseMutex();
 		}
 
