@@ -4,7 +4,9 @@ using System.Linq;
 using System.ServiceProcess;
 using System.Threading;
 using System.Windows.Forms;
+using WelleTec.Tools.Credentials;
 using WelleTec.Tools.Service;
+using WelleTec.Tools.UI;
 using Xunit;
 
 namespace Fax.Suite.Tests.Tools
@@ -87,6 +89,30 @@ namespace Fax.Suite.Tests.Tools
 				form => tabs = ((TabControl)form.Controls.Find("tabs", true).Single()).TabPages.Cast<TabPage>().Select(t => t.Text).ToArray());
 			Assert.Equal(0, rc);
 			Assert.Equal(new[] { "Logging", "Office HTML" }, tabs);
+		}
+
+		[Fact]
+		public void WelleTecAccountChosenInTheControlPanelIsNotSavedWhenItClosesWithoutApply()
+		{
+			var manager = new TestManager();
+			int rc = RunManager<StandardServiceControlPanel>(manager, new[] { "/control" }, form =>
+			{
+				var timer = new System.Windows.Forms.Timer { Interval = 200 };
+				timer.Tick += delegate
+				{
+					foreach (var dlg in Application.OpenForms.OfType<DlgWelleTecAccount>().ToList())
+					{
+						timer.Stop();
+						dlg.Auth = WelleTecCredentialsAuth.User;
+						dlg.Username = "faxuser";
+						dlg.DialogResult = DialogResult.OK;
+					}
+				};
+				timer.Start();
+				form.PromptForWelleTecAccount();
+			});
+			Assert.Equal(0, rc);
+			Assert.NotEqual("faxuser", manager.Settings.WelleTecCredentials.Username);
 		}
 
 		[Fact]

@@ -77,9 +77,9 @@ namespace WelleTec.Tools.Service
 			// Captured once, before any apply stops the service, so OnOK still knows whether the
 			// service was running when the panel opened.
 			stateInitial = controller.State;
-			credWelleTec = manager.Settings.WelleTecCredentials;
-			// Account edits go to this separate object. Comparing it with the manager's settings
-			// is how an account change is detected.
+			credWelleTec = new WelleTecCredentials(manager.Settings.WelleTecCredentials);
+			// Account edits go to these separate objects. Comparing them with the manager's
+			// settings is how an account change is detected.
 			credServiceNew = new ServiceCredentials(manager.Settings.ServiceCredentials);
 
 		}
@@ -331,7 +331,7 @@ namespace WelleTec.Tools.Service
 				{
 					// A failed install discards the entered account and reverts to the saved
 					// service credentials.
-					credServiceNew = manager.Settings.ServiceCredentials;
+					credServiceNew = new ServiceCredentials(manager.Settings.ServiceCredentials);
 					if (bInteractive)
 					{
 						MessageBoxPlus.Show(this, 
@@ -377,8 +377,8 @@ namespace WelleTec.Tools.Service
 
 		protected override bool OnIsDirty()
 		{
-			// A changed service account counts as dirty even if no page changed.
-			return base.OnIsDirty() || !manager.CompareServiceCredentials(credServiceNew); 
+			// A changed service or WelleTec account counts as dirty even if no page changed.
+			return base.OnIsDirty() || !manager.CompareServiceCredentials(credServiceNew) || !manager.CompareWelleTecCredentials(credWelleTec); 
 		}
 
 		protected sealed override bool IsDirty()
@@ -389,6 +389,7 @@ namespace WelleTec.Tools.Service
 
 		protected override void OnSaveSettings()
 		{
+			credWelleTec.CopyTo(manager.Settings.WelleTecCredentials);
 			base.OnSaveSettings();
 		}
 
