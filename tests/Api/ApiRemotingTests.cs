@@ -269,6 +269,19 @@ namespace Fax.Suite.Tests.Api
         }
 
         /// <summary>
+        /// A new documents filter compares the creation time with a database date in server time.
+        /// </summary>
+        [Fact]
+        public void NewDocsFilterComparesCreationTimeWithADatabaseDate()
+        {
+            SqlCapture capture;
+            Server server = SqlCapture.NewServer(out capture);
+            DateTime start = new DateTime(2026, 3, 2, 9, 5, 3), db = server.LocalTimeToDBTime(start);
+            Load<NewDocs>(server, server, new NewDocs.Filter { StartTime = start });
+            Assert.Equal(string.Format("(CreationTime >= CONVERT(DATETIME, '{0:yyyy-M-d H:m:s}', 120))", db), capture.Sql);
+        }
+
+        /// <summary>
         /// A collection's New gives a row of its own kind, ready to be populated and created.
         /// </summary>
         [Fact]

@@ -123,7 +123,7 @@ namespace WelleTec.Tools {
 					// Group[0] is /$(blah)/
 					// Group[1] is /blah/
 					Group g = m.Groups[iGroup];
-					ar.Add(new KeyValuePair(m.Value, g.Value));
+					ar.Add(new KeyValuePair((object)m.Value, g.Value));
 				}
 			}
 			return ar;

@@ -216,7 +216,7 @@ namespace WelleTec.Tools.Text
 				if (iGroup < oMatch.Groups.Count) {
 					Group oGroup = oMatch.Groups[iGroup];
 				
-					alMacros.Add(new KeyValuePair(oMatch.Value, oGroup.Value));
+					alMacros.Add(new KeyValuePair((object)oMatch.Value, oGroup.Value));
 				}
 			}
 
