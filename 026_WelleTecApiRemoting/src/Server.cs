@@ -2652,6 +2652,8 @@ namespace WelleTec.Api.Remoting
 						ms_LastGetVersionInfo = System.DateTime.Now;
 					}
 				}
+				else
+					bRetVal = true;	// cached by a successful read within the cache delay
 
 				vi = ms_versionInfoCached;
 			} 
