@@ -136,12 +136,14 @@ namespace OutlookAddInControls.Models
                 // loaded.
                 SenderCoverSheetSelected = senderUserInfo.CoverModelName;
 
+                // A user without a group (GroupID 0) gets null: no forced cover, no group sheet and
+                // no group edit rights.
                 Group userGroup = rfServer.Server.LoadGroup(senderUserInfo.GroupID);
-                groupMustHaveCover = userGroup.GroupMustHaveCover;
+                groupMustHaveCover = userGroup != null && userGroup.GroupMustHaveCover;
 
                 // Empty here means the cover box was still unchecked when the setter ran, since
                 // the setter writes "" in that case.
-                if (SenderCoverSheetSelected.Length <= 0)
+                if (SenderCoverSheetSelected.Length <= 0 && userGroup != null)
                 {
                     // The group default goes through the same setter, so it is also replaced by
                     // the indexed sheet name or "".
@@ -166,9 +168,9 @@ namespace OutlookAddInControls.Models
                 // the box is set, the sheet name at the index found above.
                 IsCoverSheetChecked = isCoverSheetChecked;
 
-                this.canEditFromName = userGroup.EditFromName;
-                this.canEditGeneralFaxNum = userGroup.EditGeneralFromFaxNumber;
-                this.canEditPrivateFaxNum = userGroup.EditPrivateFromFaxNumber;
+                this.canEditFromName = userGroup != null && userGroup.EditFromName;
+                this.canEditGeneralFaxNum = userGroup != null && userGroup.EditGeneralFromFaxNumber;
+                this.canEditPrivateFaxNum = userGroup != null && userGroup.EditPrivateFromFaxNumber;
 
                 RegisterPropertyDependency(() => this.ValidityBackground, () => IsValid);
                 RegisterPropertyDependency(() => this.MayChangeFcs, () => IsCoverSheetChecked);
