@@ -1187,11 +1187,12 @@ namespace WelleTec.Api.Client
                     // Determine whether we're working from a standard table or an sqlselectfunction table
                     if (!string.IsNullOrEmpty(OrderByFunction) && !string.IsNullOrEmpty(OrderBy))
                     {
-                        // Allows for ordering values off of results from a function as opposed to a straight table
+                        // Allows for ordering values off of results from a function as opposed to a straight table;
+                        // the derived table takes the table's name, so the table's handle column names its rows
                         string[] cols = OrderBy.Split(' ');
 
-                        pagingQuery.Append(string.Format("From (Select *, {0} As {1} From {2}) dt_derivedTable ",
-                            OrderByFunction, cols[0], strSelectTable));
+                        pagingQuery.Append(string.Format("From (Select *, {0} As {1} From {2}) {3} ",
+                            OrderByFunction, cols[0], strSelectTable, tableUpdate));
                     }
                     else if (strSelectTable.Contains("dbo."))
                     {

@@ -292,5 +292,19 @@ namespace Fax.Suite.Tests.Api
             Assert.IsType<WelleTec.Api.Client.Group>((object)Load<Groups>(server, server).New());
             Assert.IsType<LibraryDocument>((object)server.GetEmptyLibraryDocumentsCollection().New());
         }
+
+        /// <summary>
+        /// A later page of a list sorted by a computed column leaves out the rows of the earlier pages, read from
+        /// the derived table that the sort column is computed in.
+        /// </summary>
+        [Fact]
+        public void LaterPageSortedByComputedColumnSkipsEarlierRows()
+        {
+            SqlCapture capture;
+            Server server = SqlCapture.NewServer(out capture);
+            Load<Groups>(server, server, "Members DESC", 20, 20, 0);
+            Assert.Contains("Groups.handle NOT IN (SELECT TOP 20 Groups.handle From (Select *, dbo.fnGetUserCountForGroup(Groups.handle) As Members From Groups) Groups ", capture.Sql);
+        }
+
     }
 }
