@@ -188,9 +188,9 @@ namespace WelleTec.Api.Client
 			get
 			{
 				// The group handle is formatted straight into the source expression. This needs a
-				// logged-in user with a group at query time, and the value is read again on each
-				// access.
-				return string.Format("dbo.fnGetGroupLibDocs({0})", this.Server.ConnectionInfo.LoginUser.Group.handle);
+				// logged-in user at query time (a user without a group gives 0), and the value is
+				// read again on each access.
+				return string.Format("dbo.fnGetGroupLibDocs({0})", this.Server.ConnectionInfo.LoginUser.GroupID);
 			}
 		}
 		#endregion

@@ -306,5 +306,20 @@ namespace Fax.Suite.Tests.Api
             Assert.Contains("Groups.handle NOT IN (SELECT TOP 20 Groups.handle From (Select *, dbo.fnGetUserCountForGroup(Groups.handle) As Members From Groups) Groups ", capture.Sql);
         }
 
+        /// <summary>
+        /// A login user without a group can look up a library document.
+        /// </summary>
+        [Fact]
+        public void LibraryDocumentOfLoginUserWithoutGroup()
+        {
+            SqlCapture capture;
+            Server server = SqlCapture.NewServer(out capture);
+            var table = new DataTable();
+            table.Columns.Add("UserID");
+            table.Columns.Add("GroupID", typeof(int));
+            typeof(ConnectionInfo).GetMethod("SetLoginUser", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(server.ConnectionInfo, new object[] { new User(server, server, table.Rows.Add("ADMIN", 0)), false });
+            Assert.Null(server.LoadLibraryDocument("FORM1"));
+        }
     }
 }
