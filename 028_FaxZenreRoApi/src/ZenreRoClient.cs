@@ -108,7 +108,7 @@ namespace Fax.ZenreRoApi
 
         public UserData GetUserInfo()
         {
-            if (this.userInfoClient == null || this.userInfoClient.State == CommunicationState.Faulted || this.userInfoClient.State == CommunicationState.Closed)
+            if (NeedsNewClient(this.userInfoClient))
             {
                 this.userInfoClient = CreateClient<UserInfoPortTypeClient, UserInfoPortType>("UserInfo");
             }
@@ -165,7 +165,7 @@ namespace Fax.ZenreRoApi
         /// <param name="value">The new value of the profile item.</param>
         public void ProfileUpdate(string name, string value)
         {
-            if (this.profileUpdateClient == null || this.profileUpdateClient.State == CommunicationState.Faulted || this.profileUpdateClient.State == CommunicationState.Closed)
+            if (NeedsNewClient(this.profileUpdateClient))
             {
                 this.profileUpdateClient = CreateClient<ProfileUpdatePortTypeClient, ProfileUpdatePortType>("ProfileUpdate");
             }
@@ -220,7 +220,7 @@ namespace Fax.ZenreRoApi
 
         public void ProfileUpdateReportFormat(string name, string password, bool production)
         {
-            if (this.profileUpdateClient == null || this.profileUpdateClient.State == CommunicationState.Faulted || this.profileUpdateClient.State == CommunicationState.Closed)
+            if (NeedsNewClient(this.profileUpdateClient))
             {
                 this.profileUpdateClient = CreateClient<ProfileUpdatePortTypeClient, ProfileUpdatePortType>("ProfileUpdate");
             }
@@ -273,7 +273,7 @@ namespace Fax.ZenreRoApi
 
         public string ProfileRead(string itemName)
         {
-            if (this.profileReadClient == null || this.profileReadClient.State == CommunicationState.Faulted || this.profileReadClient.State == CommunicationState.Closed)
+            if (NeedsNewClient(this.profileReadClient))
             {
                 this.profileReadClient = CreateClient<ProfileReadPortTypeClient, ProfileReadPortType>("ProfileRead");
             }
@@ -336,7 +336,7 @@ namespace Fax.ZenreRoApi
 
             Fax.ZenreRoApi.JobCancel.JobIdType jobIdType = new Fax.ZenreRoApi.JobCancel.JobIdType { XDN = xdn, MRN = mrn };
 
-            if (this.jobCancelClient == null || this.jobCancelClient.State == CommunicationState.Faulted || this.jobCancelClient.State == CommunicationState.Closed)
+            if (NeedsNewClient(this.jobCancelClient))
             {
                 this.jobCancelClient = CreateClient<JobCancelPortTypeClient, JobCancelPortType>("Cancel");
             }
@@ -391,7 +391,7 @@ namespace Fax.ZenreRoApi
 
             Fax.ZenreRoApi.JobDocumentTransmit.JobIdType jobIdType = new Fax.ZenreRoApi.JobDocumentTransmit.JobIdType { XDN = xdn, MRN = mrn };
 
-            if (this.jobDocumentTransmitClient == null || this.jobDocumentTransmitClient.State == CommunicationState.Faulted || this.jobDocumentTransmitClient.State == CommunicationState.Closed)
+            if (NeedsNewClient(this.jobDocumentTransmitClient))
             {
                 this.jobDocumentTransmitClient = CreateClient<JobDocumentTransmitPortTypeClient, JobDocumentTransmitPortType>(
                     "JobDocumentTransmit",
@@ -565,7 +565,7 @@ namespace Fax.ZenreRoApi
 
         private List<JobListItemType> GetCompletedInboundJobsPaged(DateTime from, DateTime to, Fax.ZenreRoApi.JobList.JobIdType startingJobId, int pageSize)
         {
-            if (this.jobListClient == null || this.jobListClient.State == CommunicationState.Faulted || this.jobListClient.State == CommunicationState.Closed)
+            if (NeedsNewClient(this.jobListClient))
             {
                 this.jobListClient = CreateClient<JobListPortTypeClient, JobListPortType>("JobList");
             }
@@ -670,7 +670,7 @@ namespace Fax.ZenreRoApi
         /// <returns>A list of job items that match the specified customer reference.</returns>
         private List<JobListItemType> GetJobsFromCustomerReference(string customerReference, int WindowInMinutes)
         {
-            if (this.jobListClient == null || this.jobListClient.State == CommunicationState.Faulted || this.jobListClient.State == CommunicationState.Closed)
+            if (NeedsNewClient(this.jobListClient))
             {
                 this.jobListClient = CreateClient<JobListPortTypeClient, JobListPortType>("JobList");
             }
@@ -781,7 +781,7 @@ namespace Fax.ZenreRoApi
 
         private IEnumerable<JobDeliveryStatusType> GetJobDeliveryStatus(IEnumerable<JobDeliveryStatus.JobIdType> jobIdTypes)
         {
-            if (this.jobDeliveryStatusClient == null || this.jobDeliveryStatusClient.State == CommunicationState.Faulted || this.jobDeliveryStatusClient.State == CommunicationState.Closed)
+            if (NeedsNewClient(this.jobDeliveryStatusClient))
             {
                 this.jobDeliveryStatusClient = CreateClient<JobDeliveryStatusPortTypeClient, JobDeliveryStatusPortType>("JobDeliveryStatus");
             }
@@ -952,7 +952,7 @@ namespace Fax.ZenreRoApi
                 throw new ArgumentNullException("customId");
             }
 
-            if (this.jobSubmitClient == null || this.jobSubmitClient.State == CommunicationState.Faulted || this.jobSubmitClient.State == CommunicationState.Closed)
+            if (NeedsNewClient(this.jobSubmitClient))
             {
                 this.jobSubmitClient = CreateClient<JobSubmitPortTypeClient, JobSubmitPortType>(
                     "JobSubmit",
@@ -1136,6 +1136,15 @@ namespace Fax.ZenreRoApi
             }
 
             return this.EncodeJobId(jobSubmitResult.JobId.XDN, jobSubmitResult.JobId.MRN);
+        }
+
+        /// <summary>
+        /// A client that is not built yet, or that has faulted or been aborted, cannot be opened
+        /// again, so the caller builds a new one.
+        /// </summary>
+        private static bool NeedsNewClient(ICommunicationObject client)
+        {
+            return client == null || client.State == CommunicationState.Faulted || client.State == CommunicationState.Closed;
         }
 
         /// <summary>
@@ -1487,7 +1496,7 @@ namespace Fax.ZenreRoApi
         /// <returns>The round-trip time of the ping.</returns>
         public TimeSpan Ping()
         {
-            if (this.authenticateClient == null || this.authenticateClient.State == CommunicationState.Faulted || this.authenticateClient.State == CommunicationState.Closed)
+            if (NeedsNewClient(this.authenticateClient))
             {
                 this.authenticateClient =
                     CreateClient<AuthenticatePortTypeClient, AuthenticatePortType>(
@@ -1551,7 +1560,7 @@ namespace Fax.ZenreRoApi
         /// </summary>
         public DocumentInfo QueuedDocumentRetrieveEx(uint? groupNumber, bool ignoreReport = false)
         {
-            if (this.queuedDocumentRetrieveClient == null || this.queuedDocumentRetrieveClient.State == CommunicationState.Faulted || this.queuedDocumentRetrieveClient.State == CommunicationState.Closed)
+            if (NeedsNewClient(this.queuedDocumentRetrieveClient))
             {
                 this.queuedDocumentRetrieveClient = CreateClient<QueuedDocumentRetrievePortTypeClient, QueuedDocumentRetrievePortType>(
                     "QueuedDocumentRetrieve",
@@ -2022,7 +2031,7 @@ namespace Fax.ZenreRoApi
         /// </summary>
         public void QueuedDocumentRelease(QueuedDocumentId documentId)
         {
-            if (this.queuedDocumentReleaseClient == null || this.queuedDocumentReleaseClient.State == CommunicationState.Faulted || this.queuedDocumentReleaseClient.State == CommunicationState.Closed)
+            if (NeedsNewClient(this.queuedDocumentReleaseClient))
             {
                 this.queuedDocumentReleaseClient = CreateClient<QueuedDocumentReleasePortTypeClient, QueuedDocumentReleasePortType>("QueuedDocumentRelease");
             }
