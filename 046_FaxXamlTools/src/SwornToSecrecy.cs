@@ -23,11 +23,14 @@ namespace Fax.XamlTools
     }
 
     private static readonly DependencyProperty AttacheeProperty =
-      DependencyProperty.RegisterAttached("Attachee", typeof(List<FrameworkElement>), typeof(SwornToSecrecy), new PropertyMetadata(new List<FrameworkElement>()));
+      DependencyProperty.RegisterAttached("Attachee", typeof(List<FrameworkElement>), typeof(SwornToSecrecy), new PropertyMetadata(null));
 
     private static List<FrameworkElement> GetAttachee(UIElement element)
     {
-      return (List<FrameworkElement>)element.GetValue(AttacheeProperty);
+      List<FrameworkElement> list = (List<FrameworkElement>)element.GetValue(AttacheeProperty);
+      if(list == null)
+        element.SetValue(AttacheeProperty, list = new List<FrameworkElement>());
+      return list;
     }
 
     private static void EnabledPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
