@@ -83,10 +83,10 @@ namespace Fax.XamlTools
                 {
                     BindingExpression expr = element.GetBindingExpression(info.Property);
 
-                    // Only bindings whose Mode is TwoWay are pushed. OneWay, OneTime and
-                    // OneWayToSource are left alone, and so is a binding whose Mode is Default,
-                    // even on a property that binds two-way by default.
-                    if ((expr != null) && (expr.ParentBinding.Mode == BindingMode.TwoWay))
+                    // Bindings whose Mode is TwoWay are pushed, and so are those whose Mode is
+                    // Default on a property that binds two-way by default (such as TextBox.Text).
+                    // OneWay, OneTime and OneWayToSource are left alone.
+                    if ((expr != null) && ((expr.ParentBinding.Mode == BindingMode.TwoWay) || ((expr.ParentBinding.Mode == BindingMode.Default) && (info.Property.GetMetadata(element) is FrameworkPropertyMetadata metadata) && metadata.BindsTwoWayByDefault)))
                     {
                         expr.UpdateSource();
                     }
