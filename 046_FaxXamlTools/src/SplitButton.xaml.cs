@@ -30,11 +30,11 @@ namespace Fax.XamlTools
 
     private static void CommandChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
-      Command cold = (Command)e.OldValue;
+      ICommand cold = (ICommand)e.OldValue;
       if(cold != null)
         cold.CanExecuteChanged -= ((SplitButton)d).CanExecuteCommandChanged;
       
-      Command cnew = (Command)e.NewValue;
+      ICommand cnew = (ICommand)e.NewValue;
       if(cnew != null)
         cnew.CanExecuteChanged += ((SplitButton)d).CanExecuteCommandChanged;
     }
