@@ -134,14 +134,12 @@ namespace Outlook2010Tools
             baseKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32);
             mainKey = baseKey.OpenSubKey(LM64BASEKEY);
             if (mainKey != null)
-            {
                 RetVal = (string)mainKey.GetValue("InstallFolder");
-                if (string.IsNullOrEmpty(RetVal))
-                {
-                    mainKey = baseKey.OpenSubKey(LM32BASEKEY);
-                    if (mainKey != null)
-                        RetVal = (string)mainKey.GetValue("InstallFolder");
-                }
+            if (string.IsNullOrEmpty(RetVal))
+            {
+                mainKey = baseKey.OpenSubKey(LM32BASEKEY);
+                if (mainKey != null)
+                    RetVal = (string)mainKey.GetValue("InstallFolder");
             }
 
             return RetVal;
