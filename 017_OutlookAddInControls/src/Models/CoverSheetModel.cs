@@ -121,8 +121,7 @@ namespace OutlookAddInControls.Models
                     if (string.Compare(this.coverSheets[coverSheetIndex].RemoteShortNameExtension, shortRemoteExt, StringComparison.OrdinalIgnoreCase) == 0)
                     {
                         coverSheetSelectedIndex = coverSheetIndex;
-                        // This assignment runs while isCoverSheetChecked may still be false, so it
-                        // can store "" and is overwritten by the later assignments below.
+                        // Overwritten by the later assignments below.
                         SenderCoverSheetSelected = this.coverSheets[coverSheetSelectedIndex].RemoteShortNameExtension;       
                     }
                 }
@@ -131,9 +130,7 @@ namespace OutlookAddInControls.Models
                 SenderFaxNumber = senderUserInfo.PersonalFaxNum;
                 SenderVoiceNumber = senderUserInfo.PersonalVoiceNum;
                 SenderCompanyFaxNumber = senderUserInfo.GeneralFaxNum;
-                // Through the setter this stores the short name at the index found above, not
-                // CoverModelName itself; if no sheet matched, the index stays 0, the first sheet
-                // loaded.
+                // If no sheet matched, the index stays 0, the first sheet loaded.
                 SenderCoverSheetSelected = senderUserInfo.CoverModelName;
 
                 // A user without a group (GroupID 0) gets null: no forced cover, no group sheet and
@@ -141,12 +138,9 @@ namespace OutlookAddInControls.Models
                 Group userGroup = rfServer.Server.LoadGroup(senderUserInfo.GroupID);
                 groupMustHaveCover = userGroup != null && userGroup.GroupMustHaveCover;
 
-                // Empty here means the cover box was still unchecked when the setter ran, since
-                // the setter writes "" in that case.
+                // Empty here means the user has no cover sheet of its own.
                 if (SenderCoverSheetSelected.Length <= 0 && userGroup != null)
                 {
-                    // The group default goes through the same setter, so it is also replaced by
-                    // the indexed sheet name or "".
                     SenderCoverSheetSelected = userGroup.GroupFCS;
                 }
 
@@ -242,9 +236,7 @@ namespace OutlookAddInControls.Models
                 // A missing registry value means the cover box defaults to checked.
                 string isCoverSheetChecked = OutlookRegistryInfo.ReadRegistryKey("IsCoverSheetChecked") ?? "1";
 
-                // The setter above has already replaced the read value with the name at the old
-                // index or "", so this loop matches against that result rather than the saved
-                // registry text.
+                // The saved sheet name is matched to restore its index.
                 if(SenderCoverSheetSelected != String.Empty)
                 {
                     for (coverSheetIndex = 0; coverSheetIndex < this.coverSheets.Count; ++coverSheetIndex)
@@ -406,11 +398,7 @@ namespace OutlookAddInControls.Models
         public string SenderCoverSheetSelected
         {
             get { return this.SenderCoverSheetSelectedProperty.Value; }
-            // The value passed in is ignored: the stored name is always the short name at
-            // coverSheetSelectedIndex when the cover box is checked, otherwise "". So assigning
-            // the user's or group's model name only takes effect through the index chosen
-            // beforehand.
-            set { this.SenderCoverSheetSelectedProperty.Value = (isCoverSheetChecked) ? this.coverSheets[coverSheetSelectedIndex].RemoteShortNameExtension : ""; }
+            set { this.SenderCoverSheetSelectedProperty.Value = value; }
         }
 
         public string SenderCoverSheetChecked
