@@ -832,7 +832,7 @@ namespace WelleTec.Api.Client
 				dtime,
 				Convert.ToUInt16(m_row[Column.Documents.PagesInFront.ToString()]),
 				Convert.ToUInt32(m_row[Column.Documents.FRFlags2.ToString()]),
-				m_row[Column.Documents.ToName.ToString()] != null ? (string)m_row[Column.Documents.ToName.ToString()] : "",
+				m_row[Column.Documents.ToName.ToString()] != DBNull.Value ? (string)m_row[Column.Documents.ToName.ToString()] : "",
 				ref st);
 
 			return str;

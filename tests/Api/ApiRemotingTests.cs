@@ -47,7 +47,8 @@ namespace Fax.Suite.Tests.Api
     }
 
     /// <summary>
-    /// Plays the remoting server for a client Server: keeps the SQL of each SqlFill and answers with empty tables.
+    /// Plays the remoting server for a client Server: keeps the SQL of each SqlFill and answers with empty tables
+    /// (GetStatus with the To name it is given).
     /// </summary>
     class SqlCapture : RealProxy
     {
@@ -68,7 +69,7 @@ namespace Fax.Suite.Tests.Api
             var call = (IMethodCallMessage)msg;
             if (call.MethodName == "SqlFill")
                 Sql = Regex.Match((string)call.Args[1], @"WHERE (.*)").Groups[1].Value.Trim();
-            object result = call.MethodName == "ExecuteScalar" ? (object)0 : new DataTable();
+            object result = call.MethodName == "ExecuteScalar" ? (object)0 : call.MethodName == "GetStatus" ? call.Args[7] : new DataTable();
             return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
         }
     }
@@ -320,6 +321,25 @@ namespace Fax.Suite.Tests.Api
             typeof(ConnectionInfo).GetMethod("SetLoginUser", BindingFlags.NonPublic | BindingFlags.Instance)
                 .Invoke(server.ConnectionInfo, new object[] { new User(server, server, table.Rows.Add("ADMIN", 0)), false });
             Assert.Null(server.LoadLibraryDocument("FORM1"));
+        }
+
+        /// <summary>
+        /// A document whose To name is a database null asks for its status text with an empty name.
+        /// </summary>
+        [Fact]
+        public void StatusOfDocumentWithoutToName()
+        {
+            SqlCapture capture;
+            Server server = SqlCapture.NewServer(out capture);
+            var table = new DataTable();
+            foreach (string name in new[] { "Flags", "Status", "ErrorCode", "PagesInFront", "FRFlags2" })
+                table.Columns.Add(name, typeof(int));
+            table.Columns.Add("ToName");
+            const BindingFlags member = BindingFlags.NonPublic | BindingFlags.Instance;
+            var doc = (Document)FormatterServices.GetUninitializedObject(typeof(Document));
+            typeof(ApiBase).GetField("m_server", member).SetValue(doc, server);
+            typeof(ApiBaseRow).GetField("m_row", member).SetValue(doc, table.Rows.Add(0, 0, 0, 0, 0, DBNull.Value));
+            Assert.Equal("", doc.GetStatusString());
         }
     }
 }

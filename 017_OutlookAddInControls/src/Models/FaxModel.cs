@@ -205,7 +205,7 @@ namespace OutlookAddInControls.Models
                 (UInt32)flags, statusTime, 
                 Convert.ToUInt16(dataRow[Documents.PagesInFront.ToString()]),
                 Convert.ToUInt32(dataRow[Documents.FRFlags2.ToString()]), 
-                dataRow[Documents.Destination.ToString()] != null ? (string)dataRow[Documents.Destination.ToString()] : "",
+                dataRow[Documents.Destination.ToString()] != DBNull.Value ? (string)dataRow[Documents.Destination.ToString()] : "",
                 ref type);
         }
     }
