@@ -29,15 +29,15 @@ namespace Fax.Installation
             // the start, so a start of int.MaxValue could never be valid.
             if (startingPoint == int.MaxValue)
                 throw new ArgumentException(new LocalizedString(GetType(), "StartingPointCannotBeMaxValue", "Cannot be int.MaxValue."), "startingPoint");
-            //add a high number check (so nothing gets missed) if check points are not defined.
-            if (checkpoints.Length == 0)
-                checkpoints = new[] { int.MaxValue };
+            //add a high number check (so nothing gets missed) after the last check point.
+            if (checkpoints.Length == 0 || checkpoints[checkpoints.Length - 1] != int.MaxValue)
+                checkpoints = checkpoints.Concat(new[] { int.MaxValue }).ToArray();
 
             foreach (var checkpoint in checkpoints)
             {
                 // Because startingPoint moves to each checkpoint, this also makes the checkpoints
                 // strictly ascending. For example, start 0 with checkpoints {10, 20} gives ranges
-                // 0–9 and 10–19; orders of 20 and above are not covered.
+                // 0–9, 10–19 and 20 up to the implicit last checkpoint.
                 if (checkpoint <= startingPoint)
                     throw new ArgumentException(new LocalizedString(GetType(), "CheckPointMustBeGreaterThanStartPoint",
                                                   "Check point ({0}) must be greater than starting point ({1}).", checkpoint, startingPoint), "checkPoints");

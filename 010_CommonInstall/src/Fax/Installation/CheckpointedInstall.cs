@@ -46,9 +46,9 @@ namespace Fax.Installation
 						GetType(), "StartingPointCannotBeMaxValue", "Cannot be int.MaxValue."), 
 					paramName: "startingPoint");
 
-			// With no checkpoints, one transaction covers every installer ordered at or above the
-			// starting point.
-			if (checkpoints.Length == 0) checkpoints = new[] { int.MaxValue };
+			// MaxValue closes the last range, so every installer ordered at or above the last
+			// checkpoint (or the starting point, with no checkpoints) gets a transaction too.
+			if (checkpoints.Length == 0 || checkpoints[checkpoints.Length - 1] != int.MaxValue) checkpoints = checkpoints.Concat(new[] { int.MaxValue }).ToArray();
 
 			foreach (var checkPoint in checkpoints)
 			{

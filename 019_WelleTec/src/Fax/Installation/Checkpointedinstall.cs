@@ -19,8 +19,7 @@ namespace Fax.Installation
         /// <summary>
         /// Splits installers into transactions by order value. Each checkpoint closes the half-open
         /// range [previous point, checkpoint). For example, starting point 0 with checkpoints 10
-        /// and 20 gives [0,9] and [10,19]. Anything at or above the last checkpoint is left out,
-        /// and empty ranges make no transaction.
+        /// and 20 gives [0,9], [10,19] and [20, int.MaxValue), and empty ranges make no transaction.
         /// </summary>
         IEnumerable<InstallTransaction> GenerateTransactions(IEnumerable<IInstaller> allInstallers, int startingPoint, int[] checkpoints, Func<IInstaller, int> orderSelector)
         {
@@ -33,10 +32,10 @@ namespace Fax.Installation
                 throw new ArgumentException((string)new LocalizedString(GetType(), "StartingPointCannotBeMaxValue", "Cannot be int.MaxValue."), "startingPoint");
             }
          
-            if (checkpoints.Length == 0)
+            if (checkpoints.Length == 0 || checkpoints[checkpoints.Length - 1] != int.MaxValue)
             {
                 //NOTE:  Make sure that the last transaction is in order.
-                checkpoints = new[] { int.MaxValue };
+                checkpoints = checkpoints.Concat(new[] { int.MaxValue }).ToArray();
             }
 
             foreach (int checkpoint in checkpoints)
