@@ -7,6 +7,8 @@ using System.Xml;
 using CommonInstall;
 using CommonInstall.Activation.Tasks;
 using CommonInstall.Features;
+using CommonInstall.Pages;
+using CommonInstall.Tasks.Configuration;
 using Lorvidex.Solo.Licensing;
 using TaskWizard;
 using WelleTec.Install;
@@ -98,6 +100,25 @@ namespace Fax.Suite.Tests.Install
 			tasks.Add(task);
 			Assert.Equal(TaskVerdict.Unsolvable, tasks.RecursiveVerdict);
 			Assert.Throws<InvalidOperationException>(() => tasks.Run(null, true));
+		}
+
+		class RemoteSequence : DbRemoteSequence
+		{
+			public RemoteSequence(CommonInstallManager manager) : base(manager) { }
+			public SqlServerPage Page { get { return ServiceConnectionPage; } }
+		}
+
+		[Fact]
+		public void RemoteSequenceWithoutAServerLetsTheUserEnterOne()
+		{
+			var manager = new CommonInstallManager(new string[0]);
+			typeof(TaskWizardManager).GetField("settings", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(manager, new CommonInstallSettings());
+			var sequence = new RemoteSequence(manager);
+			Sta.Run(() =>
+			{
+				sequence.Start(null);
+				Assert.False(sequence.Page.LockServerName);
+			});
 		}
 	}
 }

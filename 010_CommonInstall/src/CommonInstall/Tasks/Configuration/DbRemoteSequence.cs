@@ -36,7 +36,9 @@ namespace CommonInstall.Tasks.Configuration
                         }
                     }
                 }
-                // The catalog stays editable here, so the user can pick the database by name.
+                // No Setup page comes before this one to copy the server and catalog from, so both
+                // stay editable here and the user can enter the server and pick the database by name.
+                ServiceConnectionPage.LockServerName = false;
                 ServiceConnectionPage.LockInitialCatalog = false;
             }
         }
