@@ -67,13 +67,13 @@ namespace Fax.Processes
         public static ProcessControllerCollection CreateControllers(
             IApplicationDescriptor descriptor, string rootFolder, bool createEmptyControllerIfNecessary)
         {
-            // Collects one controller per running process that matches the descriptor name. If
-            // none match, it returns a single controller with no process.
+            // Collects one controller per running process that matches the descriptor's process
+            // name. If none match, it returns a single controller with no process.
             var controllers = new ProcessControllerCollection();
 
-            // The lookup uses the descriptor's Name, which is matched against process names
+            // The lookup uses the descriptor's ProcessName, which is matched against process names
             // without the ".exe" extension.
-            var processes = Process.GetProcessesByName(descriptor.Name);
+            var processes = Process.GetProcessesByName(descriptor.ProcessName);
             try
             {
                 foreach (var controller in processes)

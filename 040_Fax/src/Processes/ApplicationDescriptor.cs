@@ -38,7 +38,7 @@ namespace Fax.Processes
         #region Public Methods
 
         /// <summary>
-        /// Controllers are looked up through the Name property, not ProcessName.
+        /// Controllers are looked up through the ProcessName property, not Name.
         /// </summary>
         public override ProcessControllerCollection GetControllers(string rootFolder, bool createEmptyControllerIfNecessary)
         {

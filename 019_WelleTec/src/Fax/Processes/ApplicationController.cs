@@ -35,7 +35,7 @@ namespace Fax.Processes
             ProcessControllerCollection controllers = new ProcessControllerCollection();
             // Windows reports process names without the extension. Each running instance found
             // gets its own controller, so several copies can be managed separately.
-            Process[] processes = Process.GetProcessesByName( descriptor.Name );
+            Process[] processes = Process.GetProcessesByName( descriptor.ProcessName );
             try
             {
                 foreach( Process process in processes )
