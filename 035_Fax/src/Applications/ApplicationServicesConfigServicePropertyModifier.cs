@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.Reflection;
 using System.Xml.Serialization;
 using Fax.Reflection;
@@ -42,9 +43,9 @@ namespace Fax.Applications
                 }
                 else
                 {
-                    // Convert.ChangeType uses the current culture, so numbers and dates in the
-                    // file read differently under different cultures.
-                    value = Convert.ChangeType(Value, valueType);
+                    // Numbers and dates in the file are read in the invariant culture, so the same
+                    // file reads the same under every machine culture.
+                    value = Convert.ChangeType(Value, valueType, CultureInfo.InvariantCulture);
                 }
             }
             else if (Instance != null)

@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.Reflection;
 using System.Xml.Serialization;
 using Fax.Reflection;
@@ -55,9 +56,9 @@ namespace Fax.Applications
                 }
                 else
                 {
-                    // ChangeType uses the current culture, so numbers in the file follow the
-                    // machine's format.
-                    value = Convert.ChangeType(Value, valueType);
+                    // ChangeType uses the invariant culture, so numbers in the file read the same
+                    // on every machine.
+                    value = Convert.ChangeType(Value, valueType, CultureInfo.InvariantCulture);
                 }
             }
             else if (Instance != null)
