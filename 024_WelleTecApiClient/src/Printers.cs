@@ -39,11 +39,11 @@ namespace WelleTec.Api.Client
 		}
 		//=========================================================================
 		/**
-			Returns a new user object attached to this list.
+			Returns a new printer object attached to this list.
 		 */
-		public User New()
+		public Printer New()
 		{
-			return new User(m_server, this);
+			return new Printer(m_server, this);
 		}
 		//=========================================================================
 	}

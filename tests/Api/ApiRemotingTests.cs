@@ -292,6 +292,7 @@ namespace Fax.Suite.Tests.Api
             Server server = SqlCapture.NewServer(out capture);
             Assert.IsType<WelleTec.Api.Client.Group>((object)Load<Groups>(server, server).New());
             Assert.IsType<LibraryDocument>((object)server.GetEmptyLibraryDocumentsCollection().New());
+            Assert.IsType<Printer>((object)Load<Printers>(server, server).New());
         }
 
         /// <summary>
