@@ -172,8 +172,8 @@ namespace WelleTec.DocTransport
         /// </summary>
         private void ReadUmInDirectory()
         {
-            // Any exception in the scan, rename or processing stops the rest of this poll
-            // silently; the loop will try again next poll.
+            // An exception in the scan stops this poll silently; the loop will try again next
+            // poll.
             try
             {
                 // Limit number of read files per poll.
@@ -192,10 +192,18 @@ namespace WelleTec.DocTransport
                         var jobId = Path.GetFileNameWithoutExtension(xmlFile);
                         var processingFilePattern = jobId + ".processing";
                         processingFilePattern = Path.Combine(Path.GetDirectoryName(xmlFile), processingFilePattern);
-                        // Renaming claims the record before processing. If this throws, for
-                        // example because a .processing file of that name already exists, the
-                        // whole poll is abandoned.
-                        File.Move(xmlFile, processingFilePattern);
+                        // Renaming claims the record before processing. A record that cannot be
+                        // renamed, for example because a .processing file of that name already
+                        // exists, is logged and left as it is.
+                        try
+                        {
+                            File.Move(xmlFile, processingFilePattern);
+                        }
+                        catch (Exception ex)
+                        {
+                            new EzTrace("DtSmtpConnector", "Cannot claim SIP email file") { Level = System.Diagnostics.TraceLevel.Error }.Error(xmlFile, ex);
+                            continue;
+                        }
 
                         // Add to list of xml files for processing.
                         toProcess.Add(processingFilePattern);
@@ -214,9 +222,16 @@ namespace WelleTec.DocTransport
                 //Pass the .u-m files to be processed
                 foreach (var file in toProcess)
                 {
-                    // An exception from one file ends the loop, so records already renamed but not
-                    // yet processed stay as .processing and are not picked up again.
-                    ProcessFile(file);
+                    // An exception from one file is logged and that record stays as .processing;
+                    // the other records are still processed.
+                    try
+                    {
+                        ProcessFile(file);
+                    }
+                    catch (Exception ex)
+                    {
+                        new EzTrace("DtSmtpConnector", "Cannot process SIP email file") { Level = System.Diagnostics.TraceLevel.Error }.Error(file, ex);
+                    }
                 }
             }
             catch (Exception)

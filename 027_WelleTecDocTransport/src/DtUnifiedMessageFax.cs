@@ -45,7 +45,7 @@ namespace WelleTec.DocTransport
         /// <returns></returns>
         public static DtUnifiedMessageFax Load(string fileName)
         {
-            // A missing or malformed file makes the load fail; the connector does not catch this.
+            // A missing or malformed file makes the load fail; the connector logs it and leaves the file.
             return Load(new XmlStorageProvider() { Uri = fileName });
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net.Mail;
 using System.Reflection;
 using System.Threading;
@@ -85,6 +86,46 @@ namespace Fax.Suite.Tests.Messaging
             {
                 connector.OnShutdown();
                 File.Delete("SmtpSettings.xml");
+            }
+        }
+
+        /// <summary>
+        /// A record that cannot be claimed (a .processing file of its name is left over) or whose referral data is
+        /// malformed stops no other record of the poll: the good one is sent (the send fails here, no SMTP server)
+        /// and its files are removed.
+        /// </summary>
+        [Fact]
+        public void SmtpConnectorProcessesTheOtherRecordsOfAPoll()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "stale.processing"), "");
+            foreach (var record in new[] { "stale", "malformed", "good" })
+            {
+                var fax = new DtUnifiedMessageFax { FileName = Path.Combine(folder, record + ".tif"), SIPReferralData = record == "malformed" ? "sip:x" : "sip:a;to=smtp:fax%40example.com;ctx=1", PartnerStatus = "200 OK" };
+                File.WriteAllText(fax.FileName, "");
+                DtUnifiedMessageFaxStorageProvider.Save(fax, Path.Combine(folder, record + ".xml"));
+                File.SetLastWriteTime(Path.Combine(folder, record + ".xml"), DateTime.Now.AddMinutes(-1));
+            }
+            var settings = new DtSmtpSettings { SmtpServer = "127.0.0.1", SmtpPort = 1, UmFaxDirectory = folder };
+            settings.SetSmtpPassword("secret");
+            settings.SetSmtpPs(true);
+            settings.SaveSettings();
+            var connector = new DtSmtpConnector();
+            try
+            {
+                connector.OnRun();
+                for (var end = DateTime.Now.AddSeconds(20); File.Exists(Path.Combine(folder, "good.tif")) && DateTime.Now < end; Thread.Sleep(100)) { }
+                Assert.False(File.Exists(Path.Combine(folder, "good.tif")));
+                Assert.Equal(new[] { "malformed.processing", "malformed.tif", "stale.processing", "stale.tif", "stale.xml" },
+                    Directory.GetFiles(folder).Select(Path.GetFileName).OrderBy(f => f, StringComparer.Ordinal));
+            }
+            finally
+            {
+                connector.OnShutdown();
+                File.Delete("SmtpSettings.xml");
+                File.Delete(".\\UnifiedMessaging\\LogonError.txt");
+                Directory.Delete(folder, true);
             }
         }
     }
