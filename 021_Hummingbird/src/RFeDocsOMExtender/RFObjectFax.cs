@@ -28,7 +28,7 @@ namespace RFeDocsOMExtender
 
         /// <summary>
         /// Puts the user's previous default printer back if this object's Send switched it and
-        /// threw, or printed nothing, before restoring it.
+        /// did not get to restore it.
         /// </summary>
         ~RFObjectFax()
         {
@@ -61,28 +61,32 @@ namespace RFeDocsOMExtender
             SetupRfPrinter();
 
             var countPrinted = 0;
-            for (var i = 1; i <= docProfiles.Count; i++)
+            try
             {
-                // A profile that fails to print is skipped and gets no activity entry; one that
-                // prints but cannot be moved still gets the entry.
-                if (!docProfiles[i].PrintDoc())
+                for (var i = 1; i <= docProfiles.Count; i++)
                 {
-                    continue;
-                }
+                    // A profile that fails to print is skipped and gets no activity entry; one that
+                    // prints but cannot be moved still gets the entry.
+                    if (!docProfiles[i].PrintDoc())
+                    {
+                        continue;
+                    }
                 
-                // The index only advances on a successful move, which keeps the numbering gapless;
-                // a gap would end the file scan early.
-                if (CopyPrintedFile(countPrinted))
-                    ++countPrinted;
-                docProfiles[i].AddUserDefinedActivity(new LocalizedString(GetType(), "Send.Activity",
-                    "Output as an image for submitting to WelleTec server for faxing."));
-            }
+                    // The index only advances on a successful move, which keeps the numbering gapless;
+                    // a gap would end the file scan early.
+                    if (CopyPrintedFile(countPrinted))
+                        ++countPrinted;
+                    docProfiles[i].AddUserDefinedActivity(new LocalizedString(GetType(), "Send.Activity",
+                        "Output as an image for submitting to WelleTec server for faxing."));
+                }
 
-            // If nothing was printed, the default printer is left pointing at the file printer
-            // until the finalizer runs.
-            if (countPrinted > 0)
+                if (countPrinted > 0)
+                    SpawnRfQuickFax();
+            }
+            finally
             {
-                SpawnRfQuickFax();
+                // The default printer is put back at once, also when nothing was printed or a
+                // step threw.
                 RestoreDefaultPrinter();
                 defaultPrinterSwitched = false;
             }
