@@ -120,20 +120,28 @@ namespace Fax.Metrics.Performance
 		public void Add(ProfileResultCollection results)
 		{
 			// Iterates a snapshot so the source can keep changing during the merge; this
-			// collection's own dictionary is written without taking its lock.
+			// collection's own dictionary is written under its lock.
 			foreach (ProfileResult result in results.CreateSnapshot().Values)
 			{
 				ProfileResult summary;
 
-				if (this.TryGetValue(result.Name, out summary))
+				this.mutex.EnterWriteLock();
+				try
 				{
-					summary.AddResult(result);
+					if (this.TryGetValue(result.Name, out summary))
+					{
+						summary.AddResult(result);
+					}
+					else
+					{
+						// The copy shares the source's sample tracker, so both collections then see
+						// the same samples for this name.
+						this[result.Name] = new ProfileResult(result);
+					}
 				}
-				else
+				finally
 				{
-					// The copy shares the source's sample tracker, so both collections then see
-					// the same samples for this name.
-					this[result.Name] = new ProfileResult(result);
+					this.mutex.ExitWriteLock();
 				}
 			}
 		}
