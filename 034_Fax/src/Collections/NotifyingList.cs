@@ -42,8 +42,16 @@ namespace Fax.Collections
 
         protected virtual void OnRemove(T item)
         {
-            base.Remove(item);
+            if(this.removeAtIndex < 0)
+                base.Remove(item);
+            else
+                base.RemoveAt(this.removeAtIndex);
         }
+
+        /// <summary>
+        /// Index of the element that RemoveAt takes out, or -1 while Remove goes by value.
+        /// </summary>
+        private int removeAtIndex = -1;
 
         /// <summary>
         /// These members hide rather than override List&lt;T&gt;. Calls made through a
@@ -139,9 +147,14 @@ namespace Fax.Collections
 
         new public void RemoveAt(int index)
         {
-            // Removal is by value. With duplicates, the first equal element goes, which may not be
-            // the one at index.
-            this.Remove(this[index]);
+            // Remove raises the notifications, and OnRemove then takes out the element at index
+            // rather than an earlier equal one.
+            this.removeAtIndex = index;
+            try {
+                this.Remove(this[index]);
+            } finally {
+                this.removeAtIndex = -1;
+            }
         }
 
         new public void RemoveRange(int index, int count)

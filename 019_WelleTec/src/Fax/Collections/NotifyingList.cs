@@ -26,9 +26,20 @@ namespace Fax.Collections
 
         protected virtual void OnRemove( T item )
         {
-            // base.Remove removes the first equal element, which need not be the same instance.
-            base.Remove( item );
+            // base.Remove removes the first equal element, which need not be the same instance;
+            // RemoveAt names the element to take out instead.
+            if (removeAtIndex < 0)
+            {
+                base.Remove( item );
+            }
+            else
+            {
+                base.RemoveAt( removeAtIndex );
+            }
         }
+
+        // Index of the element that RemoveAt takes out, or -1 while Remove goes by value.
+        private int removeAtIndex = -1;
 
         #region IList<T>
 
@@ -135,9 +146,17 @@ namespace Fax.Collections
 
         public void RemoveAt( int index )
         {
-            // Removes by value, so with duplicates the first equal element goes instead of the one
-            // at this index.
-            Remove( this[index] );
+            // Remove raises the notifications, and OnRemove then takes out the element at this
+            // index rather than an earlier equal one.
+            removeAtIndex = index;
+            try
+            {
+                Remove( this[index] );
+            }
+            finally
+            {
+                removeAtIndex = -1;
+            }
         }
 
         public void RemoveRange( int index, int count )

@@ -71,13 +71,22 @@ namespace WelleTec.Tools.Collections
         /// <summary>
         ///     Provides a point of remove customization by defining how 
         ///     items are found and removed; the default implementation 
-        ///     looks for the exact item to remove.
+        ///     looks for the exact item to remove, or takes out the element
+        ///     at the index that RemoveAt gives.
         /// </summary>
         /// <param name="item">Item that was found that should be removed.</param>
         protected virtual void OnRemove(T item)
         {
-            base.Remove(item);
+            if (removeAtIndex < 0)
+                base.Remove(item);
+            else
+                base.RemoveAt(removeAtIndex);
         }
+
+        /// <summary>
+        ///     Index of the element that RemoveAt takes out, or -1 while Remove goes by value.
+        /// </summary>
+        private int removeAtIndex = -1;
 
         #endregion
 
@@ -211,12 +220,20 @@ namespace WelleTec.Tools.Collections
         }
 
         /// <summary>
-        /// Removes by value, so with duplicates the first equal item goes, which may not be the one
-        /// at index.
+        /// Raises the notifications through Remove, and OnRemove then takes out the item at index
+        /// rather than an earlier equal one.
         /// </summary>
         public void RemoveAt(int index)
         {
-            Remove(this[index]);
+            removeAtIndex = index;
+            try
+            {
+                Remove(this[index]);
+            }
+            finally
+            {
+                removeAtIndex = -1;
+            }
         }
 
         public void RemoveRange(int index, int count)
