@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Runtime.Serialization;
 using Fax.Storage;
 using Xunit;
@@ -7,8 +8,9 @@ using Xunit;
 namespace Fax.Suite.Tests.Fax
 {
     /// <summary>
-    /// Storage of settings objects as files: XmlStore (DataContract XML, one item per file) and XmlStorageProvider
-    /// (XmlSerializer, through StorageProvider's Load/Save/Exists/Delete).
+    /// Storage of settings objects as files: XmlStore (DataContract XML, one item per file), XmlMultiStore
+    /// (one file per item, named by type and id) and XmlStorageProvider (XmlSerializer, through
+    /// StorageProvider's Load/Save/Exists/Delete).
     /// </summary>
     public class StorageTests : IDisposable
     {
@@ -22,6 +24,12 @@ namespace Fax.Suite.Tests.Fax
             [DataMember] public string Name { get; set; }
             [DataMember] public int Retries { get; set; }
         }
+
+        [DataContract(Namespace = "")]
+        public class Job : IHasId<int> { [DataMember] public int Id { get; set; } }
+
+        [DataContract(Namespace = "")]
+        public class JobStep : IHasId<int> { [DataMember] public int Id { get; set; } }
 
         [Fact]
         public void SavesLoadsAndDeletesItems()
@@ -70,6 +78,19 @@ namespace Fax.Suite.Tests.Fax
 
             provider.Save(new LineSettings { Name = "Line 3", Retries = 7 });
             Assert.Equal(7, provider.Load<LineSettings>().Retries);
+        }
+
+        [Fact]
+        public void MultiStoreKeepsToItsOwnTypeInASharedFolder()
+        {
+            var jobs = new XmlMultiStore<Job, int>(folder);
+            var steps = new XmlMultiStore<JobStep, int>(folder);
+            jobs.Save(new Job { Id = 4 });
+            steps.Save(new JobStep { Id = 2 });
+
+            Assert.Equal(new[] { 4 }, jobs.Load().Select(job => job.Id));
+            Assert.Equal(1, jobs.Delete());
+            Assert.Equal(2, steps.Load(2).Id);
         }
     }
 }

@@ -2,6 +2,7 @@ namespace Fax.Storage
 {
 	using System;
 	using System.Collections.Generic;
+	using System.ComponentModel;
 	using System.IO;
 	using System.Linq;
 	using System.Threading;
@@ -280,10 +281,14 @@ namespace Fax.Storage
 			DateTime minTime = new DateTime(usn);
 			DateTime maxTime = DateTime.UtcNow;
 
-			// The pattern is the type name followed by "*" and ".xml". Other files in the folder
-			// are ignored, but so are files of types whose names start with this type name.
+			// The pattern is the type name followed by "*" and ".xml". It also matches the files of
+			// a type whose name starts with this type name, which are skipped because the rest of
+			// their name is no id of this store.
+			TypeConverter idConverter = TypeDescriptor.GetConverter(typeof(TId));
 			var files = Directory.EnumerateFiles(this.folder, GetFileName("*")).Where(file =>
 			{
+				if (!idConverter.IsValid(Path.GetFileNameWithoutExtension(file).Substring(typeof(TItem).Name.Length)))
+					return false;
 				DateTime time = File.GetLastWriteTimeUtc(file);
 				return time >= minTime && time <= maxTime;
 			}).ToArray();

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -319,10 +320,14 @@ namespace Fax.Storage
 			DateTime minTime, maxTime;
 			minTime = new DateTime(usn);
 			maxTime = DateTime.UtcNow;
-			// GetFileName("*") yields a pattern such as "Order*.xml", restricting the scan to this
-			// item type's files.
+			// GetFileName("*") yields a pattern such as "Order*.xml". It also matches the files of a
+			// type such as "OrderLine", which are skipped because the rest of their name is no id of
+			// this store.
+			TypeConverter idConverter = TypeDescriptor.GetConverter(typeof(TId));
 			string[] paths = Directory.EnumerateFiles(folder, GetFileName("*")).Where(file =>
 			{
+				if (!idConverter.IsValid(Path.GetFileNameWithoutExtension(file).Substring(typeof(TItem).Name.Length)))
+					return false;
 				DateTime time = File.GetLastWriteTimeUtc(file);
 				return time >= minTime && time <= maxTime;
 			}).ToArray();
