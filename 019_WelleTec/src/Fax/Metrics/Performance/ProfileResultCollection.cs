@@ -91,8 +91,7 @@ namespace Fax.Metrics.Performance
 			}
 
 			// Between releasing the read lock and taking the write lock another thread may insert
-			// the same name; this assignment then replaces that entry, and any samples already
-			// added to it are lost from the collection.
+			// the same name, so the name is looked up again under the write lock.
 			if (!found)
 			{
 				this.mutex.EnterWriteLock();
@@ -100,7 +99,8 @@ namespace Fax.Metrics.Performance
 				{
 					// The current Count becomes the add order, so the first name gets 0, the
 					// second 1 and so on.
-					this[profile.Name] = summary = new ProfileResult(profile.Name, Count, (ISampleTracker<TimeSpan>)this.SampleTracker.Clone());
+					if (!TryGetValue(profile.Name, out summary))
+						this[profile.Name] = summary = new ProfileResult(profile.Name, Count, (ISampleTracker<TimeSpan>)this.SampleTracker.Clone());
 				}
 				finally
 				{
