@@ -39,11 +39,10 @@ namespace Fax.Threading
             this.ownCancellationSource = new CancellationTokenSource();
             this.cancellationSource = cancellationTokenSource;
 
-            // Run starts before the interval is assigned, so an early WaitAny can read the default
-            // zero interval.
-            this.task = Task.Factory.StartNew(this.Run, this.ownCancellationSource.Token);
-
+            // The interval is assigned before Run starts, so the first wait reads it.
             this.interval = TimeSpan.FromMinutes(1);
+
+            this.task = Task.Factory.StartNew(this.Run, this.ownCancellationSource.Token);
         }
 
         /// <summary>Gets or sets the interval to perform the action on.</summary>

@@ -30,11 +30,10 @@ namespace Fax.Threading
 
 			ownCancellationSource = new CancellationTokenSource();
 			cancellationSource = cancellationTokenSource;
-			// Run starts here, before the 1-minute interval is assigned. Until that assignment,
-			// the first wait can see a zero interval.
-			task = Task.Factory.StartNew(Run, ownCancellationSource.Token);
-
+			// The 1-minute interval is assigned before Run starts, so the first wait reads it.
 			interval = TimeSpan.FromMinutes(1.0);
+
+			task = Task.Factory.StartNew(Run, ownCancellationSource.Token);
 		}
 
 		/// <summary>
