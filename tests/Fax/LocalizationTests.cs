@@ -79,6 +79,20 @@ namespace Fax.Suite.Tests.Fax
         }
 
         [Fact]
+        public void FailedCommitThrowsAndKeepsTheChangesForTheNextCommit()
+        {
+            var blocked = Path.Combine(folder, "blocked");
+            File.WriteAllText(blocked, "a file where the data folder should be");
+            var store = new XmlLocalizationDataStore(Path.Combine(blocked, "Languages"), null);
+            store.Put("Fax", "Sent", "", "Fax sent");
+
+            Assert.ThrowsAny<Exception>(() => store.CommitChanges());
+            File.Delete(blocked);
+            store.CommitChanges();
+            Assert.Equal("Fax sent", new XmlLocalizationDataStore(Path.Combine(blocked, "Languages"), null).Get("Fax", "Sent", new[] { "" }).Value);
+        }
+
+        [Fact]
         public void BestMatchSkipsTheInvariantLanguage()
         {
             Assert.Equal("de-DE", LocalizationHelper.TryFindBestMatch(new[] { "", "de-DE" }, "de-AT"));

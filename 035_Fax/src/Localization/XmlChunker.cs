@@ -275,9 +275,11 @@ namespace Fax.Localization
             catch (Exception error)
             {
                 OnChunkFileSaveError(storageProvider, chunk, error);
+                throw;
             }
 
-            // Modified is cleared after the attempt whether or not the save succeeded.
+            // Modified is cleared only after a successful save; a failed save is rethrown and leaves
+            // the chunk modified.
             chunk.Modified = false;
         }
 

@@ -199,7 +199,7 @@ namespace Fax.Localization {
                 	}
                 }
 
-            	// The cache is always emptied after a commit, so later reads reload from storage;
+            	// The cache is emptied once every chunk is written, so later reads reload from storage;
             	// chunks not marked modified lose any in-memory change.
             	Chunks.Clear();
             } finally {

@@ -257,8 +257,9 @@ namespace Fax.Localization
 			}
 			catch (Exception error)
 			{
-				// Save errors are logged and swallowed.
+				// Save errors are logged and rethrown, and the chunk stays modified.
 				OnChunkFileSaveError(storage, chunk, error);
+				throw;
 			}
 
 			// treat chunk as unmodified
