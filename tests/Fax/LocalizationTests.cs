@@ -93,6 +93,16 @@ namespace Fax.Suite.Tests.Fax
         }
 
         [Fact]
+        public void ChunkersOnTwoThreadsNameTheirOwnFiles()
+        {
+            Func<string, string, System.Threading.Tasks.Task<bool>> names = (pool, language) => System.Threading.Tasks.Task.Run(() =>
+                Enumerable.Range(0, 20000).All(i => new XmlChunker(folder, null).CreateEmpty(pool, language).Descriptor.FileName == pool + "#" + language + ".xml"));
+            var german = names("Fax", "de");
+            var french = names("CoverSheets", "fr-CA");
+            Assert.True(german.Result && french.Result);
+        }
+
+        [Fact]
         public void BestMatchSkipsTheInvariantLanguage()
         {
             Assert.Equal("de-DE", LocalizationHelper.TryFindBestMatch(new[] { "", "de-DE" }, "de-AT"));

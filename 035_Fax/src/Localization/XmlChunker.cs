@@ -18,7 +18,7 @@ namespace Fax.Localization
     {
         /// <summary>
         /// One builder is shared by every instance and every call, and MakeChunkFileName clears it
-        /// before each use.
+        /// before each use, under a lock on the builder.
         /// </summary>
         private static readonly StringBuilder NameBuilder = new StringBuilder();
 
@@ -341,6 +341,8 @@ namespace Fax.Localization
         /// </returns>
         private static string MakeChunkFileName(string pool, string language)
         {
+            lock (NameBuilder)
+            {
             NameBuilder.Length = 0;
             NameBuilder.Append(pool);
 
@@ -360,6 +362,7 @@ namespace Fax.Localization
             NameBuilder.Append(FileNameExtension);
 
             return NameBuilder.ToString();
+            }
         }
 
         /// <summary>

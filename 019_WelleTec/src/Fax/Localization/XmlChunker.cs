@@ -327,8 +327,8 @@ namespace Fax.Localization
 		}
 
 		/// <summary>
-		/// One shared static buffer; concurrent calls from different threads would corrupt each
-		/// other's names.
+		/// One shared static buffer; MakeChunkFileName locks it, so calls from different threads
+		/// do not corrupt each other's names.
 		/// </summary>
 		private static readonly StringBuilder NameBuilder = new StringBuilder();
 
@@ -340,6 +340,8 @@ namespace Fax.Localization
 		/// </remarks>
 		private static string MakeChunkFileName(string pool, string language)
 		{
+			lock (NameBuilder)
+			{
 			NameBuilder.Length = 0;
 			NameBuilder.Append(pool);
 			// Only an exact empty string drops the language part; a null language still appends
@@ -352,6 +354,7 @@ namespace Fax.Localization
 			}
 			NameBuilder.Append(FileNameExtension);
 			return NameBuilder.ToString();
+			}
 		}
 
 		/// <summary>
