@@ -106,6 +106,7 @@ namespace Fax.Suite.Tests.Fax
         public void BestMatchSkipsTheInvariantLanguage()
         {
             Assert.Equal("de-DE", LocalizationHelper.TryFindBestMatch(new[] { "", "de-DE" }, "de-AT"));
+            Assert.Equal("en", LocalizationHelper.TryFindBestMatch(new[] { "de-DE", "en" }, ""));
         }
 
         [Fact]

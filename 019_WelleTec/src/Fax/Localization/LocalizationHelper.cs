@@ -304,13 +304,13 @@ namespace Fax.Localization
             var item = availableLanguages.FirstOrDefault(item_ => item_ == desiredLanguage);
             if (item == null)
             {
-                // Takes the first two characters as the language prefix, so a desired name shorter
-                // than two characters throws. Available names are compared by prefix, so shorter
-                // ones such as the empty invariant name simply do not match.
-                var invariantLanguage = desiredLanguage.Substring(0, 2);
+                // Takes the first two characters as the language prefix; a shorter desired name, such
+                // as the empty invariant name, is taken whole. Available names shorter than two
+                // characters never match.
+                var invariantLanguage = desiredLanguage.Length >= 2 ? desiredLanguage.Substring(0, 2) : desiredLanguage;
                 // The first available name with the same prefix wins, as in "de-AT" matching
                 // "de-DE" if that comes first.
-                item = availableLanguages.FirstOrDefault(item_ => item_.StartsWith(invariantLanguage, StringComparison.Ordinal));
+                item = availableLanguages.FirstOrDefault(item_ => item_.Length >= 2 && item_.Substring(0, 2) == invariantLanguage);
                 if (item == null)
                 {
                     // English fallback prefers "en-US" and then "en"; other English variants are
