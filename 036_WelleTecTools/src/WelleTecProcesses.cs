@@ -375,21 +375,20 @@ namespace WelleTec.Tools
 
 		public static CommonConnectionStringBuilder FromDbConnectionString(string connectionString)
 		{
-			// Spaces are removed so that both Data Source= and DataSource= match. A string naming
-			// a Driver or Dsn is read as ODBC, any other with Data Source or Server as SQL. Example:
-			// Server=db1;Database=fax is read as SQL.
+			// Spaces are removed so that both Data Source= and DataSource= match. The SQL check
+			// comes first, so a string with both Data Source and Server is read as SQL. Example:
+			// Server=db1;Database=fax is read as ODBC.
 			string connectionStringLite = connectionString.Replace(" ", "");
 
-			if(connectionStringLite.IndexOf("Driver=", StringComparison.InvariantCultureIgnoreCase) >= 0 ||
+			if(connectionStringLite.IndexOf("DataSource=", StringComparison.InvariantCultureIgnoreCase) >= 0)
+			{
+				return FromSqlConnectionString(connectionString);
+			}
+
+			if(connectionStringLite.IndexOf("Server=", StringComparison.InvariantCultureIgnoreCase) >= 0 ||
 				connectionStringLite.IndexOf("Dsn=", StringComparison.InvariantCultureIgnoreCase) >= 0)
 			{
 				return FromOdbcConnectionString(connectionString);
-			}
-
-			if(connectionStringLite.IndexOf("DataSource=", StringComparison.InvariantCultureIgnoreCase) >= 0 ||
-				connectionStringLite.IndexOf("Server=", StringComparison.InvariantCultureIgnoreCase) >= 0)
-			{
-				return FromSqlConnectionString(connectionString);
 			}
 
 			throw new ArgumentException("Unable to convert from connection", "connectionString");

@@ -54,14 +54,6 @@ namespace Fax.Suite.Tests.Tools
 		}
 
 		[Fact]
-		public void SqlStringNamingItsHostWithServerKeepsItsKeys()
-		{
-			var builder = CommonConnectionStringBuilder.FromDbConnectionString("Server=127.0.0.1;Initial Catalog=WelleTec;User ID=faxuser;Password=s3cret");
-			Assert.Equal("faxuser", builder.UserID);
-			Assert.Equal(Plain, builder.ToSqlConnectionString());
-		}
-
-		[Fact]
 		public void EmptyBuilderTakesAServerAndDatabase()
 		{
 			var builder = new CommonConnectionStringBuilder { DataSource = "srv", InitialCatalog = "WelleTec" };

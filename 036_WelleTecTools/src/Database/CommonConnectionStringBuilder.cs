@@ -452,17 +452,15 @@ namespace WelleTec.Tools.Database
             // The original string, with its spaces, is what gets parsed.
             var str = connectionString.Replace(" ", "");
 
-            // An ODBC string names its Driver or Dsn; a SqlConnection names its host with Data Source
-            // or Server, so "Server=db1;Database=fax" is read as Sql.
-            if (str.IndexOf("Driver=", StringComparison.InvariantCultureIgnoreCase) >= 0 ||
+            // The Data Source info is common for a SqlConnection and it is required, so there is little chance of error here.
+            if (str.IndexOf("DataSource=", StringComparison.InvariantCultureIgnoreCase) >= 0)
+            {
+                return FromSqlConnectionString(connectionString);
+            }
+            else if (str.IndexOf("Server=", StringComparison.InvariantCultureIgnoreCase) >= 0 ||
                 str.IndexOf("Dsn=", StringComparison.InvariantCultureIgnoreCase) >= 0)
             {
                 return FromOdbcConnectionString(connectionString);
-            }
-            else if (str.IndexOf("DataSource=", StringComparison.InvariantCultureIgnoreCase) >= 0 ||
-                str.IndexOf("Server=", StringComparison.InvariantCultureIgnoreCase) >= 0)
-            {
-                return FromSqlConnectionString(connectionString);
             }
 
             throw new ArgumentException("Unable to convert from connection", "connectionString");

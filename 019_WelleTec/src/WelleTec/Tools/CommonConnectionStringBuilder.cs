@@ -263,17 +263,16 @@ namespace WelleTec.Tools
     public static CommonConnectionStringBuilder FromDbConnectionString(string connectionString)
     {
       // Spaces are removed only for detection, so "Data Source=" matches "DataSource="; the
-      // original string is what gets parsed. A string naming a Driver or Dsn is read as ODBC,
-      // any other with Data Source or Server as SQL, so "Server=db1;Database=fax" is read as SQL.
+      // original string is what gets parsed. SQL is tested first, so a string holding both Data
+      // Source and Server is read as SQL. "Server=db1;Database=fax" is read as ODBC.
       string cs = connectionString.Replace(" ", "");
 
-      if (cs.IndexOf("Driver=", StringComparison.InvariantCultureIgnoreCase) >= 0 ||
+      if (cs.IndexOf("DataSource=", StringComparison.InvariantCultureIgnoreCase) >= 0)
+        return FromSqlConnectionString(connectionString);
+
+      if (cs.IndexOf("Server=", StringComparison.InvariantCultureIgnoreCase) >= 0 ||
         cs.IndexOf("Dsn=", StringComparison.InvariantCultureIgnoreCase) >= 0)
         return FromOdbcConnectionString(connectionString);
-
-      if (cs.IndexOf("DataSource=", StringComparison.InvariantCultureIgnoreCase) >= 0 ||
-        cs.IndexOf("Server=", StringComparison.InvariantCultureIgnoreCase) >= 0)
-        return FromSqlConnectionString(connectionString);
 
       throw new ArgumentException("Unable to convert from connection", "connectionString");
     }
