@@ -31,6 +31,12 @@ namespace Fax.Suite.Tests.Fax
         [DataContract(Namespace = "")]
         public class JobStep : IHasId<int> { [DataMember] public int Id { get; set; } }
 
+        [DataContract(Namespace = "")]
+        public class Slot { [DataMember] public int N { get; set; } public override string ToString() { return "-" + N; } }
+
+        [DataContract(Namespace = "")]
+        public class Batch : IHasId<Slot> { [DataMember] public Slot Id { get; set; } }
+
         [Fact]
         public void SavesLoadsAndDeletesItems()
         {
@@ -91,6 +97,10 @@ namespace Fax.Suite.Tests.Fax
             Assert.Equal(new[] { 4 }, jobs.Load().Select(job => job.Id));
             Assert.Equal(1, jobs.Delete());
             Assert.Equal(2, steps.Load(2).Id);
+
+            var batches = new XmlMultiStore<Batch, Slot>(folder);
+            batches.Save(new Batch { Id = new Slot { N = 1 } });
+            Assert.Equal(1, batches.Load().Count());
         }
     }
 }

@@ -283,11 +283,12 @@ namespace Fax.Storage
 
 			// The pattern is the type name followed by "*" and ".xml". It also matches the files of
 			// a type whose name starts with this type name, which are skipped because the rest of
-			// their name is no id of this store.
+			// their name is no id of this store. An id type that cannot be read from text skips
+			// nothing.
 			TypeConverter idConverter = TypeDescriptor.GetConverter(typeof(TId));
 			var files = Directory.EnumerateFiles(this.folder, GetFileName("*")).Where(file =>
 			{
-				if (!idConverter.IsValid(Path.GetFileNameWithoutExtension(file).Substring(typeof(TItem).Name.Length)))
+				if (idConverter.CanConvertFrom(typeof(string)) && !idConverter.IsValid(Path.GetFileNameWithoutExtension(file).Substring(typeof(TItem).Name.Length)))
 					return false;
 				DateTime time = File.GetLastWriteTimeUtc(file);
 				return time >= minTime && time <= maxTime;

@@ -322,11 +322,11 @@ namespace Fax.Storage
 			maxTime = DateTime.UtcNow;
 			// GetFileName("*") yields a pattern such as "Order*.xml". It also matches the files of a
 			// type such as "OrderLine", which are skipped because the rest of their name is no id of
-			// this store.
+			// this store. An id type that cannot be read from text skips nothing.
 			TypeConverter idConverter = TypeDescriptor.GetConverter(typeof(TId));
 			string[] paths = Directory.EnumerateFiles(folder, GetFileName("*")).Where(file =>
 			{
-				if (!idConverter.IsValid(Path.GetFileNameWithoutExtension(file).Substring(typeof(TItem).Name.Length)))
+				if (idConverter.CanConvertFrom(typeof(string)) && !idConverter.IsValid(Path.GetFileNameWithoutExtension(file).Substring(typeof(TItem).Name.Length)))
 					return false;
 				DateTime time = File.GetLastWriteTimeUtc(file);
 				return time >= minTime && time <= maxTime;
