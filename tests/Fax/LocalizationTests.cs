@@ -93,6 +93,15 @@ namespace Fax.Suite.Tests.Fax
         }
 
         [Fact]
+        public void RemoveTakesTheKeyOutOfEveryLanguage()
+        {
+            var store = new XmlLocalizationDataStore(folder, null);
+            store.Remove("Fax", "Sent");
+            store.CommitChanges();
+            Assert.Null(new XmlLocalizationDataStore(folder, null).Get("Fax", "Sent", new[] { "de", "en", "" }));
+        }
+
+        [Fact]
         public void ChunkersOnTwoThreadsNameTheirOwnFiles()
         {
             Func<string, string, System.Threading.Tasks.Task<bool>> names = (pool, language) => System.Threading.Tasks.Task.Run(() =>

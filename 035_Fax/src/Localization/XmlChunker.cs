@@ -126,15 +126,14 @@ namespace Fax.Localization
 
             var files = new List<XmlLocalizationChunkDescriptor>();
             // With a language, only that language's subfolder is searched. With a null language,
-            // only the root data folder is searched, and files in language subfolders are not
-            // returned.
+            // the root data folder and its language subfolders are searched.
             string dataFolder = GetDataFolder(languageSpec);
 
             if (Directory.Exists(dataFolder))
             {
                 // Find all matching data file, if any...
 
-                foreach (string file in Directory.EnumerateFiles(dataFolder, searchPattern))
+                foreach (string file in Directory.EnumerateFiles(dataFolder, searchPattern, languageSpec == null ? SearchOption.AllDirectories : SearchOption.TopDirectoryOnly))
                 {
                     string fileName = Path.GetFileName(file);
 

@@ -92,13 +92,13 @@ namespace Fax.Localization
 
 			var chunks = new List<XmlLocalizationChunkDescriptor>();
 			// With a language the search runs inside that language's subfolder; without one it
-			// runs only in the root folder.
+			// runs in the root folder and its language subfolders.
 			var path = GetDataFolder(languageSpec);
 			// A missing folder yields an empty list rather than an error.
 			if (Directory.Exists(path))
 			{
 				// enum all matching files
-				foreach (var fullPath in Directory.EnumerateFiles(path, searchPattern))
+				foreach (var fullPath in Directory.EnumerateFiles(path, searchPattern, languageSpec == null ? SearchOption.AllDirectories : SearchOption.TopDirectoryOnly))
 				{
 					// split file name into pool & language
 					var shortFileName = Path.GetFileName(fullPath);
