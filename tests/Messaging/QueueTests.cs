@@ -91,8 +91,9 @@ namespace Fax.Suite.Tests.Messaging
 
         /// <summary>
         /// A record that cannot be claimed (a .processing file of its name is left over) or whose referral data is
-        /// malformed stops no other record of the poll: the good one is sent (the send fails here, no SMTP server)
-        /// and its files are removed.
+        /// malformed stops no other record of the poll: each good one is sent and its files are removed. Here the send
+        /// fails (no SMTP server) and so does writing its log (no UnifiedMessaging folder), so the processing of each
+        /// good record throws too, whatever order the folder lists the records in.
         /// </summary>
         [Fact]
         public void SmtpConnectorProcessesTheOtherRecordsOfAPoll()
@@ -100,7 +101,7 @@ namespace Fax.Suite.Tests.Messaging
             var folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             File.WriteAllText(Path.Combine(folder, "stale.processing"), "");
-            foreach (var record in new[] { "stale", "malformed", "good" })
+            foreach (var record in new[] { "stale", "malformed", "good", "good2" })
             {
                 var fax = new DtUnifiedMessageFax { FileName = Path.Combine(folder, record + ".tif"), SIPReferralData = record == "malformed" ? "sip:x" : "sip:a;to=smtp:fax%40example.com;ctx=1", PartnerStatus = "200 OK" };
                 File.WriteAllText(fax.FileName, "");
@@ -115,8 +116,7 @@ namespace Fax.Suite.Tests.Messaging
             try
             {
                 connector.OnRun();
-                for (var end = DateTime.Now.AddSeconds(20); File.Exists(Path.Combine(folder, "good.tif")) && DateTime.Now < end; Thread.Sleep(100)) { }
-                Assert.False(File.Exists(Path.Combine(folder, "good.tif")));
+                for (var end = DateTime.Now.AddSeconds(20); Directory.GetFiles(folder, "good*.tif").Any() && DateTime.Now < end; Thread.Sleep(100)) { }
                 Assert.Equal(new[] { "malformed.processing", "malformed.tif", "stale.processing", "stale.tif", "stale.xml" },
                     Directory.GetFiles(folder).Select(Path.GetFileName).OrderBy(f => f, StringComparer.Ordinal));
             }
