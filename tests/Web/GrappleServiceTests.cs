@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -75,9 +76,9 @@ namespace Fax.Suite.Tests.Web
             return Assert.Throws<FaultException<ExceptionDetail>>(() =>
             {
                 // Under Mono the host at times closes a kept-alive connection just after its answer, as the next call
-                // goes out on it: that call is reset, and is made once more on a new connection.
+                // goes out on it: that call is reset or aborted, and is made once more on a new connection.
                 try { call(); }
-                catch (WebException) { call(); }
+                catch (Exception e) when (e is WebException || e is IOException) { call(); }
             }).Detail;
         }
     }
