@@ -55,7 +55,7 @@ namespace GrapplerService
                 return new GrappleResultSet<GrappleServerSendJob>
                 {
                     Items = jobs,
-                    TotalCount = jobs.Count()
+                    TotalCount = result.Count()
                 };
             }
         }
