@@ -617,7 +617,7 @@ namespace WelleTec.Api.Remoting
 				int	iRowsAffected = -1;
 				try
 				{
-					CheckDBLock( DBRequestType.DataRead );
+					CheckDBLock( DBRequestType.DataRead | DBRequestType.DataWrite );
 
 					sqlStatement = ExpandMacros( sqlStatement );
 
