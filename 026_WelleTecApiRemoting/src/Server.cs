@@ -1836,7 +1836,7 @@ namespace WelleTec.Api.Remoting
 		{
 			// Public Method with Exception Handling
 
-			string	sqlstat = string.Format( "SELECT COUNT(*) FROM {0} FULL OUTER JOIN {1} ON {2} = {3} AND {4} = {5} WHERE {6} = {7} AND {8} = {9} AND ({10}.{11} & 0x08) = 0",
+			string	sqlstat = string.Format( "SELECT COUNT(*) FROM {0} FULL OUTER JOIN {1} ON {2} = {3} AND {4} = {5} WHERE ({6} = {7} AND {8} = {9} AND ({10}.{11} & 0x08) = 0) OR ({2} = {3} AND {4} = {5})",
 				SqlTable.Documents.ToString(), SqlTable.UserFolders.ToString(), 
 				Column.UserFolders.Owner, hOwner,
 				Column.UserFolders.ParentID, iFolderID,
