@@ -61,5 +61,18 @@ namespace Fax.Suite.Tests.Fax
             Assert.Equal(5, builder.GetValue<int?>("-count", 5));
             Assert.Equal(new System.Version(1, 2), builder.GetValue("-version", new System.Version(1, 2)));
         }
+
+        [Fact]
+        public void IncludesACommandFileWithOneArgumentPerLine()
+        {
+            var file = System.IO.Path.GetTempFileName();
+            System.IO.File.WriteAllText(file, "-instance=\"Sales Fax\"\r\n-language=de\r\n-start\r\n");
+            var builder = new CommandLineBuilder(new[] { "FaxService.exe" });
+            builder.Include(file);
+            System.IO.File.Delete(file);
+            Assert.Equal("FaxService.exe -instance=\"Sales Fax\" -language=de -start", builder.ToString());
+            Assert.Equal("de", builder.GetValue<string>("-language"));
+            Assert.True(builder.GetSwitch("-start"));
+        }
     }
 }

@@ -729,10 +729,9 @@ namespace Fax.Text {
 		/// <param name="commandFile">The command file to import.</param>
 		public void
 		Include(string commandFile) {
-			// The file is read as one command line, so line breaks are not separators; only spaces
-			// split tokens.
-			var contents = File.ReadAllText(commandFile);
-			Append(ParseCommandLine(contents));
+			// Each line is read as a command line, so line breaks separate tokens as spaces do.
+			var contents = File.ReadAllLines(commandFile);
+			Append(contents.SelectMany(ParseCommandLine));
 		}
 
 		/// <summary>

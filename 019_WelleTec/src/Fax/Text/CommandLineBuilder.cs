@@ -929,8 +929,8 @@ namespace Fax.Text
 		{
 			// The file's arguments are appended after the current ones, so for duplicate names the
 			// earlier arguments win in Find.
-			string commandLine = File.ReadAllText(commandFile);
-			Append(ParseCommandLine(commandLine));
+			string[] commandLines = File.ReadAllLines(commandFile);
+			Append(commandLines.SelectMany(ParseCommandLine));
 		}
 
 		#region Fields
