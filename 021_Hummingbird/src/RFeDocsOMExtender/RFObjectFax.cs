@@ -196,8 +196,8 @@ namespace RFeDocsOMExtender
         {
             try
             {
-                // The previous default is recorded before switching; failures are only logged,
-                // leaving printing on the old default.
+                // The previous default is recorded before switching; a failure is logged and
+                // stops the send before anything prints on the old default.
                 rfdocPrevDefaultPrinterName = LocalPrintServer.GetDefaultPrintQueue().Name;
                 var ret = WinSpool.SetDefaultPrinter(rfdocPrinterName);
                 if (!ret)
@@ -207,6 +207,7 @@ namespace RFeDocsOMExtender
             {
                 log.Error(LogLevel.Verbose, new LocalizedString(GetType(), "SetDefaultPrinter.Error",
                     "Problem setting the default printer - {0}."), ex);
+                throw;
             }
         }
 
