@@ -1,6 +1,8 @@
 using System;
+using System.Windows.Forms;
 using WelleTec.Tools.Registry;
 using WelleTec.Tools.Settings;
+using WelleTec.Tools.UI;
 using Xunit;
 
 namespace Fax.Suite.Tests.Tools
@@ -9,6 +11,7 @@ namespace Fax.Suite.Tests.Tools
 	/// Settings objects stored in the registry and overridden from the command line, and the
 	/// registry helpers they rest on.
 	/// </summary>
+	[Collection("WinForms")]
 	public class SettingsRegistryTests
 	{
 		public class SampleSettings : SettingsBase
@@ -96,6 +99,39 @@ namespace Fax.Suite.Tests.Tools
 
 				Assert.Equal("Third", RegistryUtil.GetValue(item.RegistryKey, "Name", ""));
 				Assert.False(RegistryUtil.Exists(firstKey, "Name"));
+			}
+			finally
+			{
+				RegistryUtil.Delete(key);
+			}
+		}
+
+		public class ResolutionPage
+		{
+			[Serialize("Resolution", ComboBoxMode = SerializeAttribute.ComboBoxModes.ComboBoxItem2)]
+			public ComboBox resolution = new ComboBox();
+			[Serialize("Cover", ComboBoxMode = SerializeAttribute.ComboBoxModes.SelectedItem)]
+			public ComboBox cover = new ComboBox();
+		}
+
+		[Fact]
+		public void ComboBoxesWithNoItemSelectedSaveNothingAndLoadTheStoredItem()
+		{
+			string key = @"\HKCU\Software\WelleTecToolsTests\" + Guid.NewGuid().ToString("N");
+			try
+			{
+				var page = new ResolutionPage();
+				page.resolution.Items.Add(new ComboBoxItem("Fine", 196));
+				page.resolution.Items.Add(new ComboBoxItem("Normal", 98));
+
+				SerializeAttribute.Serialize(SerializeAttribute.Mode.Save, page, key);
+				Assert.False(RegistryUtil.Exists(key, "Resolution"));
+				Assert.False(RegistryUtil.Exists(key, "Cover"));
+				Assert.True(SerializeAttribute.Serialize(SerializeAttribute.Mode.Compare, page, key));
+
+				RegistryUtil.SetValue(key, "Resolution", 98);
+				Assert.True(SerializeAttribute.Serialize(SerializeAttribute.Mode.Load, page, key));
+				Assert.Equal(98, ((ComboBoxItem)page.resolution.SelectedItem).Value);
 			}
 			finally
 			{

@@ -356,8 +356,13 @@ namespace WelleTec.Tools.Registry
 			{
 				// leverage the serialization of 'SelectedItem' using an object wrapper
 				object oz = ctrl.SelectedItem;
-				if ( ( oz == null) && ( mode != Mode.Save))
+				if ( oz == null)
 				{
+					// with no item selected Save writes nothing
+					if ( mode == Mode.Save)
+					{
+						return( true);
+					}
 					oz = string.Empty;
 				}
 				bFound = SerializeVar((( mode == Mode.Compare) ? Mode.Load : mode), strRegPath, strName, attribute, ref oz);
@@ -374,10 +379,16 @@ namespace WelleTec.Tools.Registry
 			{
 				// leverage the serialization of
 				// '((ComboBoxItem)ctrl.SelectedItem).Value'
-				// using an object wrapper
-				object oz = ((ComboBoxItem)ctrl.SelectedItem).Value;
+				// using an object wrapper; with no item selected, Save writes nothing, and Load and
+				// Compare read the stored value as the type of the first item's value
+				ComboBoxItem item = (ComboBoxItem)ctrl.SelectedItem;
+				if ( ( item == null) && ( ( mode == Mode.Save) || ( ctrl.Items.Count == 0)))
+				{
+					return( true);
+				}
+				object oz = ((ComboBoxItem)( item ?? ctrl.Items[0])).Value;
 				bFound = SerializeVar((( mode == Mode.Compare) ? Mode.Load : mode), strRegPath, strName, attribute, ref oz);
-				bRetVal = ! ((ComboBoxItem)ctrl.SelectedItem).Value.Equals( oz);
+				bRetVal = bFound && ( ( item == null) || ! item.Value.Equals( oz));
 				if ( bRetVal && ( mode == Mode.Load))
 				{
 					// The matching item is looked up by Value, since the loaded object is a
