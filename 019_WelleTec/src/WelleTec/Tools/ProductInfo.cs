@@ -30,8 +30,8 @@ namespace WelleTec.Tools
 		private const String DefaultRegKey	= @"\\HKLM\SOFTWARE\WelleTec";
 		private const String DefaultClassesRegKey = @"\\HKCR\WelleTec";
 
-		public const String InstallKey		= @"\\HKLM\SOFTWARE\WelleTec\Install";
-		public const String InstallSettingsKey = @"\\HKLM\SOFTWARE\WelleTec\Install\Settings";
+		public const String InstallKey		= @"\HKLM\SOFTWARE\WelleTec\Install";
+		public const String InstallSettingsKey = @"\HKLM\SOFTWARE\WelleTec\Install\Settings";
 		private const String InstallTestValue = @"InstallDir";
 
 		private const String DefaultInstallSubPath	= @"Install\InstallDir";
