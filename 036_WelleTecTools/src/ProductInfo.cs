@@ -584,7 +584,7 @@ namespace WelleTec.Tools
                             // There will never be an update to rfwin32.dll so we have to check
                             // the 9.3.2 FP2 registry equivalent hotfix to rfwin32.dll as a standin.
                             version = new Version(version.Major, version.Minor, version.Build,
-                                RegistryUtil.GetValue(@"\HKLM\Software\WelleTec", "93FP2Hotfix", 0));
+                                RegistryUtil.GetValue(remoteKey, "93FP2Hotfix", 0));
                         }
                     }
                     else
@@ -615,7 +615,7 @@ namespace WelleTec.Tools
                             // There will never be an update to rfwin32.dll so we have to check
                             // the 9.3.2 FP2 registry equivalent hotfix to rfwin32.dll as a standin.
                             version = new Version(version.Major, version.Minor, version.Build,
-                                RegistryUtil.GetValue(@"\HKLM\Software\WelleTec", "93FP2Hotfix", 0));
+                                RegistryUtil.GetValue(remoteKey, "93FP2Hotfix", 0));
                         }
                     }
                 }

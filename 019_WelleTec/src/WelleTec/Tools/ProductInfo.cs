@@ -394,7 +394,7 @@ namespace WelleTec.Tools
                         version = new Version(v.Major, v.Minor, v.Build, h);
                         if (version.Major == 9 && version.Minor == 3 && version.Build == 2)
                         {
-                            version = new Version(version.Major, version.Minor, version.Build, RegistryUtil.GetValue<int>(@"\\HKLM\Software\WelleTec", "93FP2Hotfix", 0));
+                            version = new Version(version.Major, version.Minor, version.Build, RegistryUtil.GetValue<int>(regKey, "93FP2Hotfix", 0));
                         }
                     }
                     else
@@ -415,7 +415,7 @@ namespace WelleTec.Tools
                         version = new Version( major, minor, build, rev);
                         if (version.Major == 9 && version.Minor == 3 && version.Build == 2)
                         {
-                            version = new Version(version.Major, version.Minor, version.Build, RegistryUtil.GetValue<int>(@"\\HKLM\Software\WelleTec", "93FP2Hotfix", 0));
+                            version = new Version(version.Major, version.Minor, version.Build, RegistryUtil.GetValue<int>(regKey, "93FP2Hotfix", 0));
                         }
                     }
                     
