@@ -1490,9 +1490,8 @@ namespace WelleTec.Api.Client
 		/// <summary>
 		/// Encrypts the four phonebook passwords before anything else so that a decrypted value
 		/// held in the row is never the one written back; a detached row is first added to its
-		/// parent table, and the parent table then pushes every pending change. Calling this twice
-		/// in a row encrypts values that are already encrypted, so a caller that has not called
-		/// DecryptOtherPhonebookPasswords since loading will store doubly encrypted text.
+		/// parent table, and the parent table then pushes every pending change. A password left as
+		/// the row was loaded or last saved is written back as it is, already encrypted.
 		/// </summary>
 		public override bool UpdateParent()
 		{
@@ -1524,8 +1523,8 @@ namespace WelleTec.Api.Client
 		/// <summary>
 		/// Replaces each of the four phonebook passwords with its encrypted form in place. An empty
 		/// password takes the fixed length encryption of 33 so its stored form matches what the
-		/// Win32 applications write; any other length takes the variable form. This is not
-		/// idempotent: each call encrypts the current value again.
+		/// Win32 applications write; any other length takes the variable form. A password that still
+		/// holds the value the row was loaded or last saved with is encrypted already and is kept.
 		/// </summary>
 		public void EncryptOtherPhonebookPasswords()
 		{
@@ -1534,7 +1533,10 @@ namespace WelleTec.Api.Client
 			// A null password in the row would throw here on the Length check, so this relies on
 			// get_strProp returning a string for every one of the four columns.
 			for (int i = 0, len = passwords.Count; i < len; i++)
-				if (passwords[i].Length <= 0)
+				if (Row.HasVersion(DataRowVersion.Original)
+					&& passwords[i] == Convert.ToString(Row[(Column.Users.OtherPBPass_0 + i).ToString(), DataRowVersion.Original]))
+					continue;
+				else if (passwords[i].Length <= 0)
 					//db passwords are all encrypted as the same length, EXCEPT when
 					//there is a zero length password. In that case, we need a 
 					//FIXED length encryption instead to keep the same behavior of win32 apps,

@@ -48,7 +48,7 @@ namespace Fax.Suite.Tests.Api
 
     /// <summary>
     /// Plays the remoting server for a client Server: keeps the SQL of each SqlFill and answers with empty tables
-    /// (GetStatus with the To name it is given).
+    /// (GetStatus with the To name it is given, SqlUpdate with no row written).
     /// </summary>
     class SqlCapture : RealProxy
     {
@@ -69,7 +69,7 @@ namespace Fax.Suite.Tests.Api
             var call = (IMethodCallMessage)msg;
             if (call.MethodName == "SqlFill")
                 Sql = Regex.Match((string)call.Args[1], @"WHERE (.*)").Groups[1].Value.Trim();
-            object result = call.MethodName == "ExecuteScalar" ? (object)0 : call.MethodName == "GetStatus" ? call.Args[7] : new DataTable();
+            object result = call.MethodName == "ExecuteScalar" || call.MethodName == "SqlUpdate" ? (object)0 : call.MethodName == "GetStatus" ? call.Args[7] : new DataTable();
             return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
         }
     }
@@ -267,6 +267,27 @@ namespace Fax.Suite.Tests.Api
             table.Columns.Add("GroupID", typeof(int));
             Server server = NewServer();
             Assert.Equal("", new User(server, server, table.Rows.Add("", 0)).CoverModelName);
+        }
+
+        /// <summary>
+        /// A user loaded with encrypted phonebook passwords and saved, twice, after another change keeps them as loaded.
+        /// </summary>
+        [Fact]
+        public void SavedUserKeepsItsEncryptedPhonebookPasswords()
+        {
+            SqlCapture capture;
+            Server server = SqlCapture.NewServer(out capture);
+            var users = Load<Users>(server, server, false);
+            users.Table = new DataTable();
+            foreach (string name in new[] { "UserName", "OtherPBPass_0", "OtherPBPass_1", "OtherPBPass_2", "OtherPBPass_3" })
+                users.Table.Columns.Add(name);
+            var user = new User(server, users, users.Table.Rows.Add("Ann", "1A21B4", "2C7", "", null));
+            users.Table.AcceptChanges();
+            user.UserName = "Anne";
+            user.UpdateParent();
+            user.UpdateParent();
+            Assert.Equal(new[] { "1A21B4", "2C7", "", "" },
+                new[] { user.OtherPhonebookPassword1, user.OtherPhonebookPassword2, user.OtherPhonebookPassword3, user.OtherPhonebookPassword4 });
         }
 
         /// <summary>
