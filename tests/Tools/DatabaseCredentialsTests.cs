@@ -38,6 +38,15 @@ namespace Fax.Suite.Tests.Tools
 		}
 
 		[Fact]
+		public void PasswordWithLettersBeyondLatin1DecryptsAsTyped()
+		{
+			var builder = CommonConnectionStringBuilder.FromDbConnectionString(Plain.Replace("s3cret", "Zażółć1é"));
+			builder.EncryptPassword(ProductInfo.Service.Server, new Version(10, 0));
+			builder.DecryptPassword(ProductInfo.Service.Server, new Version(10, 0));
+			Assert.Equal("Zażółć1é", builder.Password);
+		}
+
+		[Fact]
 		public void PasswordOfAServiceWithoutAKeyIsRefused()
 		{
 			var builder = CommonConnectionStringBuilder.FromDbConnectionString(Plain);

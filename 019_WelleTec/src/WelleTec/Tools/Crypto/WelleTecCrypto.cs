@@ -35,7 +35,9 @@ namespace WelleTec.Tools.Crypto
 			long keyIndex = 0;
 			foreach (char ch in Src)
 			{
-				ulong code = (ulong)(((byte)ch + (byte)Key[(int)(keyIndex++ % keyLength)]) * 7);
+				byte keyCode = (byte)Key[(int)(keyIndex++ % keyLength)];
+				// Three hex digits hold (character + key) * 7 up to 0xFFF; a character beyond that keeps its low byte only.
+				ulong code = (ulong)((((ch + keyCode) * 7 <= 0xFFF ? ch : ch & 0xFF) + keyCode) * 7);
 				result += (code & 0xFFF).ToString("X3");
 			}
 			return result;
@@ -58,7 +60,8 @@ namespace WelleTec.Tools.Crypto
 				{
 					ch = Src[i];
 				}
-				ulong code = (ulong)((byte)ch + (byte)Key[(int)(keyIndex++ % keyLength)]) * 7;
+				byte keyCode = (byte)Key[(int)(keyIndex++ % keyLength)];
+				ulong code = (ulong)(((ch + keyCode) * 7 <= 0xFFF ? ch : ch & 0xFF) + keyCode) * 7;
 				result += (code & 0xFFF).ToString("X3");
 			}
 			return result;
