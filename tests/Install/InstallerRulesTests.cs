@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.IO;
 using System.Reflection;
 using System.Security.Cryptography;
@@ -12,10 +13,12 @@ using CommonInstall.Tasks.Configuration;
 using Lorvidex.Solo.Licensing;
 using TaskWizard;
 using WelleTec.Install;
+using WelleTec.Tools.UI.Wizard;
 using Xunit;
 
 namespace Fax.Suite.Tests.Install
 {
+	[Collection("WinForms")]
 	public class InstallerRulesTests
 	{
 		[Fact]
@@ -119,6 +122,33 @@ namespace Fax.Suite.Tests.Install
 				sequence.Start(null);
 				Assert.False(sequence.Page.LockServerName);
 			});
+		}
+
+		class PassiveManager : TaskWizardManager
+		{
+			public PassiveManager() : base(typeof(TaskWizardSettings), new string[0]) { }
+			protected override void OnInitialize() { }
+			protected override TaskWorker[] OnCreateWorkers() { return null; }
+			protected override WizardSequence OnCreateSequence(TaskWorker[] workers) { return null; }
+			public bool RunPassive(params TaskWorker[] workers) { return DoWorkPassive(workers); }
+		}
+
+		class RecordingWorker : TaskWorker
+		{
+			public bool Ran, Cancel;
+			public RecordingWorker(TaskWizardManager manager) : base(manager) { }
+			protected override void OnDoWork(DoWorkEventArgs e) { Ran = true; e.Cancel = Cancel; }
+		}
+
+		[Fact]
+		public void ACancelInAPassiveRunStopsTheWorkersAfterIt()
+		{
+			var manager = new PassiveManager();
+			var cancelled = new RecordingWorker(manager) { Cancel = true };
+			var next = new RecordingWorker(manager);
+			Sta.Run(() => Assert.False(manager.RunPassive(cancelled, next)));
+			Assert.True(cancelled.Ran);
+			Assert.False(next.Ran);
 		}
 	}
 }

@@ -401,8 +401,7 @@ namespace TaskWizard
 						{
 							ShowMessageBox(progressdlg.Error.Message, this.TitleErrorText, MessageBoxButtons.OK, MessageBoxIcon.Error);
 							success = false;
-							// A fatal error stops the remaining workers; a cancel only marks
-							// failure, and later workers still run.
+							// A fatal error or a cancel stops the remaining workers.
 							break;
 						}
 
@@ -410,6 +409,7 @@ namespace TaskWizard
 						if (progressdlg.Cancelled)
 						{
 							success = false;
+							break;
 						}
 					}
 				}
