@@ -1,5 +1,7 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.Data;
 using System.Drawing;
 using System.Linq;
 using System.Threading;
@@ -14,7 +16,7 @@ namespace Fax.Suite.Tests.UI
 {
     /// <summary>
     /// Fax.WinForms under Xvfb: the log view (fed through the application Logger, as in the programs), its filters and row
-    /// formatting, and the dialogs with their control bars. Each test runs on its own STA thread with its own message pump.
+    /// formatting, and the dialogs with their control bars; and WelleTec.Tools' chart control. Each test runs on its own STA thread with its own message pump.
     /// Only rows of the test's own log categories are read, since other tests may log at the same time.
     /// </summary>
     [Collection("WinForms")]
@@ -205,6 +207,46 @@ namespace Fax.Suite.Tests.UI
                     editor.Shown += (s, e) => editor.BeginInvoke(new Action(() => ((Button)editor.AcceptButton).PerformClick()));
                     Assert.Equal(DialogResult.OK, editor.ShowDialog());
                     Assert.Same(settings, editor.ItemToEdit);
+                }
+            });
+        }
+
+        [Fact]
+        public void GraphCtrlSkipsNullCellsAndScansAgainAfterARowItCouldNotRead()
+        {
+            Sta.Run(() =>
+            {
+                var table = new DataTable();
+                table.Columns.Add("Line");
+                table.Columns.Add("Hour", typeof(int));
+                table.Columns.Add("Pages", typeof(double));
+                table.Columns.Add("Text");
+                table.Rows.Add("A", 1, 5.0, "n/a");
+                table.Rows.Add("A", 2, DBNull.Value, "3");
+                table.Rows.Add("A", 3, 9.0, "4");
+                using (var form = new Form())
+                using (var bitmap = new Bitmap(300, 200))
+                using (var graphics = Graphics.FromImage(bitmap))
+                {
+                    var graph = new WelleTec.Tools.UI.GraphCtrl { Dock = DockStyle.Fill };
+                    form.Controls.Add(graph);
+                    form.Show();
+                    graph.Table = table;
+                    graph.XAxisDataColumn = "Hour";
+                    graph.YAxisGroupingColumn = "Line";
+                    graph.YAxisDataColumns = new ArrayList { "Pages" };
+                    graph.DrawAllYGroupings = true;
+                    graph.RefreshData();
+                    Assert.Equal(new object[] { "A" }, graph.YAxisGroups.ToArray());
+                    Assert.Equal(9.0, graph.MinMax.dMax);
+                    graph.DrawData(graph, graphics);
+
+                    // "n/a" is no number: the scan fails, and the next refresh scans again
+                    graph.YAxisDataColumns = new ArrayList { "Text" };
+                    Assert.Throws<FormatException>(() => graph.RefreshData());
+                    table.Rows[0]["Text"] = "2";
+                    graph.RefreshData();
+                    Assert.Equal(4.0, graph.MinMax.dMax);
                 }
             });
         }

@@ -632,8 +632,8 @@ namespace WelleTec.Tools.UI
         }
         /// <summary>
         /// Rebuilds the y extents, the sorted x values, the color assignments and the legend tree
-        /// from the current table. It does nothing when the control is not renderable, and it gives
-        /// up with no message if any cell cannot be turned into a number.
+        /// from the current table. It does nothing when the control is not renderable, skips null
+        /// y cells, and throws if any other cell cannot be turned into a number.
         /// </summary>
         public void ScanExtremes()
         {
@@ -700,6 +700,9 @@ namespace WelleTec.Tools.UI
                         extent = (m_lsExtents[oYVal] as Extent);
                         foreach (string strCol in m_alYAxisDataColumns)
                         {
+                            // a null cell has no value to take into the extent
+                            if (row[strCol] is DBNull)
+                                continue;
                             double dVal = ConvertToDouble(row[strCol]);
                             // update absolute extents 
                             if (extent.dMax < dVal)
@@ -752,6 +755,7 @@ namespace WelleTec.Tools.UI
                 }
                 catch (Exception)
                 {
+                    throw;
                 }
             }
         }
@@ -817,8 +821,8 @@ namespace WelleTec.Tools.UI
         #region Events
 
         /// <summary>
-        /// Rescans only after a setter has marked the data changed. Otherwise it just applies any
-        /// pending legend check states.
+        /// Rescans only after a setter has marked the data changed, or after a scan that threw.
+        /// Otherwise it just applies any pending legend check states.
         /// </summary>
         public void RefreshData()
         {
@@ -1001,6 +1005,9 @@ namespace WelleTec.Tools.UI
                             ArrayList alPoints = new ArrayList();
                             foreach (DataRowView drow in dview)
                             {
+                                // a row with a null cell gets no point; the line joins its neighbours
+                                if (drow[strCol] is DBNull)
+                                    continue;
                                 float fXPos = (float)((ConvertToDouble(drow[m_strXAxisDataColumn]) - dXScopeStart) * fXScale);
                                 // Points less than one pixel to the right of the last kept point
                                 // are dropped. The first point is always kept, since the last
@@ -1087,7 +1094,7 @@ namespace WelleTec.Tools.UI
                         foreach (string strCol in m_alYAxisDataColumns)
                         {
                             TreeNode tnCol = FindNodeWithKey(tnGroup.Nodes, GetDataKey(oYVal, strCol));
-                            if (tnCol != null && tnCol.Checked)
+                            if (tnCol != null && tnCol.Checked && !(drow[strCol] is DBNull))
                             {
                                 double dYVal = ConvertToDouble(drow[strCol]);
                                 // Keys are the negated values, so the tallest bar sorts first and

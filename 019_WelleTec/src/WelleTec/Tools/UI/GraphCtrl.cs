@@ -1118,6 +1118,9 @@ namespace WelleTec.Tools.UI
 
                         foreach (string strDataColumn in m_alYAxisDataColumns)
                         {
+                            // A null cell has no value to take into the extent.
+                            if (dr[strDataColumn] is DBNull) continue;
+
                             //Compute max/min values
                             double dVal = ConvertToDouble(dr[strDataColumn]);
                             if (cExtents.dMax < dVal)
@@ -1191,6 +1194,7 @@ namespace WelleTec.Tools.UI
                 }
                 catch
                 {
+                    throw;
                 }
             }
         }
@@ -1364,9 +1368,9 @@ namespace WelleTec.Tools.UI
         /// </summary>
         public void RefreshData()
         {
-            // A full rescan happens only after a property setter has invalidated the data.
-            // Otherwise only pending check requests are applied. If the control is not renderable,
-            // the flag stays set.
+            // A full rescan happens only after a property setter has invalidated the data, or
+            // after a scan that threw. Otherwise only pending check requests are applied. If the
+            // control is not renderable, the flag stays set.
             if (m_bInvalidated)
             {
                 if (Renderable)
@@ -1614,6 +1618,9 @@ namespace WelleTec.Tools.UI
 
                             foreach (DataRowView drv in dv)
                             {
+                                // A row with a null cell gets no point; the line joins its neighbours.
+                                if (drv[strDataCol] is DBNull) continue;
+
                                 float fLeft = (float)((ConvertToDouble(drv[m_strXAxisDataColumn]) - dInitialXVal) * fScaleX);
 
                                 //if the width is smaller than 1 pixel, skip it
@@ -1705,7 +1712,7 @@ namespace WelleTec.Tools.UI
                         foreach (string strDataCol in m_alYAxisDataColumns)
                         {
                             TreeNode tnChild = FindNodeWithKey(tn.Nodes, GetDataKey(oKey, strDataCol));
-                            if (tnChild != null && tnChild.Checked)
+                            if (tnChild != null && tnChild.Checked && !(drv[strDataCol] is DBNull))
                             {
                                 double dDataVal = ConvertToDouble(drv[strDataCol]);
                                 // The key is the negated value, so the SortedList orders bars from
