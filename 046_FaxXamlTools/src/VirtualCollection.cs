@@ -88,6 +88,8 @@ namespace Fax.XamlTools
 					// current size.
 					dataSource.SetPageSize (ItemsPerPage);
 					Count = dataSource.TotalCount;
+					// A range read before the source was set is sent now.
+					loadCheckTimer.Start ();
 				} else {
 					Count = 0;
 				}
@@ -168,6 +170,7 @@ namespace Fax.XamlTools
 				GetVisibleIndices (out fromIndex, out toIndex);
 				// The timer sends this request once it is 250 ms old.
 				latestRequestInfo = new RequestInfo (fromIndex, toIndex);
+				loadCheckTimer.Start ();
 			}
 		}
 
@@ -280,6 +283,7 @@ namespace Fax.XamlTools
 				} else {
 					latestRequestInfo = new RequestInfo (index, index);
 				}
+				loadCheckTimer.Start ();
 
 				return modelWrapper.Model;
 			}
@@ -292,7 +296,10 @@ namespace Fax.XamlTools
 		private void PageCheckTimerTick () {
 			RequestInfo? request = latestRequestInfo;
 
+			// The timer runs only while a request waits, so a collection its view has dropped is
+			// not kept alive by the dispatcher; the next request starts it again.
 			if (request == null || dataSource == null) {
+				loadCheckTimer.Stop ();
 				return;
 			}
 
@@ -300,6 +307,7 @@ namespace Fax.XamlTools
 			if (DateTime.Now - request.Value.Time < TimeSpan.FromMilliseconds (250)) {
 				return;
 			}
+			loadCheckTimer.Stop ();
 
 			// No-op if we've already made this request.
 			if (processRequestTime == request.Value.Time) {
